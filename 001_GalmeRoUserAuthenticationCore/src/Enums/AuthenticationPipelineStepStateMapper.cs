@@ -1,0 +1,42 @@
+using GalmeRo.Common.Enums;
+
+namespace GalmeRo.UserAuthentication.Core.Enums;
+
+public static class AuthenticationPipelineStepStateMapper
+{
+    /// <summary>
+    /// Only terminal step states map to a final state; everything else, including Undefined and
+    /// every Passed or Found state, falls to InProgress and lets the pipeline continue.
+    /// </summary>
+    public static AuthenticationState ToAuthenticationState(this AuthenticationPipelineStepState state) => state switch
+    {
+        AuthenticationPipelineStepState.ResolveUserNotFound
+            => AuthenticationState.UserNotFound,
+
+        AuthenticationPipelineStepState.ResolveUserInvalidCredentials or
+        AuthenticationPipelineStepState.ResolveUserADInvalidCredentials
+            => AuthenticationState.InvalidCredentials,
+
+        AuthenticationPipelineStepState.CheckLockOutLockedOut
+            => AuthenticationState.LockedOut,
+
+        AuthenticationPipelineStepState.CheckActiveSessionExisting
+            => AuthenticationState.SessionConflict,
+
+        AuthenticationPipelineStepState.AuthenticateInvalidCredentials
+            => AuthenticationState.InvalidCredentials,
+
+        AuthenticationPipelineStepState.SignInSuccess
+            => AuthenticationState.Success,
+
+        AuthenticationPipelineStepState.SignInInvalidCredentials
+            => AuthenticationState.InvalidCredentials,
+        AuthenticationPipelineStepState.SignInSkippedAlreadyAuthenticated
+            => AuthenticationState.Success,
+        AuthenticationPipelineStepState.ResolveUserChallengeRequired or
+        AuthenticationPipelineStepState.AuthenticateChallengeRequired
+            => AuthenticationState.ChallengeRequired,
+
+        _ => AuthenticationState.InProgress
+    };
+}

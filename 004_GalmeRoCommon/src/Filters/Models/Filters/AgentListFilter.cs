@@ -1,0 +1,5 @@
+namespace GalmeRo.Common.Filters.Models.Filters;
+
+public sealed class AgentListFilter : ListFilterBase
+{
+}

@@ -1,0 +1,5 @@
+namespace GalmeRo.Common.Filters.Models.Filters;
+
+public class UserGroupsFacadeListFilter : ListFilterBase
+{
+}

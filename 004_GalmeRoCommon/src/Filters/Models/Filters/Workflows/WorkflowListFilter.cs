@@ -1,0 +1,5 @@
+namespace GalmeRo.Common.Filters.Models.Filters.Workflows;
+
+public sealed class WorkflowListFilter : ListFilterBase
+{
+}

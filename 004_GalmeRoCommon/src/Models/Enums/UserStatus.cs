@@ -1,0 +1,7 @@
+namespace GalmeRo.Common.Models.Enums;
+
+public enum UserStatus
+{
+    Blocked,
+    Active
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace GalmeRo.Common.Services.Abstractions;
+
+/// <summary>
+/// Starts releasing resources.
+/// </summary>
+public interface IFreeResourcesService
+{
+    Task StartAsync();
+}

@@ -1,0 +1,6 @@
+namespace GalmeRo.BusinessLogic.Abstractions.Models.Tasks;
+
+/// <summary>
+///     Модель редактируемого задания
+/// </summary>
+public record TaskModelEdit : TaskModel;

@@ -1,0 +1,17 @@
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using GalmeRo.Infrastructure.Attributes;
+using GalmeRo.Infrastructure.Data;
+
+#nullable disable
+
+namespace GalmeRo.Infrastructure.MasterMigrations
+{
+    /// <inheritdoc />
+    [MasterVersion("3.2")]
+    [DbContext(typeof(MasterDbContextMsSql))]
+    [Migration("20260312113935_Add_IsDeleted_Index_To_WorkflowSchema")]
+    public partial class Add_IsDeleted_Index_To_WorkflowSchema : Migration
+    {
+    }
+}

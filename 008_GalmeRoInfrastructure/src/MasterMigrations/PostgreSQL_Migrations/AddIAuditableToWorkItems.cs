@@ -1,0 +1,18 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using GalmeRo.Infrastructure.Attributes;
+using GalmeRo.Infrastructure.Data;
+
+#nullable disable
+
+namespace GalmeRo.Infrastructure.MasterMigrations.PostgreSQL_Migrations
+{
+    [MasterVersion("3.2")]
+    [DbContext(typeof(MasterDbContextPostgreSql))]
+    [Migration("20250725103042_AddIAuditableToWorkItems")]
+    public partial class AddIAuditableToWorkItems : Migration
+    {
+
+    }
+}

@@ -1,0 +1,10 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace GalmeRo.Infrastructure.MasterMigrations.PostgreSQL_Migrations
+{
+    public partial class Initial : Migration
+    {
+    }
+}

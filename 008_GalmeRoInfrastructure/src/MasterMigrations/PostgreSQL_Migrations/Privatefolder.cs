@@ -1,0 +1,11 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace GalmeRo.Infrastructure.MasterMigrations.PostgreSQL_Migrations
+{
+    /// <inheritdoc />
+    public partial class Privatefolder : Migration
+    {
+    }
+}

@@ -1,0 +1,121 @@
+using Docnet.Core;
+using Docnet.Core.Models;
+using Docnet.Core.Readers;
+using GalmeRo.BusinessLogic.Abstractions.Models;
+using GalmeRo.BusinessLogic.Abstractions.Services;
+using IDocnetLib = Docnet.Core.IDocLib;
+
+namespace GalmeRo.BusinessLogic.Services;
+
+/// <summary>
+/// Renders PDFs through the shared DocLib instance. Disposing this reader also disposes that shared
+/// library.
+/// </summary>
+public sealed class DocnetPdfReader : IPdfReader, IDisposable
+{
+    private readonly IImageCreator _imageCreator;
+
+    private IDocnetLib DocNet { get; }
+
+    public DocnetPdfReader(IImageCreator imageCreator)
+    {
+        _imageCreator = imageCreator;
+        DocNet = DocLib.Instance;
+    }
+
+    public List<byte[]> GetPages(byte[] fileBytes)
+    {
+        // The 2.0 scale makes page images larger than the 1.0 scale used by GetImage.
+        using var reader = DocNet.GetDocReader(fileBytes, new PageDimensions(2.0));
+
+        var numPages = reader.GetPageCount();
+
+        var images = new List<byte[]>();
+
+        for (var offset = 0; offset < numPages; offset++)
+        {
+            using var pageReader = reader.GetPageReader(offset);
+
+            var rawImage = pageReader.GetImage();
+            var width = pageReader.GetPageWidth();
+            var height = pageReader.GetPageHeight();
+
+            // The raw buffer is handed over together with the dimensions the page reader reported
+            // for it.
+            var image = _imageCreator.ConvertToPng(rawImage, width, height);
+
+            images.Add(image);
+        }
+
+        return images;
+    }
+
+    public List<Base64Image> GetPageImages(byte[] fileBytes)
+    {
+        using var reader = DocNet.GetDocReader(fileBytes, new PageDimensions(2.0));
+
+        var numPages = reader.GetPageCount();
+
+        var images = new List<Base64Image>();
+
+        for (var offset = 0; offset < numPages; offset++)
+        {
+            using var pageReader = reader.GetPageReader(offset);
+
+            var rawImage = pageReader.GetImage();
+            var width = pageReader.GetPageWidth();
+            var height = pageReader.GetPageHeight();
+
+            var image = _imageCreator.ConvertToPng(rawImage, width, height);
+            var base64Image = Convert.ToBase64String(image);
+
+            images.Add(new Base64Image
+            {
+                Base64 = base64Image,
+                Width = width,
+                Height = height
+            });
+        }
+
+        return images;
+    }
+
+    /// <summary>
+    /// Stacks every page vertically into one image. The canvas is as wide as the widest page and as
+    /// tall as all the pages added together.
+    /// </summary>
+    public byte[] GetImage(byte[] fileBytes)
+    {
+        using var reader = DocNet.GetDocReader(fileBytes, new PageDimensions(1.0));
+
+        var numPages = reader.GetPageCount();
+
+        var images = new List<byte[]>();
+
+        var width = 0;
+        var height = 0;
+
+        for (var offset = 0; offset < numPages; offset++)
+        {
+            using var pageReader = reader.GetPageReader(offset);
+
+            // The raw page buffers are simply concatenated. This only lines up when every page has
+            // the same width. For example, pages 100 and 80 wide give a 100-wide canvas, but the
+            // second page's rows are 80 pixels, so the layout shifts.
+            width = Math.Max(width, pageReader.GetPageWidth());
+            height += pageReader.GetPageHeight();
+
+            images.Add(pageReader.GetImage());
+        }
+
+        // A zero-page document reaches ConvertToPng with width 0, height 0 and an empty buffer.
+        var rawImages = images.SelectMany(p => p).ToArray();
+
+        return _imageCreator.ConvertToPng(rawImages, width, height);
+    }
+
+    public void Dispose()
+    {
+        DocNet.Dispose();
+    }
+}

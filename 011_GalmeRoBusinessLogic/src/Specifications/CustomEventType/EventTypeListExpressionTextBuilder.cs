@@ -1,0 +1,68 @@
+using System;
+using System.Linq;
+using System.Text;
+using GalmeRo.BusinessLogic.Specifications;
+using GalmeRo.Common.Filters.Models.Filters;
+using GalmeRo.Common.Models.Enums;
+using GalmeRo.EventHandling.Abstractions.Enums;
+
+namespace GalmeRo.BusinessLogic.Specifications.CustomEventType;
+
+public static class EventTypeListExpressionTextBuilder {
+    public static string GetCustomFilterString(EventTypeListFilter filter) {
+        var customFilterItems = filter.CustomFilters.ToList();
+        var filterStringBuilder = new StringBuilder();
+
+        var categoryEnumNames = typeof(EventCategory).Assembly
+            .GetTypes()
+            .Where(x => x.IsEnum && x.Namespace == typeof(EventCategory).Namespace)
+            .Select(x => x.Name)
+            .ToList();
+
+        for (var i = 0; i < customFilterItems.Count; i++) {
+            var item = customFilterItems[i];
+
+            switch (item.ValueType) {
+                case FilterValueTypes.String:
+                    if (item.Value != null) {
+                        var escapedValue = ExpressionTextBuilder.EscapeStringForExpression(item.Value);
+                        if (item.ConditionOperator == FilterConditions.NotContains) {
+                            filterStringBuilder.Append($"(string.IsNullOrEmpty({item.FieldId}) || !{item.FieldId}.Contains(\"{escapedValue}\"))");
+                        }
+                        else if (item.ConditionOperator == FilterConditions.NotEqual) {
+                            filterStringBuilder.Append($"(string.IsNullOrEmpty({item.FieldId}) || {item.FieldId} != \"{escapedValue}\")");
+                        }
+                        else {
+                            filterStringBuilder.Append($"({item.FieldId} != null && {item.FieldId}.{item.ConditionOperator}(\"{escapedValue}\"))");
+                        }
+                    }
+
+                    break;
+
+                case FilterValueTypes.Integer:
+                    if (item.FilterElement.HasValue && categoryEnumNames.Contains(item.FilterElement.ToString()!)) {
+                        if (int.TryParse(item.Value, out _)) {
+                            filterStringBuilder.Append($"{item.FieldId} = {item.Value}");
+                        }
+                        else {
+                            filterStringBuilder.Append($"{item.FieldId} = \"{item.Value}\"");
+                        }
+                    }
+                    else if (item.FieldId == "AccessGroup") {
+                        filterStringBuilder.Append($"AccessGroupId != null && AccessGroupId = {item.Value}");
+                    }
+                    else {
+                        filterStringBuilder.Append($"{item.FieldId}.Id != null && {item.FieldId}.Id = {item.Value}");
+                    }
+
+                    break;
+            }
+
+            if (i < customFilterItems.Count - 1) {
+                filterStringBuilder.Append(" AND ");
+            }
+        }
+
+        return filterStringBuilder.ToString();
+    }
+}

@@ -1,0 +1,24 @@
+using System.Linq.Expressions;
+using GalmeRo.Common.Models.Enums;
+using GalmeRo.Common.ViewModels.Lists;
+
+namespace GalmeRo.BusinessLogic.Specifications.Data;
+
+/// <summary>
+/// Keeps items whose stored error type number equals the value of the given enum.
+/// </summary>
+public sealed class DataQueueDetailsListErrorTypeFilterSpecification : FilterSpecification<DataQueueItemModel>
+{
+    private readonly QueueItemErrorType _errorType;
+
+    public DataQueueDetailsListErrorTypeFilterSpecification(QueueItemErrorType errorType)
+    {
+        _errorType = errorType;
+    }
+
+    public override Expression<Func<DataQueueItemModel, bool>> ToExpression()
+    {
+        // The enum is cast to int because the error type column holds an int.
+        return item => item.ErrorType == (int)_errorType;
+    }
+}

@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+using GalmeRo.Common.Filters.Models.Filters;
+using GalmeRo.Common.Models.Enums;
+using GalmeRo.EventHandling.Abstractions.Enums;
+using GalmeRo.EventHandling.Contracts.Models;
+
+namespace GalmeRo.BusinessLogic.Specifications.EventSubscriptions;
+
+public static class EventSubscriptionListExpressionTextBuilder
+{
+    public static string GetCustomFilterString(EventSubscriptionListFilter filter)
+    {
+        List<CustomFilterItem> filterItems = filter.CustomFilters.ToList();
+        StringBuilder sb = new();
+        List<string> enumTypes = typeof(EventHandlerTypes)
+            .Assembly
+            .GetTypes()
+            .Where(x => x.IsEnum && x.Namespace == typeof(EventHandlerTypes).Namespace)
+            .Select(x => x.Name)
+            .ToList();
+
+        for (int i = 0; i < filterItems.Count; i++)
+        {
+            CustomFilterItem filterItem = filterItems[i];
+            switch (filterItem.ValueType)
+            {
+                case FilterValueTypes.Ref2:
+                    if (filterItem.FilterElement == FilterElements.SubscriptionEventType &&
+                        Enum.TryParse<ObservableEntityTypes>(filterItem.Value, out ObservableEntityTypes entityType))
+                    {
+                        string eventMessageTypeName = entityType switch
+                        {
+                            ObservableEntityTypes.Work => nameof(WorkStateChangedMessage),
+                            ObservableEntityTypes.Workflow => nameof(WorkflowStateChangedMessage),
+                            ObservableEntityTypes.DataQueue => nameof(DataQueueStateChangedMessage),
+                            _ => throw new ArgumentOutOfRangeException(nameof(entityType), entityType, null)
+                        };
+
+                        sb.Append($"EventMessageTypeName = \"{eventMessageTypeName}\"");
+                    }
+                    else if (filterItem.FilterElement == FilterElements.SubscriptionHandlerType &&
+                             Enum.TryParse<EventHandlerActionTypes>(filterItem.Value, out EventHandlerActionTypes handlerType))
+                    {
+                        int handlerTypeValue = handlerType switch
+                        {
+                            EventHandlerActionTypes.Action => (int)EventHandlerTypes.Action,
+                            EventHandlerActionTypes.Workflow => (int)EventHandlerTypes.Workflow,
+                            _ => throw new ArgumentOutOfRangeException(nameof(handlerType), handlerType, null)
+                        };
+
+                        sb.Append($"HandlerType = {handlerTypeValue}");
+                    }
+                    else if (filterItem.FieldId == "AccessGroup")
+                    {
+                        sb.Append($"AccessGroupId != null && AccessGroupId = {filterItem.Value}");
+                    }
+                    else
+                    {
+                        sb.Append($"{filterItem.FieldId}.Id != null && {filterItem.FieldId}.Id = {filterItem.Value}");
+                    }
+
+                    break;
+                case FilterValueTypes.Text:
+                    if (filterItem.Value != null)
+                    {
+                        string value = ExpressionTextBuilder.EscapeStringForExpression(filterItem.Value);
+                        if (filterItem.ConditionOperator == FilterConditions.DoesNotContain)
+                        {
+                            sb.Append($"(string.IsNullOrEmpty({filterItem.FieldId}) || !{filterItem.FieldId}.Contains(\"{value}\"))");
+                        }
+                        else if (filterItem.ConditionOperator == FilterConditions.DoesNotEqual)
+                        {
+                            sb.Append($"(string.IsNullOrEmpty({filterItem.FieldId}) || {filterItem.FieldId} != \"{value}\")");
+                        }
+                        else
+                        {
+                            sb.Append($"({filterItem.FieldId} != null && {filterItem.FieldId}.{filterItem.ConditionOperator}(\"{value}\"))");
+                        }
+                    }
+
+                    break;
+                case FilterValueTypes.Ref:
+                    if (filterItem.Value != null)
+                    {
+                        string value = ExpressionTextBuilder.EscapeStringForExpression(filterItem.Value);
+                        string fieldId = filterItem.FieldId == "Name" ? string.Empty : filterItem.FieldId;
+
+                        if (filterItem.ConditionOperator == FilterConditions.Equals && filterItem.FieldId == "Name")
+                        {
+                            sb.Append($"({fieldId}Id != null && {fieldId}Id = {filterItem.Value})");
+                        }
+                        else if (filterItem.ConditionOperator == FilterConditions.Equals)
+                        {
+                            sb.Append(fieldId == "Author"
+                                ? $"({fieldId}Id != null && {fieldId}Id = \"{value}\")"
+                                : $"({fieldId}Id != null && {fieldId}Id = {filterItem.Value})");
+                        }
+                        else if (filterItem.ConditionOperator == FilterConditions.DoesNotEqual)
+                        {
+                            sb.Append($"({fieldId}Name == null || {fieldId}Name != \"{value}\")");
+                        }
+                        else if (filterItem.ConditionOperator == FilterConditions.DoesNotContain)
+                        {
+                            sb.Append($"({fieldId}Name == null || !{fieldId}Name.Contains(\"{value}\"))");
+                        }
+                        else
+                        {
+                            sb.Append($"({fieldId}Name != null && {fieldId}Name.{filterItem.ConditionOperator}(\"{value}\"))");
+                        }
+                    }
+
+                    break;
+            }
+
+            if (i < filterItems.Count - 1)
+            {
+                sb.Append(" AND ");
+            }
+        }
+
+        return sb.ToString();
+    }
+}

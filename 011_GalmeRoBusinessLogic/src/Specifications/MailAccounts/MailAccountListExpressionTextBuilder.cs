@@ -1,0 +1,48 @@
+using GalmeRo.Common.Filters.Models.Filters;
+using GalmeRo.Common.Models.Enums;
+using System.Text;
+
+namespace GalmeRo.BusinessLogic.Specifications.MailAccounts;
+
+public static class MailAccountListExpressionTextBuilder
+{
+    public static string GetCustomFilterString<TFilter>(TFilter filter) where TFilter : ListFilterBase
+    {
+        var customFilterGroups = filter.CustomFilters
+            .Where(w => w.FieldId != "LockoutEnabled" && IsMemberPath(w.FieldId)).ToList();
+
+        var builder = new StringBuilder();
+
+        for (var i = 0; i < customFilterGroups.Count; i++)
+        {
+            var customFilter = customFilterGroups[i];
+
+            // Only number filters add text. Other types add nothing, but are still followed by "
+            // AND " unless they come last.
+            if (customFilter.ValueType == FilterValueTypes.Number)
+                builder.Append(
+                    customFilter.FieldId + "Id != null && " + customFilter.FieldId + "Id = " +
+                    FormatIdValue(customFilter.Value));
+
+            if (i < customFilterGroups.Count - 1) builder.Append(" AND ");
+        }
+
+        // These replacements tidy up the text built from dotted field ids, e.g. "Name.Id." becomes
+        // "Id".
+        return builder.ToString().Replace("(.", "(")
+            .Replace("Name.Id.", "Id").Replace(" .", " ");
+    }
+
+    private static bool IsMemberPath(string? fieldId)
+    {
+        return !string.IsNullOrEmpty(fieldId) &&
+               fieldId.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
+    }
+
+    private static string FormatIdValue(string? value)
+    {
+        return long.TryParse(value, out _)
+            ? value!.Trim()
+            : "\"" + ExpressionTextBuilder.EscapeStringForExpression(value ?? string.Empty) + "\"";
+    }
+}

@@ -1,0 +1,159 @@
+using GalmeRo.Common.Filters.Models.Filters;
+using GalmeRo.Common.Models.Enums;
+using System.Text;
+
+namespace GalmeRo.BusinessLogic.Specifications.Projects;
+
+public static class ProjectListExpressionTextBuilder
+{
+    /// <summary>
+    /// Builds one dynamic filter-expression text from the custom filters, joined with " AND ". With
+    /// no usable filters it returns an empty string.
+    /// </summary>
+    public static string GetCustomFilterString(ProjectListFilter filter)
+    {
+        // Only fields whose id is a plain member path (letters, digits, '_' or '.') get into the
+        // text, and "LockoutEnabled" is always dropped. Field ids are written into the expression
+        // unquoted, so this check is what keeps them to plain identifiers.
+        var customFilterGroups = filter.CustomFilters
+            .Where(w => w.FieldId != "LockoutEnabled" && IsMemberPath(w.FieldId)).ToList();
+
+        var builder = new StringBuilder();
+
+        for (var i = 0; i < customFilterGroups.Count; i++)
+        {
+            var customFilter = customFilterGroups[i];
+
+            switch (customFilter.ValueType)
+            {
+                case FilterValueTypes.SimpleDictionary:
+                    {
+                        if (customFilter.Value != null)
+                        {
+                            var searchTerm = ExpressionTextBuilder.EscapeStringForExpression(customFilter.Value);
+
+                            // For "Name" the prefix is empty, so the item's own Id and Name are
+                            // used. Any other field is used as a prefix, e.g. "Author" becomes
+                            // AuthorId and AuthorName.
+                            var fieldName = customFilter.FieldId == "Name" ? string.Empty : customFilter.FieldId;
+
+                            if (customFilter.ConditionOperator == FilterConditions.Equal && customFilter.FieldId == "Name")
+                            {
+                                builder.Append(
+                                    $"({fieldName}Id != null && {fieldName}Id = {FormatIdValue(customFilter.Value)})");
+                            }
+                            else if (customFilter.ConditionOperator == FilterConditions.Equal)
+                            {
+                                // Author ids are always compared as quoted strings, even when they
+                                // look numeric. Other ids go through FormatIdValue.
+                                if (fieldName == "Author")
+                                {
+                                    builder.Append(
+                                        $"({fieldName}Id != null && {fieldName}Id = \"{searchTerm}\")");
+                                }
+                                else
+                                {
+                                    builder.Append(
+                                        $"({fieldName}Id != null && {fieldName}Id = {FormatIdValue(customFilter.Value)})");
+                                }
+                            }
+                            else if (customFilter.ConditionOperator == FilterConditions.NotEqual)
+                            {
+                                // Negated conditions also match items whose name is null, so rows
+                                // with no related entity are kept.
+                                builder.Append(
+                                    $"({fieldName}Name == null || {fieldName}Name != \"{searchTerm}\")");
+                            }
+                            else if (customFilter.ConditionOperator == FilterConditions.NotContains)
+                            {
+                                builder.Append(
+                                    $"({fieldName}Name == null || !{fieldName}Name.Contains(\"{searchTerm}\"))");
+                            }
+                            else
+                            {
+                                // The operator enum name is used as the method name, e.g. Contains
+                                // gives Name.Contains("x"). It therefore has to match a string
+                                // method.
+                                builder.Append(
+                                    $"({fieldName}Name != null && {fieldName}Name.{customFilter.ConditionOperator}(\"{searchTerm}\"))");
+                            }
+                        }
+                        break;
+                    }
+                case FilterValueTypes.SimpleString:
+                    {
+                        if (customFilter.Value != null)
+                        {
+                            var searchTerm = ExpressionTextBuilder.EscapeStringForExpression(customFilter.Value);
+
+                            if (customFilter.ConditionOperator == FilterConditions.NotContains)
+                            {
+                                builder.Append(
+                                    $"(string.IsNullOrEmpty({customFilter.FieldId}) || !{customFilter.FieldId}.Contains(\"{searchTerm}\"))");
+                            }
+                            else if (customFilter.ConditionOperator == FilterConditions.NotEqual)
+                            {
+                                builder.Append($"(string.IsNullOrEmpty({customFilter.FieldId}) || {customFilter.FieldId} != \"{searchTerm}\")");
+                            }
+                            else
+                            {
+                                builder.Append(
+                                    $"({customFilter.FieldId} != null && {customFilter.FieldId}.{customFilter.ConditionOperator}(\"{searchTerm}\"))");
+                            }
+                        }
+                        break;
+                    }
+                case FilterValueTypes.Number:
+                    {
+                        // A whole number is written bare, e.g. "Count = 5". Anything else,
+                        // including null, is written as an escaped quoted string.
+                        if (int.TryParse(customFilter.Value, out _))
+                        {
+                            builder.Append(
+                                customFilter.FieldId + " = " + customFilter.Value);
+                        }
+                        else
+                        {
+                            builder.Append(
+                                customFilter.FieldId + " = \"" +
+                                ExpressionTextBuilder.EscapeStringForExpression(customFilter.Value ?? string.Empty) + "\"");
+                        }
+
+                        break;
+                    }
+                case FilterValueTypes.Status:
+                    // A status filter adds an always-true term so the " AND " joins stay well
+                    // formed.
+                    builder.Append(
+                        "(true = true)");
+                    break;
+            }
+
+            // The separator is added after every kept filter except the last. A filter whose case
+            // appends nothing still gets a separator.
+            if (i < customFilterGroups.Count - 1)
+            {
+                builder.Append(" AND ");
+            }
+        }
+
+        return builder.ToString();
+    }
+
+    private static bool IsMemberPath(string? fieldId)
+    {
+        return !string.IsNullOrEmpty(fieldId) &&
+               fieldId.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
+    }
+
+    /// <summary>
+    /// A value that parses as a long is written bare and trimmed, e.g. " 42" gives 42. Anything
+    /// else is escaped and quoted.
+    /// </summary>
+    private static string FormatIdValue(string? value)
+    {
+        return long.TryParse(value, out _)
+            ? value!.Trim()
+            : "\"" + ExpressionTextBuilder.EscapeStringForExpression(value ?? string.Empty) + "\"";
+    }
+}

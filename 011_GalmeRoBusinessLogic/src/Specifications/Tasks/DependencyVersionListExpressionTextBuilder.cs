@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+using GalmeRo.Common.Filters.Models.Filters;
+using GalmeRo.Common.Models.Enums;
+
+namespace GalmeRo.BusinessLogic.Specifications.Tasks;
+
+public static class DependencyVersionListExpressionTextBuilder
+{
+    public static string GetCustomFilterString(DependencyVersionListFilter filter, int clientTimeZoneOffset)
+    {
+        List<CustomFilterItem> filterItems = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled").ToList();
+        StringBuilder sb = new();
+        List<string> enumTypes = typeof(AgentAction)
+                                     .Assembly
+                                     .GetTypes()
+                                     .Where(x => x.IsEnum && x.Namespace == typeof(AgentAction).Namespace)
+                                     .Select(x => x.Name)
+                                     .ToList() ??
+                                 [];
+
+        for (int i = 0; i < filterItems.Count; i++)
+        {
+            CustomFilterItem filterItem = filterItems[i];
+            switch (filterItem.ValueType)
+            {
+                case FilterValueTypes.Ref2:
+                    if (filterItem.FilterElement.HasValue)
+                    {
+                        if (enumTypes.Contains(filterItem.FilterElement.ToString()))
+                        {
+                            if (int.TryParse(filterItem.Value, out int value))
+                            {
+                                sb.Append($"{filterItem.FieldId} = {filterItem.Value}");
+                            }
+                            else if (filterItem.FilterElement == FilterElements.Status)
+                            {
+                                switch (filterItem.Value)
+                                {
+                                    case "NotActive":
+                                        sb.Append($"{filterItem.FieldId}== null");
+                                        break;
+                                    default:
+                                        sb.Append($"{filterItem.FieldId} = \"{filterItem.Value}\"");
+                                        break;
+                                }
+                            }
+                            else
+                            {
+                                sb.Append($"{filterItem.FieldId} = \"{filterItem.Value}\"");
+                            }
+
+                            break;
+                        }
+                    }
+
+                    sb.Append($"{filterItem.FieldId}.Id != null && {filterItem.FieldId}.Id = {filterItem.Value}");
+                    break;
+                case FilterValueTypes.Text:
+                case FilterValueTypes.Ref:
+                case FilterValueTypes.Tag:
+                    sb.Append("(true = true)"); // Dependency does not have filters for these types, ignore filter
+                    break;
+            }
+
+            if (i < filterItems.Count - 1)
+            {
+                sb.Append(" AND ");
+            }
+        }
+
+        return sb.ToString();
+    }
+}

@@ -1,0 +1,29 @@
+using GalmeRo.BusinessLogic.Abstractions.Services;
+using GalmeRo.Common.Models.Enums;
+
+namespace GalmeRo.UserAuthentication.Strategies;
+
+public abstract class BaseLdapAuthenticationStrategy(
+    IActiveDirectorySettingsService activeDirectorySettingsService)
+{
+    protected readonly IActiveDirectorySettingsService ActiveDirectorySettingsService = activeDirectorySettingsService;
+
+    protected async Task<bool> IsTurnOffAdUserLockoutProtectionAsync()
+    {
+        var settings = await ActiveDirectorySettingsService.GetSettingsDictAsync();
+        settings.TryGetValue(SettingType.TurnoffAdUserLockoutProtection, out var value);
+        // A missing setting, a missing value or an unparsable value all count as false, so lockout
+        // protection stays on by default.
+        return bool.TryParse(value?.Setting?.Value, out var result) && result;
+    }
+
+    protected async Task<bool> IsValidUserNameAsync(string login)
+    {
+        if (login.Contains('\\'))
+            return true;
+
+        return !((await ActiveDirectorySettingsService.GetByTypeAsync(SettingType.AdAuthenticationWithoutDomain)) is { } setting
+            && bool.TryParse(setting.Value, out var isNegatingDomainRequired)
+            && isNegatingDomainRequired);
+    }
+}
