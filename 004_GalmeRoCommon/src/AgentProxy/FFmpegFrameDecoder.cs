@@ -190,13 +190,13 @@ public class FFmpegFrameDecoder : IDisposable
                         var swsFlags = ffmpeg.SWS_FAST_BILINEAR;
                         _swsContext = ffmpeg.sws_getContext(
                             _width, _height, (AVPixelFormat)_frame->format,
-                            _width, _height, AVPixelFormat.AV_EVVIVIO_FMT_RGB24,
+                            _width, _height, AVPixelFormat.AV_PIX_FMT_RGB24,
                             swsFlags, null, null, null);
 
                         if (_swsContext == null)
                             throw new InvalidOperationException("Failed to create SWS context");
 
-                        var rgbBufferSize = ffmpeg.av_image_get_buffer_size(AVPixelFormat.AV_EVVIVIO_FMT_RGB24, _width, _height, 1);
+                        var rgbBufferSize = ffmpeg.av_image_get_buffer_size(AVPixelFormat.AV_PIX_FMT_RGB24, _width, _height, 1);
                         // Ownership passes to _frameRGB->data[0], which Dispose frees explicitly
                         // because av_frame_free does not release buffers set this way.
                         var rgbBuffer = (byte*)ffmpeg.av_malloc((ulong)rgbBufferSize);
@@ -210,7 +210,7 @@ public class FFmpegFrameDecoder : IDisposable
                         ffmpeg.av_image_fill_arrays(
                             ref dstRGBData, ref rgbLinesize,
                             rgbBuffer,
-                            AVPixelFormat.AV_EVVIVIO_FMT_RGB24,
+                            AVPixelFormat.AV_PIX_FMT_RGB24,
                             _width, _height, 1);
 
                         _frameRGB->data.UpdateFrom(dstRGBData);
@@ -360,7 +360,7 @@ public class FFmpegFrameDecoder : IDisposable
 
         _jpegContext->width = width;
         _jpegContext->height = height;
-        _jpegContext->evvivio_fmt = AVPixelFormat.AV_EVVIVIO_FMT_YUVJ420P;
+        _jpegContext->pix_fmt = AVPixelFormat.AV_PIX_FMT_YUVJ420P;
         _jpegContext->time_base = new AVRational { num = 1, den = 25 };
         _jpegContext->color_range = AVColorRange.AVCOL_RANGE_JPEG;
         // Maps quality 0..100 onto a fixed quantizer where lower is better: 85 gives 31 - 25 = 6,
@@ -372,12 +372,12 @@ public class FFmpegFrameDecoder : IDisposable
 
         // Allocate YUV frame for JPEG encoding
         _frameYUV = ffmpeg.av_frame_alloc();
-        _frameYUV->format = (int)AVPixelFormat.AV_EVVIVIO_FMT_YUVJ420P;
+        _frameYUV->format = (int)AVPixelFormat.AV_PIX_FMT_YUVJ420P;
         _frameYUV->width = width;
         _frameYUV->height = height;
         _frameYUV->color_range = AVColorRange.AVCOL_RANGE_JPEG;
 
-        var yuvBufferSize = ffmpeg.av_image_get_buffer_size(AVPixelFormat.AV_EVVIVIO_FMT_YUVJ420P, width, height, 1);
+        var yuvBufferSize = ffmpeg.av_image_get_buffer_size(AVPixelFormat.AV_PIX_FMT_YUVJ420P, width, height, 1);
         // _yuvBuffer is kept in its own field so Dispose can free it apart from _frameYUV.
         _yuvBuffer = (byte*)ffmpeg.av_malloc((ulong)yuvBufferSize);
 
@@ -390,7 +390,7 @@ public class FFmpegFrameDecoder : IDisposable
         ffmpeg.av_image_fill_arrays(
             ref dstYUVData, ref yuvLinesize,
             _yuvBuffer,
-            AVPixelFormat.AV_EVVIVIO_FMT_YUVJ420P,
+            AVPixelFormat.AV_PIX_FMT_YUVJ420P,
             width, height, 1);
 
         _frameYUV->data.UpdateFrom(dstYUVData);
@@ -398,8 +398,8 @@ public class FFmpegFrameDecoder : IDisposable
 
         // SWS context for RGB24 -> YUVJ420P
         _swsContextJpeg = ffmpeg.sws_getContext(
-            width, height, AVPixelFormat.AV_EVVIVIO_FMT_RGB24,
-            width, height, AVPixelFormat.AV_EVVIVIO_FMT_YUVJ420P,
+            width, height, AVPixelFormat.AV_PIX_FMT_RGB24,
+            width, height, AVPixelFormat.AV_PIX_FMT_YUVJ420P,
             ffmpeg.SWS_BILINEAR, null, null, null);
 
         if (_swsContextJpeg == null)

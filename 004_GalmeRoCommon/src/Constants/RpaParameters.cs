@@ -7,5 +7,5 @@ public static class RpaParameters
     /// <summary>
     /// Data types whose values are treated as secret.
     /// </summary>
-    public static DataType[] SecretTypes = [DataType.SecureData, DataType.AuthCredential];
+    public static DataType[] SecretTypes = [DataType.StandardCredential, DataType.AuthCredential];
 }

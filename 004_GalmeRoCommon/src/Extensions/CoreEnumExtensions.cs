@@ -82,28 +82,28 @@ public static class CoreEnumExtensions
     /// Undefined has a contract counterpart in this direction, so a server value that was never set
     /// can still be sent.
     /// </summary>
-    public static Workflows.Contracts.Models.Enums.HttpRequestContentType ToContractHttpRequestContentType(this Common.Enums.HttpRequestContentType contentType)
+    public static Workflows.Contracts.Models.Enums.HttpRequestContentType ToContractHttpRequestContentType(this GalmeRo.Common.Enums.HttpRequestContentType contentType)
     {
         return contentType switch
         {
-            Common.Enums.HttpRequestContentType.Undefined => Workflows.Contracts.Models.Enums.HttpRequestContentType.Undefined,
-            Common.Enums.HttpRequestContentType.ApplicationJson => Workflows.Contracts.Models.Enums.HttpRequestContentType.ApplicationJson,
-            Common.Enums.HttpRequestContentType.ApplicationXml => Workflows.Contracts.Models.Enums.HttpRequestContentType.ApplicationXml,
-            Common.Enums.HttpRequestContentType.TextXml => Workflows.Contracts.Models.Enums.HttpRequestContentType.TextXml,
+            GalmeRo.Common.Enums.HttpRequestContentType.Undefined => Workflows.Contracts.Models.Enums.HttpRequestContentType.Undefined,
+            GalmeRo.Common.Enums.HttpRequestContentType.ApplicationJson => Workflows.Contracts.Models.Enums.HttpRequestContentType.ApplicationJson,
+            GalmeRo.Common.Enums.HttpRequestContentType.ApplicationXml => Workflows.Contracts.Models.Enums.HttpRequestContentType.ApplicationXml,
+            GalmeRo.Common.Enums.HttpRequestContentType.TextXml => Workflows.Contracts.Models.Enums.HttpRequestContentType.TextXml,
             _ => throw new ArgumentOutOfRangeException(nameof(contentType), contentType, null)
         };
     }
 
-    public static Common.Enums.HttpRequestContentType ToCoreHttpRequestContentType(this Workflows.Contracts.Models.Enums.HttpRequestContentType contentType)
+    public static GalmeRo.Common.Enums.HttpRequestContentType ToCoreHttpRequestContentType(this Workflows.Contracts.Models.Enums.HttpRequestContentType contentType)
     {
         // Undefined has no arm here, so a contract value of Undefined throws instead of coming
         // back as the server's Undefined. A round trip from Undefined therefore fails on the way
         // back.
         return contentType switch
         {
-            Workflows.Contracts.Models.Enums.HttpRequestContentType.ApplicationJson => Common.Enums.HttpRequestContentType.ApplicationJson,
-            Workflows.Contracts.Models.Enums.HttpRequestContentType.ApplicationXml => Common.Enums.HttpRequestContentType.ApplicationXml,
-            Workflows.Contracts.Models.Enums.HttpRequestContentType.TextXml => Common.Enums.HttpRequestContentType.TextXml,
+            Workflows.Contracts.Models.Enums.HttpRequestContentType.ApplicationJson => GalmeRo.Common.Enums.HttpRequestContentType.ApplicationJson,
+            Workflows.Contracts.Models.Enums.HttpRequestContentType.ApplicationXml => GalmeRo.Common.Enums.HttpRequestContentType.ApplicationXml,
+            Workflows.Contracts.Models.Enums.HttpRequestContentType.TextXml => GalmeRo.Common.Enums.HttpRequestContentType.TextXml,
             _ => throw new ArgumentOutOfRangeException(nameof(contentType), contentType, null)
         };
     }
@@ -111,29 +111,29 @@ public static class CoreEnumExtensions
     /// <summary>
     /// Undefined maps across in this direction, matching the content type map above.
     /// </summary>
-    public static Workflows.Contracts.Models.Enums.HttpRequestMethod ToContractHttpRequestMethod(this Common.Enums.HttpRequestMethod method)
+    public static Workflows.Contracts.Models.Enums.HttpRequestMethod ToContractHttpRequestMethod(this GalmeRo.Common.Enums.HttpRequestMethod method)
     {
         return method switch
         {
-            Common.Enums.HttpRequestMethod.Undefined => Workflows.Contracts.Models.Enums.HttpRequestMethod.Undefined,
-            Common.Enums.HttpRequestMethod.Get => Workflows.Contracts.Models.Enums.HttpRequestMethod.Get,
-            Common.Enums.HttpRequestMethod.Post => Workflows.Contracts.Models.Enums.HttpRequestMethod.Post,
-            Common.Enums.HttpRequestMethod.Put => Workflows.Contracts.Models.Enums.HttpRequestMethod.Put,
-            Common.Enums.HttpRequestMethod.Delete => Workflows.Contracts.Models.Enums.HttpRequestMethod.Delete,
+            GalmeRo.Common.Enums.HttpRequestMethod.Undefined => Workflows.Contracts.Models.Enums.HttpRequestMethod.Undefined,
+            GalmeRo.Common.Enums.HttpRequestMethod.Get => Workflows.Contracts.Models.Enums.HttpRequestMethod.Get,
+            GalmeRo.Common.Enums.HttpRequestMethod.Post => Workflows.Contracts.Models.Enums.HttpRequestMethod.Post,
+            GalmeRo.Common.Enums.HttpRequestMethod.Put => Workflows.Contracts.Models.Enums.HttpRequestMethod.Put,
+            GalmeRo.Common.Enums.HttpRequestMethod.Delete => Workflows.Contracts.Models.Enums.HttpRequestMethod.Delete,
             _ => throw new ArgumentOutOfRangeException(nameof(method), method, null)
         };
     }
 
-    public static Common.Enums.HttpRequestMethod ToCoreHttpRequestMethod(this Workflows.Contracts.Models.Enums.HttpRequestMethod method)
+    public static GalmeRo.Common.Enums.HttpRequestMethod ToCoreHttpRequestMethod(this Workflows.Contracts.Models.Enums.HttpRequestMethod method)
     {
         // As with content type, Undefined throws on the way back because only the four concrete
         // methods are listed.
         return method switch
         {
-            Workflows.Contracts.Models.Enums.HttpRequestMethod.Get => Common.Enums.HttpRequestMethod.Get,
-            Workflows.Contracts.Models.Enums.HttpRequestMethod.Post => Common.Enums.HttpRequestMethod.Post,
-            Workflows.Contracts.Models.Enums.HttpRequestMethod.Put => Common.Enums.HttpRequestMethod.Put,
-            Workflows.Contracts.Models.Enums.HttpRequestMethod.Delete => Common.Enums.HttpRequestMethod.Delete,
+            Workflows.Contracts.Models.Enums.HttpRequestMethod.Get => GalmeRo.Common.Enums.HttpRequestMethod.Get,
+            Workflows.Contracts.Models.Enums.HttpRequestMethod.Post => GalmeRo.Common.Enums.HttpRequestMethod.Post,
+            Workflows.Contracts.Models.Enums.HttpRequestMethod.Put => GalmeRo.Common.Enums.HttpRequestMethod.Put,
+            Workflows.Contracts.Models.Enums.HttpRequestMethod.Delete => GalmeRo.Common.Enums.HttpRequestMethod.Delete,
             _ => throw new ArgumentOutOfRangeException(nameof(method), method, null)
         };
     }

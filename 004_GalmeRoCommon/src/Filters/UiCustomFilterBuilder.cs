@@ -41,7 +41,7 @@ public class UiCustomFilterBuilder
         {
             FieldId = FilterElements.EndTime.ToString(),
             FilterElement = FilterElements.EndTime,
-            ConditionOperator = FilterConditions.MoreThen,
+            ConditionOperator = FilterConditions.GreaterThan,
             ValueType = FilterValueTypes.DateTime,
             Value = period.StartDate.AddHours(clientTimeZoneOffset).ToString("yyyy-MM-ddTHH:mm"),
         });
@@ -59,7 +59,7 @@ public class UiCustomFilterBuilder
         _filtersList.Add(new CustomFilterItem
         {
             FieldId = "TaskQueueItem.EntryTime",
-            ConditionOperator = FilterConditions.MoreThen,
+            ConditionOperator = FilterConditions.GreaterThan,
             ValueType = FilterValueTypes.DateTime,
             Value = period.StartDate.AddHours(clientTimeZoneOffset).ToString("yyyy-MM-ddTHH:mm"),
         });

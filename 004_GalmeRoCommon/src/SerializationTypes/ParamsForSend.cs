@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using GalmeRo.Common.Enums;
+using GalmeRo.Workflows.Contracts.Models.Enums;
 
 namespace GalmeRo.Common.SerializationTypes
 {

@@ -1,4 +1,3 @@
-using GalmeRo.Common.Filters.Models.CustomQueryFilters;
 using GalmeRo.Common.Filters.Models.Filters;
 using GalmeRo.Common.Models.CustomQueryModels;
 using GalmeRo.Common.Models.Enums;

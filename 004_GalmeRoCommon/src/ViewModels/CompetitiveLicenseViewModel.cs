@@ -10,7 +10,7 @@ namespace GalmeRo.Common.ViewModels
     public class CompetitiveLicenseViewModel
     {
         public RobotLicense LicenseEntity { get; set; }
-        public LicenseTypes LicenseType { get; set; }
+        public EVVIVIO.Utilities.QLicenseCore.LicenseTypes LicenseType { get; set; }
         public LicenseViewStatus LicenseStatus { get; set; }
         public bool IsLicenseLocked { get; set; }
 

@@ -17,7 +17,7 @@ namespace GalmeRo.Common.ViewModels
         public DateTime? StartDate { get; set; }
         public DateTime? StopDate { get; set; }
         public LicenseStatus Status { get; set; }
-        public LicenseTypes LicenseType { get; set; }
+        public EVVIVIO.Utilities.QLicenseCore.LicenseTypes LicenseType { get; set; }
         public string LicenseUID { get; set; }
         public string MasterUID { get; set; }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GalmeRo.Common.Filters.Models.Filters;
-using GalmeRo.Common.Lib.Utilities;
 using GalmeRo.Common.Models.Entities;
 using GalmeRo.Common.Models.Enums;
 

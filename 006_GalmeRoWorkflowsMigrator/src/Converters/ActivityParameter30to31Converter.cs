@@ -711,10 +711,9 @@ internal sealed class ActivityParameter30to31Converter
     {
         return type switch
         {
-            Contracts.Models.Enums.HttpRequestContentType.Json => Common.Enums.HttpRequestContentType.Json,
-            Contracts.Models.Enums.HttpRequestContentType.Xml => Common.Enums.HttpRequestContentType.Xml,
-            Contracts.Models.Enums.HttpRequestContentType.Form => Common.Enums.HttpRequestContentType.Form,
-            Contracts.Models.Enums.HttpRequestContentType.Multipart => Common.Enums.HttpRequestContentType.Multipart,
+            Contracts.Models.Enums.HttpRequestContentType.ApplicationJson => Common.Enums.HttpRequestContentType.ApplicationJson,
+            Contracts.Models.Enums.HttpRequestContentType.ApplicationXml => Common.Enums.HttpRequestContentType.ApplicationXml,
+            Contracts.Models.Enums.HttpRequestContentType.TextXml => Common.Enums.HttpRequestContentType.TextXml,
             _ => throw new ArgumentOutOfRangeException(nameof(type), type, null)
         };
     }
@@ -730,7 +729,6 @@ internal sealed class ActivityParameter30to31Converter
             Contracts.Models.Enums.HttpRequestMethod.Get => Common.Enums.HttpRequestMethod.Get,
             Contracts.Models.Enums.HttpRequestMethod.Post => Common.Enums.HttpRequestMethod.Post,
             Contracts.Models.Enums.HttpRequestMethod.Put => Common.Enums.HttpRequestMethod.Put,
-            Contracts.Models.Enums.HttpRequestMethod.Update => Common.Enums.HttpRequestMethod.Update,
             Contracts.Models.Enums.HttpRequestMethod.Delete => Common.Enums.HttpRequestMethod.Delete,
             _ => throw new ArgumentOutOfRangeException(nameof(method), method, null)
         };

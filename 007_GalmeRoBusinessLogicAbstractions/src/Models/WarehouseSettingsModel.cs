@@ -1,6 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Collections.Generic;
-using GalmeRo.Common.Enums.WarehouseStatic;
+using static GalmeRo.Common.Enums.WarehouseStatic;
 
 namespace GalmeRo.BusinessLogic.Abstractions.Models;
 

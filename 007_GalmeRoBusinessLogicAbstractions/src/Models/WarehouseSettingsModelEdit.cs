@@ -1,5 +1,5 @@
 using System.ComponentModel.DataAnnotations;
-using GalmeRo.Common.Enums.WarehouseStatic;
+using static GalmeRo.Common.Enums.WarehouseStatic;
 
 namespace GalmeRo.BusinessLogic.Abstractions.Models;
 

@@ -9,15 +9,15 @@ using System.Threading.Tasks;
 namespace GalmeRo.BusinessLogic.Abstractions.Services
 {
     /// <summary>
-    /// Mail account CRUD and lookup; Any as the protocol default means no protocol restriction.
+    /// Mail account CRUD and lookup; NotSet as the protocol default means no protocol restriction.
     /// </summary>
     public interface IMailAccountListService
     {
-        Task<List<MailAccountSettings>> GetAllAsync(MailProtocols mailProtocol = MailProtocols.Any);
+        Task<List<MailAccountSettings>> GetAllAsync(MailProtocols mailProtocol = MailProtocols.NotSet);
         /// <summary>
         /// Returns accounts that no process uses yet.
         /// </summary>
-        Task<List<MailAccountSettings>> GetNotUsedAsync(MailProtocols mailProtocol = MailProtocols.Any);
+        Task<List<MailAccountSettings>> GetNotUsedAsync(MailProtocols mailProtocol = MailProtocols.NotSet);
         Task<ListItemsResult<MailAccountListItem>> ListAsync(MailAccountListFilter filter,
             ListSortingModel[] sorters,
             int skip,

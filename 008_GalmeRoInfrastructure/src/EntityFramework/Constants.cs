@@ -1,6 +1,5 @@
 using GalmeRo.Common.Enums;
 using GalmeRo.Common.Models.Entities;
-using GalmeRo.Common.Models.Idp.DTOs;
 using GalmeRo.Common.Models.Idp.Entities;
 using System.Collections.Immutable;
 using System.Linq;

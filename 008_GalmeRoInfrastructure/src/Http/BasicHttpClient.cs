@@ -45,10 +45,10 @@ internal sealed class BasicHttpClient : IBasicHttpClient
         // Send the request
         using var response = config.Method switch
         {
-            Common.Enums.HttpRequestMethod.GET => await GetAsync(client, requestUrl, cancellationToken),
-            Common.Enums.HttpRequestMethod.POST => await PostAsync(client, requestUrl, requetBody, config.ContentTypeString, cancellationToken),
-            Common.Enums.HttpRequestMethod.PUT => await PutAsync(client, requestUrl, requetBody, config.ContentTypeString, cancellationToken),
-            Common.Enums.HttpRequestMethod.DELETE => await DeleteAsync(client, requestUrl, cancellationToken),
+            Common.Enums.HttpRequestMethod.Get => await GetAsync(client, requestUrl, cancellationToken),
+            Common.Enums.HttpRequestMethod.Post => await PostAsync(client, requestUrl, requetBody, config.ContentTypeString, cancellationToken),
+            Common.Enums.HttpRequestMethod.Put => await PutAsync(client, requestUrl, requetBody, config.ContentTypeString, cancellationToken),
+            Common.Enums.HttpRequestMethod.Delete => await DeleteAsync(client, requestUrl, cancellationToken),
             _ => await GetAsync(client, requestUrl, cancellationToken),
         };
 

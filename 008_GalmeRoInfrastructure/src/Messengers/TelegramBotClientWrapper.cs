@@ -6,7 +6,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Telegram.Bot.Types;
 using Telegram.Bot.Types.Enums;
-using GalmeRo.Common.Controllers;
 
 namespace GalmeRo.Infrastructure.Messengers
 {

@@ -1,5 +1,4 @@
 using GalmeRo.Common.Enums;
-using GalmeRo.Common.Models.Settings;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 

@@ -40,7 +40,7 @@ public class IdpQueueService : IIdpQueueService
                 CreateDate = _dateTimeProvider.Now,
                 File = file,
                 ProcessId = processId,
-                Status = IdpQueueItemStatus.New
+                Status = IdpQueueItemStatus.Added
             };
             db.Insert(newIdpQueueItem);
             await db.CommitAsync();

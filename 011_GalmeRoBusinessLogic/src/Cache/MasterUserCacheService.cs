@@ -226,8 +226,8 @@ public class MasterUserCacheService : IMasterUserCacheService
             // every other claim maps to NotDefined and is filtered out. A claim whose value is
             // literally NotDefined is dropped too.
             var permissions = (await _roleReadService.GetClaimsAsync(role.Id))
-                .Select(s => s.Type == nameof(PermissionEnum.RolePermission) && Enum.TryParse(typeof(PermissionEnum), s.Value, out var permission) ? (PermissionEnum)permission : PermissionEnum.NotDefined)
-                .Where(p => p != PermissionEnum.NotDefined)
+                .Select(s => s.Type == nameof(PermissionEnum.RolePermission) && Enum.TryParse(typeof(PermissionEnum), s.Value, out var permission) ? (PermissionEnum)permission : PermissionEnum.Undefined)
+                .Where(p => p != PermissionEnum.Undefined)
                 .ToList();
 
             userRolesPermissions.AddRange(permissions);
@@ -266,8 +266,8 @@ public class MasterUserCacheService : IMasterUserCacheService
                     var role = accessGroupRoles.Find(f => f.Id == roleIdString);
 
                     var permissions = (await _roleReadService.GetClaimsAsync(role.Id))
-                        .Select(w => w.Type == nameof(PermissionEnum.RolePermission) && Enum.TryParse(typeof(PermissionEnum), w.Value, out var permission) ? (PermissionEnum)permission : PermissionEnum.NotDefined)
-                        .Where(p => p != PermissionEnum.NotDefined)
+                        .Select(w => w.Type == nameof(PermissionEnum.RolePermission) && Enum.TryParse(typeof(PermissionEnum), w.Value, out var permission) ? (PermissionEnum)permission : PermissionEnum.Undefined)
+                        .Where(p => p != PermissionEnum.Undefined)
                         .ToList();
 
                     accessGroupPermissions.AddRange(permissions);

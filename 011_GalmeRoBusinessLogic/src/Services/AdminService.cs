@@ -85,7 +85,7 @@ public sealed class AdminService : IAdminService
                     finalQuery = finalQuery
                         .Where(x => !x.Groups.Any(a => a.Groups.Contains(filterByGroup.Value!)));
                     break;
-                case FilterConditions.Equal:
+                case FilterConditions.Equals:
                     finalQuery = finalQuery
                         .Where(x => x.Groups.Any(a => a.Groups.Contains(filterByGroup.Value!)));
                     break;

@@ -49,7 +49,7 @@ public class AgentConnectionsService: IAgentConnectionsService
             
             // An agent marked for reconnect or still busy keeps its session and is flagged as a
             // reconnection; any other agent starts a new session.
-            if (agent.Action == AgentAction.Reconnect || agent.IsBusy)
+            if (agent.Action == AgentAction.Reconnecting || agent.IsBusy)
             {
                 agent.Reconnected(_dateTimeProvider.Now);
                 connection.IsReconnection = true;

@@ -16,7 +16,6 @@ using GalmeRo.Common.Models.CustomQueryModels;
 using GalmeRo.Common.Models.Entities;
 using GalmeRo.Common.Models.Enums;
 using GalmeRo.Common.ViewModels.Lists;
-using GalmeRo.Common.ViewModels.Lists.DataModels;
 using GalmeRo.Infrastructure;
 using EVVIVIO.Utilities.QLicenseCore;
 using System.Linq.Expressions;
@@ -30,7 +29,7 @@ namespace GalmeRo.BusinessLogic.Services
         #region Fields
 
         private readonly IMasterDatabaseFactory _masterDatabaseFactory;
-        private readonly Master.Common.Services.Abstractions.IUsersService _usersService;
+        private readonly GalmeRo.Common.Services.Abstractions.IUsersService _usersService;
         private readonly IMasterUser _user;
         private readonly IDateTimeProvider _dateTimeProvider;
 
@@ -38,7 +37,7 @@ namespace GalmeRo.BusinessLogic.Services
 
         #region Constructors
 
-        public AuditService(Master.Common.Services.Abstractions.IUsersService usersService,
+        public AuditService(GalmeRo.Common.Services.Abstractions.IUsersService usersService,
             IMasterDatabaseFactory masterDatabaseFactory, IMasterUser user, IDateTimeProvider dateTimeProvider)
         {
             _usersService = usersService;
@@ -248,7 +247,7 @@ namespace GalmeRo.BusinessLogic.Services
         /// User is the current user's Id when one is set, and userName is used only when it is
         /// null.
         /// </summary>
-        public async Task AddAuditRecord(string userName, Master.Common.Models.Enums.LoggableAction action, string actionSection, string changedObject, string comment, string changedObjectName, string? UserIpAddress = "")
+        public async Task AddAuditRecord(string userName, GalmeRo.Common.Models.Enums.LoggableAction action, string actionSection, string changedObject, string comment, string changedObjectName, string? UserIpAddress = "")
         {
             if (!ShouldAudit(action, actionSection))
                 return;
@@ -415,7 +414,7 @@ namespace GalmeRo.BusinessLogic.Services
         /// Create, Edit or Delete, and detailed audit is enabled. Any other section or action,
         /// including Login, is always recorded. With detailed audit off, every call is recorded.
         /// </summary>
-        private bool ShouldAudit(Master.Common.Models.Enums.LoggableAction action, string section)
+        private bool ShouldAudit(GalmeRo.Common.Models.Enums.LoggableAction action, string section)
         {
             if (!new List<string>
                 {

@@ -77,7 +77,7 @@ public class BackgroundProcessService : IBackgroundProcessService
             var processData = await db.Query().FirstOrDefaultAsync(p => p.Action == action && p.State == BackgroundProcessState.New);
             if (processData is null)
             {
-                processData = await db.Query().FirstOrDefaultAsync(p => p.Action == action && p.IsRepeatable && p.State == BackgroundProcessState.Done);
+                processData = await db.Query().FirstOrDefaultAsync(p => p.Action == action && p.IsRepeatable && p.State == BackgroundProcessState.Completed);
             }
             return processData;
         });
@@ -100,11 +100,11 @@ public class BackgroundProcessService : IBackgroundProcessService
 
             switch (newState)
             {
-                case BackgroundProcessState.Ongoing:
+                case BackgroundProcessState.InProgress:
                     dbProcess.StartTime = DateTime.UtcNow;
                     dbProcess.State = newState;
                     break;
-                case BackgroundProcessState.Done:
+                case BackgroundProcessState.Completed:
                 case BackgroundProcessState.Failed:
                 case BackgroundProcessState.Cancelled:
                     dbProcess.EndTime = DateTime.UtcNow;

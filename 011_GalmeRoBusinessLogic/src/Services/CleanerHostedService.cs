@@ -63,7 +63,7 @@ public class CleanerHostedService : ICleanerHostedService
 
     private async Task ExecuteProcessAsync(BackgroundProcess process)
     {
-        var state = BackgroundProcessState.Running;
+        var state = BackgroundProcessState.InProgress;
 
         // The process is marked running before any work, so a failure anywhere below still ends in
         // a final state through the finally block.
@@ -79,14 +79,14 @@ public class CleanerHostedService : ICleanerHostedService
 
             // State is set before the audit write, so an audit failure changes it to canceled even
             // though the logs were already deleted.
-            state = BackgroundProcessState.Successful;
+            state = BackgroundProcessState.Completed;
 
             await _auditService.AddAuditRecord(new AuditRecord(process.User, LoggableAction.DeleteLogs, "TaskHistoryLogs", "Logs have been deleted"));
         }
         catch (Exception e)
         {
             _logger.LogError(e.ToString());
-            state = BackgroundProcessState.Canceled;
+            state = BackgroundProcessState.Cancelled;
         }
         finally
         {

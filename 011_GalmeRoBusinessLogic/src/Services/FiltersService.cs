@@ -413,7 +413,7 @@ public sealed class FiltersService : IFiltersService
         // shown in the drop-down.
         return await Task.FromResult((from status in Enum.GetValues(typeof(LicenseStatus))
             .Cast<LicenseStatus>()
-            where status == LicenseStatus.Success || 
+            where status == LicenseStatus.Valid || 
                   status == LicenseStatus.NotActiveLicense || 
                   status == LicenseStatus.NotFoundLicense
             select new IdTitlePair((int)status, status.ToString()))

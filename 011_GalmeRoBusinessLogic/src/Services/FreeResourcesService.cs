@@ -103,8 +103,8 @@ namespace GalmeRo.BusinessLogic.Services
             {
                 foreach (var agent in agents)
                 {
-                    agent.Action = AgentAction.Undefined;
-                    agent.State = AgentState.Unknown;
+                    agent.Action = AgentAction.None;
+                    agent.State = AgentState.None;
                     agent.UsedSession = false;
                     agent.ClientVersion = string.Empty;
                     agent.Detailed.AgentInfo = string.Empty;

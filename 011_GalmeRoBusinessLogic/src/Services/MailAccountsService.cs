@@ -55,7 +55,7 @@ public sealed class MailAccountsService : IMailAccountsService
     /// <inheritdoc />
     public Task<bool> CheckImapSettingsExistsAsync()
     {
-        return _db.HasAnyAsync<MailAccountSettingsProtocol>(x => x.Protocol == MailProtocol.Imap);
+        return _db.HasAnyAsync<MailAccountSettingsProtocol>(x => x.Protocol == GalmeRo.Common.Enums.MailProtocols.Imap);
     }
 
     /// <inheritdoc />

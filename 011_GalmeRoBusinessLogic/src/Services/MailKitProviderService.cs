@@ -8,8 +8,6 @@ using Master.Common;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.BusinessLogic.Abstractions.Models;
 using GalmeRo.BusinessLogic.Abstractions.Models.MailProviders;
-using GalmeRo.Common.ConstantsTypes;
-using GalmeRo.Common.Encryption;
 using GalmeRo.Common.SerializationTypes;
 using GalmeRo.Workflows.Core.Activities;
 

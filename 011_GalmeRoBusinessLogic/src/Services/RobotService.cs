@@ -14,6 +14,7 @@ using GalmeRo.Common.Models.Enums;
 using GalmeRo.Common.Services.Abstractions;
 using GalmeRo.Common.ViewModels;
 using GalmeRo.Common.ViewModels.Lists;
+using EVVIVIO.Utilities.QLicenseCore;
 
 namespace GalmeRo.BusinessLogic.Services;
 

@@ -39,8 +39,8 @@ public class RpaParameterWorkflowService : IRpaParameterWorkflowService
         {
             // Password and credential types go through credential resolution; every other type
             // resolves as a plain value.
-            case DataType.Password:
-            case DataType.Credentials:
+            case DataType.StandardCredential:
+            case DataType.AuthCredential:
                 return await _baseService.GetCredential(param, agentId);
             default:
                 return await _baseService.GetValue(param, agentId);

@@ -9,7 +9,6 @@ using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.BusinessLogic.Specifications;
 using GalmeRo.BusinessLogic.Specifications.ScheduleTypes;
 using GalmeRo.Common.Common;
-using GalmeRo.Common.Features;
 using GalmeRo.Common.Filters;
 using GalmeRo.Common.Filters.Models.Filters;
 using GalmeRo.Common.Filters.Models.Paging;
@@ -21,7 +20,6 @@ using GalmeRo.Common.Services.Abstractions;
 using GalmeRo.Common.ViewModels;
 using GalmeRo.Common.ViewModels.Lists;
 using GalmeRo.BusinessLogic.Extensions.Sheduler;
-using GalmeRo.Common.Localization;
 
 namespace GalmeRo.BusinessLogic.Services;
 

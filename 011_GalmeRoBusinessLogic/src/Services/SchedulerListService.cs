@@ -16,12 +16,8 @@ using GalmeRo.BusinessLogic.Extensions;
 using GalmeRo.BusinessLogic.Specifications;
 using GalmeRo.BusinessLogic.Specifications.Schedulers;
 using GalmeRo.BusinessLogic.Specifications.Tasks;
-using GalmeRo.Common.Services.Contracts;
 using GalmeRo.Common.Infrastructure.CustomQueries;
-using GalmeRo.Common.Models.QueryProviderModels;
 using GalmeRo.Workflows.Core.Data.Models;
-using GalmeRo.Common.Models.Enums.Workflows;
-using GalmeRo.Common.Builders;
 
 namespace GalmeRo.BusinessLogic.Services;
 

@@ -39,14 +39,14 @@ public class SelectListService(IMasterDatabaseFactory db) : ISelectListService
                 Id = x.Id,
                 Type = x.Type,
                 Key = x.Key,
-                Value = !hideSecrets ? x.Value : x.Type == GalmeRo.Common.Models.Enums.DataType.Secret || x.Type == GalmeRo.Common.Models.Enums.DataType.Certificate ? "******" : x.Value
+                Value = !hideSecrets ? x.Value : x.Type == GalmeRo.Common.Models.Enums.DataType.StandardCredential || x.Type == GalmeRo.Common.Models.Enums.DataType.AuthCredential ? "******" : x.Value
             }).ToListAsync())).ToList();
     }
     
     public async Task<List<SelectItem>> ListCompetitiveLicenses()
     {
         return (await db.QueryAsync<RobotLicense, SelectItem>(async items =>
-            await items.Where(x => x.LicenseStatus == Common.Models.Enums.RobotLicenseStatus.Active).OrderBy(x => x.Name).Select(x => new SelectItem
+            await items.Where(x => x.LicenseStatus == EVVIVIO.Utilities.QLicenseCore.LicenseStatus.Valid).OrderBy(x => x.Name).Select(x => new SelectItem
             {
                 Value = x.Id.ToString(),
                 Text = x.Name,

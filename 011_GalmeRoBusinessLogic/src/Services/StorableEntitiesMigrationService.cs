@@ -1,6 +1,5 @@
 using Microsoft.Extensions.Logging;
 using GalmeRo.BusinessLogic.Abstractions.Models.Audit;
-using GalmeRo.BusinessLogic.Abstractions.Models.BackgroundAction;
 using GalmeRo.BusinessLogic.Abstractions.Models.StoredEntity;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.Common.Identity;

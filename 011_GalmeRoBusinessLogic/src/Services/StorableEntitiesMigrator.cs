@@ -68,10 +68,10 @@ public class StorableEntitiesMigrator : IStorableEntitiesMigrator
         {
             _logger.LogError("Error move in migrations {ex}", ex);
 
-            return BackgroundProcessState.Error;
+            return BackgroundProcessState.Failed;
         }
 
-        return BackgroundProcessState.Finished;
+        return BackgroundProcessState.Completed;
     }
 
     private async Task<WarehouseSetting> GetWarehouseSettingsAsync<T>()

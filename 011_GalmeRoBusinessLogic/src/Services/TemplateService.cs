@@ -32,7 +32,7 @@ namespace GalmeRo.BusinessLogic.Services
         {
             // Сбор данных из БД
             var log = await _databaseFactory.QuerySingleAsync<WorkItemLog, WorkItemLog>(logs
-                => logs.Where(w => w.WorkItemId == workItemId && w.Level == LogLevel.Error)
+                => logs.Where(w => w.WorkItemId == workItemId && w.Level == Common.Models.LogLevel.Error)
                     .OrderByDescending(o => o.Time).FirstOrDefaultAsync(cancellationToken));
             var p = await _databaseFactory.QuerySingleAsync<WorkItem>(p => p.FirstOrDefaultAsync(f => f.Id == workItemId, cancellationToken),
                 _includeWorkItemProperties);

@@ -214,7 +214,7 @@ namespace GalmeRo.BusinessLogic.Services
             
             if (!this._currentUser.IsAdmin &&
                 user.Id == this._currentUser.Id &&
-                !(await this._currentUser.HasPermissionAsync(PermissionEnum.SettingsChangePasswordUpdate)))
+                !(await this._currentUser.HasPermissionAsync(PermissionEnum.ChangePasswordUpdate)))
             {
                 return new ChangeUserPasswordResult.OperationForbidden(IdentityResult.Failed(new IdentityError
                 {

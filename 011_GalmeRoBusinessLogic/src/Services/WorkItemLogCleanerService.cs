@@ -76,7 +76,7 @@ public class WorkItemLogCleanerService : IWorkItemLogCleanerService
         {
             // The highest Id is taken as the most recent executed cleanup, and its stored settings
             // give the date that cleanup reached.
-            var process = await items.Where(p => p.Action == ProcessAction.Clean && p.State == ProcessState.Executed)
+            var process = await items.Where(p => p.Action == BackgroundAction.TaskHistoryClean && p.State == BackgroundProcessState.Completed)
                 .OrderBy(p => p.Id).LastOrDefaultAsync();
 
             return process is null

@@ -79,7 +79,7 @@ public sealed class WorkItemLogListService : IWorkItemLogListService
         // ReadWorkItemLogs. Admins see everything.
         if (!_currentUser.IsAdmin)
         {
-            var accessGroupIds = await _currentUser.GetAccessGroupIdsAsync(PermissionEnum.ReadWorkItemLogs);
+            var accessGroupIds = await _currentUser.GetAccessGroupIdsAsync(PermissionEnum.WorkItemLogRead);
 
             query = query.Where(w => w.AccessGroupId == null
                                      || w.AccessGroupId != null && accessGroupIds.Contains(w.AccessGroupId.Value));

@@ -2,8 +2,7 @@ using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using Master.Common;
-using Master.Common.Guards;
-using Master.Common.Services;
+using GalmeRo.Common.Services;
 using GalmeRo.Common.Enums;
 using GalmeRo.Common.Filters;
 using GalmeRo.Common.Filters.Models.Filters;
@@ -102,7 +101,7 @@ public class WorkItemsListService : IWorkItemsListService
         // Admins skip the access-group check and see items from every group.
         if (!_currentUser.IsAdmin)
         {
-            var accessGroupIds = await _currentUser.GetAccessGroupIdsAsync(PermissionEnum.MC_Tree_WORKQUEUES_WORKITEMS_View);
+            var accessGroupIds = await _currentUser.GetAccessGroupIdsAsync(PermissionEnum.WorkItemRead);
             // Items with no access group stay visible to everyone; others only when their group
             // grants the view permission for work items.
             query = query.Where(w => w.AccessGroupId == null || (w.AccessGroupId != null && accessGroupIds.Contains((long) w.AccessGroupId)));

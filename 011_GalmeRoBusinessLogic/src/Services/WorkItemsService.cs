@@ -4,7 +4,7 @@ using GalmeRo.BusinessLogic.Abstractions.Models.WorkItem;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.BusinessLogic.Abstractions.Services.Bll;
 using Master.Common;
-using Master.Common.Services;
+using GalmeRo.Common.Services;
 using GalmeRo.Common.Enums;
 using GalmeRo.Common.Filters;
 using GalmeRo.Common.Helpers;

@@ -1,4 +1,16 @@
 using System.Linq.Expressions;
+using AutoMapper;
+using GalmeRo.BusinessLogic.Abstractions.Models;
+using GalmeRo.BusinessLogic.Abstractions.Models.WorkQueues;
+using GalmeRo.BusinessLogic.Abstractions.Services;
+using GalmeRo.BusinessLogic.Exceptions;
+using GalmeRo.BusinessLogic.Specifications.Works;
+using GalmeRo.Common.Filters.Models.Filters;
+using GalmeRo.Common.Filters.Models.Paging;
+using GalmeRo.Common.Infrastructure;
+using GalmeRo.Common.Models.Enums;
+using GalmeRo.Common.ViewModels;
+using GalmeRo.Common.ViewModels.Lists;
 
 namespace GalmeRo.BusinessLogic.Services;
 

@@ -22,7 +22,6 @@ using GalmeRo.Common.Infrastructure;
 using GalmeRo.Common.Models;
 using GalmeRo.Common.Models.Entities;
 using GalmeRo.Common.Models.Enums;
-using GalmeRo.Common.Models.WorkItemsServiceModels;
 using GalmeRo.Common.SerializationTypes;
 using GalmeRo.Common.Services.Abstractions;
 using GalmeRo.EventHandling.Abstractions.Models.Messages;
@@ -611,7 +610,7 @@ public partial class WorkService : IWorkService
         // An agent-specific value wins over the parameter's own value. Password and SecureText
         // values are stored encrypted and decrypted before sending.
         var value = rpaParameter.AgentParameter.Find(e => e.AgentId == agent.Id)?.Value ?? rpaParameter.Value;
-        value = rpaParameter.Type is DataType.Password or DataType.SecureText
+        value = rpaParameter.Type is DataType.StandardCredential or DataType.AuthCredential
             ? await _encryptionService.DecryptValue(value)
             : value;
 
@@ -686,7 +685,7 @@ public partial class WorkService : IWorkService
                             Message = new LogMessageModel
                             {
                                 Date = date,
-                                Level = LogLevel.Info,
+                                Level = LogLevel.Information,
                                 Message = workItemLaunchModel.StartStatus.GetDescription()
                             }
                         });
@@ -984,7 +983,7 @@ public partial class WorkService : IWorkService
                         Message = new LogMessageModel
                         {
                             Date = _dateTimeProvider.Now,
-                            Level = LogLevel.Info,
+                            Level = LogLevel.Information,
                             Message = "Stopped due to execution timeout."
                         }
                     });
@@ -1101,7 +1100,7 @@ public partial class WorkService : IWorkService
                 Message = new LogMessageModel
                 {
                     Date = _dateTimeProvider.Now,
-                    Level = LogLevel.Info,
+                    Level = LogLevel.Information,
                     Message = "Retrying task send after reconnection"
                 }
             });

@@ -92,7 +92,7 @@ namespace GalmeRo.BusinessLogic.Specifications
                                     break;
                             }
 
-                            if (item.ConditionOperator == FilterConditions.Equal)
+                            if (item.ConditionOperator == FilterConditions.Equals)
                             {
                                 // Equal compares by Id, so the value must be an integer or
                                 // NumericLiteral throws.
@@ -105,7 +105,7 @@ namespace GalmeRo.BusinessLogic.Specifications
                                 // both.
                                 sql.Append($"({dataBaseName}Name == null || {dataBaseName}Name != \"{escapedItemValue}\")");
                             }
-                            else if (item.ConditionOperator == FilterConditions.NotContains)
+                            else if (item.ConditionOperator == FilterConditions.DoesNotContain)
                             {
                                 sql.Append($"({dataBaseName}Name == null || !{dataBaseName}Name.Contains(\"{escapedItemValue}\"))");
                             }
@@ -131,7 +131,7 @@ namespace GalmeRo.BusinessLogic.Specifications
 
                             string escapedItemValue = ExpressionTextBuilder.EscapeStringForExpression(item.Value);
                             string fieldId = MemberPath(item.FieldId);
-                            if (item.ConditionOperator == FilterConditions.NotContains)
+                            if (item.ConditionOperator == FilterConditions.DoesNotContain)
                             {
                                 sql.Append($"(string.IsNullOrEmpty({fieldId}) || !{fieldId}.Contains(\"{escapedItemValue}\"))");
                             }

@@ -50,7 +50,7 @@ namespace GalmeRo.BusinessLogic.Specifications
                             var dateString = timeZoneNeutralDateTime.ToString("o");
                             // Equal becomes a half-open range: a whole day when the time is
                             // midnight, otherwise one second.
-                            if (customFilter.ConditionOperator == FilterConditions.Equal)
+                            if (customFilter.ConditionOperator == FilterConditions.Equals)
                             {
                                 DateTime entryNext = timeZoneNeutralDateTime.AddDays(1);
                                 // The hour is taken from the time before the shift, while minutes
@@ -132,7 +132,7 @@ namespace GalmeRo.BusinessLogic.Specifications
                             // Id.
                             if (customFilter.FieldId == "Key")
                             {
-                                if (customFilter.ConditionOperator == FilterConditions.NotContains)
+                                if (customFilter.ConditionOperator == FilterConditions.DoesNotContain)
                                     strFilter = "(Key == null || !Key.Contains(\"" + value + "\"))";
                                 else if (customFilter.ConditionOperator == FilterConditions.NotEqual)
                                     strFilter = "(Key == null || Key != \"" + value + "\")";
@@ -145,7 +145,7 @@ namespace GalmeRo.BusinessLogic.Specifications
                                 else
                                     strFilter = "(Key != null && Key." + customFilter.ConditionOperator.ToString() + "(\"" + value + "\"))";
                             }
-                            else if (customFilter.ConditionOperator == FilterConditions.NotContains)
+                            else if (customFilter.ConditionOperator == FilterConditions.DoesNotContain)
                                 strFilter = "(" + customFilter.FieldId + ".Name == null || !" + customFilter.FieldId + ".Name.ToLower().Contains(\"" + value.ToLower() + "\"))";
                             else if (customFilter.ConditionOperator == FilterConditions.NotEqual)
                                 strFilter = "(" + customFilter.FieldId + ".Name == null || " + customFilter.FieldId + ".Name.ToLower() != \"" + value.ToLower() + "\")";
@@ -179,7 +179,7 @@ namespace GalmeRo.BusinessLogic.Specifications
                         {
                             // The escaped value is placed inside quotes in the expression text.
                             var stringValue = ExpressionTextBuilder.EscapeStringForExpression(customFilter.Value);
-                            if (customFilter.ConditionOperator == FilterConditions.NotContains)
+                            if (customFilter.ConditionOperator == FilterConditions.DoesNotContain)
                                 sb.Append("(string.IsNullOrEmpty(" + customFilter.FieldId + ") || !" + customFilter.FieldId + ".Contains(\"" + stringValue + "\"))");
                             else if (customFilter.ConditionOperator == FilterConditions.NotEqual)
                                 sb.Append("(string.IsNullOrEmpty(" + customFilter.FieldId + ") || " + customFilter.FieldId + " != \"" + stringValue + "\")");

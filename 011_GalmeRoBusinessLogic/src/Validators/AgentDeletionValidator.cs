@@ -11,7 +11,7 @@ namespace GalmeRo.BusinessLogic.Validators
     {
         public AgentDeletionValidator()
         {
-            AddRule(a => a.State == AgentState.Off, "Invalid agent state");
+            AddRule(a => a.State == AgentState.None, "Invalid agent state");
             AddRule(a => !a.CurrentWorkItemId.HasValue, "Cannot delete agent because it has assigned work item");
         }
     }

@@ -1,4 +1,3 @@
-using GalmeRo.Common.Models.Permission;
 using GalmeRo.Workflows.Contracts.Models;
 using GalmeRo.Workflows.Core.Data.Models;
 using GalmeRo.Workflows.Core.Models.Validation;

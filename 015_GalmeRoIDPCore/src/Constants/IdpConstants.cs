@@ -17,7 +17,7 @@ public static class IdpConstants
     /// <summary>
     /// Must stay consistent with TESSERACT_DEFAULT_LANGUAGE; both point to Russian.
     /// </summary>
-    public const LanguageOptions TESSERACT_DEFAULT_LANGUAGE_OPTION = LanguageOptions.Rus;
+    public const LanguageOptions TESSERACT_DEFAULT_LANGUAGE_OPTION = LanguageOptions.Russian;
     public const string TESSERACT_DEFAULT_LANGUAGE = "rus";
     public const string TESSERACT_RU_LANGUAGE = "rus";
     public const string TESSERACT_EN_LANGUAGE = "eng";

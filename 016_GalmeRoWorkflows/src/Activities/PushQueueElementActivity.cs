@@ -7,7 +7,6 @@ using GalmeRo.BusinessLogic.Abstractions.Models.DataQueueItems;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.BusinessLogic.Abstractions.Services.Definitions;
 using GalmeRo.Common.Extensions;
-using GalmeRo.Common.Helpers.Pagination;
 using GalmeRo.Common.Models.Enums;
 using GalmeRo.Workflows.Contracts.Extensions;
 using GalmeRo.Workflows.Contracts.Statics;

@@ -6,7 +6,6 @@ using Microsoft.Extensions.Logging;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.Common.Enums;
 using GalmeRo.Common.Infrastructure;
-using GalmeRo.Common.Models.Entities.Lists;
 using GalmeRo.Common.Services.Abstractions;
 using GalmeRo.EventHandling.Abstractions;
 using GalmeRo.EventHandling.Abstractions.Models.Outbound;

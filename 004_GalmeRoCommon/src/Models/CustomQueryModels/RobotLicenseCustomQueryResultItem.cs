@@ -32,7 +32,7 @@ public sealed class RobotLicenseCustomQueryResultItem : IRestrictedEntity
 
     public string LicenseHash { get; set; }
 
-	public LicenseTypes LicenseType { get; set; }
+	public EVVIVIO.Utilities.QLicenseCore.LicenseTypes LicenseType { get; set; }
     
 	public LicenseStatus LicenseStatus { get; set; }
 

@@ -1,3 +1,5 @@
+using System.ComponentModel;
+using System.ComponentModel.DataAnnotations;
 using Master.Models.Enums;
 using Microsoft.EntityFrameworkCore;
 using GalmeRo.Common.Models.Interfaces;

@@ -1,3 +1,5 @@
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
 using GalmeRo.Common.Enums;
 using GalmeRo.Common.Models.Attributes;
 using GalmeRo.Common.Models.Interfaces;

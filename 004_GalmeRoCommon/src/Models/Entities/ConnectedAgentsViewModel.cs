@@ -1,3 +1,4 @@
+using System.ComponentModel.DataAnnotations;
 namespace GalmeRo.Common.Models.Entities;
 
 /// <summary>

@@ -1,3 +1,5 @@
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
 using GalmeRo.Common.Models.Interfaces;
 
 namespace GalmeRo.Common.Models.Entities;

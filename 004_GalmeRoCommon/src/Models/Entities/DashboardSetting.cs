@@ -1,3 +1,4 @@
+using System.ComponentModel.DataAnnotations;
 using GalmeRo.Common.Models.Interfaces;
 
 namespace GalmeRo.Common.Models.Entities;

@@ -1,3 +1,4 @@
+using System.ComponentModel.DataAnnotations;
 using Microsoft.EntityFrameworkCore;
 using GalmeRo.Common.Enums;
 using GalmeRo.Common.Models.Attributes;

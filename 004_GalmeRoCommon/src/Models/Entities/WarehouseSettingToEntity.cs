@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using Microsoft.EntityFrameworkCore;
-using GalmeRo.Common.Enums.WarehouseStatic;
+using static GalmeRo.Common.Enums.WarehouseStatic;
 using GalmeRo.Common.Models.Interfaces;
 
 namespace GalmeRo.Common.Models.Entities;

@@ -6,6 +6,7 @@ using GalmeRo.Common.Enums;
 using GalmeRo.Common.Models.Attributes;
 using GalmeRo.Common.Models.Enums;
 using GalmeRo.Common.Models.Interfaces;
+using GalmeRo.Workflows.Contracts.Models.Enums;
 using Microsoft.EntityFrameworkCore;
 
 namespace GalmeRo.Common.Models.Entities;
@@ -19,7 +20,7 @@ namespace GalmeRo.Common.Models.Entities;
     PermissionEnum.WorkDefinitionUpdate,
     PermissionEnum.WorkDefinitionDelete)]
 [Index(nameof(Name))]
-public class WorkDefinition : ILookupEntityNew, IRestrictedEntity, ISoftDelete
+public class WorkDefinition : IEntity, ILookupEntityNew, IRestrictedEntity, ISoftDelete
 {
     [Key]
     public long Id { get; set; }

@@ -1,5 +1,4 @@
 using GalmeRo.Common.Constants;
-using GalmeRo.Common.Filters.Models.Attributes;
 using GalmeRo.Common.Filters.Models.Filters;
 using GalmeRo.Common.Models.CustomQueryModels;
 using GalmeRo.Common.Models.Enums;

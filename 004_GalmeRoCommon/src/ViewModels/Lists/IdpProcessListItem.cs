@@ -1,5 +1,4 @@
 using GalmeRo.Common.Enums;
-using GalmeRo.Common.Filters.Models.Attributes;
 using GalmeRo.Common.Filters.Models.Filters;
 using GalmeRo.Common.Models.Enums;
 using GalmeRo.Common.Models.CustomQueryModels;

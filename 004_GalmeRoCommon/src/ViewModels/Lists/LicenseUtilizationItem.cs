@@ -1,4 +1,3 @@
-using GalmeRo.Common.Filters.Models.Attributes;
 
 namespace GalmeRo.Common.ViewModels.Lists;
 

@@ -1,6 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using GalmeRo.Common.Enums;
-using GalmeRo.Common.Filters.Models.Attributes;
+using GalmeRo.Workflows.Contracts.Models.Enums;
 using GalmeRo.Common.Filters.Models.Filters;
 using GalmeRo.Common.Models.Enums;
 

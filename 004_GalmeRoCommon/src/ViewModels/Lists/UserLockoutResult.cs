@@ -2,7 +2,6 @@ using GalmeRo.Common.Models;
 using GalmeRo.Common.Models.CustomQueryModels;
 using GalmeRo.Common.Models.Entities;
 using GalmeRo.Common.Models.Enums;
-using GalmeRo.Common.Models.EventLogModels.Base;
 
 namespace GalmeRo.Common.ViewModels.Lists
 {

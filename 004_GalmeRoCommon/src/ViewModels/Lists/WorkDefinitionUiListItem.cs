@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GalmeRo.Common.Filters.Models.Filters;
 using GalmeRo.Common.Models;
-using GalmeRo.Common.Models.Dtos;
 namespace GalmeRo.Common.ViewModels.Lists
 {
 	/// <summary>

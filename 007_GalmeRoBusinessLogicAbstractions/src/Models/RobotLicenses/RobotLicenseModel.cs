@@ -44,7 +44,7 @@ public class RobotLicenseModel
     ///     Тип лицензии
     /// </summary>
     
-    public LicenseTypes LicenseType { get; set; }
+    public EVVIVIO.Utilities.QLicenseCore.LicenseTypes LicenseType { get; set; }
     /// <summary>
     ///     Статус лицензии
     /// </summary>

@@ -1,4 +1,4 @@
-using GalmeRo.Common.Enums.WarehouseStatic;
+using static GalmeRo.Common.Enums.WarehouseStatic;
 
 namespace GalmeRo.BusinessLogic.Abstractions.Models.StoredEntity
 {

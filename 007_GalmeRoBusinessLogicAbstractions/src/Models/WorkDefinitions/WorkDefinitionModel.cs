@@ -1,4 +1,5 @@
 using GalmeRo.Common.Enums;
+using GalmeRo.Workflows.Contracts.Models.Enums;
 using System.Collections.Generic;
 
 namespace GalmeRo.BusinessLogic.Abstractions.Models.WorkDefinitions;

@@ -14,7 +14,7 @@ public record WorkParamModel
 
     public string Type { get; set; }
 
-    public DataType DataType { get; set; }
+    public GalmeRo.Common.Models.Enums.DataType DataType { get; set; }
 
     /// <summary>
     /// Null when the parameter is not linked to a stored RPA parameter; RpaParameter then holds no

@@ -1,6 +1,5 @@
 using GalmeRo.Common.Models.CustomQueryModels;
 using GalmeRo.Common.Models.Entities;
-using GalmeRo.Common.Models.Entities.Interfaces;
 using System.Linq;
 using Microsoft.FeatureManagement;
 

@@ -1,6 +1,5 @@
 using Microsoft.FeatureManagement;
 using GalmeRo.Common.Models.CustomQueryModels;
-using GalmeRo.Common.Models.Core;
 using GalmeRo.Common.Models.Entities;
 
 namespace GalmeRo.Infrastructure.EntityFramework.CustomQueries;

@@ -1,7 +1,6 @@
 using Microsoft.FeatureManagement;
 using GalmeRo.Common.Enums;
 using GalmeRo.Common.Models.CustomQueryModels;
-using GalmeRo.Common.Models.Core;
 using GalmeRo.Common.Models.Entities;
 using GalmeRo.Common.Models.Enums;
 

@@ -1,5 +1,4 @@
 using Microsoft.FeatureManagement;
-using GalmeRo.Common.Models.Core;
 using GalmeRo.Common.Models.CustomQueryModels;
 using GalmeRo.Common.Models.Entities;
 

@@ -6,10 +6,8 @@ using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 using Npgsql.EntityFrameworkCore.PostgreSQL.Metadata;
 using GalmeRo.Common.Helpers;
-using GalmeRo.Common.Models.Constants;
 using GalmeRo.Common.Models.Entities;
 using GalmeRo.Common.Models.Enums;
-using GalmeRo.Common.Models.Workflow.Entities;
 using GalmeRo.Infrastructure.Data;
 
 #nullable disable

@@ -3,7 +3,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using GalmeRo.Infrastructure.Data;
 using GalmeRo.Infrastructure.Attributes;
-using GalmeRo.Common.Enum;
 
 #nullable disable
 

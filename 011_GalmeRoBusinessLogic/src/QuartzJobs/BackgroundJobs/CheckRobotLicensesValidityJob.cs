@@ -35,7 +35,7 @@ public class CheckRobotLicensesValidityJob(
                     // Expired licenses are checked again too, so a license that has been renewed
                     // can return to an approved status.
                     var robotLicenses = await db.FindAll<RobotLicense>(license =>
-                            license.LicenseStatus == LicenseStatus.Approved || license.LicenseStatus == LicenseStatus.Expired)
+                            license.LicenseStatus == LicenseStatus.Valid || license.LicenseStatus == LicenseStatus.Expired)
                         .ToArrayAsync();
 
                     foreach (RobotLicense robotLicense in robotLicenses)

@@ -207,7 +207,7 @@ public class RunWorkItemsFromQueuesJob : MasterJob<RunWorkItemsFromQueuesJob>
                         // one, but the item is not started in this run. StartStatus stays at the
                         // value from the lock or NotStarted. When it is Running, the start command
                         // is still sent below.
-                        if (workItemLaunchModel.Agent.State == AgentState.Ready)
+                        if (workItemLaunchModel.Agent.State == AgentState.Reserved)
                         {
                             if (workItemLaunchModel.Agent.Action == AgentAction.None
                                 && workItemLaunchModel.WorkDefinition.CreateSession)
@@ -220,7 +220,7 @@ public class RunWorkItemsFromQueuesJob : MasterJob<RunWorkItemsFromQueuesJob>
 
                         // Any state other than Ready or Running ends the attempt with the current
                         // StartStatus.
-                        if (workItemLaunchModel.Agent.State != AgentState.Running)
+                        if (workItemLaunchModel.Agent.State != AgentState.Connected)
                         {
                             return;
                         }
@@ -284,8 +284,8 @@ public class RunWorkItemsFromQueuesJob : MasterJob<RunWorkItemsFromQueuesJob>
         // alone. That gives the session time to come up before the item is reset or timed out.
         if (workItemLaunchModel == null
             || (workItemLaunchModel.Agent != null
-                && workItemLaunchModel.Agent.State == AgentState.Ready
-                && workItemLaunchModel.Agent.Action == AgentAction.CreateSession
+                && workItemLaunchModel.Agent.State == AgentState.Reserved
+                && workItemLaunchModel.Agent.Action == AgentAction.Start
                 && (_dateTimeProvider.Now - workItemLaunchModel.Agent.ActionChangeTime).TotalSeconds < 180))
         {
             return;

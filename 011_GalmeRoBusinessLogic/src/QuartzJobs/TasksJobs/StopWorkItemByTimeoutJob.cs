@@ -3,7 +3,6 @@ using Microsoft.Extensions.Logging;
 using GalmeRo.BusinessLogic.Abstractions.QuartzAbstractions;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.BusinessLogic.Services.Extensions;
-using GalmeRo.Common.Models.WorkItemsServiceModels;
 using Quartz;
 using System.Threading.Tasks;
 

@@ -12,6 +12,7 @@ using GalmeRo.Common.Infrastructure;
 using GalmeRo.Common.Models.Entities;
 using GalmeRo.Common.Services.Abstractions.BlazorWidgetServices;
 using GalmeRo.Common.ViewModels.BlazorComponents;
+using EVVIVIO.Utilities.QLicenseCore;
 
 namespace GalmeRo.BusinessLogic.Services.BlazorMonitoringWidgetServices;
 
@@ -55,7 +56,7 @@ public class LicensesWidgetService : ILicensesWidgetService
                                                                         // license that has never been used is therefore
                                                                         // free.
                                                                         var freeLicensesCount = await robotLicenses
-                                                                                                      .Where(rl => (int)rl.LicenseStatus == (int)LicenseStatus.Ok)
+                                                                                                      .Where(rl => (int)rl.LicenseStatus == (int)LicenseStatus.Valid)
                                                                                                       .Select(s => new
                                                                                                                    {
                                                                                                                            LicenseEntity = s,
@@ -78,7 +79,7 @@ public class LicensesWidgetService : ILicensesWidgetService
                                                                         // change the same way, or the percentages will no
                                                                         // longer add up to 100.
                                                                         var busyLicensesCount = await robotLicenses
-                                                                                                      .Where(rl => (int)rl.LicenseStatus == (int)LicenseStatus.Ok)
+                                                                                                      .Where(rl => (int)rl.LicenseStatus == (int)LicenseStatus.Valid)
                                                                                                       .Select(s => new
                                                                                                                    {
                                                                                                                            LicenseEntity = s,

@@ -13,7 +13,6 @@ using GalmeRo.Common.Common;
 using GalmeRo.Common.Constants;
 using GalmeRo.Common.Infrastructure;
 using GalmeRo.Common.Models.Enums;
-using GalmeRo.Common.MonitoringModels;
 using GalmeRo.Workflows.Core.Data;
 
 namespace GalmeRo.BusinessLogic.Services.BlazorMonitoringWidgetServices;

@@ -10,7 +10,6 @@ using GalmeRo.Common.Constants;
 using GalmeRo.Common.Extensions;
 using GalmeRo.Common.Helpers;
 using GalmeRo.Common.Infrastructure;
-using GalmeRo.Common.Infrastructure.ServiceDiscovery.Attributes;
 using GalmeRo.Common.Models.Entities;
 using GalmeRo.Common.Models.Enums;
 using GalmeRo.Common.ViewModels.BlazorComponents;

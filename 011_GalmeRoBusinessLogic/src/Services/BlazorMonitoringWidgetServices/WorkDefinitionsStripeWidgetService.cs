@@ -12,7 +12,6 @@ using GalmeRo.Common.Infrastructure;
 using GalmeRo.Common.Models.BlazorModels;
 using GalmeRo.Common.Models.Entities;
 using GalmeRo.Common.Models.Enums;
-using GalmeRo.Common.Resources;
 using GalmeRo.Common.Services.Abstractions.BlazorWidgetServices;
 using GalmeRo.Common.ViewModels.BlazorComponents;
 

@@ -17,7 +17,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using GalmeRo.Common.Services.Extensions;
 using GalmeRo.BusinessLogic.Services.Extensions;
 
 namespace GalmeRo.BusinessLogic.Services.BlazorMonitoringWidgetServices;

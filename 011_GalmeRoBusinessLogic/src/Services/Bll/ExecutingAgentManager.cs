@@ -100,7 +100,7 @@ namespace GalmeRo.BusinessLogic.Services.Bll
             {
                 // UsedSession false means the session is fresh, so the work item starts without
                 // opening or closing anything.
-                State: AgentState.Idle, 
+                State: AgentState.Connected, 
                 UsedSession: false,
                 CurrentWorkItemId: null
             } && !_agentLocker.CheckLock(p));
@@ -136,7 +136,7 @@ namespace GalmeRo.BusinessLogic.Services.Bll
             //- на хосте есть свободный агент без активной сессии, и можно поднять новую сессию на хосте, то поднять сессию и назначить
             //- на хосте есть свободный агент без активной сессии, но поднять новую сессию на хосте нельзя, то завершить сессию, назначить агенту Disconnecting
             
-            var executingHostModel = agentsForStart.Find(p => p.State == AgentState.Idle && p.UsedSession
+            var executingHostModel = agentsForStart.Find(p => p.State == AgentState.Connected && p.UsedSession
                                                                                          && !_agentLocker.CheckLock(p));
             if (executingHostModel != null)
             {

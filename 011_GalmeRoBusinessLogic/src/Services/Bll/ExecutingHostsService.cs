@@ -65,8 +65,8 @@ namespace GalmeRo.BusinessLogic.Services.Bll
             var startedAgents = await _databaseFactory.QuerySingleAsync<Agent, int>(
                 async (agents) => await agents
                     .Where(x => x.HostId == hostId &&
-                                x.AgentStatus != AgentStatus.Stopped &&
-                                x.AgentStatus != AgentStatus.Zombie)
+                                x.State != AgentState.None &&
+                                x.State != AgentState.Failed)
                     .CountAsync());
 
             // The comparison is strict, so the host refuses once the count reaches the limit. For

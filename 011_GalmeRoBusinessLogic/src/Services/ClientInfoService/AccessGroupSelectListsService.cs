@@ -38,7 +38,7 @@ public class AccessGroupSelectListsService(IMasterDatabaseFactory databaseFactor
     {
         // Each list asks for the ids under its own view-all permission, so a user may see
         // different rows in different lists.
-        var userAccessGroupIds = await masterUser.GetAccessGroupIdsAsync(PermissionEnum.Projects_View_All);
+        var userAccessGroupIds = await masterUser.GetAccessGroupIdsAsync(PermissionEnum.ProjectRead);
         return await databaseFactory
             .QueryAsync<RpaProject, List<RpaProject>>(async query => await query
                 .Where(w => masterUser.IsAdmin || w.AccessGroupId == null ||
@@ -49,7 +49,7 @@ public class AccessGroupSelectListsService(IMasterDatabaseFactory databaseFactor
 
     public async Task<List<RpaParameter>> GetRpaParametersAsync()
     {
-        var userAccessGroupIds = await masterUser.GetAccessGroupIdsAsync(PermissionEnum.Configuration_View_All);
+        var userAccessGroupIds = await masterUser.GetAccessGroupIdsAsync(PermissionEnum.RpaParameterRead);
         return await databaseFactory
             .QueryAsync<RpaParameter, List<RpaParameter>>(async query => await query
                 .Where(w => masterUser.IsAdmin || w.AccessGroupId == null ||
@@ -60,7 +60,7 @@ public class AccessGroupSelectListsService(IMasterDatabaseFactory databaseFactor
 
     public async Task<List<WorkQueue>> GetWorkQueuesAsync()
     {
-        var userAccessGroupIds = await masterUser.GetAccessGroupIdsAsync(PermissionEnum.WorkQueues_View_All);
+        var userAccessGroupIds = await masterUser.GetAccessGroupIdsAsync(PermissionEnum.WorkQueueRead);
         return await databaseFactory
             .QueryAsync<WorkQueue, List<WorkQueue>>(async query => await query
                 .Where(w => masterUser.IsAdmin || w.AccessGroupId == null ||

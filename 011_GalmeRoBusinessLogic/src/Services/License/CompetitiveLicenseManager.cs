@@ -203,7 +203,7 @@ public partial class CompetitiveLicenseManager : ICompetitiveLicenseManager
         });
     }
 
-    private async Task<RobotLicense> GetLicenseAsync(IMasterDataBase db, LicenseTypes[] licenseTypes, IEnumerable<long> licenseIds = null)
+    private async Task<RobotLicense> GetLicenseAsync(IMasterDataBase db, EVVIVIO.Utilities.QLicenseCore.LicenseTypes[] licenseTypes, IEnumerable<long> licenseIds = null)
     {
         var now = _dateTimeProvider.Now;
 
@@ -232,7 +232,7 @@ public partial class CompetitiveLicenseManager : ICompetitiveLicenseManager
         return licenses.MinBy(o => Array.IndexOf(licenseTypes, o.LicenseType));
     }
 
-    private async Task<bool> AnyLicenseAsync(LicenseTypes[] licenseTypes, IEnumerable<long> licenseIds = null)
+    private async Task<bool> AnyLicenseAsync(EVVIVIO.Utilities.QLicenseCore.LicenseTypes[] licenseTypes, IEnumerable<long> licenseIds = null)
     {
         var now = _dateTimeProvider.Now;
         return await _masterDatabaseFactory.HasAnyAsync<RobotLicense>(

@@ -4,6 +4,7 @@ using GalmeRo.Common.Identity;
 using GalmeRo.Common.Infrastructure;
 using GalmeRo.Common.Models.Entities;
 using GalmeRo.Common.Models.Enums;
+using EVVIVIO.Utilities.QLicenseCore;
 using Microsoft.EntityFrameworkCore;
 
 namespace GalmeRo.BusinessLogic.Services.License

@@ -15,10 +15,8 @@ using GalmeRo.Common.Infrastructure;
 using GalmeRo.Common.Infrastructure.CustomQueries;
 using GalmeRo.Common.Models.CustomQueryModels;
 using GalmeRo.Common.Models.Entities;
-using GalmeRo.Common.Models.Others.SharedResources;
 using GalmeRo.Common.ViewModels;
 using GalmeRo.Common.ViewModels.Lists;
-using GalmeRo.Common.ViewModels.Specializations;
 
 namespace GalmeRo.BusinessLogic.Services.Presentation
 {

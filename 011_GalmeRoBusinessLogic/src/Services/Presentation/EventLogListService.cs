@@ -3,7 +3,6 @@ using GalmeRo.BusinessLogic.Abstractions.Services.EventHandling;
 using GalmeRo.BusinessLogic.Specifications;
 using GalmeRo.BusinessLogic.Specifications.EventLogs;
 using GalmeRo.Common.Filters;
-using GalmeRo.Common.Filters.Models.Extensions;
 using GalmeRo.Common.Filters.Models.Filters;
 using GalmeRo.Common.Filters.Models.Paging;
 using GalmeRo.Common.Infrastructure;

@@ -47,7 +47,7 @@ namespace GalmeRo.BusinessLogic.Services.Presentation
                     // non-admin users; admins see every agent.
                     if (!_masterUser.IsAdmin)
                     {
-                        var currentUserAccessGroups = await _masterUser.GetAccessGroupIdsAsync(PermissionEnum.ItemAccessGroupRead);
+                        var currentUserAccessGroups = await _masterUser.GetAccessGroupIdsAsync(PermissionEnum.HostRead);
 
                         foreach (var q in records)
                         {

@@ -73,7 +73,7 @@ namespace GalmeRo.BusinessLogic.Services.Presentation
                 // reflect hosts, not visible agents; admins see every agent.
                 if (!_masterUser.IsAdmin)
                 {
-                    var currentUserAccessGroups = await _masterUser.GetAccessGroupIdsAsync(GalmeRo.Common.Enums.PermissionEnum.HostAccess);
+                    var currentUserAccessGroups = await _masterUser.GetAccessGroupIdsAsync(GalmeRo.Common.Enums.PermissionEnum.HostRead);
 
                     foreach (var q in records)
                     {

@@ -67,7 +67,7 @@ public class ParameterListService : IRpaParameterListService
             var c = await query.CountAsync();
 
             // hidden data
-            records.Where(x => x.Type is DataType.Password or DataType.Credential)
+            records.Where(x => x.Type is DataType.StandardCredential or DataType.AuthCredential)
                 .ToList()
                 .ForEach(x => x.Value = string.Empty);
 
@@ -94,7 +94,7 @@ public class ParameterListService : IRpaParameterListService
         await foreach (var record in dataStream)
         {
             // hidden data
-            if (record.Type is DataType.Password or DataType.Credential)
+            if (record.Type is DataType.StandardCredential or DataType.AuthCredential)
             {
                 record.Value = string.Empty;
             }
@@ -398,8 +398,8 @@ public class ParameterListService : IRpaParameterListService
         // incoming value becomes an empty string.
         var foundValue = dataType switch
         {
-            DataType.Password => await _encryptionService.EncryptValue(incomingValue.Value ?? string.Empty),
-            DataType.Credential => await GetUpdatedAuthCredentialAsync(parameterTypeChanged
+            DataType.StandardCredential => await _encryptionService.EncryptValue(incomingValue.Value ?? string.Empty),
+            DataType.AuthCredential => await GetUpdatedAuthCredentialAsync(parameterTypeChanged
                 ? String.Empty
                 : currentValue, incomingValue),
             _ => incomingValue.Value ?? String.Empty,

@@ -22,7 +22,6 @@ using Microsoft.Extensions.Logging;
 using System.Runtime.CompilerServices;
 using GalmeRo.BusinessLogic.Specifications;
 using GalmeRo.BusinessLogic.Specifications.Projects;
-using GalmeRo.Common.Specifications;
 using GalmeRo.Common.Models.CustomQueryModels;
 
 namespace GalmeRo.BusinessLogic.Services.Presentation

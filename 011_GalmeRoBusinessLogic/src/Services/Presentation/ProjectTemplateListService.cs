@@ -16,7 +16,6 @@ using GalmeRo.Common.Filters.Models.Paging;
 using GalmeRo.Common.Infrastructure;
 using GalmeRo.Common.Infrastructure.CustomQueries;
 using GalmeRo.Common.Infrastructure.Exceptions;
-using GalmeRo.Common.Infrastructure.Extensions;
 using GalmeRo.Common.Models.CustomQueryModels;
 using GalmeRo.Common.Models.Entities;
 using GalmeRo.Common.Services.Abstractions;

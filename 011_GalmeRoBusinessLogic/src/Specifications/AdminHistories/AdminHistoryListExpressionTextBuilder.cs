@@ -22,7 +22,7 @@ public static class AdminHistoryListExpressionTextBuilder {
                         var utcDateTime = DateTime.SpecifyKind(dateTime.AddHours(-clientTimeZoneOffset), DateTimeKind.Utc);
                         var parsedUtcDateTimeInString = utcDateTime.ToString("o");
 
-                        if (item.ConditionOperator == FilterConditions.Equal) {
+                        if (item.ConditionOperator == FilterConditions.Equals) {
                             var nextUtcDateTime = utcDateTime.AddDays(1);
 
                             if (utcDateTime.Second != 0 || utcDateTime.Minute != 0 || dateTime.Hour != 0) {
@@ -33,7 +33,7 @@ public static class AdminHistoryListExpressionTextBuilder {
                             filterStringBuilder.Append($"{item.FieldId} >= DateTime.Parse(\"{parsedUtcDateTimeInString}\").ToUniversalTime() AND ");
                             filterStringBuilder.Append($"{item.FieldId} < DateTime.Parse(\"{parsedNextUtcDateTimeInString}\").ToUniversalTime()");
                         }
-                        else if (item.ConditionOperator == FilterConditions.GreatherThan) {
+                        else if (item.ConditionOperator == FilterConditions.GreaterThan) {
                             filterStringBuilder.Append($"{item.FieldId} > DateTime.Parse(\"{parsedUtcDateTimeInString}\").ToUniversalTime()");
                         }
                         else if (item.ConditionOperator == FilterConditions.LessThan) {
@@ -58,7 +58,7 @@ public static class AdminHistoryListExpressionTextBuilder {
                         if (item.Value != null) {
                             var escapedValue = ExpressionTextBuilder.EscapeStringForExpression(item.Value);
 
-                            if (item.ConditionOperator == FilterConditions.NotContains) {
+                            if (item.ConditionOperator == FilterConditions.DoesNotContain) {
                                 filterStringBuilder.Append("(string.IsNullOrEmpty(" + item.FieldId + ") || !" + item.FieldId + ".Contains(\"" + escapedValue + "\"))");
                             }
                             else if (item.ConditionOperator == FilterConditions.NotEqual) {

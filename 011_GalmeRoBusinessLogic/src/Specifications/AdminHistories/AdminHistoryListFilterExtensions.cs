@@ -1,5 +1,4 @@
 using Master.Common;
-using GalmeRo.Common.Filters.Extensions;
 using GalmeRo.Common.Filters.Models.Filters;
 using GalmeRo.Common.Models.Entities;
 using GalmeRo.Common.Models.Enums;

@@ -23,7 +23,7 @@ public static class AgentFacadeListExpressionTextBuilder {
                     if (item.Value != null) {
                         var escapedValue = GalmeRo.BusinessLogic.Specifications.ExpressionTextBuilder.EscapeStringForExpression(item.Value);
 
-                        if (item.ConditionOperator == FilterConditions.NotContains) {
+                        if (item.ConditionOperator == FilterConditions.DoesNotContain) {
                             filterStringBuilder.Append($"(string.IsNullOrEmpty({item.FieldId}) || !{item.FieldId}.ToLower().Contains(\"{escapedValue}\".ToLower()))");
                         }
                         else if (item.ConditionOperator == FilterConditions.NotEqual) {

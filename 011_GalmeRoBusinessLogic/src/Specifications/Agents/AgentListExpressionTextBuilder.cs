@@ -36,7 +36,7 @@ public static class AgentListExpressionTextBuilder {
                         else if (item.ConditionOperator is FilterConditions.NotEqual) {
                             filterStringBuilder.Append($"({nameFieldName} == null || {nameFieldName}.ToLower() != \"{escapedValue}\".ToLower())");
                         }
-                        else if (item.ConditionOperator is FilterConditions.NotContains) {
+                        else if (item.ConditionOperator is FilterConditions.DoesNotContain) {
                             filterStringBuilder.Append($"({nameFieldName} == null || !{nameFieldName}.ToLower().Contains(\"{escapedValue}\".ToLower()))");
                         }
                         else {
@@ -50,7 +50,7 @@ public static class AgentListExpressionTextBuilder {
                     if (item.Value != null) {
                         var escapedValue = ExpressionTextBuilder.EscapeStringForExpression(item.Value);
 
-                        if (item.ConditionOperator == FilterConditions.NotContains) {
+                        if (item.ConditionOperator == FilterConditions.DoesNotContain) {
                             filterStringBuilder.Append($"(string.IsNullOrEmpty({item.FieldId}) || !{item.FieldId}.ToLower().Contains(\"{escapedValue}\".ToLower()))");
                         }
                         else if (item.ConditionOperator == FilterConditions.NotEqual) {

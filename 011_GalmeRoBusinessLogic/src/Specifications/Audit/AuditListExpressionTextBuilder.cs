@@ -23,7 +23,7 @@ public static class AuditListExpressionTextBuilder {
                         escapedValue = ExpressionTextBuilder.EscapeStringForExpression(item.Value);
                     }
 
-                    if (item.ConditionOperator == FilterConditions.NotContains) {
+                    if (item.ConditionOperator == FilterConditions.DoesNotContain) {
                         filterStringBuilder.Append($"(string.IsNullOrEmpty({item.FieldId}) || !{item.FieldId}.Contains(\"{escapedValue}\"))");
                     }
                     else if (item.ConditionOperator == FilterConditions.NotEqual) {

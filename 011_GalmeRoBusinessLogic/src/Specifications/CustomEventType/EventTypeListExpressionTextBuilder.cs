@@ -26,7 +26,7 @@ public static class EventTypeListExpressionTextBuilder {
                 case FilterValueTypes.String:
                     if (item.Value != null) {
                         var escapedValue = ExpressionTextBuilder.EscapeStringForExpression(item.Value);
-                        if (item.ConditionOperator == FilterConditions.NotContains) {
+                        if (item.ConditionOperator == FilterConditions.DoesNotContain) {
                             filterStringBuilder.Append($"(string.IsNullOrEmpty({item.FieldId}) || !{item.FieldId}.Contains(\"{escapedValue}\"))");
                         }
                         else if (item.ConditionOperator == FilterConditions.NotEqual) {

@@ -48,12 +48,12 @@ public static class DataQueueExpressionTextBuilder
                         // Equality on a link compares ids. For example, the value "42" produces
                         // "(ProjectId != null && ProjectId = 42)". A value that is not a number
                         // produces a condition that matches nothing.
-                        if (item.ConditionOperator == FilterConditions.Equal)
+                        if (item.ConditionOperator == FilterConditions.Equals)
                         {
                             if (long.TryParse(item.Value, out var idValue)) expressions.Append($"({entity}Id != null && {entity}Id = {idValue})");
                             else expressions.Append("(false = true)");
                         }
-                        else if (item.ConditionOperator == FilterConditions.NotContains) expressions.Append($"({entity}Name == null || {entity}Name != \"{valueString}\")");
+                        else if (item.ConditionOperator == FilterConditions.DoesNotContain) expressions.Append($"({entity}Name == null || {entity}Name != \"{valueString}\")");
                         else if (item.ConditionOperator == FilterConditions.DoesNotContain) expressions.Append($"({entity}Name == null || !{entity}Name.Contains(\"{valueString}\"))");
                         else if (IsMemberName(operatorName, false)) expressions.Append($"({entity}Name != null && {entity}Name.{operatorName}(\"{valueString}\"))");
                         else expressions.Append("(false = true)");
@@ -71,7 +71,7 @@ public static class DataQueueExpressionTextBuilder
                         var operatorName = $"{item.ConditionOperator}";
                         if (!IsMemberName(item.FieldId, true)) expressions.Append("(false = true)");
                         else if (item.ConditionOperator == FilterConditions.DoesNotContain) expressions.Append($"(string.IsNullOrEmpty({item.FieldId}) || !{item.FieldId}.Contains(\"{valueString}\"))");
-                        else if (item.ConditionOperator == FilterConditions.NotContains) expressions.Append($"(string.IsNullOrEmpty({item.FieldId}) || {item.FieldId} != \"{valueString}\")");
+                        else if (item.ConditionOperator == FilterConditions.DoesNotContain) expressions.Append($"(string.IsNullOrEmpty({item.FieldId}) || {item.FieldId} != \"{valueString}\")");
                         else if (IsMemberName(operatorName, false)) expressions.Append($"({item.FieldId} != null && {item.FieldId}.{operatorName}(\"{valueString}\"))");
                         else expressions.Append("(false = true)");
                     }

@@ -34,7 +34,7 @@ public static class EventLogListExpressionTextBuilder
                         {
                             sb.Append($"(string.IsNullOrEmpty({filterItem.FieldId}) || !{filterItem.FieldId}.Contains(\"{textValue}\"))");
                         }
-                        else if (filterItem.ConditionOperator == FilterConditions.DoesNotEqual)
+                        else if (filterItem.ConditionOperator == FilterConditions.NotEqual)
                         {
                             sb.Append($"(string.IsNullOrEmpty({filterItem.FieldId}) || {filterItem.FieldId} != \"{textValue}\")");
                         }

@@ -72,7 +72,7 @@ public static class EventSubscriptionListExpressionTextBuilder
                         {
                             sb.Append($"(string.IsNullOrEmpty({filterItem.FieldId}) || !{filterItem.FieldId}.Contains(\"{value}\"))");
                         }
-                        else if (filterItem.ConditionOperator == FilterConditions.DoesNotEqual)
+                        else if (filterItem.ConditionOperator == FilterConditions.NotEqual)
                         {
                             sb.Append($"(string.IsNullOrEmpty({filterItem.FieldId}) || {filterItem.FieldId} != \"{value}\")");
                         }
@@ -99,7 +99,7 @@ public static class EventSubscriptionListExpressionTextBuilder
                                 ? $"({fieldId}Id != null && {fieldId}Id = \"{value}\")"
                                 : $"({fieldId}Id != null && {fieldId}Id = {filterItem.Value})");
                         }
-                        else if (filterItem.ConditionOperator == FilterConditions.DoesNotEqual)
+                        else if (filterItem.ConditionOperator == FilterConditions.NotEqual)
                         {
                             sb.Append($"({fieldId}Name == null || {fieldId}Name != \"{value}\")");
                         }

@@ -36,11 +36,11 @@ public static class ProjectTemplateListExpressionTextBuilder
                     // Numeric values are used as bare literals; others are quoted, e.g. 5 stays 5
                     // and abc becomes "abc".
                     string idValue = int.TryParse(currentFilter.Value, out int parsedId) ? currentFilter.Value : $"\"{safeValue}\"";
-                    if (currentFilter.ConditionOperator == FilterConditions.Equal && currentFilter.FieldId == "Name")
+                    if (currentFilter.ConditionOperator == FilterConditions.Equals && currentFilter.FieldId == "Name")
                     {
                         sb.Append($"({fieldId}Id != null && {fieldId}Id = {idValue})");
                     }
-                    else if (currentFilter.ConditionOperator == FilterConditions.Equal)
+                    else if (currentFilter.ConditionOperator == FilterConditions.Equals)
                     {
                         // Author ids are always compared as quoted text, even when the value looks
                         // numeric.
@@ -58,7 +58,7 @@ public static class ProjectTemplateListExpressionTextBuilder
                         // Negative tests also match rows with no name.
                         sb.Append($"({fieldId}Name == null || {fieldId}Name != \"{safeValue}\")");
                     }
-                    else if (currentFilter.ConditionOperator == FilterConditions.NotContains)
+                    else if (currentFilter.ConditionOperator == FilterConditions.DoesNotContain)
                     {
                         sb.Append($"({fieldId}Name == null || !{fieldId}Name.Contains(\"{safeValue}\"))");
                     }
@@ -73,7 +73,7 @@ public static class ProjectTemplateListExpressionTextBuilder
                 if (currentFilter.Value != null)
                 {
                     string safeValue = currentFilter.Value.EscapeStringForExpression();
-                    if (currentFilter.ConditionOperator == FilterConditions.NotContains)
+                    if (currentFilter.ConditionOperator == FilterConditions.DoesNotContain)
                     {
                         sb.Append($"(string.IsNullOrEmpty({currentFilter.FieldId}) || !{currentFilter.FieldId}.Contains(\"{safeValue}\"))");
                     }

@@ -37,12 +37,12 @@ public static class ProjectListExpressionTextBuilder
                             // AuthorId and AuthorName.
                             var fieldName = customFilter.FieldId == "Name" ? string.Empty : customFilter.FieldId;
 
-                            if (customFilter.ConditionOperator == FilterConditions.Equal && customFilter.FieldId == "Name")
+                            if (customFilter.ConditionOperator == FilterConditions.Equals && customFilter.FieldId == "Name")
                             {
                                 builder.Append(
                                     $"({fieldName}Id != null && {fieldName}Id = {FormatIdValue(customFilter.Value)})");
                             }
-                            else if (customFilter.ConditionOperator == FilterConditions.Equal)
+                            else if (customFilter.ConditionOperator == FilterConditions.Equals)
                             {
                                 // Author ids are always compared as quoted strings, even when they
                                 // look numeric. Other ids go through FormatIdValue.
@@ -64,7 +64,7 @@ public static class ProjectListExpressionTextBuilder
                                 builder.Append(
                                     $"({fieldName}Name == null || {fieldName}Name != \"{searchTerm}\")");
                             }
-                            else if (customFilter.ConditionOperator == FilterConditions.NotContains)
+                            else if (customFilter.ConditionOperator == FilterConditions.DoesNotContain)
                             {
                                 builder.Append(
                                     $"({fieldName}Name == null || !{fieldName}Name.Contains(\"{searchTerm}\"))");
@@ -86,7 +86,7 @@ public static class ProjectListExpressionTextBuilder
                         {
                             var searchTerm = ExpressionTextBuilder.EscapeStringForExpression(customFilter.Value);
 
-                            if (customFilter.ConditionOperator == FilterConditions.NotContains)
+                            if (customFilter.ConditionOperator == FilterConditions.DoesNotContain)
                             {
                                 builder.Append(
                                     $"(string.IsNullOrEmpty({customFilter.FieldId}) || !{customFilter.FieldId}.Contains(\"{searchTerm}\"))");

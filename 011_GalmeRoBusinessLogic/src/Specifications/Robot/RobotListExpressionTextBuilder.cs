@@ -83,7 +83,7 @@ public static class RobotListExpressionTextBuilder
                             string safeValue = currentFilter.Value.EscapeStringForExpression();
                             // The negative tests also match null or empty fields, so blank rows
                             // count as "not containing" the value.
-                            if (currentFilter.ConditionOperator == FilterConditions.NotContains)
+                            if (currentFilter.ConditionOperator == FilterConditions.DoesNotContain)
                             {
                                 sb.Append($"(string.IsNullOrEmpty({currentFilter.FieldId}) || !{currentFilter.FieldId}.Contains(\"{safeValue}\"))");
                             }
@@ -108,7 +108,7 @@ public static class RobotListExpressionTextBuilder
                     {
                         string safeValue = currentFilter.Value.EscapeStringForExpression();
                         string expression = string.Empty;
-                        if (currentFilter.ConditionOperator == FilterConditions.NotContains)
+                        if (currentFilter.ConditionOperator == FilterConditions.DoesNotContain)
                         {
                             expression =
                                 "(" + currentFilter.FieldId + ".Name == null || !" +
@@ -120,7 +120,7 @@ public static class RobotListExpressionTextBuilder
                                 "(" + currentFilter.FieldId + ".Name == null || " +
                                 currentFilter.FieldId + ".Name.ToLower() != \"" + safeValue.ToLower() + "\")";
                         }
-                        else if (currentFilter.ConditionOperator == FilterConditions.Equal)
+                        else if (currentFilter.ConditionOperator == FilterConditions.Equals)
                         {
                             // A numeric value is written as an id literal; otherwise the id is
                             // compared as text through the operator's method name.

@@ -2,7 +2,6 @@ using System.Linq.Expressions;
 using GalmeRo.Common.Filters.Models.Filters;
 using GalmeRo.Common.Models.Enums;
 using GalmeRo.Common.ViewModels;
-using GalmeRo.Common.Utilities;
 
 namespace GalmeRo.BusinessLogic.Specifications.ScheduleTypes;
 

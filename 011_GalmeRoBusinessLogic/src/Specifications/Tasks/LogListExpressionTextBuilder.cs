@@ -68,7 +68,7 @@ public static class LogListExpressionTextBuilder
                         // value with a time part matches only that one second, [local, local + 1
                         // s). The hour test uses the unshifted date, because the shift can move
                         // midnight off the hour.
-                        if (customFilter.ConditionOperator == FilterConditions.EqualDate)
+                        if (customFilter.ConditionOperator == FilterConditions.DateEqual)
                         {
                             var nextDate = localDate.AddDays(1);
                             if (localDate.Second != 0 ||
@@ -150,7 +150,7 @@ public static class LogListExpressionTextBuilder
                                 break;
                         }
 
-                        if (customFilter.ConditionOperator == FilterConditions.Equal)
+                        if (customFilter.ConditionOperator == FilterConditions.Equals)
                         {
                             sb.Append($"({fieldElement}Id != null && {fieldElement}Id = {FormatIdValue(customFilter.Value)})");
                         }

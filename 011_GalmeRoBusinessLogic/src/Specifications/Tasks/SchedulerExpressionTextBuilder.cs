@@ -79,7 +79,7 @@ public static class SchedulerExpressionTextBuilder
                         {
                             sb.Append($"({prefixFieldId}Id != null && {prefixFieldId}Id = {filterItem.Value})");
                         }
-                        else if (filterItem.ConditionOperator == FilterConditions.DoesNotEqual)
+                        else if (filterItem.ConditionOperator == FilterConditions.NotEqual)
                         {
                             sb.Append($"({prefixFieldId}Name == null || {prefixFieldId}Name != \"{value}\")");
                         }
@@ -102,7 +102,7 @@ public static class SchedulerExpressionTextBuilder
                         {
                             sb.Append($"(string.IsNullOrEmpty({filterItem.FieldId}) || !{filterItem.FieldId}.Contains(\"{value}\"))");
                         }
-                        else if (filterItem.ConditionOperator == FilterConditions.DoesNotEqual)
+                        else if (filterItem.ConditionOperator == FilterConditions.NotEqual)
                         {
                             sb.Append($"(string.IsNullOrEmpty({filterItem.FieldId}) || {filterItem.FieldId} != \"{value}\")");
                         }

@@ -87,7 +87,7 @@ public static class TaskListExpressionTextBuilder
                                 break;
                         }
 
-                        if (customFilter.ConditionOperator == FilterConditions.Equal)
+                        if (customFilter.ConditionOperator == FilterConditions.Equals)
                         {
                             sb.Append($"({fieldElement}Id != null && {fieldElement}Id = {FormatIdValue(customFilter.Value)})");
                         }

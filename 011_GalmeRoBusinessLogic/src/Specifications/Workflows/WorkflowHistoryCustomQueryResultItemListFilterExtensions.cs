@@ -1,12 +1,13 @@
 namespace GalmeRo.BusinessLogic.Specifications.Workflows;
 
 using Common;
+using Master.Common;
 using Common.Extensions;
 using Common.Filters.Models.Filters.Workflows;
 using Common.Models.Enums;
 
-using Master.Workflows.Contracts.Models;
-using Master.Workflows.Core.Data.CustomQueries;
+using GalmeRo.Workflows.Contracts.Models;
+using GalmeRo.Workflows.Core.Data.CustomQueries;
 
 /// <summary>
 /// Builds the quick-filter specification for workflow run history rows.

@@ -1,6 +1,6 @@
 namespace GalmeRo.BusinessLogic.Specifications.Workflows;
 
-using Master.Workflows.Core.Data.CustomQueries;
+using GalmeRo.Workflows.Core.Data.CustomQueries;
 
 /// <summary>
 /// Keeps runs that started at or after the given start date; the bound itself is included.

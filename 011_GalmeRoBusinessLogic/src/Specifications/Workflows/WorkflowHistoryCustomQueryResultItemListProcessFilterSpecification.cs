@@ -1,6 +1,6 @@
 namespace GalmeRo.BusinessLogic.Specifications.Workflows;
 
-using Master.Workflows.Core.Data.CustomQueries;
+using GalmeRo.Workflows.Core.Data.CustomQueries;
 
 /// <summary>
 /// Keeps runs of one workflow schema; the constructor argument is stored as the schema id.

@@ -1,6 +1,6 @@
 namespace GalmeRo.BusinessLogic.Specifications.Workflows;
 
-using Master.Workflows.Core.Data.CustomQueries;
+using GalmeRo.Workflows.Core.Data.CustomQueries;
 
 /// <summary>
 /// Keeps runs of the schema with the given id, the one set on the filter itself.

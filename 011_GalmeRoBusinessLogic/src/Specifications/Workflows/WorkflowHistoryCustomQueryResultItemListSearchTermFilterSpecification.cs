@@ -2,7 +2,7 @@ namespace GalmeRo.BusinessLogic.Specifications.Workflows;
 
 using Microsoft.EntityFrameworkCore;
 
-using Master.Workflows.Core.Data.CustomQueries;
+using GalmeRo.Workflows.Core.Data.CustomQueries;
 
 /// <summary>
 /// Matches a run whose comment or schema name contains the term.

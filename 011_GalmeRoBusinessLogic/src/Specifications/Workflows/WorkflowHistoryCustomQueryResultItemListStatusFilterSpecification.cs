@@ -1,7 +1,7 @@
 namespace GalmeRo.BusinessLogic.Specifications.Workflows;
 
-using Master.Workflows.Contracts.Models;
-using Master.Workflows.Core.Data.CustomQueries;
+using GalmeRo.Workflows.Contracts.Models;
+using GalmeRo.Workflows.Core.Data.CustomQueries;
 
 /// <summary>
 /// Keeps runs in exactly one status. Only one status can be chosen; several are never combined.

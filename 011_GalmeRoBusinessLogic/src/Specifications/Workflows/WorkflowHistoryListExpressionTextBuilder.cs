@@ -3,13 +3,14 @@ namespace GalmeRo.BusinessLogic.Specifications.Workflows;
 using System.Globalization;
 
 using Common;
+using Master.Common;
 using Common.Constants;
 using Common.Enums;
 using Common.Extensions;
 using Common.Filters.Models.Filters.Workflows;
 using Common.Models.Enums;
 
-using Master.Workflows.Contracts.Models;
+using GalmeRo.Workflows.Contracts.Models;
 
 /// <summary>
 /// Builds dynamic LINQ text from the custom filters of workflow run history, with " AND " between
@@ -141,7 +142,7 @@ public static class WorkflowHistoryListExpressionTextBuilder
 
                     // Equal compares the Id column next to the field, e.g. "WorkflowSchemaId", and
                     // needs a numeric value.
-                    if (item.ConditionOperator == FilterConditions.Equal)
+                    if (item.ConditionOperator == FilterConditions.Equals)
                     {
                         if (long.TryParse(item.Value, out var nameId))
                         {
@@ -152,7 +153,7 @@ public static class WorkflowHistoryListExpressionTextBuilder
                     {
                         filterString.Append($"({item.FieldId}Name == null || {item.FieldId}Name != \"{escapedValue}\")");
                     }
-                    else if (item.ConditionOperator == FilterConditions.NotContains)
+                    else if (item.ConditionOperator == FilterConditions.DoesNotContain)
                     {
                         filterString.Append($"({item.FieldId}Name == null || !{item.FieldId}Name.Contains(\"{escapedValue}\"))");
                     }
@@ -174,7 +175,7 @@ public static class WorkflowHistoryListExpressionTextBuilder
                     var escapedValue = ExpressionTextBuilder.EscapeStringForExpression(item.Value);
 
                     // Negative conditions also match empty or missing text.
-                    if (item.ConditionOperator == FilterConditions.NotContains)
+                    if (item.ConditionOperator == FilterConditions.DoesNotContain)
                     {
                         filterString.Append($"(string.IsNullOrEmpty({item.FieldId}) || !{item.FieldId}.Contains(\"{escapedValue}\"))");
                     }

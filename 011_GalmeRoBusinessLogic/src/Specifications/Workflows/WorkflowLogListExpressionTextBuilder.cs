@@ -5,7 +5,6 @@ using GalmeRo.Common.Constants;
 using GalmeRo.Common.Filters.Models.Filters;
 using GalmeRo.Common.Filters.Models.Filters.Workflows;
 using GalmeRo.Common.Models.Enums;
-using GalmeRo.Common.Utilities;
 using GalmeRo.Workflows.Contracts.Models;
 
 namespace GalmeRo.BusinessLogic.Specifications.Workflows;
@@ -103,11 +102,11 @@ public static class WorkflowLogListExpressionTextBuilder
                                 filterString.Append($"({itemFieldId}Id != null" + " && " + $"{itemFieldId}Id = {item.Value})");
                             }
                         }
-                        else if (item.ConditionOperator == FilterConditions.NotEquals)
+                        else if (item.ConditionOperator == FilterConditions.NotEqual)
                         {
                             filterString.Append($"({itemFieldId}Name == null" + " || " + $"{itemFieldId}Name != \"{escapedValue}\")");
                         }
-                        else if (item.ConditionOperator == FilterConditions.DoNotContain)
+                        else if (item.ConditionOperator == FilterConditions.DoesNotContain)
                         {
                             filterString.Append($"({itemFieldId}Name == null" + " || " + $"!{itemFieldId}Name.Contains(\"{escapedValue}\"))");
                         }
@@ -121,11 +120,11 @@ public static class WorkflowLogListExpressionTextBuilder
                     if (item.Value != null)
                     {
                         var escapedValue = ExpressionTextBuilder.EscapeStringForExpression(item.Value);
-                        if (item.ConditionOperator == FilterConditions.DoNotContain)
+                        if (item.ConditionOperator == FilterConditions.DoesNotContain)
                         {
                             filterString.Append($"(string.IsNullOrEmpty({item.FieldId})" + " || " + $"!{item.FieldId}.Contains(\"{escapedValue}\"))");
                         }
-                        else if (item.ConditionOperator == FilterConditions.NotEquals)
+                        else if (item.ConditionOperator == FilterConditions.NotEqual)
                         {
                             filterString.Append($"(string.IsNullOrEmpty({item.FieldId})" + " || " + $"{item.FieldId} != \"{escapedValue}\")");
                         }

@@ -3,7 +3,6 @@ using Master.Common;
 using GalmeRo.Common.Constants;
 using GalmeRo.Common.Filters.Models.Filters.Workflows;
 using GalmeRo.Common.Models.Enums;
-using GalmeRo.Common.Utilities;
 using GalmeRo.Workflows.Contracts.Models;
 using GalmeRo.Workflows.Core.Data.CustomQueries;
 

@@ -107,7 +107,7 @@ public static class WorkQueueListExpressionTextBuilder
 
                         // Equal on a name compares the id, so the value must parse as a long,
                         // otherwise no clause is added.
-                        if (item.ConditionOperator == FilterConditions.Equal)
+                        if (item.ConditionOperator == FilterConditions.Equals)
                         {
                             if (long.TryParse(item.Value, out var nameId))
                             {
@@ -122,7 +122,7 @@ public static class WorkQueueListExpressionTextBuilder
                             continue;
                         }
 
-                        if (item.ConditionOperator == FilterConditions.NotContains)
+                        if (item.ConditionOperator == FilterConditions.DoesNotContain)
                         {
                             filterString.Append($"({idProperty}Name == null || !{idProperty}Name.Contains(\"{escapedValue}\"))");
                             continue;
@@ -143,7 +143,7 @@ public static class WorkQueueListExpressionTextBuilder
 
                         // Negative conditions also match empty or missing text, so rows with no
                         // value are kept.
-                        if (item.ConditionOperator == FilterConditions.NotContains)
+                        if (item.ConditionOperator == FilterConditions.DoesNotContain)
                         {
                             filterString.Append($"(string.IsNullOrEmpty({item.FieldId}) || !{item.FieldId}.Contains(\"{escapedValue}\"))");
                             continue;

@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
-using GalmeRo.Common.Enums.WarehouseStatic;
+using static GalmeRo.Common.Enums.WarehouseStatic;
 using GalmeRo.Common.Infrastructure;
 using GalmeRo.Common.Models.Entities;
 using GalmeRo.Common.Models.Interfaces;

@@ -8,7 +8,7 @@ namespace GalmeRo.Workflows.Core.Data.CustomQueries
     /// <summary>
     /// Модель результирующей записи проверки прав доступа при формировании истории запуска процесса.
     /// </summary>
-    [Permission(PermissionEnum.WorkFlowRunViewItem)]
+    [Permission(PermissionEnum.WorkflowHistoryRead, PermissionEnum.Undefined, PermissionEnum.Undefined, PermissionEnum.Undefined)]
     public sealed class WorkflowHistoryCustomQueryResultItem : IEntity, IRestrictedEntity
     {
         /// <inheritdoc cref="IEntity.Id"/>

@@ -8,7 +8,7 @@ namespace GalmeRo.Workflows.Core.Data.CustomQueries
     /// <summary>
     /// Модель результирующей записи проверки прав доступа при формировании журнала выполнения задач процесса.
     /// </summary>
-    [Permission(PermissionEnum.WorkFlowLogViewItem)]
+    [Permission(PermissionEnum.WorkflowLogRead, PermissionEnum.Undefined, PermissionEnum.Undefined, PermissionEnum.Undefined)]
     public sealed class WorkflowLogCustomQueryResultItem : IEntity, IRestrictedEntity
     {
         /// <inheritdoc cref="IEntity.Id"/>

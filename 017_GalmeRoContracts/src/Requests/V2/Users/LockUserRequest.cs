@@ -2,7 +2,7 @@ using System.ComponentModel.DataAnnotations;
 
 using Microsoft.AspNetCore.Mvc;
 
-using GalmeRo.Contracts.Models.Enums;
+using GalmeRo.Common.Models.Enums;
 
 namespace GalmeRo.Contracts.Requests.V2.Users;
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Text.Json.Serialization;
 using System;
 using GalmeRo.Contracts.Responses;
+using GalmeRo.Common.Models.Enums;
 
 namespace GalmeRo.Contracts.Responses.V2.WorkItems
 {
@@ -87,7 +88,7 @@ namespace GalmeRo.Contracts.Responses.V2.WorkItems
         /// <summary>
         /// Status.
         /// </summary>
-        public WorkStatusResponse WorkStatus { get; set; }
+        public WorkStatus WorkStatus { get; set; }
 
         /// <summary>
         /// Czas dodania.

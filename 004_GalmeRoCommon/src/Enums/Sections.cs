@@ -1,0 +1,51 @@
+namespace GalmeRo.Common.Enums;
+
+/// <summary>
+/// Section of an audit record, stored by name; also used as a list or table settings name.
+/// </summary>
+public enum Sections
+{
+    MasterInformation,
+    Court,
+    Configuration,
+    Ftp,
+    Register,
+    Users,
+    UserGroup,
+    Roles,
+    Rights,
+    Settings,
+    ExternalServices,
+    ConfigSections,
+    Update,
+    Backup,
+    Hosts,
+    WorkDefinition,
+    Today,
+    EmailSend,
+    Mailings,
+    EmailAccount,
+    StorableEntitiesMigrator,
+    UserAuthenticationSuccess,
+    UserAuthenticationFail,
+    BasicWorkflows,
+    Workflows,
+    WorkflowVersions,
+    WorkflowState,
+    WorkflowLog,
+    WorkflowStatistics,
+    WorkflowStatisticsTypes,
+    WorkflowTransitions,
+    WorkflowProperty,
+    WorkflowInstances,
+    WorkflowExportImport,
+    WorkflowParameters,
+    WorkflowTypes,
+    WorkflowSchemas,
+    WorkflowSchemaEdit,
+    CasesFlow,
+    CasesFlowForeignCase,
+    CaseFlowCase,
+    CaseFlowCaseRestore,
+    CaseFlowCaseWorkflowState
+}

@@ -1,0 +1,27 @@
+using System.ComponentModel.DataAnnotations;
+using GalmeRo.Common.Models.Interfaces;
+
+namespace GalmeRo.Common.Models.Entities;
+
+/// <summary>
+/// One condition of a filter set on a field, with its type, operator and value held as strings.
+/// </summary>
+public class FilterSetItem : IEntity
+{
+    [Key]
+    public long Id { get; set; }
+
+    public long FilterSetId { get; set; }
+
+    public string FullName { get; set; }
+
+    public string DisplayName { get; set; }
+
+    public string TypeName { get; set; }
+
+    public string EnumNames { get; set; }
+
+    public string ConditionOperator { get; set; }
+
+    public string Value { get; set; }
+}

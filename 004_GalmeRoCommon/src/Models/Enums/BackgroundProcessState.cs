@@ -1,0 +1,10 @@
+namespace GalmeRo.Common.Models.Enums;
+
+public enum BackgroundProcessState
+{
+    New,
+    InProgress,
+    Completed,
+    Failed,
+    Cancelled
+}

@@ -1,0 +1,8 @@
+namespace GalmeRo.Common.Models.ShedulerServiceModels;
+
+/// <summary>
+/// A calendar schedule handed to ISchedulerService.ScheduleCalendarJobAsync.
+/// </summary>
+public class ScheduleServiceModel
+{
+}

@@ -1,0 +1,7 @@
+// Namespaces that whole folders use without using lines of their own: the 008 entity selectors
+// (entities, IIncludableQueryable, FirstOrDefaultAsync) and the 011 Specifications
+// (Expression<>).
+global using System.Linq.Expressions;
+global using Microsoft.EntityFrameworkCore;
+global using Microsoft.EntityFrameworkCore.Query;
+global using GalmeRo.Common.Models.Entities;
