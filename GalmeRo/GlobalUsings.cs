@@ -1,7 +1,8 @@
 // Namespaces that whole folders use without using lines of their own: the 008 entity selectors
 // (entities, IIncludableQueryable, FirstOrDefaultAsync) and the 011 Specifications
-// (Expression<>).
+// (Expression<>), and the 011 list services' string Where/OrderBy (System.Linq.Dynamic.Core).
 global using System.Linq.Expressions;
 global using Microsoft.EntityFrameworkCore;
 global using Microsoft.EntityFrameworkCore.Query;
 global using GalmeRo.Common.Models.Entities;
+global using System.Linq.Dynamic.Core;

@@ -1,8 +1,6 @@
 using Master;
 
-var builder = WebApplication.CreateBuilder(args);
-builder.Services.AddMaster(builder.Configuration);
-
-var app = builder.Build();
+var app = MasterStartup.BuildMaster(args);
+await app.Services.InitializeMasterAsync();
 app.Logger.LogInformation("Master is up");
 await app.RunAsync();

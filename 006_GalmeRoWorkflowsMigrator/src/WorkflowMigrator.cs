@@ -7,7 +7,6 @@ using GalmeRo.Workflows.Activities;
 using GalmeRo.Workflows.Contracts.Models.Parameters;
 using GalmeRo.Workflows.Contracts.Models.Schemas;
 using GalmeRo.Workflows.Core.Data.Models;
-using GalmeRo.Workflows.Migrator.Constants;
 using GalmeRo.Workflows.Migrator.Converters;
 using GalmeRo.Workflows.Migrator.Models;
 using GalmeRo.Workflows.Migrator.Workflows;
@@ -54,7 +53,7 @@ internal sealed class WorkflowMigrator : IWorkflowMigrator
             }
             catch (Exception)
             {
-                await _auditHelperService.AddAuditRecord(LoggableAction.Updated, Sections.BasicWorkflows.ToString(),
+                await _auditHelperService.AddAuditRecord(LoggableAction.WorkflowSchemaMigrationError, Sections.BasicWorkflows.ToString(),
                     schema.Id, "Migration from 3.0 to 3.1 failed", schema.Name);
             }
 
@@ -97,7 +96,7 @@ internal sealed class WorkflowMigrator : IWorkflowMigrator
             }
             catch (Exception)
             {
-                await _auditHelperService.AddAuditRecord(LoggableAction.Updated, Sections.BasicWorkflows.ToString(),
+                await _auditHelperService.AddAuditRecord(LoggableAction.WorkflowSchemaMigrationError, Sections.BasicWorkflows.ToString(),
                     schema.Id, "Migration from 3.1 to 3.2 failed", schema.Name);
             }
 

@@ -48,7 +48,7 @@ internal sealed class ElsaWorkflowRunner : IMasterWorkflowRunner
         var wrapper = _workflowTranslator.Translate(workflow);
 
         if (cancellationToken.IsCancellationRequested)
-            return WorkflowStatuses.Cancelled;
+            return WorkflowStatuses.Canceled;
 
         try
         {
@@ -70,12 +70,12 @@ internal sealed class ElsaWorkflowRunner : IMasterWorkflowRunner
             // Checked before the general catch so cancellation reports Cancelled rather than
             // Stopped; other exception types derived from OperationCanceledException fall through
             // to Stopped.
-            return WorkflowStatuses.Cancelled;
+            return WorkflowStatuses.Canceled;
         }
         catch (Exception)
         {
             // Any other failure is reported as Stopped without being logged or rethrown.
-            return WorkflowStatuses.Stopped;
+            return WorkflowStatuses.Failed;
         }
         finally
         {
@@ -95,10 +95,10 @@ internal sealed class ElsaWorkflowRunner : IMasterWorkflowRunner
             var workflowContext = await _workflowStateManager.RestoreWorkflowContextAsync(model, workflow, cancellationToken);
 
             if (workflowContext == null)
-                return WorkflowStatuses.Stopped;
+                return WorkflowStatuses.Failed;
 
             if (cancellationToken.IsCancellationRequested)
-                return WorkflowStatuses.Cancelled;
+                return WorkflowStatuses.Canceled;
 
             // Runs without the cancellation token, so once resuming starts it cannot be cancelled
             // through it.
@@ -122,7 +122,7 @@ internal sealed class ElsaWorkflowRunner : IMasterWorkflowRunner
         {
             _logger.LogError(e, "An error occurred during restoring workflow state SchemaId: {WorkflowSchemaId}, InstanceIdL {WorkflowInstanceId}: {Message}",
                 model.WorkflowSchemaId, model.WorkflowInstanceId, e.Message);
-            return WorkflowStatuses.Stopped;
+            return WorkflowStatuses.Failed;
         }
     }
 
@@ -159,12 +159,12 @@ internal sealed class ElsaWorkflowRunner : IMasterWorkflowRunner
     private static WorkflowStatuses MapStatus(global::Elsa.Workflows.State.WorkflowState workflowState)
     {
         // Any incident counts as Stopped even if the engine reports Running or Finished.
-        if (workflowState.Incidents.Count > 0) return WorkflowStatuses.Stopped;
+        if (workflowState.Incidents.Count > 0) return WorkflowStatuses.Failed;
 
         return workflowState.Status switch
         {
-            WorkflowStatus.Running => WorkflowStatuses.Running,
-            WorkflowStatus.Finished => WorkflowStatuses.Finished,
+            WorkflowStatus.Running => WorkflowStatuses.InProgress,
+            WorkflowStatus.Finished => WorkflowStatuses.Succeed,
             _ => throw new NotImplementedException()
         };
     }

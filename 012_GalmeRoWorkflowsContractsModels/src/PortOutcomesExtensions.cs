@@ -10,6 +10,6 @@ public static class PortOutcomesExtensions
     {
         // Invalid maps to an empty string so callers can treat it as no outcome; every other value
         // uses its enum member name.
-        return outcome == PortOutcomes.Invalid ? string.Empty : outcome.ToString();
+        return outcome == PortOutcomes.Undefined ? string.Empty : outcome.ToString();
     }
 }

@@ -21,4 +21,8 @@ public enum WorkflowStartTypes
     /// Запуск по api
     /// </summary>
     Api = 30,
+    /// <summary>
+    /// Запуск из хранилища данных (обработчиком события)
+    /// </summary>
+    FromDataStorage = 40,
 }

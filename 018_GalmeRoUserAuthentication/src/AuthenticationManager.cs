@@ -182,11 +182,11 @@ namespace GalmeRo.UserAuthentication
             // account cannot sign in through single sign-on either.
             if (_lockOutManager.IsLockedOut(ctx.User))
             {
-                ctx.CurrentStepResult = new AuthenticationPipelineStepStateResult(AuthenticationPipelineStepState.LockedOutFailed, string.Empty);
+                ctx.CurrentStepResult = new AuthenticationPipelineStepStateResult(AuthenticationPipelineStepState.CheckLockOutLockedOut, string.Empty);
             }
             else
             {
-                ctx.CurrentStepResult = new AuthenticationPipelineStepStateResult(AuthenticationPipelineStepState.LockedOutPassed, string.Empty);
+                ctx.CurrentStepResult = new AuthenticationPipelineStepStateResult(AuthenticationPipelineStepState.CheckLockOutPassed, string.Empty);
             }
             return Task.CompletedTask;
         }
@@ -212,12 +212,12 @@ namespace GalmeRo.UserAuthentication
                     && DateTime.TryParse(lastActivityClaim.Value, System.Globalization.CultureInfo.InvariantCulture, out var lastActivity)
                     && lastActivity.AddMinutes(sessionActivityTimeout) > _dateTimeProvider.Now)
                 {
-                    ctx.CurrentStepResult = new AuthenticationPipelineStepStateResult(AuthenticationPipelineStepState.ActiveSessionFailed, string.Empty);
+                    ctx.CurrentStepResult = new AuthenticationPipelineStepStateResult(AuthenticationPipelineStepState.CheckActiveSessionExisting, string.Empty);
                     return;
                 }
             }
 
-            ctx.CurrentStepResult = new AuthenticationPipelineStepStateResult(AuthenticationPipelineStepState.ActiveSessionPassed, string.Empty);
+            ctx.CurrentStepResult = new AuthenticationPipelineStepStateResult(AuthenticationPipelineStepState.CheckActiveSessionPassed, string.Empty);
         }
 
         /// <summary>
@@ -230,7 +230,7 @@ namespace GalmeRo.UserAuthentication
             // decide whether authentication is done
             if (ctx.IsPreAuthenticated)
             {
-                ctx.CurrentStepResult = new AuthenticationPipelineStepStateResult(AuthenticationPipelineStepState.AuthenticatePassed, string.Empty);
+                ctx.CurrentStepResult = new AuthenticationPipelineStepStateResult(AuthenticationPipelineStepState.AuthenticateSkippedPreAuthenticated, string.Empty);
             }
             else
             {
@@ -238,7 +238,7 @@ namespace GalmeRo.UserAuthentication
 
                 // None means the strategy has no objection. Any other state, whether a failure or
                 // a challenge, is passed on together with the strategy's challenge scheme.
-                if (authResult.StepState.StepState != AuthenticationPipelineStepState.None)
+                if (authResult.StepState.StepState != AuthenticationPipelineStepState.Undefined)
                 {
                     ctx.ChallengeScheme = authResult.ChallengeScheme;
                     ctx.CurrentStepResult = authResult.StepState;
@@ -246,7 +246,7 @@ namespace GalmeRo.UserAuthentication
                 }
                 else
                 {
-                    ctx.CurrentStepResult = new AuthenticationPipelineStepStateResult(AuthenticationPipelineStepState.ExternalAuthenticatePassed, string.Empty);
+                    ctx.CurrentStepResult = new AuthenticationPipelineStepStateResult(AuthenticationPipelineStepState.AuthenticateSuccess, string.Empty);
                 }
             }
         }
@@ -264,15 +264,15 @@ namespace GalmeRo.UserAuthentication
             if (ctx.Strategy.RequiresCredentials)
             {
                 // Credential flow
-                var signInResult = await _masterSignInManager.SignInAsync(ctx.User, ctx.Request, !ctx.IsPreAuthenticated);
+                var signInResult = await _masterSignInManager.SignInAsync(ctx.User, ctx.Request, !ctx.IsPreAuthenticated && ctx.CurrentStepState != AuthenticationPipelineStepState.AuthenticateSuccess);
 
                 if (!signInResult.Succeeded)
                 {
                     // A lockout reported by the sign-in manager is mapped to the same state as the
                     // earlier lockout check.
                     ctx.CurrentStepResult = signInResult.IsLockedOut
-                        ? new AuthenticationPipelineStepStateResult(AuthenticationPipelineStepState.LockedOutFailed, string.Empty)
-                        : new AuthenticationPipelineStepStateResult(AuthenticationPipelineStepState.SignInFailed, string.Empty);
+                        ? new AuthenticationPipelineStepStateResult(AuthenticationPipelineStepState.CheckLockOutLockedOut, string.Empty)
+                        : new AuthenticationPipelineStepStateResult(AuthenticationPipelineStepState.SignInInvalidCredentials, string.Empty);
 
                     return;
                 }
@@ -290,7 +290,7 @@ namespace GalmeRo.UserAuthentication
 
                     if (scheme.Succeeded && (scheme.Principal?.Identity?.IsAuthenticated ?? false))
                     {
-                        ctx.CurrentStepResult = new AuthenticationPipelineStepStateResult(AuthenticationPipelineStepState.SignInSessionExists, string.Empty);
+                        ctx.CurrentStepResult = new AuthenticationPipelineStepStateResult(AuthenticationPipelineStepState.SignInSkippedAlreadyAuthenticated, string.Empty);
                         return;
                     }
                 }
@@ -304,7 +304,7 @@ namespace GalmeRo.UserAuthentication
                 ctx.Strategy.Method.ToString());
 
             await _masterSignInManager.HandleSuccessfulLoginAsync(ctx.User, ctx.Request);
-            ctx.CurrentStepResult = new AuthenticationPipelineStepStateResult(AuthenticationPipelineStepState.SignInPassed, string.Empty);
+            ctx.CurrentStepResult = new AuthenticationPipelineStepStateResult(AuthenticationPipelineStepState.SignInSuccess, string.Empty);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace GalmeRo.UserAuthentication
         [
             AuthenticationMethod.Ntlm,
             AuthenticationMethod.Kerberos,
-            AuthenticationMethod.Negotiate
+            AuthenticationMethod.WindowsAutoLogon
         ];
 
         private readonly ILogger<AuthenticationMethodManager> _logger;

@@ -35,14 +35,13 @@ namespace GalmeRo.UserAuthentication
             // when the pipeline completes.
             switch (stepResult.StepState)
             {
-                case AuthenticationPipelineStepState.AutoLogonFailed:
-                case AuthenticationPipelineStepState.UserNotFound:
-                    // Both of these states go to the failure section. SignInFailed uses the
+                case AuthenticationPipelineStepState.ResolveUserNotFound:
+                    // This state goes to the failure section. SignInInvalidCredentials uses the
                     // default success section.
                     await AddAuditRecordAsync(context, stepResult.Message, Sections.UserAuthenticationFail);
                     break;
 
-                case AuthenticationPipelineStepState.SignInFailed:
+                case AuthenticationPipelineStepState.SignInInvalidCredentials:
                     await AddAuditRecordAsync(context, stepResult.Message);
                     break;
             }
@@ -60,7 +59,7 @@ namespace GalmeRo.UserAuthentication
         {
             // None means the pipeline produced no final state, and in that case nothing is
             // audited.
-            if (context.State == AuthenticationState.None)
+            if (context.State == AuthenticationState.InProgress)
             {
                 return;
             }
@@ -68,13 +67,13 @@ namespace GalmeRo.UserAuthentication
             var message = context.State switch
             {
                 AuthenticationState.Success => AuditMessages.SuccessLoginTemplate(context.Request.UserAgent),
-                AuthenticationState.InvalidLogin => AuditMessages.InvalidLoginTemplate(context.Request.Login),
-                AuthenticationState.IsLockedOut => context.Strategy.RequiresCredentials
+                AuthenticationState.NotFound => AuditMessages.InvalidLoginTemplate(context.Request.Login),
+                AuthenticationState.LockedOut => context.Strategy.RequiresCredentials
                     ? AuditMessages.UserIsLockedOutAdTemplate(context.User.UserName, context.Request.Login!)
                     : AuditMessages.UserIsLockedOutTemplate(context.User.UserName),
-                AuthenticationState.CanNotSignIn => AuditMessages.CanNotSignInTemplate(context.User.UserName),
+                AuthenticationState.ExistingActiveSession => AuditMessages.CanNotSignInTemplate(context.User.UserName),
                 AuthenticationState.InvalidLoginPassword => AuditMessages.InvalidLoginPasswordTemplate(context.Request.Login!),
-                AuthenticationState.AutoLogon => "Auto logon",
+                AuthenticationState.ChallengeRequired => "Auto logon",
                 _ => throw new NotImplementedException()
             };
 

@@ -43,7 +43,7 @@ namespace GalmeRo.UserAuthentication
         {
             // This is the same rule as the audit observer: a pipeline that ended without a final
             // state is not logged.
-            if (context.State == AuthenticationState.None)
+            if (context.State == AuthenticationState.InProgress)
             {
                 return Task.CompletedTask;
             }

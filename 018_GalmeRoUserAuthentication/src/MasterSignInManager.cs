@@ -54,9 +54,9 @@ public class MasterSignInManager(
             // Only failed attempts are reported, and as non-directory attempts; a lockout replaces
             // the original failure result so callers see LockedOut.
             var failedAttempt = await _lockOutManager.HandleFailedLoginAttemptAsync(
-                masterAppUser: user,
-                signInResult: result,
-                isAdAuthentication: false,
+                user: user,
+                result: result,
+                isAdAuth: false,
                 context: context
             );
 

@@ -11,26 +11,26 @@ public static class AuthenticationPipelineStepStateMapper
     public static AuthenticationState ToAuthenticationState(this AuthenticationPipelineStepState state) => state switch
     {
         AuthenticationPipelineStepState.ResolveUserNotFound
-            => AuthenticationState.UserNotFound,
+            => AuthenticationState.NotFound,
 
         AuthenticationPipelineStepState.ResolveUserInvalidCredentials or
         AuthenticationPipelineStepState.ResolveUserADInvalidCredentials
-            => AuthenticationState.InvalidCredentials,
+            => AuthenticationState.InvalidLoginPassword,
 
         AuthenticationPipelineStepState.CheckLockOutLockedOut
             => AuthenticationState.LockedOut,
 
         AuthenticationPipelineStepState.CheckActiveSessionExisting
-            => AuthenticationState.SessionConflict,
+            => AuthenticationState.ExistingActiveSession,
 
         AuthenticationPipelineStepState.AuthenticateInvalidCredentials
-            => AuthenticationState.InvalidCredentials,
+            => AuthenticationState.InvalidLoginPassword,
 
         AuthenticationPipelineStepState.SignInSuccess
             => AuthenticationState.Success,
 
         AuthenticationPipelineStepState.SignInInvalidCredentials
-            => AuthenticationState.InvalidCredentials,
+            => AuthenticationState.InvalidLoginPassword,
         AuthenticationPipelineStepState.SignInSkippedAlreadyAuthenticated
             => AuthenticationState.Success,
         AuthenticationPipelineStepState.ResolveUserChallengeRequired or

@@ -3,8 +3,8 @@ using GalmeRo.Infrastructure.MasterLockLib.Interfaces;
 namespace GalmeRo.Infrastructure.MasterLockLib.InMemory
 {
     /// <summary>
-    /// Lock backed by a named OS semaphore; the name is kept and a new handle is made on every Lock
-    /// call.
+    /// Lock backed by a semaphore shared by name; the name is kept and a new handle is made on every
+    /// Lock call.
     /// </summary>
     public class MasterInMemoryLock : IMasterLock
     {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Threading;
 using System.Threading.Tasks;
 using GalmeRo.Infrastructure.MasterLockLib.Interfaces;
@@ -6,20 +7,22 @@ using GalmeRo.Infrastructure.MasterLockLib.Interfaces;
 namespace GalmeRo.Infrastructure.MasterLockLib.InMemory
 {
     /// <summary>
-    /// Holds a named OS semaphore with one slot; the wait in the constructor means a handle exists
-    /// only while the slot is taken.
+    /// Holds a semaphore with one slot, shared process-wide by name (named OS semaphores are not
+    /// supported on Linux); the wait in the constructor means a handle exists only while the slot
+    /// is taken.
     /// </summary>
     public sealed class MasterInMemoryLockHandle : IMasterLockHandle
     {
-        private readonly Semaphore _semaphore;
+        private static readonly ConcurrentDictionary<string, System.Threading.SemaphoreSlim> Semaphores = new();
+
+        private readonly System.Threading.SemaphoreSlim _semaphore;
 
         public MasterInMemoryLockHandle(string name)
         {
-            // Opening the same name again joins the existing semaphore, so the counts given here
-            // only matter for whoever creates it first.
-            _semaphore = new Semaphore(1, 1, name);
+            // The same name always gives the same semaphore; the first caller creates it.
+            _semaphore = Semaphores.GetOrAdd(name, _ => new System.Threading.SemaphoreSlim(1, 1));
             // Blocks with no timeout until the single slot is free.
-            _semaphore.WaitOne();
+            _semaphore.Wait();
         }
 
         public void Dispose()

@@ -1,6 +1,7 @@
 using AutoMapper;
 using Microsoft.Extensions.DependencyInjection;
 using GalmeRo.EventHandling.Abstractions.Services;
+using GalmeRo.EventHandling.Abstractions.Services.Internal;
 using GalmeRo.EventHandling.Mappings;
 using GalmeRo.EventHandling.Services;
 
@@ -26,6 +27,12 @@ public static class DependencyInjection
         services.AddHostedService<EventTypeInitializer>();
 
         services.AddSingleton<IEventBus, EventBus>();
+
+        // The bus keeps the subscription cache, so the provider lives as long as the bus.
+        services.AddSingleton<IEventSubscriptionProvider, EventSubscriptionProvider>();
+
+        // One observable per message type, shared by the publishers and the bus's observers.
+        services.AddSingleton(typeof(InternalEventObservable<>));
 
         services.AddSingleton<IEventHandlerFactory, EventHandlerFactory>();
 

@@ -1,4 +1,7 @@
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
+using GalmeRo.BusinessLogic.Abstractions.Models.DataQueueItems;
+using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.EventHandling.Abstractions.Models;
 using GalmeRo.EventHandling.Abstractions.Services;
 
@@ -47,14 +50,17 @@ public class AddToQueueHandler : EventHandlerBase
 
         try
         {
+            using var scope = _serviceProvider.CreateScope();
+            var dataQueuesWorkflowService = scope.ServiceProvider.GetRequiredService<IDataQueuesWorkflowService>();
+
             Logger.LogInformation("Adding data to queue {DataQueueId} for event {EventLogId}", dataQueueId, eventLog.Id);
 
-            // No queue is written yet; the success result below is returned without any data
-            // reaching the queue.
-            await Task.CompletedTask; // Simulated async operation
+            // The item gets the default priority; a missing queue throws and becomes a failure
+            // below.
+            var queueItem = await dataQueuesWorkflowService.PushElementToQueueAsync(dataQueueId, new DataQueueItemModelNew(data));
 
             return EventHandlerResult.SuccessResult(
-                $"Data added to queue {dataQueueId} successfully (NOT IMPLEMENTED YET)",
+                $"Data added to queue {dataQueueId} successfully (item {queueItem.Key})",
                 dataQueueId,
                 "DataQueue");
         }

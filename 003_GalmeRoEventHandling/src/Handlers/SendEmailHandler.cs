@@ -1,4 +1,7 @@
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
+using GalmeRo.BusinessLogic.Abstractions.Models;
+using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.EventHandling.Abstractions.Models;
 using GalmeRo.EventHandling.Abstractions.Services;
 
@@ -35,7 +38,7 @@ public class SendEmailHandler : EventHandlerBase
         // The subject falls back to "Event Notification" when absent; it is not validated.
         var subject = GetConfigValue<string>(subscription.HandlerConfiguration, "subject", "Event Notification");
         var body = GetConfigValue<string>(subscription.HandlerConfiguration, "body");
-        // isHtml is read but not used yet.
+        // isHtml is read but not used: the mail provider sends the body as HTML.
         var isHtml = GetConfigValue<bool>(subscription.HandlerConfiguration, "isHtml", true);
 
         if (string.IsNullOrWhiteSpace(to))
@@ -52,12 +55,16 @@ public class SendEmailHandler : EventHandlerBase
 
         try
         {
+            // Services are resolved from a new scope that lives for this one send.
+            using var scope = _serviceProvider.CreateScope();
+            var mailService = scope.ServiceProvider.GetRequiredService<IMasterMailService>();
+
             Logger.LogInformation("Sending email to {To} with subject '{Subject}' for event {EventLogId}", to, subject, eventLog.Id);
 
-            // No e-mail is sent yet; success is reported without any delivery.
-            await Task.CompletedTask; // Simulated async operation
+            // No sender account is given, so the mail service sends from the default account.
+            await mailService.SendMailAsync(new EmailMessage(subject, body, to), cancellationToken);
 
-            return EventHandlerResult.SuccessResult($"Email sent to {to} successfully (NOT IMPLEMENTED YET)");
+            return EventHandlerResult.SuccessResult($"Email sent to {to} successfully");
         }
         catch (Exception ex)
         {

@@ -1,16 +1,18 @@
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
+using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.EventHandling.Abstractions.Models;
 using GalmeRo.EventHandling.Abstractions.Services;
 
 namespace GalmeRo.EventHandling.Handlers;
 
 /// <summary>
-/// Handler for sending notifications to users
+/// Handler for sending notifications to users (an e-mail to the target user's address)
 /// ActionEntityId is unused (can be 0)
 /// HandlerConfiguration contains:
 ///   - title: string (notification title)
 ///   - message: string (notification message)
-///   - userId: long (target user id, optional)
+///   - userId: string (target user id)
 ///   - severity: string (optional, default Info)
 /// </summary>
 public class SendNotificationHandler : EventHandlerBase
@@ -29,13 +31,12 @@ public class SendNotificationHandler : EventHandlerBase
         EventSubscriptionModelEdit subscription,
         CancellationToken cancellationToken)
     {
-        // Only message is required; title and severity fall back to defaults when absent or
-        // unconvertible.
+        // Message and target user are required; title and severity fall back to defaults when
+        // absent or unconvertible.
         var title = GetConfigValue<string>(subscription.HandlerConfiguration, "title", "Event Notification");
         var message = GetConfigValue<string>(subscription.HandlerConfiguration, "message");
-        // userId 0 means no target user was configured; userId and severity are read but not used
-        // yet.
-        var userId = GetConfigValue<long>(subscription.HandlerConfiguration, "userId", 0);
+        // User ids are strings; severity is read but not used.
+        var userId = GetConfigValue<string>(subscription.HandlerConfiguration, "userId");
         var severity = GetConfigValue<string>(subscription.HandlerConfiguration, "severity", "Info");
 
         if (string.IsNullOrWhiteSpace(message))
@@ -43,16 +44,31 @@ public class SendNotificationHandler : EventHandlerBase
             return EventHandlerResult.FailureResult("Message is required in handler configuration");
         }
 
+        if (string.IsNullOrWhiteSpace(userId))
+        {
+            return EventHandlerResult.FailureResult("userId is required in handler configuration");
+        }
+
         try
         {
+            using var scope = _serviceProvider.CreateScope();
+            var userReadService = scope.ServiceProvider.GetRequiredService<IUserReadService>();
+            var userNotificationService = scope.ServiceProvider.GetRequiredService<IUserNotificationService>();
+
+            var user = await userReadService.FindByIdAsync(userId);
+            if (string.IsNullOrWhiteSpace(user?.Email))
+            {
+                return EventHandlerResult.FailureResult($"User {userId} is not found or has no e-mail address");
+            }
+
             Logger.LogInformation(
                 "Sending notification '{Title}' for event {EventLogId}",
                 title, eventLog.Id);
 
-            // No notification is delivered yet; success is reported regardless.
-            await Task.CompletedTask; // Simulated async operation
+            // The title becomes the subject; the mail account is chosen by the notification service.
+            await userNotificationService.SendEmailNotificationAsync(title, message, user.Email, cancellationToken: cancellationToken);
 
-            return EventHandlerResult.SuccessResult($"Notification '{title}' sent successfully (NOT IMPLEMENTED YET)");
+            return EventHandlerResult.SuccessResult($"Notification '{title}' sent successfully");
         }
         catch (Exception ex)
         {

@@ -51,20 +51,19 @@ public class StartWorkItemHandler : EventHandlerBase
             // list is handled in GetWorkParameters.
             var request = _mapper.Map<EventSubscriptionUpdateRequest>(subscription);
             
-            // Work is launched as Manual with resource validation on, and the cancellation token
-            // is not passed on.
+            // Work is launched as Manually with resource validation on.
             var result = await userWorksService.StartWorkAsync(
                 new WorkLaunchModel
                 {
                     WorkDefinitionId = workDefinitionId,
-                    StartType = StartType.Manual,
+                    StartType = StartType.Manually,
                     ValidateResources = true,
                     SentParameters = GetWorkParameters(request.ActionParameters)
-                });
+                }, cancellationToken);
 
-            // OkOutputPendingToLoad also counts as success; every other status is returned as a
+            // AddedToQueue also counts as success; every other status is returned as a
             // failure carrying that status.
-            if (result.WorkItemStartStatus == WorkItemStartStatus.Ok || result.WorkItemStartStatus == WorkItemStartStatus.OkOutputPendingToLoad)
+            if (result.WorkItemStartStatus == WorkItemStartStatus.Success || result.WorkItemStartStatus == WorkItemStartStatus.AddedToQueue)
             {
                 return EventHandlerResult.SuccessResult(
                     $"WorkItem {result.WorkItemId} for WorkDefinition {workDefinitionId} started successfully",

@@ -3,6 +3,7 @@ using System.Text.Json;
 using AutoMapper;
 using GalmeRo.Common.Models.Entities;
 using GalmeRo.EventHandling.Abstractions.Models;
+using GalmeRo.EventHandling.Contracts.Models;
 using GalmeRo.EventHandling.Core.Data.Models;
 
 namespace GalmeRo.EventHandling.Mappings;
@@ -44,10 +45,24 @@ public sealed class EventSubscriptionMappingProfile : Profile
             .ForMember(dest => dest.CustomEventType, opt => opt.Ignore())
             .ForMember(dest => dest.AccessGroup, opt => opt.Ignore());
 
-        CreateMap<EventSubscription, EventSubscriptionModelEdit>()
-            .ForMember(dest => dest.CustomEventTypeName, opt => opt.MapFrom(src => src.CustomEventType != null ? src.CustomEventType.Name : null))
-            .ForMember(dest => dest.HandlerConfiguration, opt => opt.MapFrom(src => string.IsNullOrEmpty(src.HandlerConfiguration) ? null : DeserializeConfiguration(src.HandlerConfiguration)))
-            .ForMember(dest => dest.AccessGroupName, opt => opt.MapFrom(src => src.AccessGroup != null ? src.AccessGroup.Name : null));
+        // The start handlers read their action parameters from the "actionParameters" entry of
+        // the handler configuration.
+        CreateMap<EventSubscriptionModelEdit, EventSubscriptionUpdateRequest>()
+            .ForMember(dest => dest.ActionParameters, opt => opt.MapFrom(src => DeserializeActionParameters(src.HandlerConfiguration)));
+    }
+
+    /// <summary>
+    /// A missing or null entry gives an empty list; the entry may be a JsonElement or an object.
+    /// </summary>
+    private static List<EventActionParameterModel> DeserializeActionParameters(Dictionary<string, object?>? configuration)
+    {
+        if (configuration == null || !configuration.TryGetValue("actionParameters", out var actionParameters) || actionParameters == null)
+        {
+            return new List<EventActionParameterModel>();
+        }
+
+        return JsonSerializer.Deserialize<List<EventActionParameterModel>>(JsonSerializer.Serialize(actionParameters), GetOptions())
+               ?? new List<EventActionParameterModel>();
     }
 
     private static Dictionary<string, object> DeserializeConfiguration(string? configurationJson)

@@ -3,7 +3,6 @@ using Microsoft.EntityFrameworkCore;
 using GalmeRo.Common.Infrastructure;
 using GalmeRo.EventHandling.Abstractions.Models;
 using GalmeRo.EventHandling.Abstractions.Services;
-using GalmeRo.EventHandling.Contracts.Enums;
 using GalmeRo.EventHandling.Contracts.Models;
 using GalmeRo.EventHandling.Core.Data.Models;
 

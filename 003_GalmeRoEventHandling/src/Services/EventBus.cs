@@ -20,10 +20,9 @@ namespace GalmeRo.EventHandling.Services;
 public sealed class EventBus : IEventBus
 {
 	private readonly IServiceProvider _serviceProvider;
-	private readonly IEventLogService _eventLogService;
+	private readonly IServiceScopeFactory _scopeFactory;
 	private readonly IEventTypeRegistry _eventTypeRegistry;
 	private readonly IEventHandlerFactory _handlerFactory;
-	private readonly IEventHandlerLogService _handlerLogService;
 	private readonly ILogger<EventBus> _logger;
 	private readonly IEventSubscriptionProvider _eventSubscriptionProvider;
 	private readonly ConcurrentBag<IInternalEventObserver> _observers = [];
@@ -31,18 +30,16 @@ public sealed class EventBus : IEventBus
 
 	public EventBus(
 		IServiceProvider serviceProvider,
-		IEventLogService eventLogService,
+		IServiceScopeFactory scopeFactory,
 		IEventTypeRegistry eventTypeRegistry,
 		IEventHandlerFactory handlerFactory,
-		IEventHandlerLogService handlerLogService,
 		ILogger<EventBus> logger,
 		IEventSubscriptionProvider eventSubscriptionProvider)
 	{
 		_serviceProvider = serviceProvider;
-		_eventLogService = eventLogService;
+		_scopeFactory = scopeFactory;
 		_eventTypeRegistry = eventTypeRegistry;
 		_handlerFactory = handlerFactory;
-		_handlerLogService = handlerLogService;
 		_logger = logger;
 		_eventSubscriptionProvider = eventSubscriptionProvider;
 	}
@@ -77,37 +74,42 @@ public sealed class EventBus : IEventBus
 
 			_logger.LogInformation("Publishing custom event {EventTypeName} (ID: {CustomEventTypeId})", eventTypeInfo.Name, customEventTypeId);
 
+			// The log services are scoped, so each publish takes them from its own scope.
+			using var scope = _scopeFactory.CreateScope();
+			var eventLogService = scope.ServiceProvider.GetRequiredService<IEventLogService>();
+			var handlerLogService = scope.ServiceProvider.GetRequiredService<IEventHandlerLogService>();
+
 			// 1. Create event log
 			var eventLog = new EventLogModelNew
 			{
 				CustomEventTypeId = customEventTypeId,
 				EventData = eventData,
 				Metadata = metadata != null ? JsonSerializer.Serialize(metadata) : null,
-				Status = EventStatus.Pending
+				Status = EventStatus.Created
 			};
 
-			var createdLog = await _eventLogService.CreateAsync(eventLog, cancellationToken);
+			var createdLog = await eventLogService.CreateAsync(eventLog, cancellationToken);
 
 			// 2. Find matching subscriptions
 			var subscriptions = await _eventSubscriptionProvider.ListCustomSubscriptionsAsync(customEventTypeId, cancellationToken);
-			// With no subscriptions the log goes straight from Pending to Completed and never
+			// With no subscriptions the log goes straight from Created to Processed and never
 			// passes through Processing.
 			if (subscriptions.Count == 0)
 			{
 				_logger.LogInformation("No subscriptions found for custom event {EventTypeName}", eventTypeInfo.Name);
-				await _eventLogService.UpdateStatusAsync(createdLog.Id, EventStatus.Completed, null, cancellationToken);
+				await eventLogService.UpdateStatusAsync(createdLog.Id, EventStatus.Processed, null, cancellationToken);
 				return;
 			}
 
 			// 3. Process event asynchronously
-			await _eventLogService.UpdateStatusAsync(createdLog.Id, EventStatus.Processing, null, cancellationToken);
+			await eventLogService.UpdateStatusAsync(createdLog.Id, EventStatus.Processing, null, cancellationToken);
 
 			// 4. Execute handlers
-			await ExecuteHandlersAsync(createdLog, subscriptions, cancellationToken);
+			await ExecuteHandlersAsync(createdLog, subscriptions, handlerLogService, cancellationToken);
 
 			// 5. Finalize status
-			var hasErrors = (await _handlerLogService.GetByEventLogIdAsync(createdLog.Id, cancellationToken)).Any(h => h.Status == HandlerExecutionStatus.Failed);
-			await _eventLogService.UpdateStatusAsync(createdLog.Id, hasErrors ? EventStatus.Error : EventStatus.Completed, null, cancellationToken);
+			var hasErrors = (await handlerLogService.GetByEventLogIdAsync(createdLog.Id, cancellationToken)).Any(h => h.Status == HandlerExecutionStatus.Failed);
+			await eventLogService.UpdateStatusAsync(createdLog.Id, hasErrors ? EventStatus.Failed : EventStatus.Processed, null, cancellationToken);
 
 			_logger.LogInformation("Custom event {EventTypeName} published successfully", eventTypeInfo.Name);
 		}
@@ -228,7 +230,7 @@ public sealed class EventBus : IEventBus
 		{
 			var eventObservable = _serviceProvider.GetRequiredService<InternalEventObservable<TMessage>>();
 			var eventObserver = new InternalEventObserver<TMessage>(
-				onNextAsync: async (message) =>
+				eventHandler: async (message) =>
 				{
 					// A handler fires only when both the entity id and the numeric status match
 					// the subscription; any other message from the same observable is ignored.
@@ -260,6 +262,10 @@ public sealed class EventBus : IEventBus
 
 		try
 		{
+			using var scope = _scopeFactory.CreateScope();
+			var eventLogService = scope.ServiceProvider.GetRequiredService<IEventLogService>();
+			var handlerLogService = scope.ServiceProvider.GetRequiredService<IEventHandlerLogService>();
+
 			// 1. Create event log
 			var eventLog = new EventLogModelNew
 			{
@@ -267,20 +273,20 @@ public sealed class EventBus : IEventBus
 				InternalEventMessageName = subscription.InternalEventMessageName,
 				EventData = string.Empty,
 				Metadata = null,
-				Status = EventStatus.Pending
+				Status = EventStatus.Created
 			};
 
-			var createdLog = await _eventLogService.CreateAsync(eventLog, cancellationToken);
+			var createdLog = await eventLogService.CreateAsync(eventLog, cancellationToken);
 
 			// 2. Process event asynchronously
-			await _eventLogService.UpdateStatusAsync(createdLog.Id, EventStatus.Processing, null, cancellationToken);
+			await eventLogService.UpdateStatusAsync(createdLog.Id, EventStatus.Processing, null, cancellationToken);
 
 			// 3. Execute handlers (not-static)
-			await ExecuteHandlersAsync(createdLog, [subscription], cancellationToken);
+			await ExecuteHandlersAsync(createdLog, [subscription], handlerLogService, cancellationToken);
 
 			// 5. Finalize status
-			var hasErrors = (await _handlerLogService.GetByEventLogIdAsync(createdLog.Id, cancellationToken)).Any(h => h.Status == HandlerExecutionStatus.Failed);
-			await _eventLogService.UpdateStatusAsync(createdLog.Id, hasErrors ? EventStatus.Error : EventStatus.Completed, null, cancellationToken);
+			var hasErrors = (await handlerLogService.GetByEventLogIdAsync(createdLog.Id, cancellationToken)).Any(h => h.Status == HandlerExecutionStatus.Failed);
+			await eventLogService.UpdateStatusAsync(createdLog.Id, hasErrors ? EventStatus.Failed : EventStatus.Processed, null, cancellationToken);
 
 			_logger.LogInformation("Message {InternalEventMessageName} published successfully", subscription.InternalEventMessageName);
 		}
@@ -294,6 +300,7 @@ public sealed class EventBus : IEventBus
 	private async Task ExecuteHandlersAsync(
 		EventLogModelEdit eventLog,
 		IReadOnlyCollection<EventSubscriptionModelEdit> subscriptions,
+		IEventHandlerLogService handlerLogService,
 		CancellationToken cancellationToken)
 	{
 		// Order handlers by priority
@@ -305,14 +312,14 @@ public sealed class EventBus : IEventBus
 		_logger.LogInformation("Executing {Count} handler(s) for event {EventLogId}", orderedSubscriptions.Count, eventLog.Id);
 
 		// Execute isolated custom handlers
-		var customSubscriptions = orderedSubscriptions.Where(x => x.HandlerType != HandlerType.Static).ToList();
+		var customSubscriptions = orderedSubscriptions.Where(x => x.HandlerType != EventHandlerTypes.Undefined).ToList();
 		foreach (var subscription in customSubscriptions)
 		{
-			await ExecuteSingleHandlerAsync(eventLog, subscription, cancellationToken);
+			await ExecuteSingleHandlerAsync(eventLog, subscription, handlerLogService, cancellationToken);
 		}
 	}
 
-	private async Task ExecuteSingleHandlerAsync(EventLogModelEdit eventLog, EventSubscriptionModelEdit subscription, CancellationToken cancellationToken)
+	private async Task ExecuteSingleHandlerAsync(EventLogModelEdit eventLog, EventSubscriptionModelEdit subscription, IEventHandlerLogService handlerLogService, CancellationToken cancellationToken)
 	{
 		var stopwatch = System.Diagnostics.Stopwatch.StartNew();
 
@@ -328,11 +335,11 @@ public sealed class EventBus : IEventBus
 
 		// The handler log is created outside the try, so a failure here propagates to the caller
 		// instead of being recorded as a failed handler.
-		var createdHandlerLog = await _handlerLogService.CreateAsync(handlerLog, cancellationToken);
+		var createdHandlerLog = await handlerLogService.CreateAsync(handlerLog, cancellationToken);
 
 		try
 		{
-			await _handlerLogService.UpdateStatusAsync(createdHandlerLog.Id, HandlerExecutionStatus.InProcess, null, null, cancellationToken);
+			await handlerLogService.UpdateStatusAsync(createdHandlerLog.Id, HandlerExecutionStatus.Running, null, null, cancellationToken);
 
 			// Create and execute handler
 			var handler = _handlerFactory.CreateHandler(subscription.HandlerType);
@@ -342,9 +349,9 @@ public sealed class EventBus : IEventBus
 			stopwatch.Stop();
 
 			// Update handler log with result
-			await _handlerLogService.UpdateStatusAsync(
+			await handlerLogService.UpdateStatusAsync(
 				createdHandlerLog.Id,
-				result.Success ? HandlerExecutionStatus.Completed : HandlerExecutionStatus.Failed,
+				result.Success ? HandlerExecutionStatus.Success : HandlerExecutionStatus.Failed,
 				result.ErrorMessage,
 				result.ResultData,
 				cancellationToken);
@@ -359,7 +366,7 @@ public sealed class EventBus : IEventBus
 
 			_logger.LogError(ex, "Error executing handler {HandlerType} for subscription {SubscriptionId}", subscription.HandlerType, subscription.Id);
 
-			await _handlerLogService.UpdateStatusAsync(
+			await handlerLogService.UpdateStatusAsync(
 				createdHandlerLog.Id,
 				HandlerExecutionStatus.Failed,
 				$"Exception: {ex.Message}",

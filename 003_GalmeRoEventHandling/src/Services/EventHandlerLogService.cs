@@ -115,7 +115,7 @@ public class EventHandlerLogService : IEventHandlerLogService
               .Where(x => x.EventLogId == eventLogId)
               .OrderBy(x => x.StartedDate)
               .ToListAsync(cancellationToken),
-              q => q.Include(x => x.EventSubscription));
+              QueryInclude<EventHandlerLog>.Define(q => q.Include(x => x.EventSubscription)));
 
 
     return _mapper.Map<List<EventHandlerLogModelEdit>>(logs);

@@ -40,6 +40,8 @@ public sealed class EventLogService : IEventLogService
         CancellationToken cancellationToken = default)
   {
     var newLog = _mapper.Map<EventLog>(eventLog);
+    // The publishers do not set the time, so the log is stamped here.
+    newLog.CreatedOn = _dateTimeProvider.Now;
 
     await _databaseFactory.RunInTransactionAsync(async db =>
     {
@@ -68,9 +70,9 @@ public sealed class EventLogService : IEventLogService
       log.Status = status;
       log.Error = error;
 
-      // Only Completed and Failed set ProcessedDate. Other statuses leave any earlier
+      // Only Processed and Failed set ProcessedDate. Other statuses leave any earlier
       // ProcessedDate in place.
-      if (status == EventStatus.Completed || status == EventStatus.Failed)
+      if (status == EventStatus.Processed || status == EventStatus.Failed)
       {
         log.ProcessedDate = _dateTimeProvider.Now;
       }
@@ -83,7 +85,7 @@ public sealed class EventLogService : IEventLogService
 
   /// <summary>
   /// Only a Failed event can be retried; any other status throws InvalidOperationException. A retry
-  /// resets the event to Pending and clears both the error and the processed time so it looks
+  /// resets the event to Created and clears both the error and the processed time so it looks
   /// unprocessed.
   /// </summary>
   public async Task RetryAsync(long id, CancellationToken cancellationToken = default)
@@ -97,7 +99,7 @@ public sealed class EventLogService : IEventLogService
         throw new InvalidOperationException($"EventLog with ID {id} is not in Failed status");
       }
 
-      log.Status = EventStatus.Pending;
+      log.Status = EventStatus.Created;
       log.Error = null;
       log.ProcessedDate = null;
 

@@ -1,6 +1,7 @@
 using AutoMapper;
 
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Logging;
 
 using GalmeRo.Common.Common;
 using GalmeRo.Common.Extensions;
@@ -147,15 +148,14 @@ public sealed class EventSubscriptionService(
 		return (await _databaseFactory.QueryAsync<EventSubscription, List<EventSubscription>>(async items =>
 			{
 				// A subscription matches if it observes the entity for the given message or acts
-				// on it with the given handler type; a null handler type matches only rows whose
-				// HandlerType is null.
+				// on it with the given handler type; a null handler type matches no acting row.
 				return await items.Where(x => (x.ObservableEntityId == entityIdStr && 
 				                               x.InternalEventMessageName == eventMessageTypeName) ||
 				                              (x.ActionEntityId == entityIdStr &&
-				                               x.HandlerType == (int?)handlerType)
+				                               x.HandlerType == handlerType)
 				).ToListAsync();
 			}, 
-				asUser: SystemMasterUser.Create()))
+				customUser: SystemMasterUser.Create()))
 			.AsEnumerable()
 			.ToDictionary(
 				x => x.Id,
@@ -197,10 +197,10 @@ public sealed class EventSubscriptionService(
 		// Only workflow and work handlers are accepted; every other handler type fails validation.
 		switch (model.HandlerType)
 		{
-			case EventHandlerTypes.ExecuteWorkflow:
+			case EventHandlerTypes.StartWorkflow:
 				isFound = await _databaseFactory.HasAnyAsync<WorkflowSchema>(x => x.Id == actionEntityId, cancellationToken: cancellationToken);
 				break;
-			case EventHandlerTypes.ExecuteWork:
+			case EventHandlerTypes.StartWorkItem:
 				isFound = await _databaseFactory.HasAnyAsync<WorkDefinition>(x => x.Id == actionEntityId, cancellationToken: cancellationToken);
 				break;
 			default:

@@ -1,5 +1,6 @@
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
 
 using GalmeRo.EventHandling.Abstractions.Services;
 using GalmeRo.EventHandling.Events.Internal;
@@ -34,6 +35,10 @@ public sealed class EventTypeInitializer : IHostedService
 		
 		// Load and register all custom event types from database
 		await LoadCustomEventTypesAsync(cancellationToken);
+		
+		// Wire the stored subscriptions to the internal events, which otherwise happens only when a
+		// subscription changes
+		await SubscribeToInternalEventsAsync();
 		
 		_logger.LogInformation("Event types initialization completed");
 	}
@@ -77,6 +82,20 @@ public sealed class EventTypeInitializer : IHostedService
 			// Errors are logged and swallowed so startup continues with only the internal event
 			// types registered.
 			_logger.LogError(ex, "Error loading custom event types from database");
+		}
+	}
+	
+	private async Task SubscribeToInternalEventsAsync()
+	{
+		try
+		{
+			// No token is passed: the observers keep the one given here for every later message.
+			await _serviceProvider.GetRequiredService<IEventBus>().RefreshInternalSubscriptionsAsync();
+		}
+		catch (Exception ex)
+		{
+			// Logged and swallowed like the custom type loading, so startup continues without them.
+			_logger.LogError(ex, "Error subscribing stored event subscriptions to internal events");
 		}
 	}
 	

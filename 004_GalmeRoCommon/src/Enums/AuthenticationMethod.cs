@@ -37,5 +37,10 @@ namespace GalmeRo.Common.Enums
         /// OAuth
         /// </summary>
         OAuth,
+
+        /// <summary>
+        /// NTLM
+        /// </summary>
+        Ntlm,
     }
 }

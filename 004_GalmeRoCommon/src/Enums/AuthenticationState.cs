@@ -35,6 +35,11 @@ namespace GalmeRo.Common.Enums
         /// <summary>
         /// Запрошен/требуется вызов запроса авторизации
         /// </summary>
-        ChallengeRequired
+        ChallengeRequired,
+
+        /// <summary>
+        /// The pipeline has not reached a final state yet.
+        /// </summary>
+        InProgress
     }
 }

@@ -18,6 +18,8 @@ public static class WarehouseStatic
         ProjectTemplateVersions,
         QueueItemAttachmentFile,
         NugetFile,
+        Workflow,
+        CredentialFile,
     }
 
     /// <summary>

@@ -76,4 +76,15 @@ public static class SettingExtension
         // check range. So values such as "99999999999" or non-ASCII digits can still throw here.
         return int.Parse(setting.Value);
     }
+
+    /// <summary>
+    /// Returns the Category attribute of the setting type (e.g. "Email", "ActiveDirectory"), or
+    /// null when the member has none.
+    /// </summary>
+    public static string? GetSettingsCategory(this SettingType settingType)
+    {
+        return System.Reflection.CustomAttributeExtensions
+            .GetCustomAttribute<System.ComponentModel.CategoryAttribute>(typeof(SettingType).GetField(settingType.ToString())!)
+            ?.Category;
+    }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using GalmeRo.Common.Models.Entities;
 using GalmeRo.Common.Enums;
 using GalmeRo.Common.Extensions;
+using MailAuthenticationTypes = GalmeRo.Workflows.Contracts.Models.Enums.MailAuthenticationTypes;
 
 namespace GalmeRo.Common.ViewModels
 {
@@ -101,7 +102,7 @@ namespace GalmeRo.Common.ViewModels
                 IsDefault = model.IsDefault,
                 Description = model.Description,
                 Protocols = protocols,
-                ExtendedSettings = model.Office365Settings.ToExtendedSettingsWrapper()
+                ExtendedSettings = ExtendedSettingsConverter.ToExtendedSettingsWrapper(model.Office365Settings)
             };
         }
     }

@@ -61,7 +61,7 @@ internal sealed class ActivityParameter30to31Converter
             new ActivityParameter.SelectorParameter<SelectorData.LongData>(
                 "ScheduleTypeId",
                 true,
-                ParameterSourceTypes.ScheduleTypes,
+                ParameterSourceTypes.ScheduleDefinition,
                 false)
             {
                 // The schedule type is wrapped in LongData so it fits the selector's data shape.
@@ -122,34 +122,34 @@ internal sealed class ActivityParameter30to31Converter
         return new List<ActivityParameter>
         {
             new ActivityParameter.SelectorParameter<SelectorData.StringData>(
-                nameof(EmailMonitoringActivity.MailFolder),
+                "MailFolder",
                 false,
-                ParameterSourceTypes.ConstantString,
+                ParameterSourceTypes.PostServerFolders,
                 true,
                 true
             )
             {
                 // A missing folder becomes an empty string, so the selector always holds a
                 // StringData instance.
-                Value = new SelectorData.StringData(parameterList_V1.GetValue(nameof(EmailMonitoringActivity.MailFolder)) ?? "")
+                Value = new SelectorData.StringData(parameterList_V1.GetValue("MailFolder") ?? "")
             },
-            new ActivityParameter.PlainNumberParameter(nameof(EmailMonitoringActivity.Period), false, 0, 1_440)
+            new ActivityParameter.PlainNumberParameter("Period", false, 0, 1_440)
             {
                 DefaultValue = 60,
-                Value = parameterList_V1.GetValue<int>(nameof(EmailMonitoringActivity.Period))
+                Value = parameterList_V1.GetValue<int>("Period")
             },
-            new ActivityParameter.PlainNumberParameter(nameof(EmailMonitoringActivity.RequestPeriod), false, 5, 86_400)
+            new ActivityParameter.PlainNumberParameter("RequestPeriod", false, 5, 86_400)
             {
                 DefaultValue = 30,
                 Value = 30
             },
-            new ActivityParameter.BooleanParameter(nameof(EmailMonitoringActivity.MarkAsRead), false)
+            new ActivityParameter.BooleanParameter("MarkAsRead", false)
             {
-                Value = bool.Parse(parameterList_V1.GetValue(nameof(EmailMonitoringActivity.MarkAsRead)))
+                Value = bool.Parse(parameterList_V1.GetValue("MarkAsRead"))
             },
         }
             .Union(parameterList_V1
-                .Where(x => x.ValueType == ActivityDataTypes.String)
+                .Where(x => x.ValueType == ActivityDataTypes.Text)
                 .Select(x => new ActivityParameter.EmailFilterParameter(x.Name, false, Enum.Parse<EmailFilterConditions>(x.Name))
                 {
                     ComparisonValue = x.Value
@@ -165,17 +165,17 @@ internal sealed class ActivityParameter30to31Converter
     {
         return
         [
-            new ActivityParameter.PlainTextParameter(nameof(GetKafkaMessageActivity.BootstrapServers), true)
+            new ActivityParameter.PlainTextParameter("BootstrapServers", true)
             {
-                Value = parameterList_V1.GetValue(nameof(GetKafkaMessageActivity.BootstrapServers))
+                Value = parameterList_V1.GetValue("BootstrapServers")
             },
-            new ActivityParameter.PlainTextParameter(nameof(GetKafkaMessageActivity.GroupId), false)
+            new ActivityParameter.PlainTextParameter("GroupId", false)
             {
-                Value = parameterList_V1.GetValue(nameof(GetKafkaMessageActivity.GroupId))
+                Value = parameterList_V1.GetValue("GroupId")
             },
-            new ActivityParameter.PlainTextParameter(nameof(GetKafkaMessageActivity.Topic), true)
+            new ActivityParameter.PlainTextParameter("Topic", true)
             {
-                Value = parameterList_V1.GetValue(nameof(GetKafkaMessageActivity.Topic))
+                Value = parameterList_V1.GetValue("Topic")
             }
         ];
     }
@@ -187,7 +187,7 @@ internal sealed class ActivityParameter30to31Converter
             new ActivityParameter.SelectorParameter<SelectorData.LongData>(
                 "QueueId",
                 true,
-                ParameterSourceTypes.Queues
+                ParameterSourceTypes.DataQueue, false
             )
             {
                 // QueueId is read as a string and parsed with long.Parse, so a missing or
@@ -198,10 +198,10 @@ internal sealed class ActivityParameter30to31Converter
             new ActivityParameter.SelectorParameter<SelectorData.QueueItemStatusData>(
                 "QueueElementStatusAfterReceiving",
                 true,
-                ParameterSourceTypes.QueueElementStatus
+                ParameterSourceTypes.DataQueueItemStatus, false
             )
             {
-                Value = new SelectorData.QueueItemStatusData(parameterList_V1.GetValue<QueueItemStatus>("QueueElementStatusAfterReceiving"))
+                Value = new SelectorData.QueueItemStatusData(parameterList_V1.GetValue<Common.Models.Enums.QueueItemStatus>("QueueElementStatusAfterReceiving"))
             },
             new ActivityParameter.PlainTextParameter("Reference", false)
             {
@@ -210,11 +210,11 @@ internal sealed class ActivityParameter30to31Converter
             new ActivityParameter.SelectorParameter<SelectorData.QueueItemPriorityData>(
                 "Priority",
                 false,
-                ParameterSourceTypes.QueueElementPriority,
+                ParameterSourceTypes.DataQueueItemPriority,
                 true
             )
             {
-                Value = new SelectorData.QueueItemPriorityData(parameterList_V1.GetValue<QueueItemPriority>("Priority"))
+                Value = new SelectorData.QueueItemPriorityData(parameterList_V1.GetValue<Common.Models.Enums.QueueItemPriority>("Priority"))
             },
             new ActivityParameter.PlainTextParameter("Comment", false)
             {
@@ -233,62 +233,62 @@ internal sealed class ActivityParameter30to31Converter
         return
         [
             new ActivityParameter.AdvancedTextParameter(
-                nameof(GetRabbitMqMessageActivity.HostName),
+                "HostName",
                 false
             )
             {
                 DisplayOnBlock = true,
-                Value = parameterList_V1.GetValue(nameof(GetRabbitMqMessageActivity.HostName))
+                Value = parameterList_V1.GetValue("HostName")
             },
             new ActivityParameter.AdvancedTextParameter(
-                nameof(GetRabbitMqMessageActivity.Port),
+                "Port",
                 false
             )
             {
-                Value = parameterList_V1.GetValue(nameof(GetRabbitMqMessageActivity.Port))
+                Value = parameterList_V1.GetValue("Port")
             },
             new ActivityParameter.AdvancedTextParameter(
-                nameof(GetRabbitMqMessageActivity.UserName),
+                "UserName",
                 false
             )
             {
-                Value = parameterList_V1.GetValue(nameof(GetRabbitMqMessageActivity.UserName))
+                Value = parameterList_V1.GetValue("UserName")
             },
             new ActivityParameter.SecureTextParameter(
-                nameof(GetRabbitMqMessageActivity.Password),
+                "Password",
                 false
             )
             {
-                Value = parameterList_V1.GetValue(nameof(GetRabbitMqMessageActivity.Password))
+                Value = parameterList_V1.GetValue("Password")
             },
             new ActivityParameter.AdvancedTextParameter(
-                nameof(GetRabbitMqMessageActivity.VirtualHost),
+                "VirtualHost",
                 false
             )
             {
-                Value = parameterList_V1.GetValue(nameof(GetRabbitMqMessageActivity.VirtualHost))
+                Value = parameterList_V1.GetValue("VirtualHost")
             },
             new ActivityParameter.AdvancedTextParameter(
-                nameof(GetRabbitMqMessageActivity.QueueName),
+                "QueueName",
                 false
             )
             {
                 DisplayOnBlock = true,
-                Value = parameterList_V1.GetValue(nameof(GetRabbitMqMessageActivity.QueueName))
+                Value = parameterList_V1.GetValue("QueueName")
             },
             new ActivityParameter.BooleanParameter(
-                nameof(GetRabbitMqMessageActivity.UseSsl),
+                "UseSsl",
                 false
             )
             {
-                Value = parameterList_V1.GetValue<bool>(nameof(GetRabbitMqMessageActivity.UseSsl))
+                Value = parameterList_V1.GetValue<bool>("UseSsl")
             },
             new ActivityParameter.BooleanParameter(
-                nameof(GetRabbitMqMessageActivity.DisableCertificateCheck),
+                "DisableCertificateCheck",
                 false
             )
             {
-                Value = parameterList_V1.GetValue<bool>(nameof(GetRabbitMqMessageActivity.DisableCertificateCheck))
+                Value = parameterList_V1.GetValue<bool>("DisableCertificateCheck")
             }
         ];
     }
@@ -300,9 +300,9 @@ internal sealed class ActivityParameter30to31Converter
     {
         return
         [
-            new ActivityParameter.SecureTextParameter(nameof(GetTelegramMessagesActivity.TgBotKey), true)
+            new ActivityParameter.SecureTextParameter("TgBotKey", true)
             {
-                Value = parameterList_V1.GetValue(nameof(GetTelegramMessagesActivity.TgBotKey))
+                Value = parameterList_V1.GetValue("TgBotKey")
             }
         ];
     }
@@ -312,15 +312,15 @@ internal sealed class ActivityParameter30to31Converter
         // Headers are collected in two passes: constant-valued entries first, then those bound to
         // another step's result. Entries with any other source type are not carried over.
         IEnumerable<ActivityParameter.MultisourceParameter> requestHeaders = parameterList_V1
-            .Where(x => x.ValueSourceType == ParameterSourceTypes.Constant)
-            .Select(x => new ActivityParameter.MultisourceParameter(x.Name, false, ParameterSourceTypes.Constant)
+            .Where(x => x.ValueSourceType == ParameterSourceTypes.Value)
+            .Select(x => new ActivityParameter.MultisourceParameter(x.Name, false, ParameterSourceTypes.Value, false)
             {
                 Value = x.Value
             })
             .Union(
                 parameterList_V1
                     .Where(x => x.ValueSourceType == ParameterSourceTypes.ActivityResult)
-                    .Select(x => new ActivityParameter.MultisourceParameter(x.Name, false, ParameterSourceTypes.ActivityResult)
+                    .Select(x => new ActivityParameter.MultisourceParameter(x.Name, false, ParameterSourceTypes.ActivityResult, false)
                     {
                         ActivityResult = new Contracts.Models.Parameters.ActivityResultParameter
                         {
@@ -334,33 +334,33 @@ internal sealed class ActivityParameter30to31Converter
         // above.
         return new List<ActivityParameter>
         {
-            new ActivityParameter.PlainTextParameter(nameof(HttpRequestActivity.RequestUri), true)
+            new ActivityParameter.PlainTextParameter("RequestUri", true)
             {
                 // RequestUri is read with GetRequiredValue, while the other settings use GetValue.
                 // Its presence is treated differently from the optional fields.
-                Value = parameterList_V1.GetRequiredValue<string>(nameof(HttpRequestActivity.RequestUri))
+                Value = parameterList_V1.GetRequiredValue<string>("RequestUri")
             },
-            new ActivityParameter.MultilineTextParameter(nameof(HttpRequestActivity.RequestBody))
+            new ActivityParameter.MultilineTextParameter("RequestBody", false)
             {
-                Value = parameterList_V1.GetValue<string>(nameof(HttpRequestActivity.RequestBody))
+                Value = parameterList_V1.GetValue<string>("RequestBody")
             },
             new ActivityParameter.PlainNumberParameter("RequestTimeout", false)
             {
                 Value = parameterList_V1.GetValue<int>("RequestTimeout")
             },
             new ActivityParameter.SelectorParameter<SelectorData.HttpRequestMethodData>(
-                nameof(HttpRequestActivity.Method),
+                "Method",
                 true,
-                ParameterSourceTypes.HttpMethod)
+                ParameterSourceTypes.HttpRequestMethod, false)
             {
-                Value = new SelectorData.HttpRequestMethodData(parameterList_V1.GetValue<HttpRequestMethod>(nameof(HttpRequestActivity.Method)))
+                Value = new SelectorData.HttpRequestMethodData(parameterList_V1.GetValue<HttpRequestMethod>("Method"))
             },
             new ActivityParameter.SelectorParameter<SelectorData.HttpRequestContentTypeData>(
-                nameof(HttpRequestActivity.ContentType),
+                "ContentType",
                 true,
-                ParameterSourceTypes.HttpContentType)
+                ParameterSourceTypes.HttpRequestContentType, false)
             {
-                Value = new SelectorData.HttpRequestContentTypeData(parameterList_V1.GetValue<HttpRequestContentType>(nameof(HttpRequestActivity.ContentType)))
+                Value = new SelectorData.HttpRequestContentTypeData(parameterList_V1.GetValue<HttpRequestContentType>("ContentType"))
             },
         }
             .Union(requestHeaders)
@@ -375,7 +375,7 @@ internal sealed class ActivityParameter30to31Converter
         List<ActivityParameter.ChildRunWorkActivityParameter> children = parameterList_V1
             .Where(x => x.Name.Equals("RunWorkActivityId", StringComparison.CurrentCultureIgnoreCase))
             .Select(x => new ActivityParameter.ChildRunWorkActivityParameter(
-                nameof(ParallelExecutionActivity.RunWorkActivityId),
+                "RunWorkActivityId",
                 false,
                 true)
             {
@@ -396,7 +396,7 @@ internal sealed class ActivityParameter30to31Converter
         output.Add(new ActivityParameter.SelectorParameter<SelectorData.ActivityResultParameterData>(
             "TargetActivity",
             true,
-            ParameterSourceTypes.ActivityResult)
+            ParameterSourceTypes.ActivityResult, false)
         {
             Value = new SelectorData.ActivityResultParameterData(new Contracts.Models.Parameters.ActivityResultParameter
             {
@@ -406,7 +406,7 @@ internal sealed class ActivityParameter30to31Converter
         });
 
         // Constant entries keep their order in the 3.0 list.
-        foreach (var param in parameterList_V1.Where(x => x.ValueSourceType == ParameterSourceTypes.Constant))
+        foreach (var param in parameterList_V1.Where(x => x.ValueSourceType == ParameterSourceTypes.Value))
         {
             output.Add(new ActivityParameter.PlainTextParameter(param.Value, false)
             {
@@ -428,7 +428,7 @@ internal sealed class ActivityParameter30to31Converter
             new ActivityParameter.SelectorParameter<SelectorData.LongData>(
                 "QueueId",
                 true,
-                ParameterSourceTypes.Queues
+                ParameterSourceTypes.DataQueue, false
             )
             {
                 Value = new SelectorData.LongData(parameterList_V1.GetValue<long>("QueueId"))
@@ -440,11 +440,11 @@ internal sealed class ActivityParameter30to31Converter
             new ActivityParameter.SelectorParameter<SelectorData.QueueItemPriorityData>(
                 "Priority",
                 false,
-                ParameterSourceTypes.QueueElementPriority,
+                ParameterSourceTypes.DataQueueItemPriority,
                 true
             )
             {
-                Value = new SelectorData.QueueItemPriorityData(parameterList_V1.GetValue<QueueItemPriority>("Priority"))
+                Value = new SelectorData.QueueItemPriorityData(parameterList_V1.GetValue<Common.Models.Enums.QueueItemPriority>("Priority"))
             },
             new ActivityParameter.DateTimeParameter("PostponeDate", false)
             {
@@ -494,7 +494,7 @@ internal sealed class ActivityParameter30to31Converter
             new ActivityParameter.SelectorParameter<SelectorData.LongData>(
                 "WorkId",
                 true,
-                ParameterSourceTypes.Workflows)
+                ParameterSourceTypes.WorkDefinition, false)
             {
                 DisplayOnBlock = true,
                 Value = new SelectorData.LongData(parameterList_V1.GetValue<long>("WorkId"))
@@ -502,7 +502,7 @@ internal sealed class ActivityParameter30to31Converter
             new ActivityParameter.SelectorParameter<SelectorData.LongData>(
                 "QueueId",
                 true,
-                ParameterSourceTypes.Queues)
+                ParameterSourceTypes.DataQueue, false)
             {
                 DisplayOnBlock = true,
                 Value = new SelectorData.LongData(parameterList_V1.GetValue<long>("QueueId"))
@@ -521,7 +521,7 @@ internal sealed class ActivityParameter30to31Converter
             new ActivityParameter.SelectorParameter<SelectorData.LongData>(
                 "QueueId",
                 true,
-                ParameterSourceTypes.Queues
+                ParameterSourceTypes.DataQueue, false
             )
             {
                 Value = new SelectorData.LongData(parameterList_V1.GetRequiredValue<long>("QueueId"))
@@ -533,11 +533,11 @@ internal sealed class ActivityParameter30to31Converter
             new ActivityParameter.SelectorParameter<SelectorData.QueueItemPriorityData>(
                 "Priority",
                 false,
-                ParameterSourceTypes.QueueElementPriority,
+                ParameterSourceTypes.DataQueueItemPriority,
                 true
             )
             {
-                Value = new SelectorData.QueueItemPriorityData(parameterList_V1.GetValue<QueueItemPriority>("Priority")),
+                Value = new SelectorData.QueueItemPriorityData(parameterList_V1.GetValue<Common.Models.Enums.QueueItemPriority>("Priority")),
             },
             new ActivityParameter.PlainTextParameter("Comment", false)
             {
@@ -577,25 +577,25 @@ internal sealed class ActivityParameter30to31Converter
         return
         [
             new ActivityParameter.AdvancedTextParameter(
-                nameof(SendEmailActivity.Email),
+                "Email",
                 true)
             {
                 DisplayOnBlock = true,
-                Value = parameterList_V1.GetValue<string>(nameof(SendEmailActivity.Email))
+                Value = parameterList_V1.GetValue<string>("Email")
             },
             new ActivityParameter.AdvancedTextParameter(
-                nameof(SendEmailActivity.Subject),
+                "Subject",
                 true
             )
             {
-                Value = parameterList_V1.GetValue<string>(nameof(SendEmailActivity.Subject))
+                Value = parameterList_V1.GetValue<string>("Subject")
             },
             new ActivityParameter.RichTextParameter(
-                nameof(SendEmailActivity.Body),
+                "Body",
                 false
             )
             {
-                Value = parameterList_V1.GetValue<string>(nameof(SendEmailActivity.Body))
+                Value = parameterList_V1.GetValue<string>("Body")
             }
         ];
     }
@@ -608,9 +608,9 @@ internal sealed class ActivityParameter30to31Converter
         return
         [
             new ActivityParameter.SelectorParameter<SelectorData.GuidData>(
-                nameof(SetCounterActivity.CounterActivityId),
+                "CounterActivityId",
                 true,
-                ParameterSourceTypes.Counters
+                ParameterSourceTypes.CounterActivity, false
             )
             {
                 // The counter reference is stored as a string and must be a valid Guid text, or
@@ -629,15 +629,15 @@ internal sealed class ActivityParameter30to31Converter
         // Input variables are built like the HTTP request headers: constants first, then
         // activity-result bindings. Output variables are the entries whose source type is RunWork.
         IEnumerable<ActivityParameter.MultisourceParameter> inputVariables = parameterList_V1
-            .Where(x => x.ValueSourceType == ParameterSourceTypes.Constant)
-            .Select(x => new ActivityParameter.MultisourceParameter(x.Name, false, ParameterSourceTypes.Constant)
+            .Where(x => x.ValueSourceType == ParameterSourceTypes.Value)
+            .Select(x => new ActivityParameter.MultisourceParameter(x.Name, false, ParameterSourceTypes.Value, false)
             {
                 Value = x.Value
             })
             .Union(
                 parameterList_V1
                     .Where(x => x.ValueSourceType == ParameterSourceTypes.ActivityResult)
-                    .Select(x => new ActivityParameter.MultisourceParameter(x.Name, false, ParameterSourceTypes.ActivityResult)
+                    .Select(x => new ActivityParameter.MultisourceParameter(x.Name, false, ParameterSourceTypes.ActivityResult, false)
                     {
                         ActivityResult = new Contracts.Models.Parameters.ActivityResultParameter
                         {
@@ -648,8 +648,8 @@ internal sealed class ActivityParameter30to31Converter
             );
 
         IEnumerable<ActivityParameter.MultisourceParameter> outputVariables = parameterList_V1
-            .Where(x => x.ValueSourceType == ParameterSourceTypes.RunWork)
-            .Select(x => new ActivityParameter.MultisourceParameter(x.Name, false, ParameterSourceTypes.RunWork)
+            .Where(x => x.ValueSourceType == ParameterSourceTypes.Value)
+            .Select(x => new ActivityParameter.MultisourceParameter(x.Name, false, ParameterSourceTypes.Value, false)
             {
                 Value = x.Value
             });
@@ -661,7 +661,7 @@ internal sealed class ActivityParameter30to31Converter
             new ActivityParameter.SelectorParameter<SelectorData.LongData>(
                 "WorkId",
                 true,
-                ParameterSourceTypes.Workflows)
+                ParameterSourceTypes.WorkDefinition, false)
             {
                 Value = new SelectorData.LongData(parameterList_V1.GetValue<long>("WorkId"))
             },

@@ -3,7 +3,7 @@ using System.Linq;
 using GalmeRo.Workflows.Activities;
 using GalmeRo.Workflows.Contracts.Models;
 using GalmeRo.Workflows.Contracts.Models.Parameters;
-using GalmeRo.Workflows.Contracts.Models.Parameters.SelectorData;
+using static GalmeRo.Workflows.Contracts.Models.Parameters.SelectorData;
 using GalmeRo.Workflows.Contracts.Models.Schemas;
 using GalmeRo.Workflows.Core.Data.Models;
 using GalmeRo.Workflows.Core.Data.Serializers;
@@ -43,7 +43,7 @@ internal sealed class Workflow31To32Converter : IWorkflow31To32Converter
                 hasChanges = AddMailAccountParameterIfMissing(
                     activity,
                     "RecipientMailAccountId",
-                    ParameterSourceTypes.EmailMailAccount,
+                    ParameterSourceTypes.MailAccount,
                     defaultMailAccountId) || hasChanges;
             }
             else if (activity.UniqueName == ConfirmationActivityName)
@@ -51,7 +51,7 @@ internal sealed class Workflow31To32Converter : IWorkflow31To32Converter
                 hasChanges = AddMailAccountParameterIfMissing(
                     activity,
                     "SenderMailAccountId",
-                    ParameterSourceTypes.ConfirmationMailAccount,
+                    ParameterSourceTypes.MailAccount,
                     defaultMailAccountId) || hasChanges;
             }
             else if (activity.UniqueName == SendEmailActivityName)
@@ -59,7 +59,7 @@ internal sealed class Workflow31To32Converter : IWorkflow31To32Converter
                 hasChanges = AddMailAccountParameterIfMissing(
                     activity,
                     "SenderMailAccountId",
-                    ParameterSourceTypes.SendEmailMailAccount,
+                    ParameterSourceTypes.MailAccount,
                     defaultMailAccountId) || hasChanges;
             }
         }
@@ -98,11 +98,11 @@ internal sealed class Workflow31To32Converter : IWorkflow31To32Converter
         // The parameter is required even when no default is given; then its Value stays null and
         // must be chosen later.
         var parameter = new ActivityParameter.SelectorParameter<LongData>(
-            name: parameterName,
-            required: true,
-            sourceType: sourceType,
-            isInputParam: false,
-            isOutputParam: false)
+            Name: parameterName,
+            IsRequired: true,
+            SourceType: sourceType,
+            AllowClear: false,
+            AllowCustomText: false)
         {
             Id = Guid.NewGuid(),
             Value = defaultMailAccountId.HasValue ? new LongData(defaultMailAccountId.Value) : null,

@@ -45,13 +45,13 @@ public sealed record ActivityParameter_v1
     public ActivityParameter_v1()
     {
         Name = string.Empty;
-        ValueType = ActivityDataTypes.Any;
+        ValueType = ActivityDataTypes.Undefined;
         Value = default;
-        ValueSourceType = ParameterSourceTypes.InputValue;
+        ValueSourceType = ParameterSourceTypes.Value;
     }
 
     public ActivityParameter_v1(string name, ActivityDataTypes type, string? value = default,
-        ParameterSourceTypes valueSourceType = ParameterSourceTypes.InputValue)
+        ParameterSourceTypes valueSourceType = ParameterSourceTypes.Value)
     {
         Name = name;
         ValueType = type;
@@ -74,8 +74,8 @@ public sealed record ActivityParameter_v1
         return new ActivityParameter_v1
         {
             Name = name,
-            ValueSourceType = ParameterSourceTypes.Result,
-            ValueType = ActivityDataTypes.String,
+            ValueSourceType = ParameterSourceTypes.ActivityResult,
+            ValueType = ActivityDataTypes.Text,
             Value = $"{activityId}:{propertyName}"
         };
     }
@@ -100,7 +100,7 @@ public sealed record ActivityParameter_v1
         {
             Name = name,
             ValueSourceType = ParameterSourceTypes.Comparison,
-            ValueType = ActivityDataTypes.String,
+            ValueType = ActivityDataTypes.Text,
             Value = $"{activityId}:{propertyName}:{compareOperator.ToString()}:{compareValue}"
         };
     }

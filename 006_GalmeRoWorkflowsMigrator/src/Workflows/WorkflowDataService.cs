@@ -6,7 +6,6 @@ using GalmeRo.Workflows.Activities;
 using GalmeRo.Workflows.Contracts.Models.Presentation;
 using GalmeRo.Workflows.Contracts.Models.Schemas;
 using GalmeRo.Workflows.Core.Data.Models;
-using GalmeRo.Workflows.Migrator.Constants;
 using GalmeRo.Workflows.Services.Contracts;
 
 namespace GalmeRo.Workflows.Migrator.Workflows;

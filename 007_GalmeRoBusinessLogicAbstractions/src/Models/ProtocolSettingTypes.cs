@@ -18,12 +18,12 @@ namespace GalmeRo.BusinessLogic.Abstractions.Models
             switch (protocol)
             {
                 case MailProtocols.Exchange:
-                    Host = SettingType.EmailServerHost;
-                    Port = SettingType.EmailPort;
+                    Host = SettingType.SmtpHost;
+                    Port = SettingType.SmtpPort;
                     break;
                 case MailProtocols.Imap:
-                    Host = SettingType.EmailImapServerHost;
-                    Port = SettingType.EmailImapPort;
+                    Host = SettingType.ImapHost;
+                    Port = SettingType.ImapPort;
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(protocol), protocol, null);
@@ -35,16 +35,16 @@ namespace GalmeRo.BusinessLogic.Abstractions.Models
             switch (protocol)
             {
                 case MailProtocols.Exchange:
-                    Email = SettingType.EmailCredentialsEmail;
-                    UserName = SettingType.EmailCredentialsUsername;
-                    Password = SettingType.EmailCredentialsPassword;
-                    UseSsl = SettingType.EmailUseSSL;
+                    Email = SettingType.SmtpEmail;
+                    UserName = SettingType.SmtpEmailUsername;
+                    Password = SettingType.SmtpEmailPassword;
+                    UseSsl = SettingType.SmtpEnableSsl;
                     break;
                 case MailProtocols.Imap:
-                    Email = SettingType.EmailImapCredentialsEmail;
-                    UserName = SettingType.EmailImapCredentialsUsername;
-                    Password = SettingType.EmailImapCredentialsPassword;
-                    UseSsl = SettingType.EmailImapUseSSL;
+                    Email = SettingType.ImapEmail;
+                    UserName = SettingType.ImapEmailUsername;
+                    Password = SettingType.ImapEmailPassword;
+                    UseSsl = SettingType.ImapEnableSsl;
                     break;
             }
         }
@@ -52,14 +52,14 @@ namespace GalmeRo.BusinessLogic.Abstractions.Models
         public MailProtocols Protocol { get; set; }
         public SettingType Host { get; set; }
         public SettingType Port { get; set; }
-        public SettingType Email { get; set; } = SettingType.EmailDefaultCredentialsEmail;
-        public SettingType UserName { get; set; } = SettingType.EmailDefaultCredentialsUsername;
-        public SettingType Password { get; set; } = SettingType.EmailDefaultCredentialsPassword;
-        public SettingType UseSsl { get; set; } = SettingType.EmailDefaultUseSSL;
+        public SettingType Email { get; set; } = SettingType.Email;
+        public SettingType UserName { get; set; } = SettingType.EmailUsername;
+        public SettingType Password { get; set; } = SettingType.EmailPassword;
+        public SettingType UseSsl { get; set; } = SettingType.EnableSsl;
         /// <summary>
         /// Anonymous authentication uses one key for every protocol and credential choice.
         /// </summary>
-        public SettingType UseAnonymousAuthentication => SettingType.EmailUseAnonymousAuthentication;
+        public SettingType UseAnonymousAuthentication => SettingType.UseAnonymousSmtpAuthentication;
 
         /// <summary>
         /// Always seven keys, in a fixed order; a new array on each read.

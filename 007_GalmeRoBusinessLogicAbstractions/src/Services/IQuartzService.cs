@@ -50,7 +50,7 @@ public interface IQuartzService
     Task FireAndForgetAsync<TJobFunc>(
         JobKey? jobKey = null,
         object? model = null,
-        QuartzJobPriority priority = QuartzJobPriority.Medium)
+        QuartzJobPriority priority = QuartzJobPriority.Regular)
         where TJobFunc : MasterJob, IJob;
 
     /// <summary>
@@ -65,7 +65,7 @@ public interface IQuartzService
         TimeSpan delay,
         JobKey? jobKey = null,
         object? model = null,
-        QuartzJobPriority priority = QuartzJobPriority.Medium)
+        QuartzJobPriority priority = QuartzJobPriority.Regular)
         where TJobFunc : MasterJob, IJob;
 
     /// <summary>
@@ -80,7 +80,7 @@ public interface IQuartzService
         DateTime startTime,
         JobKey? jobKey = null,
         object? model = null,
-        QuartzJobPriority priority = QuartzJobPriority.Medium)
+        QuartzJobPriority priority = QuartzJobPriority.Regular)
         where TJobFunc : MasterJob, IJob;
 
     /// <summary>

@@ -4,6 +4,7 @@ using GalmeRo.Common.Filters.Models.Filters;
 using GalmeRo.Common.Filters.Models.Paging;
 using GalmeRo.Common.ViewModels;
 using GalmeRo.Common.ViewModels.Lists;
+using UserListItem = GalmeRo.Common.ViewModels.UserListItem;
 
 namespace GalmeRo.BusinessLogic.Abstractions.Services
 {

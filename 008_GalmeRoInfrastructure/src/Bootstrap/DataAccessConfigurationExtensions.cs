@@ -39,7 +39,9 @@ public static class DataAccessConfigurationExtensions
         // startup.
         switch (configuration.GetSqlProvider())
         {
-            case SqlProvider.MsSql:
+            case SqlProvider.MSSQL:
+                // The contexts take their EF services from this container (UseInternalServiceProvider).
+                services.AddEntityFrameworkSqlServer();
                 services.AddPooledDbContextFactory<MasterDbContextMsSql>(
                     (serviceProvider, options) =>
                     {
@@ -52,7 +54,7 @@ public static class DataAccessConfigurationExtensions
                         });
                         options.UseInternalServiceProvider(serviceProvider);
 
-                        options.ConfigureMasterInterceptors(featureManager);
+                        options.ConfigureMasterInterceptors(featureManager, MasterFeatureManager.IsDetailedAuditEnabled());
                         // Pending model change warnings are ignored so startup does not fail when
                         // the model differs from the last migration.
                         options.ConfigureWarnings(w => w.Ignore(RelationalEventId.PendingModelChangesWarning));
@@ -60,7 +62,8 @@ public static class DataAccessConfigurationExtensions
                     1024);
                 services.AddSingleton<IDbContextProvider, DbContextProvider<MasterDbContextMsSql>>();
                 break;
-            case SqlProvider.PostgreSql:
+            case SqlProvider.PostgreSQL:
+                services.AddEntityFrameworkNpgsql();
                 services.AddPooledDbContextFactory<MasterDbContextPostgreSql>(
                     (serviceProvider, options) =>
                     {
@@ -69,7 +72,7 @@ public static class DataAccessConfigurationExtensions
                         options.UseNpgsql(connectionString);
                         options.UseInternalServiceProvider(serviceProvider);
 
-                        options.ConfigureMasterInterceptors(featureManager);
+                        options.ConfigureMasterInterceptors(featureManager, MasterFeatureManager.IsDetailedAuditEnabled());
                         options.ConfigureWarnings(w => w.Ignore(RelationalEventId.PendingModelChangesWarning));
                     },
                     1024);

@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Identity.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
@@ -40,6 +41,11 @@ public class ApplicationDbContextBase : IdentityDbContext
 		// with the same timestamp collide.
 		builder.Entity<PasswordHistory>()
 			.HasKey(e => new { e.UserId, e.Date });
+		// The history belongs to the Identity user (AspNetUsers); MasterAppUser is only the master
+		// context's view of that table.
+		builder.Entity<PasswordHistory>().Ignore(e => e.User);
+		builder.Entity<PasswordHistory>()
+			.HasOne<IdentityUser>().WithMany().HasForeignKey(e => e.UserId);
 	}
 }
 

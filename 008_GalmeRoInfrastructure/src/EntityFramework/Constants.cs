@@ -20,7 +20,7 @@ public static class Constants
             CreatedOn = System.DateTime.UnixEpoch,
             Name = "Default db storage",
             Configuration = string.Empty,
-            Type = GalmeRo.Common.Enums.WarehouseStatic.WarehouseProviderType.SqlServer,
+            Type = GalmeRo.Common.Enums.WarehouseStatic.WarehouseProviderType.MasterDb,
         },
         new WarehouseSetting
         {
@@ -29,7 +29,7 @@ public static class Constants
             Name = "Default local storage",
             Configuration = string.Empty,
             Path = string.Empty,
-            Type = GalmeRo.Common.Enums.WarehouseStatic.WarehouseProviderType.FileSystem,
+            Type = GalmeRo.Common.Enums.WarehouseStatic.WarehouseProviderType.LocalFileSystem,
         }
     ];
 
@@ -52,6 +52,6 @@ public static class Constants
             // The single default queue has id 1 and processes items first in, first out.
             Id = 1,
             Name = "Default",
-            Type = GalmeRo.Common.Models.Enums.WorkQueueType.FirstInFirstOut
+            Type = GalmeRo.Common.Models.Enums.WorkQueueType.Default
         }];
 }

@@ -1,6 +1,5 @@
 using Microsoft.EntityFrameworkCore;
 using GalmeRo.Common.Identity;
-using GalmeRo.Infrastructure.Common;
 using GalmeRo.Infrastructure.Data;
 
 namespace GalmeRo.Infrastructure.EntityFramework;

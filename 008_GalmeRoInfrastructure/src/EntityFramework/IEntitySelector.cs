@@ -11,7 +11,9 @@ public interface IEntitySelector<TEntity> where TEntity : class
     public Func<IQueryable<TEntity>, IIncludableQueryable<TEntity, object>> Include { get; set; }
     IQueryable<TEntity> GetFullEntityGraph(IQueryable<TEntity> query);
     /// <summary>
-    /// Looks up one entity by id inside the query the caller passes in.
+    /// Looks up one entity by id inside the query the caller passes in. Selectors of views keyed
+    /// otherwise offer no lookup by id.
     /// </summary>
-    Task<TEntity> GetById(long id, IQueryable<TEntity> query, CancellationToken cancellationToken = default);
+    Task<TEntity> GetById(long id, IQueryable<TEntity> query, CancellationToken cancellationToken = default)
+        => throw new NotSupportedException($"{typeof(TEntity).Name} has no lookup by id.");
 }

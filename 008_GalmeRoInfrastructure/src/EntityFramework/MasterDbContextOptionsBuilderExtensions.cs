@@ -1,7 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.FeatureManagement;
 using GalmeRo.Infrastructure.EntityFramework.Interceptors;
-using GalmeRo.Infrastructure.Security;
 
 namespace GalmeRo.Infrastructure.EntityFramework;
 

@@ -67,17 +67,17 @@ namespace GalmeRo.Infrastructure.UserAuth
             bool ParseBool(SettingType settingType) =>
                 bool.TryParse(adSettings.GetValueOrDefault(settingType), out var result) && result;
 
-            var requireFullAd = ParseBool(SettingType.ActiveDirectoryLoginRequireFullNames);
+            var requireFullAd = ParseBool(SettingType.RequireFullAdUserName);
             var settings = new LdapSettings { RequireFullAdUserName = requireFullAd };
 
             // Connection settings apply only when all six keys are present. Otherwise only
             // RequireFullAdUserName is set and Enabled keeps its default.
-            if (adSettings.TryGetValue(SettingType.ActiveDirectoryEnabled, out var enabled)
-                && adSettings.TryGetValue(SettingType.ActiveDirectoryServer, out var server)
-                && adSettings.TryGetValue(SettingType.ActiveDirectoryPort, out var port)
-                && adSettings.TryGetValue(SettingType.ActiveDirectoryUserName, out var user)
-                && adSettings.TryGetValue(SettingType.ActiveDirectoryPassword, out var password)
-                && adSettings.TryGetValue(SettingType.ActiveDirectoryDomainName, out var domain))
+            if (adSettings.TryGetValue(SettingType.LdapEnabled, out var enabled)
+                && adSettings.TryGetValue(SettingType.LdapController, out var server)
+                && adSettings.TryGetValue(SettingType.LdapPort, out var port)
+                && adSettings.TryGetValue(SettingType.LdapBindingId, out var user)
+                && adSettings.TryGetValue(SettingType.LdapBindingSecret, out var password)
+                && adSettings.TryGetValue(SettingType.LdapDomain, out var domain))
             {
                 settings = settings with
                 {
@@ -87,8 +87,8 @@ namespace GalmeRo.Infrastructure.UserAuth
                     User = user,
                     Password = password,
                     Domain = domain,
-                    UseAdGlobalCatalog = ParseBool(SettingType.UseActiveDirectoryGlobalCatalog),
-                    SslEnabled = ParseBool(SettingType.ActiveDirectorySslEnabled)
+                    UseAdGlobalCatalog = ParseBool(SettingType.UseAdGlobalCatalog),
+                    SslEnabled = ParseBool(SettingType.LdapSslEnabled)
                 };
             }
 

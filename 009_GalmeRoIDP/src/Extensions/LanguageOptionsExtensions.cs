@@ -28,7 +28,7 @@ internal static class LanguageOptionsExtensions
     /// <inheritdoc cref="GetTessDataFilePref(LanguageOptions?)"/>
     public static string GetTessDataFilePref(this LanguageOptions lang)
     {
-        // Only four languages are mapped; any other enum value throws, so a new language needs a
+        // Only five languages are mapped; any other enum value throws, so a new language needs a
         // case here.
         return lang switch
         {
@@ -36,6 +36,7 @@ internal static class LanguageOptionsExtensions
             LanguageOptions.English => "eng",
             LanguageOptions.Portuguese => "por",
             LanguageOptions.Spanish => "spa",
+            LanguageOptions.Latin => "lat",
             _ => throw new ArgumentOutOfRangeException(paramName: nameof(lang), message: $"Not expected language value: {lang}")
         };
     }

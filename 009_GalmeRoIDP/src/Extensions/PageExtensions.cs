@@ -20,6 +20,7 @@ internal static class PageExtensions
         // BoundingBox.Value throws if a word block has no box; each word gets an empty AI result
         // list.
         var res = page.Layout
+            .SelectMany(b => b.Paragraphs).SelectMany(p => p.TextLines).SelectMany(l => l.Words)
             .Where(i => i.Level == wordLevel)
             .Select(block => new { block, boundingBox = block.BoundingBox.Value })
             .Select(i => new IdpTextElement(

@@ -22,7 +22,7 @@ public interface IIdpElementsRecognizer
     /// <param name="picture">Объект, скормленный TesseractOCR</param>
     /// <param name="template">Шаблон распознаваемого документа</param>
     /// <param name="languages">Языки, которые поддерживает документ</param>
-    List<IdpTextElement> GetTextElementsByTemplate(Image picture, IdpTemplateStructure template, List<LanguageOptions> languages);
+    List<IdpTextElement> GetTextElementsByTemplate(TesseractOCR.Evvivio.Image picture, IdpTemplateStructure template, List<LanguageOptions> languages);
 
     /// <summary>
     /// Распознание таблиц на картинке согласно template
@@ -30,7 +30,7 @@ public interface IIdpElementsRecognizer
     /// <param name="picture">Объект, скормленный TesseractOCR</param>
     /// <param name="templateStructure">Шаблон распознаваемого документа</param>
     /// <param name="languages">Языки, которые поддерживает документ</param>
-    List<IdpTableElement> GetTableElements(Image picture, IdpTemplateStructure templateStructure, List<LanguageOptions> languages);
+    List<IdpTableElement> GetTableElements(TesseractOCR.Evvivio.Image picture, IdpTemplateStructure templateStructure, List<LanguageOptions> languages);
 
     /// <summary>
     /// Возвращает информацию о геометрии таблицы, распознанной на образе. Если таблица не найдена, возвращает null

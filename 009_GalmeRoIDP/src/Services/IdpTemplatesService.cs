@@ -9,7 +9,6 @@ using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.Common.Enums;
 using GalmeRo.Common.Helpers;
 using GalmeRo.Common.Infrastructure;
-using GalmeRo.IDP.Core.Extensions;
 using GalmeRo.IDP.Core.Interfaces;
 using GalmeRo.IDP.Core.Models.BusinessLogic;
 using GalmeRo.Common.Models.Idp.Entities;

@@ -1,4 +1,3 @@
-using Elsa.Common.Serialization;
 using Elsa.Extensions;
 using Elsa.Workflows;
 using Elsa.Workflows.Activities.Flowchart.Contracts;

@@ -19,9 +19,9 @@ internal sealed class ActivityFactory
             ActivityBehaviors.Regular => new RegularActivityCreator(),
             ActivityBehaviors.Blocking => new BlockingActivityCreator(),
             ActivityBehaviors.Composite => new CompositeActivityCreator(),
-            ActivityBehaviors.MergeGateway => new MergeGatewayCreator(),
-            ActivityBehaviors.SyncGateway => new SyncGatewayCreator(),
-            ActivityBehaviors.Unset => throw new NotSupportedException("The activity behavior is not set."),
+            ActivityBehaviors.Merge => new MergeGatewayCreator(),
+            ActivityBehaviors.Sync => new SyncGatewayCreator(),
+            ActivityBehaviors.Undefined => throw new NotSupportedException("The activity behavior is not set."),
             _ => new RegularActivityCreator()
         };
 

@@ -42,10 +42,10 @@ internal sealed class BlockingActivity : ActivityBase
         {
             // With no error path, or when the error path must not affect process status, the
             // exception goes to the engine.
-            if (ActivityWrapper.Implementation.BlockInterface.HasErrorPath && context.ShouldAffectProcessStatus(PortOutcomes.ErrorPath))
+            if (ActivityWrapper.Implementation.BlockInterface.HasErrorPath && context.ShouldAffectProcessStatus(PortOutcomes.Failed))
             {
                 context.SetResult(ElsaActivityResult.Error(Id, ex.ToString()));
-                await context.CompleteActivityWithOutcomesAsync(PortOutcomes.ErrorPath.ToString());
+                await context.CompleteActivityWithOutcomesAsync(PortOutcomes.Failed.ToString());
             }
             else
             {
@@ -60,18 +60,18 @@ internal sealed class BlockingActivity : ActivityBase
     /// </summary>
     private async ValueTask OnWorkflowResumeAsync(ActivityExecutionContext context)
     {
-        var result = ActivityWrapper.Implementation.ActivityInterface.Results.FirstOrDefault() ?? new ActivityResult("AwaitingResult", ActivityDataTypes.String);
+        var result = ActivityWrapper.Implementation.ActivityInterface.Results.FirstOrDefault() ?? new ActivityResult("AwaitingResult", ActivityDataTypes.Text);
         if (CustomProperties.TryGetValue("OutsideParams", out var values) && values is string[] stringValues)
         {
             result.Value = stringValues.FirstOrDefault();
             context.SetResult(ElsaActivityResult.Success(Id, new List<ActivityResult> { result }));
-            await context.CompleteActivityWithOutcomesAsync(PortOutcomes.TruePath.ToString());
+            await context.CompleteActivityWithOutcomesAsync(PortOutcomes.Out.ToString());
         }
         else
         {
             // Missing or non-string outside input takes the error path and keeps the earlier
             // result.
-            await context.CompleteActivityWithOutcomesAsync(PortOutcomes.ErrorPath.ToString());
+            await context.CompleteActivityWithOutcomesAsync(PortOutcomes.Failed.ToString());
         }
 
         // Called on both paths, so the step is told waiting ended even when input was missing.

@@ -18,7 +18,7 @@ internal sealed class RegularActivity : ActivityBase
     {
         ElsaActivityResult? activityResult = null;
         // Defaults to the true path. A non-empty returned "Outcome" result replaces it.
-        var outcome = PortOutcomes.TruePath.ToValidString();
+        var outcome = PortOutcomes.Out.ToValidString();
 
         try
         {
@@ -35,9 +35,9 @@ internal sealed class RegularActivity : ActivityBase
         }
         catch(Exception ex)
         {
-            if (ActivityWrapper.Implementation.BlockInterface.HasErrorPath && context.ShouldAffectProcessStatus(PortOutcomes.ErrorPath))
+            if (ActivityWrapper.Implementation.BlockInterface.HasErrorPath && context.ShouldAffectProcessStatus(PortOutcomes.Failed))
             {
-                outcome = PortOutcomes.ErrorPath.ToValidString();
+                outcome = PortOutcomes.Failed.ToValidString();
                 activityResult = ElsaActivityResult.Error(Id, ex.ToString());
             }
             else

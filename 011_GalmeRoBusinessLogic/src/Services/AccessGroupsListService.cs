@@ -1,3 +1,4 @@
+using System.Linq.Dynamic.Core;
 using System.Linq.Expressions;
 using Master.Common;
 using Microsoft.EntityFrameworkCore;

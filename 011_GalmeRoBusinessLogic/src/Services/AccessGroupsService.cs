@@ -1,3 +1,4 @@
+using System.Linq.Dynamic.Core;
 using GalmeRo.BusinessLogic.Abstractions.Models.AccessGroups;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.BusinessLogic.Specifications;
@@ -135,7 +136,7 @@ namespace GalmeRo.BusinessLogic.Services
         public async Task<Dictionary<long, string>> ListAsync()
         {
             IEnumerable<AccessGroup> result =
-                        await DatabaseFactory.QueryAsync<AccessGroup>(query => query.ToListAsync());
+                        await DatabaseFactory.QueryAsync<AccessGroup>(async query => await query.ToListAsync());
             // ToDictionary keys on Id, so every group's name comes back keyed by its id.
             return result.ToDictionary(k => k.Id, v => v.Name);
         }
@@ -175,7 +176,7 @@ namespace GalmeRo.BusinessLogic.Services
         /// <returns>Task&lt;AccessGroup&gt;.</returns>
         public async Task<AccessGroup> FindWithUserGroupsAsync(long id)
         {
-            return await DatabaseFactory.QuerySingleAsync(
+            return await DatabaseFactory.QuerySingleAsync<AccessGroup>(
                 q => q.FirstAsync(f => f.Id == id),
                 QueryInclude<AccessGroup>.Define(q => q.Include(i => i.UserGroups).Include(i => i.AccessGroupToUserGroups)));
         }

@@ -4,6 +4,7 @@ using Npgsql;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.BusinessLogic.Exceptions;
 using GalmeRo.Common.Constants;
+using GalmeRo.Common.Extensions;
 using GalmeRo.Common.Infrastructure;
 using GalmeRo.Common.Models;
 using GalmeRo.Common.Models.Entities;
@@ -26,7 +27,7 @@ public class ActiveDirectorySettingsService(IMasterDatabaseFactory masterDatabas
     public async Task<bool> IsADEnabled()
     {
         bool adEnabled = default;
-        var adSetting = await GetByTypeAsync(SettingType.ADEnabled);
+        var adSetting = await GetByTypeAsync(SettingType.ActiveDirectoryEnabled);
         // Only a value parsing as true enables the directory; null, missing or text like "yes"
         // yields false.
         var result = adSetting != null && bool.TryParse(adSetting.Value, out adEnabled) && adEnabled;
@@ -41,7 +42,7 @@ public class ActiveDirectorySettingsService(IMasterDatabaseFactory masterDatabas
             return false;
         }
 
-        var kerberosSetting = await GetByTypeAsync(SettingType.ADKerberos);
+        var kerberosSetting = await GetByTypeAsync(SettingType.KerberosEnabled);
         // A missing or unparsable value counts as disabled; Kerberos is never reported on while
         // the directory itself is off.
         var result = bool.TryParse(kerberosSetting?.Value, out var kerberos) && kerberos;

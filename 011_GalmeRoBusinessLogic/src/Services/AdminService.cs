@@ -1,3 +1,4 @@
+using System.Linq.Dynamic.Core;
 using Microsoft.EntityFrameworkCore;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.BusinessLogic.Exceptions;
@@ -76,7 +77,7 @@ public sealed class AdminService : IAdminService
 
         // Find returns only the first matching custom filter, so later filters on the same element
         // are ignored.
-        var filterByGroup = filter.CustomFilters.Find(x => x.FilterElement == FilterElements.UserGroupId);
+        var filterByGroup = filter.CustomFilters.Find(x => x.FilterElement == FilterElements.UserGroup);
         if (filterByGroup != null)
         {
             switch (filterByGroup.ConditionOperator)

@@ -1,4 +1,5 @@
 #nullable enable
+using System.Linq.Dynamic.Core;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using Microsoft.EntityFrameworkCore;
 using GalmeRo.BusinessLogic.Exceptions;

@@ -114,9 +114,9 @@ public class AgentNativeRedisStreamRegistry : IStreamRegistry
                     _rtspBaseUrl,
                     _loggerFactory.CreateLogger<NativeAgentStreamProxy>(),
                     _options,
-                    broadcaster: broadcaster,
-                    isPrimary: true,
-                    releasePrimaryCallback: () => ReleasePrimaryAsync(agentId)
+                    redisBroadcaster: broadcaster,
+                    isPrimaryNode: true,
+                    onPrimaryReleased: () => ReleasePrimaryAsync(agentId)
                 );
 
                 // The proxy must be in the cache before the heartbeat starts. The heartbeat loop
@@ -136,8 +136,8 @@ public class AgentNativeRedisStreamRegistry : IStreamRegistry
                     _rtspBaseUrl,
                     _loggerFactory.CreateLogger<NativeAgentStreamProxy>(),
                     _options,
-                    broadcaster: broadcaster,
-                    isPrimary: false
+                    redisBroadcaster: broadcaster,
+                    isPrimaryNode: false
                 );
 
                 SecondaryStreamProxyCache[agentId] = secondaryProxy;

@@ -41,8 +41,8 @@ public class AgentNativeSingleStreamRegistry : IStreamRegistry
                 logger,
                 _options,
                 GetTotalSubscribersCount,
-                broadcaster: null, // No Redis broadcasting in single-pod mode
-                isPrimary: true    // Always primary in single-pod mode
+                redisBroadcaster: null, // No Redis broadcasting in single-pod mode
+                isPrimaryNode: true    // Always primary in single-pod mode
             );
         }));
     }

@@ -105,10 +105,9 @@ public class AgentRedisStreamRegistry : IStreamRegistry
                     _rtspBaseUrl,
                     _loggerFactory.CreateLogger<AgentStreamProxy>(),
                     _options,
-                    trafficListener: null,
                     redisBroadcaster: broadcaster,
-                    isPrimary: true,
-                    onDisposed: () => ReleasePrimaryAsync(agentId));
+                    isPrimaryNode: true,
+                    onPrimaryReleased: () => ReleasePrimaryAsync(agentId));
 
                 // Must be cached before the heartbeat starts, since the heartbeat loop stops as
                 // soon as the agent is missing from this cache.
@@ -125,9 +124,8 @@ public class AgentRedisStreamRegistry : IStreamRegistry
                     _rtspBaseUrl,
                     _loggerFactory.CreateLogger<AgentStreamProxy>(),
                     _options,
-                    trafficListener: null,
                     redisBroadcaster: broadcaster,
-                    isPrimary: false);
+                    isPrimaryNode: false);
 
                 SecondaryStreamProxyCache[agentId] = proxy;
 

@@ -19,7 +19,7 @@ namespace GalmeRo.BusinessLogic.Services
         /// When detailed is false the Detailed navigation is not loaded.
         /// </summary>
         public async Task<Agent?> GetAgentByIdAsync(long id, bool detailed = false) =>
-            await _masterDatabaseFactory.QuerySingleAsync(
+            await _masterDatabaseFactory.QuerySingleAsync<Agent>(
                 async query => await query.FirstOrDefaultAsync(m => m.Id == id),
                 detailed
                     ? QueryInclude<Agent>.Define(x => x.Include(p => p.Detailed))
@@ -31,7 +31,7 @@ namespace GalmeRo.BusinessLogic.Services
         /// is expected to be unique.
         /// </summary>
         public async Task<Agent?> GetAgentByKeyAndHostIdAsync(long hostId, Guid key) =>
-            await _masterDatabaseFactory.QuerySingleAsync(
+            await _masterDatabaseFactory.QuerySingleAsync<Agent>(
                 agents => agents.SingleOrDefaultAsync(p => p.HostId == hostId && p.Key == key),
                 QueryInclude<Agent>.Define(x => x.Include(i => i.Detailed))
             );
@@ -41,7 +41,7 @@ namespace GalmeRo.BusinessLogic.Services
         /// </summary>
         public async Task<Agent[]> GetAvailableAgentsAsync()
         {
-            return (await _masterDatabaseFactory.QueryAsync(
+            return (await _masterDatabaseFactory.QueryAsync<Agent>(
                 async query => await query.OrderBy(o => o.Id).ToListAsync()
             )).ToArray();
         }
@@ -51,7 +51,7 @@ namespace GalmeRo.BusinessLogic.Services
         /// has Detailed unloaded.
         /// </summary>
         public async Task<Agent?> GetAgentByCredentialNameAndHostIdAsync(string credName, long hostId) =>
-            await _masterDatabaseFactory.QuerySingleAsync(async query =>
+            await _masterDatabaseFactory.QuerySingleAsync<Agent>(async query =>
                 await query.FirstOrDefaultAsync(x => x.Detailed.Login == credName && x.HostId == hostId)
             );
 
@@ -63,7 +63,7 @@ namespace GalmeRo.BusinessLogic.Services
             AgentState state,
             AgentAction action,
             DateTime minActionChangeTime) =>
-            await _masterDatabaseFactory.QueryAsync(
+            await _masterDatabaseFactory.QueryAsync<Agent, List<Agent>>(
                 async query =>
                     await query
                         .Where(p => p.State == state && p.Action == action && p.ActionChangeTime <= minActionChangeTime)

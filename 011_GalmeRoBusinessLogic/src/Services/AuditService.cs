@@ -1,5 +1,5 @@
+using System.Linq.Dynamic.Core;
 using Master.Common;
-using MasterC;
 using Microsoft.EntityFrameworkCore;
 using GalmeRo.BusinessLogic.Abstractions.Models.Audit;
 using GalmeRo.BusinessLogic.Abstractions.Services;
@@ -52,7 +52,7 @@ namespace GalmeRo.BusinessLogic.Services
 
         public async Task<ListItemsResult<AuditListItem>> ListAsync(AuditListFilter filter, ListSortingModel[] sorters, int skip, int take)
         {
-            return await _masterDatabaseFactory.RunCustomQueryAsync(async queryProvider =>
+            return await _masterDatabaseFactory.RunCustomQueryAsync<AuditCustomQueryResultItem, ListItemsResult<AuditListItem>>(async queryProvider =>
             {
                 // User names are loaded once per call and looked up in memory for each row. The
                 // database query does not join them.
@@ -79,7 +79,7 @@ namespace GalmeRo.BusinessLogic.Services
             // against the same snapshot.
             var userNamesByIdsDictionary = await _usersService.GetUserNamesByIdsDictionary();
 
-            await foreach (var record in _masterDatabaseFactory.StreamCustomQueryAsync(queryProvider =>
+            await foreach (var record in _masterDatabaseFactory.StreamCustomQueryAsync<AuditCustomQueryResultItem, AuditCustomQueryResultItem>(queryProvider =>
                            {
                               var query = BuildQuery(queryProvider.Query(), filter, sorters);
 
@@ -105,21 +105,21 @@ namespace GalmeRo.BusinessLogic.Services
                 query = query.Where(customFilter);
             }
 
-            var filterById = filter.CustomFilters.Find(x => x.FilterElement == FilterElements.Id);
+            var filterById = filter.CustomFilters.Find(x => x.FilterElement == FilterElements.AuditId);
             if (filterById != null)
             {
                 query = query.Where(a => a.Id == Convert.ToInt32(filterById.Value));
             }
 
-            var filterByLoggableAction = filter.CustomFilters.Find(x => x.FilterElement == FilterElements.Action);
+            var filterByLoggableAction = filter.CustomFilters.Find(x => x.FilterElement == FilterElements.LoggableAction);
             if (filterByLoggableAction != null)
             {
                 // The action name is parsed case-insensitively. Enum.Parse throws for a name that
                 // is not a LoggableAction member.
-                query = query.Where(a => a.Action == (int)Enum.Parse<LoggableAction>(filterByLoggableAction.Value, true));
+                query = query.Where(a => a.Action == Enum.Parse<LoggableAction>(filterByLoggableAction.Value, true));
             }
 
-            var filterBySections = filter.CustomFilters.Find(x => x.FilterElement == FilterElements.Section);
+            var filterBySections = filter.CustomFilters.Find(x => x.FilterElement == FilterElements.Sections);
             if (filterBySections != null)
             {
                 query = query.Where(x => x.Section == filterBySections.Value);
@@ -131,28 +131,28 @@ namespace GalmeRo.BusinessLogic.Services
                 query = query.Where(x => x.User == filterByUser.Value);
             }
 
-            var actionTimeCustomFilter = filter.CustomFilters.Find(x => x.FieldId == nameof(filter.ActionTime));
+            var actionTimeCustomFilter = filter.CustomFilters.Find(x => x.FieldId == nameof(AuditCustomQueryResultItem.ActionTime));
 
             // Periods are rolling windows back from now. For example, at 10:00 LastDay keeps
             // entries from 10:00 the day before, and TheMonth always means 30 days, not a calendar
             // month.
             if (actionTimeCustomFilter != null)
             {
-                if (actionTimeCustomFilter.Value == Period.LastHour.ToString())
+                if (actionTimeCustomFilter.Value == Period.Hour.ToString())
                 {
                     query = query.Where(auditItem => (auditItem.ActionTime >= currentDateTime.AddHours(-1)));
                 }
-                else if (actionTimeCustomFilter.Value == Period.LastDay.ToString())
+                else if (actionTimeCustomFilter.Value == Period.Day.ToString())
                 {
                     query = query.Where(auditItem =>
                         (auditItem.ActionTime >= currentDateTime.AddDays(-1)));
                 }
-                else if (actionTimeCustomFilter.Value == Period.TheWeek.ToString())
+                else if (actionTimeCustomFilter.Value == Period.Week.ToString())
                 {
                     query = query.Where(auditItem =>
                         (auditItem.ActionTime >= currentDateTime.AddDays(-7)));
                 }
-                else if (actionTimeCustomFilter.Value == Period.TheMonth.ToString())
+                else if (actionTimeCustomFilter.Value == Period.Last30days.ToString())
                 {
                     query = query.Where(auditItem =>
                         (auditItem.ActionTime >= currentDateTime.AddDays(-30)));
@@ -452,7 +452,7 @@ namespace GalmeRo.BusinessLogic.Services
                     Sections.CaseFlowCaseRestore.ToString(),
                     Sections.CaseFlowCaseWorkflowState.ToString()
                 }.Contains(section)
-                && (action == LoggableAction.Create || action == LoggableAction.Edit || action == LoggableAction.Delete)
+                && (action == LoggableAction.Create || action == LoggableAction.Update || action == LoggableAction.Delete)
                 && MasterFeatureManager.IsDetailedAuditEnabled())
                 return false;
             return true;

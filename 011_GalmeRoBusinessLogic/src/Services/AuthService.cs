@@ -206,7 +206,7 @@ public class AuthService : IAuthService
                 await _claimService.UpdateClaimAsync(user.Id, claim, "True");
         }
 
-        await AddAuditRecordAsync(LoggableAction.Edit, Sections.Users, user.UserName, $"{loginProvider} user has been changed to \"{externalName}\"", user);
+        await AddAuditRecordAsync(LoggableAction.Update, Sections.Users, user.UserName, $"{loginProvider} user has been changed to \"{externalName}\"", user);
         return new MasterUserOperationResult.Succeed(user);
     }
 

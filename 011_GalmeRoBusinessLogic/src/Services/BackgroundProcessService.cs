@@ -59,7 +59,7 @@ public class BackgroundProcessService : IBackgroundProcessService
     /// </summary>
     public async Task<bool> CheckStatesAsync(BackgroundAction action, params BackgroundProcessState[] states)
     {
-        using IMasterLockHandle masterLockHandle = await _masterLockProvider.WaitAsync(BackgroundProcessServicePollingLock.Instance);
+        using IMasterLockHandle masterLockHandle = _masterLockProvider.CreateLock(BackgroundProcessServicePollingLock.Instance).Lock();
         List<BackgroundProcess> processes = await GetProcessesAsync(action, states);
         return processes.Any();
     }
@@ -85,7 +85,7 @@ public class BackgroundProcessService : IBackgroundProcessService
 
     public async Task<List<BackgroundProcess>> GetProcessesAsync(BackgroundAction action, params BackgroundProcessState[] states)
     {
-        return await _databaseFactory.QueryAsync(q => q.Where(p => p.Action == action && states.Contains(p.State)).ToListAsync());
+        return await _databaseFactory.QueryAsync<BackgroundProcess, List<BackgroundProcess>>(q => q.Where(p => p.Action == action && states.Contains(p.State)).ToListAsync());
     }
 
     /// <summary>

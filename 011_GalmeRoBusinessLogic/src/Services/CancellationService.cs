@@ -1,6 +1,7 @@
 using Microsoft.Extensions.Logging;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.BusinessLogic.Exceptions;
+using GalmeRo.Common.Exceptions;
 using System.Collections.Generic;
 using System.Threading;
 

@@ -81,7 +81,7 @@ public class CleanerHostedService : ICleanerHostedService
             // though the logs were already deleted.
             state = BackgroundProcessState.Completed;
 
-            await _auditService.AddAuditRecord(new AuditRecord(process.User, LoggableAction.DeleteLogs, "TaskHistoryLogs", "Logs have been deleted"));
+            await _auditService.AddAuditRecord(new AuditRecord(process.User, LoggableAction.Delete, "TaskHistoryLogs", "Logs have been deleted"));
         }
         catch (Exception e)
         {

@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.DataProtection;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 using GalmeRo.BusinessLogic.Abstractions.Models.Credentials;
+using Secret = GalmeRo.BusinessLogic.Abstractions.Models.Credentials.Secret;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.BusinessLogic.Exceptions;
 using GalmeRo.Common.Infrastructure;
@@ -222,21 +223,22 @@ namespace GalmeRo.BusinessLogic.Services
             var secrets = await GetMailAccountSecretsAsync(db);
             // Only agent details with a password are included. The nested details come from the
             // Include.
-            secrets.AddRange((await db.FindAll<Agent>(query => query.Include(p => p.Detailed)).ToListAsync()).SelectMany(p => p.Detailed).Where(p=>p.Password != null));
+            secrets.AddRange((await db.FindAll<Agent>(query => query.Include(p => p.Detailed)).ToListAsync()).Where(p => p.Detailed?.Password != null));
             // Only RPA parameters of type 10 are re-encrypted.
-            secrets.AddRange((await db.FindAll<RpaParameter>().ToListAsync()).Where(p => p.Type== 10));
-            secrets.AddRange(await db.FindAll<AgentParameter>().Where(p => p.IsEncryptedString == true).ToListAsync());
+            secrets.AddRange((await db.FindAll<RpaParameter>().ToListAsync()).Where(p => p.Type is Common.Models.Enums.DataType.StandardCredential or Common.Models.Enums.DataType.AuthCredential));
+            secrets.AddRange(await db.FindAll<AgentParameter>(query => query.Include(p => p.RpaParameter))
+                .Where(p => p.RpaParameter.Type == Common.Models.Enums.DataType.StandardCredential || p.RpaParameter.Type == Common.Models.Enums.DataType.AuthCredential).ToListAsync());
             // Setting types must stay in step with GetEncryptedSettingTypes, or their secrets are
             // skipped during rotation.
             var encryptedSettingTypes = GetEncryptedSettingTypes();
             var settings = await db.FindAll<Setting>()
-                .Where(p => encryptedSettingTypes.Contains(p.Type))
+                .Where(p => encryptedSettingTypes.Contains(p.SettingType))
                 .ToArrayAsync();
             foreach (var setting in settings)
             {
                 secrets.AddRange(setting.GetSecrets());
             }
-            secrets.AddRange(await db.FindAll<WarehouseSetting>().Where(p=> p.PassphraseEncrypted != null).ToListAsync());
+            secrets.AddRange(await db.FindAll<WarehouseSetting>().Where(p => p.Configuration != null && p.Configuration != "").ToListAsync());
             return secrets;
         }
 
@@ -345,12 +347,11 @@ namespace GalmeRo.BusinessLogic.Services
         {
             return new List<SettingType>
             {
-                SettingType.AzureStorageSetting,
-                SettingType.ActiveDirectory,
-                SettingType.ActiveDirectoryFullSync,
-                SettingType.SwitchToBackupDatabaseCommand,
-                SettingType.FstripLicense,
-                SettingType.QLicense,
+                SettingType.LdapBindingSecret,
+                SettingType.EmailPassword,
+                SettingType.SmtpEmailPassword,
+                SettingType.ImapEmailPassword,
+                SettingType.Office365ClientSecret,
             };
         }
 

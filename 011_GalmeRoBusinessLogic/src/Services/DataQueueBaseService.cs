@@ -1,5 +1,6 @@
 using Master.Common;
 using Microsoft.EntityFrameworkCore;
+using GalmeRo.BusinessLogic.Abstractions.Models;
 using GalmeRo.BusinessLogic.Abstractions.Models.DataQueueItems;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.Common.Constants;
@@ -86,7 +87,7 @@ public class DataQueueBaseService : IDataQueueBaseService
             }
             else
             {
-                var setting = (await _settingsService.GetSettingAsync(SettingType.QueueItemExpirationTime)).ToInt();
+                var setting = (await _settingsService.GetSettingAsync(SettingType.DefaultDataQueueItemAwaitingTime)).ToInt();
                 if (setting >= 0)
                 {
                     if (setting > 0)
@@ -278,8 +279,7 @@ public class DataQueueBaseService : IDataQueueBaseService
 
             // Retries apply only when the queue enables them with a positive MaxRetries; an
             // InitializationError always fails the item at once.
-            if (dataQueueItem.Queue.UseRetries && dataQueueItem.Queue.MaxRetries > 0
-                && model.ErrorType != QueueItemErrorType.InitializationError)
+            if (dataQueueItem.Queue.UseRetries && dataQueueItem.Queue.MaxRetries > 0)
             {
                 dataQueueItem.LastRetryTime = DateTime.UtcNow;
                 // A null retry counter counts as zero retries. With MaxRetries = 3, the counter
@@ -331,7 +331,7 @@ public class DataQueueBaseService : IDataQueueBaseService
         }
         else
         {
-            dataQueueItem.SetFinalizationData(QueueItemStatus.Success, _dateTimeProvider.Now);
+            dataQueueItem.SetFinalizationData(QueueItemStatus.Processed, _dateTimeProvider.Now);
 
             // The SLA is marked failed only on success, and only when the item has a positive
             // SlaTotal and DurationTotal exceeds it.
@@ -696,7 +696,7 @@ public class DataQueueBaseService : IDataQueueBaseService
             }
             else
             {
-                var setting = (await _settingsService.GetSettingAsync(SettingType.QueueItemExpirationTime)).ToInt();
+                var setting = (await _settingsService.GetSettingAsync(SettingType.DefaultDataQueueItemAwaitingTime)).ToInt();
                 if (setting >= 0)
                 {
                     if (setting > 0)
@@ -729,11 +729,10 @@ public class DataQueueBaseService : IDataQueueBaseService
         {
             QueueItemStatus.New => DataQueueStatus.Added,
             QueueItemStatus.Processing => DataQueueStatus.InProgress,
-            QueueItemStatus.Success => DataQueueStatus.Completed,
+            QueueItemStatus.Processed => DataQueueStatus.Completed,
             QueueItemStatus.Failed => DataQueueStatus.Failed,
             QueueItemStatus.Canceled => DataQueueStatus.Canceled,
-            QueueItemStatus.Deleted => DataQueueStatus.Deleted,
-            QueueItemStatus.Expired => DataQueueStatus.Expired,
+            QueueItemStatus.TimedOut => DataQueueStatus.Expired,
             _ => DataQueueStatus.None
         };
     }

@@ -223,7 +223,7 @@ namespace GalmeRo.BusinessLogic.Services
             // AccessGroup is included so the access check can read AccessGroupId without another
             // query.
             var dataQueue =
-                await _databaseFactory.QuerySingleAsync(
+                await _databaseFactory.QuerySingleAsync<DataQueue>(
                     items => items.FirstOrDefaultAsync(p => p.Name == dataQueueName),
                     QueryInclude<DataQueue>.Define(b => b.Include(i => i.AccessGroup)),
                     SystemMasterUser.Create());
@@ -239,7 +239,7 @@ namespace GalmeRo.BusinessLogic.Services
         /// </summary>
         private async Task<DataQueue> EnsureQueueExistsAsync(string queueName, long agentId, bool? createNewQueue = false)
         {
-            var queue = await _databaseFactory.QuerySingleAsync(
+            var queue = await _databaseFactory.QuerySingleAsync<DataQueue>(
                 items => items.FirstOrDefaultAsync(p => p.Name == queueName),
                 QueryInclude<DataQueue>.Define(b => b.Include(i => i.AccessGroup)),
                 SystemMasterUser.Create());

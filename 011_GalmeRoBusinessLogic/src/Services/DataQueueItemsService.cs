@@ -1,3 +1,4 @@
+using System.Linq.Dynamic.Core;
 using System.Text.Json;
 using AutoMapper;
 using Master.Common;
@@ -179,7 +180,7 @@ public sealed class DataQueueItemsService : IDataQueueItemsService
     }
 
     public async Task<List<DataQueueItem>> ListQueueItemsByQueueIdAsync(long queueId)
-        => await _databaseFactory.QueryAsync(async qi => await qi.Where(p => p.Queue.Id == queueId).ToListAsync());
+        => await _databaseFactory.QueryAsync<DataQueueItem, List<DataQueueItem>>(async qi => await qi.Where(p => p.Queue.Id == queueId).ToListAsync());
 
     private async Task NotifyQueueItemChangedAsync(long queueItemId)
     {
@@ -421,7 +422,7 @@ public sealed class DataQueueItemsService : IDataQueueItemsService
         var statusesToCheckRefUniqueness = new List<QueueItemStatus>
         {
             QueueItemStatus.New,
-            QueueItemStatus.InProgress
+            QueueItemStatus.Processing
         };
 
         if (!string.IsNullOrEmpty(queue.UniqueStatuses))
@@ -450,7 +451,7 @@ public sealed class DataQueueItemsService : IDataQueueItemsService
             }
             else
             {
-                var defaultSlaIndays = await _settingsService.GetSettingsRecordAsync(SettingType.DefaultSLADayValue);
+                var defaultSlaIndays = await _settingsService.GetSettingsRecordAsync(SettingType.DefaultDataQueueItemAwaitingTime);
 
                 if (defaultSlaIndays is not null && int.TryParse(defaultSlaIndays, out var defaultSlaInDaysIntegerValue) &&
                     defaultSlaInDaysIntegerValue > 0)

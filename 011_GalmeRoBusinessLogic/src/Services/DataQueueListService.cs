@@ -1,3 +1,4 @@
+using System.Linq.Dynamic.Core;
 using AutoMapper;
 using Microsoft.EntityFrameworkCore;
 using GalmeRo.BusinessLogic.Abstractions.Models.DataQueues;
@@ -108,7 +109,7 @@ public class DataQueueListService(
 
 		// Sorting by Id when no sorters are given keeps the order stable, so Skip/Take pages and
 		// streamed chunks don't overlap or skip rows.
-		query = sorters.IsNullOrEmpty()
+		query = sorters is null || sorters.Length == 0
 			? query.OrderBy(p => p.Id)
 			: query.OrderBy(sorters.ToOrdering(MapSortingField));
 		
@@ -150,8 +151,8 @@ public class DataQueueListService(
 				.Select(g => new
 				{
 					QueueId = g.Key,
-					NewElementsCount = g.Count(i => i.Status == DataQueueItemStatus.Pending),
-					ProcessingElementsCount = g.Count(i => i.Status == DataQueueItemStatus.InProgress),
+					NewElementsCount = g.Count(i => i.Status == QueueItemStatus.New),
+					ProcessingElementsCount = g.Count(i => i.Status == QueueItemStatus.Processing),
 				})
 				.ToListAsync();
 
@@ -258,11 +259,11 @@ public class DataQueueListService(
 		// deletions that actually happened.
 		foreach (var itemId in deletedItemIds)
 		{
-			await _auditHelperService.AddAuditRecord(LoggableAction.DELETE, "DataQueueItems", itemId, "DataQueueItem was deleted");
+			await _auditHelperService.AddAuditRecord(LoggableAction.Delete, "DataQueueItems", itemId, "DataQueueItem was deleted");
 			_logger.LogInformation("DataQueueItem was deleted. ID: {DataQueueItemId}", itemId);
 		}
 
-		await _auditHelperService.AddAuditRecord(LoggableAction.DELETE, "DataQueues", id, "DataQueue was deleted successfully");
+		await _auditHelperService.AddAuditRecord(LoggableAction.Delete, "DataQueues", id, "DataQueue was deleted successfully");
 		_logger.LogInformation("DataQueue was deleted successfully. ID: {DataQueueId}", id);
 
 		// Stored files are removed only after the transaction commits, so a rollback never leaves

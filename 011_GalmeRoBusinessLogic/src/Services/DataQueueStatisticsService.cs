@@ -44,21 +44,21 @@ public class DataQueueStatisticsService : IDataQueueStatisticsService
                 var baseQuery = items.Where(i => i.DataQueueId == dataQueueId);
                 // Pending and in-process counts ignore the period and reflect the queue's current
                 // state.
-                var pendingCount = await baseQuery.CountAsync(i => i.Status == QueueItemStatus.Pending);
-                var inProcessCount = await baseQuery.CountAsync(i => i.Status == QueueItemStatus.InProcess);
+                var pendingCount = await baseQuery.CountAsync(i => i.Status == QueueItemStatus.New);
+                var inProcessCount = await baseQuery.CountAsync(i => i.Status == QueueItemStatus.Processing);
                 // "Today" means items created since the start date the helper gives for
-                // Period.Today, not items consumed today; completion time is not checked.
-                var consumedTodayItems = baseQuery.Where(i => i.CreationTime >= PeriodTargetDateHelper.ToStartDate(Period.Today, _dateTimeProvider));
-                var consumedTodayFailed = await consumedTodayItems.CountAsync(i => i.Status == QueueItemStatus.Consumed && i.SlaTotalFailed);
+                // Period.Day, not items consumed today; completion time is not checked.
+                var consumedTodayItems = baseQuery.Where(i => i.CreationTime >= PeriodTargetDateHelper.ToStartDate(Period.Day, _dateTimeProvider));
+                var consumedTodayFailed = await consumedTodayItems.CountAsync(i => i.Status == QueueItemStatus.Processed && i.SlaTotalFailed);
 
-                var consumedTodayWithDuration = consumedTodayItems.Where(i => i.Status == QueueItemStatus.Consumed && i.DurationTotal != null);
+                var consumedTodayWithDuration = consumedTodayItems.Where(i => i.Status == QueueItemStatus.Processed && i.DurationTotal != null);
                 double consumedTodayDurationTotalAvg = 0;
                 // AverageAsync throws on an empty sequence, so the average is computed only when
                 // at least one item matches; otherwise it stays 0.
                 if (await consumedTodayWithDuration.AnyAsync())
                     consumedTodayDurationTotalAvg = Math.Round(await consumedTodayWithDuration.AverageAsync(i => i.DurationTotal!.Value), 1);
 
-                var consumedTodayWithDurationProcess = consumedTodayItems.Where(i => i.DurationProcess != null && i.Status == QueueItemStatus.Consumed);
+                var consumedTodayWithDurationProcess = consumedTodayItems.Where(i => i.DurationProcess != null && i.Status == QueueItemStatus.Processed);
                 double consumedTodayDurationProcessAvg = 0;
                 if (await consumedTodayWithDurationProcess.AnyAsync())
                     consumedTodayDurationProcessAvg = Math.Round(await consumedTodayWithDurationProcess.AverageAsync(i => i.DurationProcess!.Value), 1);
@@ -68,23 +68,23 @@ public class DataQueueStatisticsService : IDataQueueStatisticsService
                 if (period.HasValue)
                     query = query.Where(i => i.CreationTime >= PeriodTargetDateHelper.ToStartDate(period.Value, _dateTimeProvider));
 
-                var totalConsumed = await query.CountAsync(i => i.Status == QueueItemStatus.Consumed);
+                var totalConsumed = await query.CountAsync(i => i.Status == QueueItemStatus.Processed);
                 // Error counts ignore status, so any item carrying that error type is counted,
                 // whatever state it is in now.
-                var totalConsumedFailedWithBusinessException = await query.CountAsync(i => i.ErrorType == QueueItemErrorType.BusinessException);
-                var totalConsumedFailedWithApplicationException = await query.CountAsync(i => i.ErrorType == QueueItemErrorType.ApplicationException);
-                var totalDeleted = await query.CountAsync(i => i.Status == QueueItemStatus.Deleted);
+                var totalConsumedFailedWithBusinessException = await query.CountAsync(i => i.ErrorType == QueueItemErrorType.Business);
+                var totalConsumedFailedWithApplicationException = await query.CountAsync(i => i.ErrorType == QueueItemErrorType.Technical);
+                var totalDeleted = await query.CountAsync(i => i.Status == QueueItemStatus.Canceled);
                 var totalRetried = await query.CountAsync(i => i.Status == QueueItemStatus.Retried);
-                var totalSlaFailed = await query.CountAsync(i => i.Status == QueueItemStatus.Consumed && i.SlaTotalFailed);
+                var totalSlaFailed = await query.CountAsync(i => i.Status == QueueItemStatus.Processed && i.SlaTotalFailed);
 
-                var totalWithDuration = query.Where(i => i.Status == QueueItemStatus.Consumed && i.DurationTotal != null);
+                var totalWithDuration = query.Where(i => i.Status == QueueItemStatus.Processed && i.DurationTotal != null);
                 double durationTotalAvg = 0;
                 // Same empty-sequence guard as the daily averages: with no consumed items that
                 // have a total duration, the result is 0 rather than an exception.
                 if (await totalWithDuration.AnyAsync())
                     durationTotalAvg = Math.Round(await totalWithDuration.AverageAsync(i => i.DurationTotal!.Value), 1);
 
-                var totalWithDurationProcess = query.Where(i => i.DurationProcess != null && i.Status == QueueItemStatus.Consumed);
+                var totalWithDurationProcess = query.Where(i => i.DurationProcess != null && i.Status == QueueItemStatus.Processed);
                 double durationProcessAvg = 0;
                 if (await totalWithDurationProcess.AnyAsync())
                     durationProcessAvg = Math.Round(await totalWithDurationProcess.AverageAsync(i => i.DurationProcess!.Value), 1);

@@ -69,7 +69,7 @@ namespace GalmeRo.BusinessLogic.Services
 
         public async Task<DataQueue?> GetQueueByNameOrDefaultAsync(string name)
         {
-            return await _databaseFactory.QuerySingleAsync(queues =>
+            return await _databaseFactory.QuerySingleAsync<DataQueue>(queues =>
                     queues.FirstOrDefaultAsync(p => p.Name == name),
                 QueryInclude<DataQueue>.Define(x => x.Include(i => i.AccessGroup))
             );

@@ -29,7 +29,7 @@ public class DataQueuesWorkflowService : IDataQueuesWorkflowService
     {
         var queue = await _databaseFactory.GetByIdAsync<DataQueue>(
             id: id,
-            user: SystemMasterUser.Create());
+            customUser: SystemMasterUser.Create());
 
         return queue;
     }
@@ -97,7 +97,7 @@ public class DataQueuesWorkflowService : IDataQueuesWorkflowService
     {
         var dataQueue = await _databaseFactory.GetByIdOrThrowAsync<DataQueue>(
             id: dataQueueId,
-            user: SystemMasterUser.Create());
+            customUser: SystemMasterUser.Create());
 
         return dataQueue;
     }

@@ -1,3 +1,4 @@
+using System.Linq.Dynamic.Core;
 using Master.Common;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
@@ -226,6 +227,20 @@ public class DependenciesService : VersionedStoredEntityService<Dependency, Depe
             await versions.SingleOrDefaultAsync(p => p.Name == name));
     }
 
+    /// <summary>
+    /// With no version given, the dependency's current version is returned.
+    /// </summary>
+    public override async Task<DependencyVersion> FindVersionAsync(long dependencyId, string? version = null)
+    {
+        var dependency = await _databaseFactory.GetByIdOrThrowAsync<Dependency>(dependencyId);
+        var currentVersionId = dependency.CurrentVersionId;
+
+        return await _databaseFactory.QuerySingleAsync<DependencyVersion>(versions => versions.SingleOrDefaultAsync(x =>
+                       x.DependencyId == dependencyId && (version == null ? x.Id == currentVersionId : x.Version == version)),
+                   QueryInclude<DependencyVersion>.Define(v => v.Include(i => i.Dependency).Include(i => i.Setting)))
+               ?? throw new EntityNotFoundException($"Version '{version}' not found for dependency with Id: {dependencyId}");
+    }
+
     public async Task<DependencyVersion> GetVersionAsync(string dependencyName, string version)
     {
         var entity = await _databaseFactory.QuerySingleAsync<DependencyVersion>(async (versions) =>
@@ -385,7 +400,7 @@ public class DependenciesService : VersionedStoredEntityService<Dependency, Depe
 
             // The author filter value is parsed as an int; a value that does not parse is ignored
             // and no author restriction is applied.
-            var authorFilterItem = filter.CustomFilters.Find(x => x.FilterElement == FilterElements.ByAuthorId);
+            var authorFilterItem = filter.CustomFilters.Find(x => x.FilterElement == FilterElements.DependencyAuthor);
             if (authorFilterItem != null && int.TryParse(authorFilterItem.Value, out var authorId))
             {
                 intermediateQuery = intermediateQuery.Where(x => x.DependencyVersionsAuthors.Any(a => a.DependencyAuthorId == authorId));

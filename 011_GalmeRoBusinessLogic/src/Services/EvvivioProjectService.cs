@@ -21,12 +21,12 @@ public class EvvivioProjectService : IEvvivioProjectService
 
     public async Task<bool> HasDependenciesAsync(
         Stream stream,
-        ArchiveType archiveType = ArchiveType.Zip,
+        ArchiveType archiveType = ArchiveType.Unknown,
         CancellationToken cancellationToken = default)
     {
         // Zip is the default, so it is treated as a request to detect the real archive type from
         // the stream's content.
-        if (archiveType == ArchiveType.Zip)
+        if (archiveType == ArchiveType.Unknown)
         {
             archiveType = _zipService.GetArchiveType(stream);
         }

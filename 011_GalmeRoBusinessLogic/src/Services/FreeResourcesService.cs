@@ -155,7 +155,7 @@ namespace GalmeRo.BusinessLogic.Services
 
         private async Task CompleteWorkItemsAsync(IMasterDataBase db, DateTime time)
         {
-            var workItems = await db.FindAll<WorkItem>(w => w.WorkStatus == PackageExecutionStatus.Running).ToArrayAsync();
+            var workItems = await db.FindAll<WorkItem>(w => w.WorkStatus == WorkStatus.InProgress).ToArrayAsync();
             await _workItemsService.CompleteWorkItemsAsync(db, workItems, time, "Stopped due to Master restart");
         }
 

@@ -23,7 +23,7 @@ public class ImageCreator : IImageCreator
         // of one listed format; any other count throws.
         var bytesPerPixel = BytesPerPixel(bytes, width, height);
 
-        var image = bytesPerPixel switch
+        SixLabors.ImageSharp.Image image = bytesPerPixel switch
         {
             1 => SixLabors.ImageSharp.Image.LoadPixelData<SixLabors.ImageSharp.PixelFormats.A8>(bytes, width, height),
             8 => SixLabors.ImageSharp.Image.LoadPixelData<SixLabors.ImageSharp.PixelFormats.L8>(bytes, width, height),

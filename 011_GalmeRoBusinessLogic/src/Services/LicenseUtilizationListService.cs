@@ -1,3 +1,4 @@
+using System.Linq.Dynamic.Core;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using Master.Common;
 using GalmeRo.BusinessLogic.Specifications.LicenseUtilization;
@@ -112,7 +113,7 @@ namespace GalmeRo.BusinessLogic.Services
             {
                 {"id", nameof(LicenseUtilizationCustomQueryResultItem.Id)},
                 {"robotLicense", "LicenseUID"},
-                {"task", nameof(LicenseUtilizationCustomQueryResultItem.TaskName)},
+                {"task", nameof(LicenseUtilizationCustomQueryResultItem.WorkDefentionName)},
                 {"userID", nameof(LicenseUtilizationCustomQueryResultItem.UserId)},
                 {"utilizeStartTime", nameof(LicenseUtilizationCustomQueryResultItem.UtilizeStartTime)},
                 {"utilizeEndTime", nameof(LicenseUtilizationCustomQueryResultItem.UtilizeEndTime)},

@@ -1,9 +1,12 @@
+using MailAuthenticationTypes = GalmeRo.Workflows.Contracts.Models.Enums.MailAuthenticationTypes;
+using System.Linq.Dynamic.Core;
 using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.BusinessLogic.Specifications;
 using GalmeRo.BusinessLogic.Specifications.MailAccounts;
 using GalmeRo.Common.Enums;
+using GalmeRo.BusinessLogic.Exceptions;
 using GalmeRo.Common.Exceptions;
 using GalmeRo.Common.Filters;
 using GalmeRo.Common.Filters.Models.Filters;
@@ -19,6 +22,12 @@ namespace GalmeRo.BusinessLogic.Services;
 
 public class MailAccountListService : IMailAccountListService
 {
+    /// <summary>
+    /// Parameter sources through which a workflow refers to a mail account.
+    /// </summary>
+    private static readonly ParameterSourceTypes[] MailAccountSourceTypes =
+        [ParameterSourceTypes.MailAccount, ParameterSourceTypes.SMTPMailAccount, ParameterSourceTypes.IMAPMailAccount];
+
     private readonly IMasterDatabaseFactory _db;
     private readonly IEncryptionService _encryptionService;
 
@@ -36,7 +45,7 @@ public class MailAccountListService : IMailAccountListService
             {
                 // OAuth2 accounts match any requested protocol, since they are kept whatever
                 // protocol rows they have.
-                query = query.Where(p => p.AuthenticationType == MailAuthenticationTypes.OAuth2 
+                query = query.Where(p => p.AuthenticationType == MailAuthenticationTypes.Office365 
                                          || p.Protocols.Any(p1 => p1.Protocol == mailProtocol));
             }
             return await query.ToListAsync();
@@ -50,8 +59,8 @@ public class MailAccountListService : IMailAccountListService
             var usedIds = await db.QueryAsync<WorkflowParameterSourceReference, List<long>>(async query =>
             {
                 return await query
-                    .Where(p => p.MailAccountSettingsId != null)
-                    .Select(p => p.MailAccountSettingsId!.Value)
+                    .Where(p => MailAccountSourceTypes.Contains(p.ParameterSourceType))
+                    .Select(p => p.ParameterSourceId)
                     .ToListAsync();
             });
 
@@ -63,7 +72,7 @@ public class MailAccountListService : IMailAccountListService
                 if (mailProtocol != MailProtocols.NotSet)
                 {
                     query = query.Where(p =>
-                        p.AuthenticationType == MailAuthenticationTypes.OAuth2 ||
+                        p.AuthenticationType == MailAuthenticationTypes.Office365 ||
                         p.Protocols.Any(p => (int)p.Protocol == (int)mailProtocol));
                 }
                 return await query.ToListAsync();
@@ -137,7 +146,11 @@ public class MailAccountListService : IMailAccountListService
                 .Select(p => new MailAccountProtocolModel
                 {
                     MailAccountSettingsId = p.MailAccountSettingsId,
-                    Protocol = p.Protocol
+                    Protocol = p.Protocol,
+                    Login = p.Login,
+                    Email = p.Email,
+                    Host = p.Host,
+                    Port = p.Port
                 })
                 .ToListAsync();
         });
@@ -328,9 +341,9 @@ public class MailAccountListService : IMailAccountListService
     {
         switch (settings.AuthenticationType)
         {
-            case MailAuthenticationTypes.Password:
+            case MailAuthenticationTypes.Default:
                 break;
-            case MailAuthenticationTypes.OAuth2:
+            case MailAuthenticationTypes.Office365:
                 // Same rule as on update: an OAuth2 account without a "ClientSecret" setting makes
                 // First throw; an empty secret is stored unencrypted as empty.
                 var secret = settings.ExtendedSettings.Settings.First(s => s.Name == "ClientSecret");
@@ -347,9 +360,9 @@ public class MailAccountListService : IMailAccountListService
     {
         switch (settings.AuthenticationType)
         {
-            case MailAuthenticationTypes.Password:
+            case MailAuthenticationTypes.Default:
                 break;
-            case MailAuthenticationTypes.OAuth2:
+            case MailAuthenticationTypes.Office365:
                 // First throws if an OAuth2 account has no setting named "ClientSecret"; OAuth2
                 // accounts must always carry that entry.
                 var secret = settings.ExtendedSettings.Settings.First(s => s.Name == "ClientSecret");
@@ -374,7 +387,7 @@ public class MailAccountListService : IMailAccountListService
         var usages = await _db.QueryAsync<WorkflowParameterSourceReference, List<WorkflowParameterSourceReference>>(async query =>
         {
             return await query
-                .Where(x => x.MailAccountSettingsId == mailAccountId)
+                .Where(x => MailAccountSourceTypes.Contains(x.ParameterSourceType) && x.ParameterSourceId == mailAccountId)
                 .ToListAsync();
         }, QueryInclude<WorkflowParameterSourceReference>.Define(d => d.Include(x => x.WorkflowSchema)));
 
@@ -397,7 +410,7 @@ public class MailAccountListService : IMailAccountListService
     private static async Task CheckAndThrowIfUsedByWorkflowAsync(IMasterDataBase db, long id)
     {
         var isIdUsed = await db.FindAll<WorkflowParameterSourceReference>()
-            .AnyAsync(x => x.MailAccountSettingsId == id);
+            .AnyAsync(x => MailAccountSourceTypes.Contains(x.ParameterSourceType) && x.ParameterSourceId == id);
 
         if (isIdUsed)
             throw new EntityUsedInWorkflowException(id);

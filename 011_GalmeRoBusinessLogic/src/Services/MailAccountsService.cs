@@ -63,7 +63,7 @@ public sealed class MailAccountsService : IMailAccountsService
     {
         // The projection copies only the listed columns, so Protocols stays unset here and only
         // the account password and client secret get decrypted for these results.
-        var settingsArray = await _db.QueryAsync(query => query.Where(x => ids.Contains(x.Id)).Select(s => new MailAccountSettings
+        var settingsArray = await _db.QueryAsync<MailAccountSettings, MailAccountSettings[]>(query => query.Where(x => ids.Contains(x.Id)).Select(s => new MailAccountSettings
         {
             Id = s.Id,
             Name = s.Name,

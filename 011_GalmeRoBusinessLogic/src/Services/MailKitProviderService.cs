@@ -324,25 +324,25 @@ namespace GalmeRo.BusinessLogic.Services
                 if (param.FilterName == "FromContains")
                 {
                     messages = messages
-                        .Where(w => w.Headers[MailKit.HeaderId.From] is not null && w.Headers[MailKit.HeaderId.From].ToLower().Contains(param.FilterValue.ToLower()))
+                        .Where(w => w.Headers[HeaderId.From] is not null && w.Headers[HeaderId.From].ToLower().Contains(param.FilterValue.ToLower()))
                         .ToList();
                 }
                 else if (param.FilterName == "ToContains")
                 {
                     messages = messages
-                        .Where(w => w.Headers[MailKit.HeaderId.To] is not null && w.Headers[MailKit.HeaderId.To].ToLower().Contains(param.FilterValue.ToLower()))
+                        .Where(w => w.Headers[HeaderId.To] is not null && w.Headers[HeaderId.To].ToLower().Contains(param.FilterValue.ToLower()))
                         .ToList();
                 }
                 else if (param.FilterName == "CcContains")
                 {
                     messages = messages
-                        .Where(w => w.Headers[MailKit.HeaderId.Cc] is not null && w.Headers[MailKit.HeaderId.Cc].ToLower().Contains(param.FilterValue.ToLower()))
+                        .Where(w => w.Headers[HeaderId.Cc] is not null && w.Headers[HeaderId.Cc].ToLower().Contains(param.FilterValue.ToLower()))
                         .ToList();
                 }
                 else if (param.FilterName == "SubjectContains")
                 {
                     messages = messages
-                        .Where(w => w.Headers[MailKit.HeaderId.Subject] is not null && w.Headers[MailKit.HeaderId.Subject].ToLower().Contains(param.FilterValue.ToLower()))
+                        .Where(w => w.Headers[HeaderId.Subject] is not null && w.Headers[HeaderId.Subject].ToLower().Contains(param.FilterValue.ToLower()))
                         .ToList();
                 }
                 else if (param.FilterName == "SentSince")

@@ -1,3 +1,4 @@
+using MailAuthenticationTypes = GalmeRo.Workflows.Contracts.Models.Enums.MailAuthenticationTypes;
 using Microsoft.Extensions.Logging;
 using GalmeRo.BusinessLogic.Abstractions.Models;
 using GalmeRo.BusinessLogic.Abstractions.Services;
@@ -40,7 +41,7 @@ public class MailServerConnectivityService : IMailServerConnectivityService
         // type other than Protocols, so Office 365 accounts are always checked on both.
         foreach (var protocol in new[] { MailProtocols.Smtp, MailProtocols.Imap }
                      .Where(p => mailAccount[p] != null
-                                 || mailAccount.AuthenticationType != MailAuthenticationTypes.Protocols))
+                                 || mailAccount.AuthenticationType != MailAuthenticationTypes.Default))
         {
             var checkResult = await CheckConnectivityAsync(mailAccount, protocol, cancellationToken);
             // Each protocol appears at most once, so Add cannot hit a duplicate key; a null value
@@ -150,7 +151,7 @@ public class MailServerConnectivityService : IMailServerConnectivityService
 
         switch (mailAccount.AuthenticationType)
         {
-            case MailAuthenticationTypes.Protocols:
+            case MailAuthenticationTypes.Default:
                 await FillPasswordsFromSavedByProtocolsAsync(mailAccount, protocol);
                 break;
             case MailAuthenticationTypes.Office365:

@@ -1,3 +1,4 @@
+using MailAuthenticationTypes = GalmeRo.Workflows.Contracts.Models.Enums.MailAuthenticationTypes;
 using LinqKit;
 using Microsoft.FeatureManagement;
 using GalmeRo.BusinessLogic.Abstractions.Models;
@@ -155,7 +156,7 @@ public sealed class MasterMailService : IMasterMailService
     {
         switch (mailAccount.AuthenticationType)
         {
-            case MailAuthenticationTypes.Protocols:
+            case MailAuthenticationTypes.Default:
                 if (mailProtocol is MailProtocols.Smtp or MailProtocols.Imap)
                     return new MailSettings(mailAccount, mailProtocol);
                 break;

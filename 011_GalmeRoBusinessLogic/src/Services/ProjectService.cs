@@ -86,7 +86,7 @@ public class ProjectService : VersionedStoredEntityService<RpaProject, RpaProjec
         Task<RpaProjectVersion?> GetVersionAsync(IQueryable<RpaProjectVersion> versions) =>
             versions.SingleOrDefaultAsync(x => x.ProjectId == projectId && x.Version == version);
 
-        return await _databaseFactory.QuerySingleAsync(GetVersionAsync,
+        return await _databaseFactory.QuerySingleAsync<RpaProjectVersion>(GetVersionAsync,
             QueryInclude<RpaProjectVersion>.Define(pv => pv
                 .Include(i => i.Project)
                 .ThenInclude(t => t.AccessGroup)

@@ -99,7 +99,7 @@ public class ProjectTemplateService : VersionedStoredEntityService<RpaProjectTem
     public async Task<IEnumerable<RpaProjectTemplate>> GetAllAsync(ProjectTemplateType? templateType)
     {
         return await _databaseFactory.QueryAsync<RpaProjectTemplate>(async templates =>
-            await templates.Where(x => !templateType.HasValue || x.TemplateType == (int?)templateType).ToListAsync()
+            await templates.Where(x => !templateType.HasValue || x.TemplateType == templateType).ToListAsync()
         );
     }
 

@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
+using GalmeRo.BusinessLogic.Comparers;
 using GalmeRo.BusinessLogic.Abstractions.Models.RpaProjectTemplates;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.Common.Infrastructure;

@@ -1,5 +1,6 @@
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.BusinessLogic.Exceptions;
+using GalmeRo.Common.Exceptions;
 using GalmeRo.Common.Extensions;
 using GalmeRo.Common.Infrastructure;
 using GalmeRo.Common.Infrastructure.Exceptions;
@@ -180,7 +181,7 @@ public class QueueItemAttachmentFileService : IQueueItemAttachmentFileService
             await db.CommitAsync();
         });
 
-        await _auditHelperService.AddAuditRecord(LoggableAction.Deleted, nameof(DataQueueItemAttachmentFile), queueItemId, "Queue item attachment was deleted successfully");
+        await _auditHelperService.AddAuditRecord(LoggableAction.Delete, nameof(DataQueueItemAttachmentFile), queueItemId, "Queue item attachment was deleted successfully");
         _logger.LogInformation("Queue item attachment was successfully deleted. ID: {queueItemId}", queueItemId);
 
         // Storage is deleted only after the commit, so a failed transaction never leaves a
@@ -207,7 +208,7 @@ public class QueueItemAttachmentFileService : IQueueItemAttachmentFileService
         return queueItem;
     }
 
-    public async Task<(DataQueueItemAttachmentFile, Stream)> DownloadAttachmentFileAsync(long queueItemId, long attachmentFileId)
+    public async Task<(DataQueueItemAttachmentFile dataQueueItemAttachmentFile, Stream stream)> DownloadAttachmentFileAsync(long queueItemId, long attachmentFileId)
     {
         DataQueueItem queueItem = await _masterDatabaseFactory.GetByIdAsync(queueItemId, _includeAttachmentFile);
         ThrowExceptionIfQueueItemInvalid(queueItem, false);

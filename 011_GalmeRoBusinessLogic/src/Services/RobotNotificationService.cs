@@ -19,9 +19,9 @@ namespace GalmeRo.BusinessLogic.Services
         /// </summary>
         private static readonly Dictionary<WorkStatus, NotificationStatus> _statusMap = new Dictionary<WorkStatus, NotificationStatus>
         {
-            [WorkStatus.Completed] = NotificationStatus.Completed,
+            [WorkStatus.Disconnected] = NotificationStatus.Disconnected,
             [WorkStatus.Failed] = NotificationStatus.Failed,
-            [WorkStatus.Canceled] = NotificationStatus.Canceled
+            [WorkStatus.Stopped] = NotificationStatus.Stopped
         };
 
         private readonly IMasterDatabaseFactory _databaseFactory;
@@ -40,7 +40,7 @@ namespace GalmeRo.BusinessLogic.Services
         public async Task<bool> IsErrorNotificationEnabledAsync(CancellationToken cancellationToken = default)
         {
             var setting = await _databaseFactory.QuerySingleAsync<Setting>(
-                settings => settings.FirstOrDefaultAsync(f => f.SettingType == SettingType.ERROR_NOTIFICATIONS_ENABLED, cancellationToken));
+                settings => settings.FirstOrDefaultAsync(f => f.SettingType == SettingType.NotifyAboutRobotErrors, cancellationToken));
 
             // A missing setting means disabled. A value that is not "true" or "false" makes
             // bool.Parse throw.

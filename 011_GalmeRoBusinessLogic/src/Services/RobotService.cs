@@ -1,3 +1,4 @@
+using System.Linq.Dynamic.Core;
 using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
 using GalmeRo.BusinessLogic.Specifications;
@@ -48,7 +49,7 @@ public sealed class RobotService(
             var robotList = BuildQuery(filter, sorters, queryProvider);
 
             var filterItem = filter.CustomFilters
-                .Find(x => x.FilterElement == FilterElements.RobotsAndRequestedLicenses);
+                .Find(x => x.FilterElement == FilterElements.LicenseStatus);
 
             // Without the RobotsAndRequestedLicenses custom filter or the value flag, only robots
             // whose licence status is RequestedLicense are returned; either one lifts that
@@ -103,7 +104,7 @@ public sealed class RobotService(
             {
                 var query = BuildQuery(filter, sorters, queryProvider);
                 var filterItem = filter.CustomFilters
-                    .Find(x => x.FilterElement == FilterElements.RobotsAndRequestedLicenses);
+                    .Find(x => x.FilterElement == FilterElements.LicenseStatus);
 
                 // Must stay the same condition as in ListAsync, or a streamed list would hold
                 // different robots from the paged screen.

@@ -132,7 +132,7 @@ namespace GalmeRo.BusinessLogic.Services
         private async Task<RpaParameter?> GetDataByKey(string key, long agentId)
         {
             var parameter = await _databaseFactory
-                            .QuerySingleAsync(
+                            .QuerySingleAsync<RpaParameter>(
                                 parameters => parameters.FirstOrDefaultAsync(p => p.Key == key),
                                 QueryInclude<RpaParameter>.Define(x => x.Include(a => a.AccessGroup)),
                                 SystemMasterUser.Create());

@@ -122,7 +122,7 @@ public class RpaParameterService : IRpaParameterService
     {
         // Existence is checked as the system user and outside the transaction, so a row added or
         // removed between this check and the transaction is not seen by the branch below.
-        var keyExsist = await _databaseFactory.HasAnyAsync<RpaParameter>(p => p.Key == key, user: SystemMasterUser.Create());
+        var keyExsist = await _databaseFactory.HasAnyAsync<RpaParameter>(p => p.Key == key, customUser: SystemMasterUser.Create());
 
         await _databaseFactory.RunInTransactionAsync(async db =>
         {

@@ -28,7 +28,7 @@ public class RpaParameterWorkflowService : IRpaParameterWorkflowService
     {
         // Loaded as the system user, so the caller's own access is not applied to this lookup.
         var param = await _databaseFactory
-            .GetByIdAsync<RpaParameter>(parameterId, user: SystemMasterUser.Create());
+            .GetByIdAsync<RpaParameter>(parameterId, customUser: SystemMasterUser.Create());
         
         if (param is null)
         {

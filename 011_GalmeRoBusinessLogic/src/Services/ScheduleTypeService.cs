@@ -1,9 +1,9 @@
+using System.Linq.Dynamic.Core;
 using AutoMapper;
 using Master.Common;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.FeatureManagement;
 using Microsoft.Extensions.Configuration;
-using GalmeRo.BusinessLogic.Abstractions.Exceptions;
 using GalmeRo.BusinessLogic.Abstractions.Models.ScheduleTypes;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.BusinessLogic.Specifications;
@@ -54,7 +54,7 @@ public class ScheduleTypeService : IScheduleTypeService
                     .Select(s => new ScheduleTypeViewModel
                     {
                         ScheduleType = s,
-                        ExecutionTime = s.ScheduleMode == ScheduleMode.CronExpression
+                        ExecutionTime = s.ScheduleMode == ScheduleMode.Cron
                             ? CronExpressionExecutor.GetReadableDescriptionOfCRON(s.CronExpression, locale)
                             : string.Empty,
                         CreatedOn = s.CreatedOn,
@@ -124,9 +124,9 @@ public class ScheduleTypeService : IScheduleTypeService
     {
         switch (mode)
         {
-            case ScheduleTypeMode.All: return await ListAllScheduleDefinitionsAsync();
-            case ScheduleTypeMode.QueueTrigger:
-            case ScheduleTypeMode.QueueTriggerTime:
+            case ScheduleTypeMode.None: return await ListAllScheduleDefinitionsAsync();
+            case ScheduleTypeMode.Cron:
+            case ScheduleTypeMode.Calendar:
             default:
                 // The mode is converted by name, so every mode other than All needs a ScheduleMode
                 // member with the same name. Otherwise Enum.Parse throws ArgumentException.
@@ -191,7 +191,7 @@ public class ScheduleTypeService : IScheduleTypeService
             // another mode is kept as it was.
             switch (model.ScheduleMode)
             {
-                case ScheduleMode.CronExpression:
+                case ScheduleMode.Cron:
                     scheduleType.CronExpression = model.CronExpression;
                     break;
                 case ScheduleMode.Calendar:

@@ -1,3 +1,4 @@
+using System.Linq.Dynamic.Core;
 using AutoMapper;
 using Master.Common;
 using Microsoft.EntityFrameworkCore;

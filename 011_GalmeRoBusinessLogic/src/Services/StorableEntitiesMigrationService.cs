@@ -96,13 +96,13 @@ public class StorableEntitiesMigrationService : IStorableEntitiesMigrationServic
                 // a Failed state and an audit entry.
                 state = settings?.WarehouseEntity switch
                 {
-                    WarehouseEntities.RpaProjectVersion =>
+                    WarehouseEntities.ProjectVersions =>
                         await _storableEntitiesMigrator.MigrateAsync<RpaProjectVersion>(ct),
-                    WarehouseEntities.RpaProjectTemplateVersion =>
+                    WarehouseEntities.ProjectTemplateVersions =>
                         await _storableEntitiesMigrator.MigrateAsync<RpaProjectTemplateVersion>(  ct),
-                    WarehouseEntities.Dependency =>
+                    WarehouseEntities.DependencyVersions =>
                         await _storableEntitiesMigrator.MigrateAsync<DependencyVersion>( ct),
-                    WarehouseEntities.DataQueueItemAttachmentFile =>
+                    WarehouseEntities.QueueItemAttachmentFile =>
                         await _storableEntitiesMigrator.MigrateAsync<DataQueueItemAttachmentFile>( ct),
                     _ => throw new ItemNotFoundException()
                 };
@@ -137,7 +137,7 @@ public class StorableEntitiesMigrationService : IStorableEntitiesMigrationServic
             // left empty.
             await _auditService.AddAuditRecord(new AuditRecord(
                 backgroundProcess.User,
-                LoggableAction.StorableMigration,
+                LoggableAction.Update,
                 "Storable", stateDescription, "", "", "", "", "", "", "", "", ""));
         
             // The token is cancelled whatever the outcome, so nothing keyed as "migration" stays

@@ -8,6 +8,7 @@ using GalmeRo.Common.Models.Interfaces;
 using GalmeRo.BusinessLogic.Abstractions.Models.Audit;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.BusinessLogic.Exceptions;
+using GalmeRo.Common.Exceptions;
 using GalmeRo.BusinessLogic.Warehouse;
 using Microsoft.Extensions.Logging;
 
@@ -105,7 +106,7 @@ public class StorableEntitiesMigrator : IStorableEntitiesMigrator
             catch (Exception ex)
             {
                 _logger.LogError("File {storableEntity.FileId} migration error: {ex}", storableEntity.FileId, ex);
-                await AddAuditRecordAsync($"Error occurred during file {storableEntity.FileId} migration", LoggableAction.Error);
+                await AddAuditRecordAsync($"Error occurred during file {storableEntity.FileId} migration", LoggableAction.FileMigrationError);
             }
         }
     }
@@ -119,7 +120,7 @@ public class StorableEntitiesMigrator : IStorableEntitiesMigrator
             // SettingId is left unchanged, and the old-storage delete never runs.
             if (fileStream == Stream.Null)
             {
-                await AddAuditRecordAsync($"File not found {typeof(T).Name} {storableEntity.FileId}", LoggableAction.Error);
+                await AddAuditRecordAsync($"File not found {typeof(T).Name} {storableEntity.FileId}", LoggableAction.FileMigrationError);
 
                 return;
             }
@@ -131,7 +132,7 @@ public class StorableEntitiesMigrator : IStorableEntitiesMigrator
             // match. On a mismatch nothing is written or deleted.
             if (!fileHash.Equals(storableEntity.HashSum, StringComparison.OrdinalIgnoreCase))
             {
-                await AddAuditRecordAsync($"Incorrect checksum for file {typeof(T).Name} {storableEntity.FileId}", LoggableAction.Error);
+                await AddAuditRecordAsync($"Incorrect checksum for file {typeof(T).Name} {storableEntity.FileId}", LoggableAction.FileMigrationError);
                 
                 return;
             }
@@ -149,7 +150,7 @@ public class StorableEntitiesMigrator : IStorableEntitiesMigrator
         catch (Exception ex)
         {
             _logger.LogError("Could not delete the file {storableEntity.FileId} {ex}", storableEntity.FileId, ex.Message);
-            await AddAuditRecordAsync($"Could not delete the file {storableEntity.FileId}", LoggableAction.Error);
+            await AddAuditRecordAsync($"Could not delete the file {storableEntity.FileId}", LoggableAction.FileMigrationError);
         }
 
         // Reached only when the save succeeded. If the save throws, the record keeps its old

@@ -28,7 +28,7 @@ namespace GalmeRo.BusinessLogic.Services
             _claimService = claimService;
         }
 
-        public async Task<(string emailSubject, string emailBody)> ConstructRobotErrorEmailAsync(long workItemId, Agent? agent, CancellationToken cancellationToken = default)
+        public async Task<(string subject, string body)> ConstructRobotErrorEmailAsync(long workItemId, Agent? agent, CancellationToken cancellationToken = default)
         {
             // Сбор данных из БД
             var log = await _databaseFactory.QuerySingleAsync<WorkItemLog, WorkItemLog>(logs
@@ -67,7 +67,7 @@ namespace GalmeRo.BusinessLogic.Services
             return (emailSubject, emailBody);
         }
 
-        public async Task<(string emailSubject, string emailBody)> ConstructLockUserEmailAsync(string userName, string language)
+        public async Task<(string subject, string body)> ConstructLockUserEmailAsync(string userName, string language)
         {
             var model = new ScriptObject()
             {

@@ -1,3 +1,4 @@
+using System.Linq.Dynamic.Core;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -7,7 +8,6 @@ using System.Threading.Tasks;
 using Master.Common;
 using Microsoft.EntityFrameworkCore;
 using GalmeRo.BusinessLogic.Abstractions.Cache;
-using GalmeRo.BusinessLogic.Abstractions.Logs;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.BusinessLogic.Exceptions;
 using GalmeRo.BusinessLogic.Specifications;

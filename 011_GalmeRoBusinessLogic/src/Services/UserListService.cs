@@ -15,6 +15,7 @@ using GalmeRo.Common.Services.Abstractions;
 using GalmeRo.Common.UserAuth;
 using GalmeRo.Common.ViewModels;
 using GalmeRo.Common.ViewModels.Lists;
+using UserListItem = GalmeRo.Common.ViewModels.UserListItem;
 using GalmeRo.Infrastructure.UserAuth;
 using System;
 using System.Collections.Generic;
@@ -155,7 +156,7 @@ namespace GalmeRo.BusinessLogic.Services
                 
                 await this._auditService.AddAuditRecord(
                     user.UserName,
-                    LoggableAction.Edit,
+                    LoggableAction.Update,
                     "Admin",
                     user.Id,
                     comment, 
@@ -187,7 +188,7 @@ namespace GalmeRo.BusinessLogic.Services
                 await this._userActivityService.UpdateUserLastActionAsync(user.Id);
                 await this._auditService.AddAuditRecord(
                     user.UserName,
-                    LoggableAction.Edit,
+                    LoggableAction.Update,
                     "Admin",
                     user.Id,
                     comment, 
@@ -236,9 +237,9 @@ namespace GalmeRo.BusinessLogic.Services
                 await this._auditService.AddAuditRecord(
                     _currentUser.Login,
                     LoggableAction.Update,
-                    securityObjectId: user.Id,
-                    comments: $"User password has been changed",
-                    info: user.UserName);
+                    Sections.Users, changedObject: user.Id,
+                    comment: $"User password has been changed",
+                    changedObjectName: user.UserName);
 
                 await this._masterUserCacheService.UpdateAsync(userId);
 
@@ -464,7 +465,7 @@ namespace GalmeRo.BusinessLogic.Services
             var comment = "User has been created with roles: " + string.Join(", ", model.UserRoles) + " and groups: " + string.Join(", ", model.UserGroups);
 
             await this.AddAuditRecord(
-                LoggableAction.Save,
+                LoggableAction.Create,
                 user.Id,
                 comment, user.UserName);
 

@@ -27,7 +27,7 @@ public class UserSettingsService : IUserSettingsService
         var settings = await _databaseFactory.QuerySingleAsync<UserSettings>(async us =>
         {
             return await us.FirstOrDefaultAsync(f => f.UserId == userId);
-        }, masterUser: SystemMasterUser.Create());
+        }, customUser: SystemMasterUser.Create());
         
         // Null is returned when the user has no settings row, even though the declared return type
         // is not nullable.

@@ -1,3 +1,4 @@
+using System.Linq.Dynamic.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,7 +24,6 @@ using GalmeRo.Common.Models.Enums;
 using GalmeRo.Common.ViewModels.Lists;
 using GalmeRo.EventHandling.Abstractions.Enums;
 using GalmeRo.EventHandling.Abstractions.Services;
-using GalmeRo.EventHandling.Contracts.Events.SystemEvents;
 using GalmeRo.Workflows.Services.Contracts;
 
 
@@ -75,7 +75,7 @@ public partial class WorkDefinitionListService : IWorkDefinitionListService
 			{
 				// The custom filter string is parsed by Dynamic LINQ at run time; null or empty
 				// means no extra condition.
-				query = DynamicQueryable.Where(query, customFilterString);
+				query = DynamicQueryableExtensions.Where(query, customFilterString);
 			}
 			query = query.Where(filter.ToExpression());
 			if (sorters == null || sorters.Length == 0)
@@ -86,7 +86,7 @@ public partial class WorkDefinitionListService : IWorkDefinitionListService
 			{
 				// Client field names are translated by MapSortingField before Dynamic LINQ sees
 				// them; a name with no mapping is passed through unchanged.
-				query = DynamicQueryable.OrderBy(query, sorters.ToOrdering(MapSortingField), null);
+				query = DynamicQueryableExtensions.OrderBy(query, sorters.ToOrdering(MapSortingField));
 			}
 			// Skip and Take run on the ordered query, so skip 20 and take 10 return rows 21 to 30
 			// of that order.
@@ -108,7 +108,7 @@ public partial class WorkDefinitionListService : IWorkDefinitionListService
 			string customFilterString = WorkDefinitionListExpressionTextBuilder.GetCustomFilterString(filter);
 			if (!string.IsNullOrEmpty(customFilterString))
 			{
-				countQuery = DynamicQueryable.Where(countQuery, customFilterString);
+				countQuery = DynamicQueryableExtensions.Where(countQuery, customFilterString);
 			}
 			// Changes the filter in place before its count expression is built, so the page query
 			// below also sees the changed filter.
@@ -120,7 +120,7 @@ public partial class WorkDefinitionListService : IWorkDefinitionListService
 			}
 			else
 			{
-				countQuery = DynamicQueryable.OrderBy(countQuery, sorters.ToOrdering(MapSortingField), null);
+				countQuery = DynamicQueryableExtensions.OrderBy(countQuery, sorters.ToOrdering(MapSortingField));
 			}
 			return await EntityFrameworkQueryableExtensions.CountAsync(countQuery);
 		});
@@ -134,7 +134,7 @@ public partial class WorkDefinitionListService : IWorkDefinitionListService
 			}
 			if (!string.IsNullOrEmpty(customFilterString))
 			{
-				query = DynamicQueryable.Where(query, customFilterString);
+				query = DynamicQueryableExtensions.Where(query, customFilterString);
 			}
 			query = query.Where(filter.ToExpression());
 			if (sorters == null || sorters.Length == 0)
@@ -143,7 +143,7 @@ public partial class WorkDefinitionListService : IWorkDefinitionListService
 			}
 			else
 			{
-				query = DynamicQueryable.OrderBy(query, sorters.ToOrdering(MapSortingField), null);
+				query = DynamicQueryableExtensions.OrderBy(query, sorters.ToOrdering(MapSortingField));
 			}
 			List<WorkDefinitionQueryResultItem> items = await EntityFrameworkQueryableExtensions.ToListAsync(query.Skip(skip).Take(take));
 			return new ListItemsResult<WorkDefinitionListItem>(items.Select((WorkDefinitionQueryResultItem x) => new WorkDefinitionListItem(x)).ToList(), totalCount);
@@ -166,7 +166,7 @@ public partial class WorkDefinitionListService : IWorkDefinitionListService
 			}
 			if (!string.IsNullOrEmpty(customFilterString))
 			{
-				query = DynamicQueryable.Where(query, customFilterString);
+				query = DynamicQueryableExtensions.Where(query, customFilterString);
 			}
 			query = query.Where(filter.ToExpression());
 			if (sorters == null || sorters.Length == 0)
@@ -175,7 +175,7 @@ public partial class WorkDefinitionListService : IWorkDefinitionListService
 			}
 			else
 			{
-				query = DynamicQueryable.OrderBy(query, sorters.ToOrdering(MapSortingField), null);
+				query = DynamicQueryableExtensions.OrderBy(query, sorters.ToOrdering(MapSortingField));
 			}
 			return query.Select((WorkDefinitionUiQueryResultItem x) => new WorkDefinitionUiListItem(x)).AsAsyncEnumerable();
 		});
@@ -338,7 +338,7 @@ public partial class WorkDefinitionListService : IWorkDefinitionListService
 			WorkDefinitionUpdateResult workDefinitionUpdateResult2 = updateResult;
 			// Only subscriptions to work state change events with URL handlers count as
 			// dependencies here.
-			Dictionary<long, string> eventSubscriptions = await _eventSubscriptionService.ListSubscriptionsByUsedEntityIdAsync(workDefinitionId, "WorkStateChangedMessage", EventHandlerTypes.Url);
+			Dictionary<long, string> eventSubscriptions = await _eventSubscriptionService.ListSubscriptionsByUsedEntityIdAsync(workDefinitionId, "WorkStateChangedMessage", EventHandlerTypes.WebhookCall);
 			workDefinitionUpdateResult2.EventSubscriptions = eventSubscriptions;
 			if (!updateResult.HasAnyDependencies)
 			{
@@ -392,7 +392,7 @@ public partial class WorkDefinitionListService : IWorkDefinitionListService
 	/// </summary>
 	private async Task<bool> ClearWorksByWorkDefinitionIdAsync(IMasterDataBase database, long workDefinitionId)
 	{
-		List<WorkItem> workItems = await database.FindAll((WorkItem p) => p.WorkDefinitionId == workDefinitionId && p.WorkStatus == WorkStatus.InQueue).ToListAsync();
+		List<WorkItem> workItems = await database.FindAll((WorkItem p) => p.WorkDefinitionId == workDefinitionId && p.WorkStatus == WorkStatus.New).ToListAsync();
 		try
 		{
 			if (workItems.Any())
@@ -401,7 +401,7 @@ public partial class WorkDefinitionListService : IWorkDefinitionListService
 				{
 					// The status is set before ReleaseIfLockedAsync is called, so the release step
 					// sees the item already marked Deleted.
-					workItem.WorkStatus = WorkStatus.Deleted;
+					workItem.WorkStatus = WorkStatus.Canceled;
 					await _workItemResourcesManager.ReleaseIfLockedAsync(database, workItem);
 					database.Update(workItem);
 				}

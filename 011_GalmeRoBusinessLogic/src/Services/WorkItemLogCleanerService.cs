@@ -5,6 +5,7 @@ using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.Common.Enums;
 using GalmeRo.Common.Infrastructure;
 using GalmeRo.Common.Models.Entities;
+using GalmeRo.Common.Models.Enums;
 using GalmeRo.Infrastructure;
 using GalmeRo.Infrastructure.EntityFramework.SqlRawQueries;
 using Microsoft.EntityFrameworkCore;

@@ -1,3 +1,4 @@
+using System.Linq.Dynamic.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -114,9 +115,9 @@ public sealed class WorkItemLogListService : IWorkItemLogListService
     {
         return field switch
         {
-            "workDefinition" => nameof(WorkDefinitionRuns.WorkDefinitionName),
-            "agent" => nameof(WorkDefinitionRuns.AgentName),
-            "project" => nameof(WorkDefinitionRuns.ProjectName),
+            "workDefinition" => nameof(WorkItemLogCustomQueryResultItem.WorkDefinitionName),
+            "agent" => nameof(WorkItemLogCustomQueryResultItem.AgentName),
+            "project" => nameof(WorkItemLogCustomQueryResultItem.ProjectName),
             _ => field
         };
     }

@@ -144,7 +144,7 @@ namespace GalmeRo.BusinessLogic.Services
                 ),
 
                 // Used in batch log insert, since unauthenticated.
-                user: SystemMasterUser.Create()
+                customUser: SystemMasterUser.Create()
             );
         }
     }

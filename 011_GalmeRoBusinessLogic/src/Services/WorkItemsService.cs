@@ -1,5 +1,4 @@
 using Microsoft.EntityFrameworkCore;
-using GalmeRo.BusinessLogic.Abstractions.Exceptions;
 using GalmeRo.BusinessLogic.Abstractions.Models.WorkItem;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.BusinessLogic.Abstractions.Services.Bll;
@@ -15,6 +14,7 @@ using GalmeRo.Common.Models.Enums;
 using AutoMapper;
 using GalmeRo.BusinessLogic.Abstractions.Models.Logs;
 using GalmeRo.Common.Filters.Models.Filters;
+using GalmeRo.BusinessLogic.Specifications.Works;
 using WorkItem = GalmeRo.Common.Models.Entities.WorkItem;
 
 namespace GalmeRo.BusinessLogic.Services;
@@ -74,7 +74,7 @@ public class WorkItemsService : IWorkItemsService
         await _databaseFactory.RunInTransactionAsync(async db =>
         {
             var definitions = await db.FindAll<WorkItem>(w =>
-                    w.WorkStatus == WorkStatus.Executing
+                    w.WorkStatus == WorkStatus.InProgress
                     && w.WorkDefinition.IsDeleted,
                 QueryInclude<WorkItem>.Empty())
                 .ToListAsync();
@@ -83,7 +83,7 @@ public class WorkItemsService : IWorkItemsService
             {
                 // Each item's resource locks are released right after its status changes, and the
                 // update is then queued in the same transaction.
-                workItem.SetStatus(WorkStatus.CompleteByUser, date);
+                workItem.SetStatus(WorkStatus.Stopped, date);
 
                 await _workItemResourcesManager.ReleaseIfLockedAsync(db, workItem);
                 db.Update(workItem);
@@ -103,7 +103,7 @@ public class WorkItemsService : IWorkItemsService
     {
         foreach (var workItem in workItems)
         {
-            workItem.SetStatus(WorkStatus.CompleteByUser, date);
+            workItem.SetStatus(WorkStatus.Stopped, date);
 
             await _workItemResourcesManager.ReleaseIfLockedAsync(db, workItem);
             db.Update(workItem);

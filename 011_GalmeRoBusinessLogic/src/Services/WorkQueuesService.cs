@@ -1,3 +1,4 @@
+using System.Linq.Dynamic.Core;
 using System.Linq.Expressions;
 using AutoMapper;
 using GalmeRo.BusinessLogic.Abstractions.Models;
@@ -5,6 +6,7 @@ using GalmeRo.BusinessLogic.Abstractions.Models.WorkQueues;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.BusinessLogic.Exceptions;
 using GalmeRo.BusinessLogic.Specifications.Works;
+using GalmeRo.Common.Constants;
 using GalmeRo.Common.Filters.Models.Filters;
 using GalmeRo.Common.Filters.Models.Paging;
 using GalmeRo.Common.Infrastructure;
@@ -85,7 +87,7 @@ public class WorkQueuesService : IWorkQueuesService
                 TaskId = (int?)i.WorkDefinitionId,
                 TaskQueueId = (int)i.WorkQueueId,
                 TaskName = i.WorkDefinition.Name,
-                AgentId = i.AgentId,
+                AgentId = (int?)i.AgentId,
                 EntryTime = i.CreationTime,
                 TaskQueueItemId = (int?)i.WorkQueueId,
                 TaskQueueItemStatus = WorkItemStatuses.Convert(i.WorkStatus),
@@ -207,7 +209,7 @@ public class WorkQueuesService : IWorkQueuesService
 				    })
 				    .ToList(),
 			    NewElementsCount = s.Works.Count(c => c.WorkStatus == WorkStatus.New),
-			    ProcessingElementsCount = s.Works.Count(c => c.WorkStatus == WorkStatus.Locked),
+			    ProcessingElementsCount = s.Works.Count(c => c.WorkStatus == WorkStatus.InProgress),
 			    AccessGroupId = s.AccessGroupId,
 			    AccessGroupName = s.AccessGroupId != null ? s.AccessGroup.Name : null,
 				CreatedOn = s.CreatedOn,

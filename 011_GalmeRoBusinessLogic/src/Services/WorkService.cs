@@ -29,6 +29,7 @@ using GalmeRo.EventHandling.Abstractions.Services.Internal;
 using GalmeRo.Infrastructure.MasterLockLib.Interfaces;
 using EVVIVIO.Utilities.QLicenseCore;
 using LogLevel = GalmeRo.Common.Models.LogLevel;
+using StatusLog = GalmeRo.Workflows.Contracts.Models.Enums.StatusLog;
 
 namespace GalmeRo.BusinessLogic.Services;
 
@@ -118,7 +119,7 @@ public partial class WorkService : IWorkService
             {
                 WorkQueueId = workDefinition.WorkQueueId,
                 WorkDefinitionId = workDefinition.Id,
-                Statuses = new[] { WorkStatus.New, WorkStatus.Started }
+                Statuses = new[] { WorkStatus.New, WorkStatus.InProgress }
             });
 
             // A limit of zero or less means no limit. With a limit of 5 and 5 items in New or
@@ -126,7 +127,7 @@ public partial class WorkService : IWorkService
             if (itemCount >= workDefinition.WorkQueueMaxUnhandledElements &&
                 workDefinition.WorkQueueMaxUnhandledElements > 0)
             {
-                return WorkItemStartStatus.UnhandledItemsLimitReached;
+                return WorkItemStartStatus.NotAddedToQueueByWorkQueueLimit;
             }
         }
 
@@ -139,12 +140,12 @@ public partial class WorkService : IWorkService
 
         if (!await _executingAgentManager.AnyAgentsExistAsync(workDefinition))
         {
-            return WorkItemStartStatus.AgentNotFound;
+            return WorkItemStartStatus.AgentsForStartNotFound;
         }
 
         if (!await _workItemLicenseManager.AnyLicensesExistAsync(workDefinition.WorkQueueId))
         {
-            return WorkItemStartStatus.WorkItemLicenseLimitIsReached;
+            return WorkItemStartStatus.NoVacantLicense;
         }
 
         return WorkItemStartStatus.Success;
@@ -158,7 +159,7 @@ public partial class WorkService : IWorkService
         var maintenanceMode = await _settingsService.GetMaintenanceModeAsync();
         if (maintenanceMode.IsMaintenanceModeActivated())
         {
-            return new(WorkItemStartStatus.Maintenance);
+            return new(WorkItemStartStatus.MaintenanceModeActivated);
         }
 
         var status = await ValidateWorkDefinition(workLaunchModel);
@@ -182,11 +183,11 @@ public partial class WorkService : IWorkService
         // in ValidateWorkDefinition.
         if (!ids.Any())
         {
-            return new(WorkItemStartStatus.UnhandledItemsLimitReached);
+            return new(WorkItemStartStatus.NotAddedToQueueByWorkQueueLimit);
         }
 
         // Exactly one item is requested above, so the first id is the only one.
-        return new(WorkItemStartStatus.Created, ids.First());
+        return new(WorkItemStartStatus.AddedToQueue, ids.First());
     }
 
     public async Task<WorkItemLaunchModel> PrepareStartAsync(IMasterDataBase db,
@@ -196,9 +197,9 @@ public partial class WorkService : IWorkService
         var result = await _masterLicenseManager.ValidateCurrentMasterLicenseAsync(db);
         // Any license status other than Valid stops the start before the agent or the work item is
         // touched.
-        if (result.Status != LicenseStatus.Valid)
+        if (result?.Status != LicenseStatus.Valid)
         {
-            workLaunchModel.StartStatus = WorkItemStartStatus.LicenseIsInvalid;
+            workLaunchModel.StartStatus = WorkItemStartStatus.InvalidMasterLicense;
             return workLaunchModel;
         }
 
@@ -208,7 +209,7 @@ public partial class WorkService : IWorkService
         // If only one work of this definition is allowed
         if (workLaunchModel.WorkItem.WorkQueueId == 1 && await IsInProgressAsync(db, workLaunchModel.WorkDefinition))
         {
-            workLaunchModel.StartStatus = WorkItemStartStatus.WorkItemIsAlreadyStarted;
+            workLaunchModel.StartStatus = WorkItemStartStatus.WorkAlreadyInProgress;
             return workLaunchModel;
         }
 
@@ -216,7 +217,7 @@ public partial class WorkService : IWorkService
         if (await _workSoftStopRecordService.IsWorkSoftStoppingAsync(db, workLaunchModel.WorkDefinition.Id))
         {
             // While a soft stop record exists for the definition, no new item of it is started.
-            workLaunchModel.StartStatus = WorkItemStartStatus.TriggerStartIsTemporaryDisabled;
+            workLaunchModel.StartStatus = WorkItemStartStatus.SoftStopIsInProcess;
             return workLaunchModel;
         }
 
@@ -264,7 +265,7 @@ public partial class WorkService : IWorkService
         db.Update(workLaunchModel.Agent);
 
         // Update work item
-        workLaunchModel.WorkItem.WorkStatus = WorkStatus.Started;
+        workLaunchModel.WorkItem.WorkStatus = WorkStatus.InProgress;
         // The project version actually sent is recorded on the item, so later reads see which
         // version ran.
         workLaunchModel.WorkItem.ProjectVersionId = workLaunchModel.ProjectVersion.Id;
@@ -290,7 +291,7 @@ public partial class WorkService : IWorkService
             // includes the item id, so each item has its own timeout job.
             await _quartzService.FireAndForgetWithDelayAsync<StopWorkItemByTimeoutJob>(
                 TimeSpan.FromSeconds(workItemLaunchModel.WorkDefinition.ExecutionTimeout.Value),
-                new JobKey(StopWorkItemByTimeoutJob.Key + workItemLaunchModel.WorkItem.Id), stopWorkItemModel);
+                new JobKey(StopWorkItemByTimeoutJob.Key.Name + workItemLaunchModel.WorkItem.Id, StopWorkItemByTimeoutJob.Key.Group), stopWorkItemModel);
         }
     }
 
@@ -422,7 +423,7 @@ public partial class WorkService : IWorkService
     {
         // Any Started item of the definition counts as in progress, whatever its queue.
         return await db.AnyAsync<WorkItem>(p => p.WorkDefinitionId == workDefinition.Id &&
-                                                p.WorkStatus == WorkStatus.Started);
+                                                p.WorkStatus == WorkStatus.InProgress);
     }
 
     public async Task<WorkStatus> GetActualWorkItemStatusAsync(WorkDefinition workDefinition,
@@ -431,8 +432,8 @@ public partial class WorkService : IWorkService
         var ti = await GetActualWorkItemAsync(workDefinition, cancellationToken);
         if (ti == null)
         {
-            // WorkStatus.None means the definition has never had a work item.
-            return WorkStatus.None;
+            // WorkStatus.Undefined means the definition has never had a work item.
+            return WorkStatus.Undefined;
         }
 
         return ti.WorkStatus;
@@ -493,7 +494,7 @@ public partial class WorkService : IWorkService
             // send failed.
             _logger.LogError(exc, "Cannot send task to agent.");
 
-            workLaunchModel.StartStatus = WorkItemStartStatus.AgentCommunicationError;
+            workLaunchModel.StartStatus = WorkItemStartStatus.AgentIsDisconnected;
 
             // Finishing as Faulted is wrapped separately, so its failure is only logged and the
             // method still returns false.
@@ -502,7 +503,7 @@ public partial class WorkService : IWorkService
                 // A repeatable definition gets a new New copy from this finish, so a failed send
                 // leads to a retry.
                 await FinishWorkAsync(
-                    new WorkItemFinishModel(workLaunchModel.WorkItem.Id, WorkStatus.Faulted, null,
+                    new WorkItemFinishModel(workLaunchModel.WorkItem.Id, WorkStatus.Failed, null,
                         "Cannot send task to agent."));
             }
             catch (Exception e)
@@ -675,9 +676,9 @@ public partial class WorkService : IWorkService
                 workItem.ExecutionStartTime = date;
                 // Only the Compromise and Minimum logging modes write the start failure reason to
                 // the item log. A missing project version is never logged here.
-                if (workItem.WorkDefinition.LoggingMode is StatusLog.Compromise or StatusLog.Minimum)
+                if (workItem.WorkDefinition.LoggingMode is StatusLog.LogAlways or StatusLog.ExtendedLogging)
                 {
-                    if (workItemLaunchModel.StartStatus != WorkItemStartStatus.NoProjectVersionIsFound)
+                    if (workItemLaunchModel.StartStatus != WorkItemStartStatus.NoActiveProjectVersion)
                     {
                         await _workItemLogsService.WriteLogsAsync(db, new LogModel
                         {
@@ -716,7 +717,7 @@ public partial class WorkService : IWorkService
             q.WorkDefinitionId == workDefinitionId && q.WorkStatus == WorkStatus.New);
 
         var workingCount = await _databaseFactory.CountAsync<WorkItem>(q =>
-            q.WorkDefinitionId == workDefinitionId && q.WorkStatus == WorkStatus.Started);
+            q.WorkDefinitionId == workDefinitionId && q.WorkStatus == WorkStatus.InProgress);
 
         await _dataEventHubService.WorkQueuesStatusUpdateAsync(workDefinitionId, newCount,
             workingCount);
@@ -725,7 +726,7 @@ public partial class WorkService : IWorkService
     public async Task StopAsync(long workDefinitionId)
     {
         var items = await _databaseFactory.QueryAsync<WorkItem, List<WorkItem>>(items =>
-                items.Where(p => p.WorkDefinitionId == workDefinitionId && p.WorkStatus == WorkStatus.Started)
+                items.Where(p => p.WorkDefinitionId == workDefinitionId && p.WorkStatus == WorkStatus.InProgress)
                     .ToListAsync(),
             QueryInclude<WorkItem>.Define(item => item.Include(p => p.WorkDefinition)));
 
@@ -759,7 +760,7 @@ public partial class WorkService : IWorkService
             // FinishWorkAsync clears the flag. Items already flagged are skipped.
             items = await db.FindAll<WorkItem>(p =>
                     p.SoftStopFlag == false && p.WorkDefinitionId == workDefinitionId &&
-                    p.WorkStatus == WorkStatus.Started,
+                    p.WorkStatus == WorkStatus.InProgress,
                 QueryInclude<WorkItem>.Empty()).ToArrayAsync();
             foreach (var item in items)
             {
@@ -777,7 +778,7 @@ public partial class WorkService : IWorkService
         var item = await _databaseFactory.GetByIdAsync<WorkItem>(workItemId);
 
         // A stop is only sent for Started items. Missing or other items are ignored.
-        if (item is {WorkStatus: WorkStatus.Started})
+        if (item is {WorkStatus: WorkStatus.InProgress})
         {
             await SendStopToAgentAsync(item);
         }
@@ -793,7 +794,7 @@ public partial class WorkService : IWorkService
                 var item = await db.GetByIdAsync<WorkItem>(workItemId);
                 // A missing item, one not Started, or one already flagged is left unchanged, so
                 // repeated calls are harmless.
-                if (item == null || item.WorkStatus != WorkStatus.Started || item.SoftStopFlag)
+                if (item == null || item.WorkStatus != WorkStatus.InProgress || item.SoftStopFlag)
                 {
                     return;
                 }
@@ -810,7 +811,7 @@ public partial class WorkService : IWorkService
     {
         // Each definition appears once, however many of its items are Started.
         return await _databaseFactory.QueryAsync<WorkItem, long[]>(items => items
-            .Where(p => p.WorkStatus == WorkStatus.Started)
+            .Where(p => p.WorkStatus == WorkStatus.InProgress)
             .Select(p => p.WorkDefinitionId)
             .Distinct()
             .ToArrayAsync());
@@ -829,7 +830,7 @@ public partial class WorkService : IWorkService
                             w.WorkDefinition.WorkQueueStartTimeout > 0 &&
                             w.CreationTime.AddMinutes(w.WorkDefinition.WorkQueueStartTimeout.Value) < date)
                 .ToListAsync(),
-            user: SystemMasterUser.Create());
+            customUser: SystemMasterUser.Create());
 
         foreach (var workItem in items)
         {
@@ -870,7 +871,7 @@ public partial class WorkService : IWorkService
                 if (workItem.WorkDefinition.IsRepeatable)
                 {
                     if (IsCancelOrSoftStop(workItem.WorkStatus, model.FinalWorkStatus) ||
-                        model.FinalWorkStatus == WorkStatus.Faulted)
+                        model.FinalWorkStatus == WorkStatus.Failed)
                     {
                         db.Insert(GetCopy(workItem));
                         result.WillBeRepeated = true;
@@ -880,7 +881,7 @@ public partial class WorkService : IWorkService
                         // Stopped.
                         workItem.WorkStatus = IsCancelOrSoftStop(workItem.WorkStatus, model.FinalWorkStatus)
                             ? WorkStatus.Stopped
-                            : WorkStatus.Faulted;
+                            : WorkStatus.Failed;
                     }
                     else
                     {
@@ -974,7 +975,7 @@ public partial class WorkService : IWorkService
 
                 // Only Started items become TimedOut. The end time and resource release are left
                 // to a later FinishWorkAsync, which then turns the item into Stopped.
-                if (item is {WorkStatus: WorkStatus.Started})
+                if (item is {WorkStatus: WorkStatus.InProgress})
                 {
                     item.WorkStatus = WorkStatus.TimedOut;
                     await _workItemLogsService.WriteLogsAsync(db, new LogModel
@@ -1032,7 +1033,7 @@ public partial class WorkService : IWorkService
         paramsForSend.LoggingMode = workDefinition.LoggingMode;
         // Detailed logging is switched on for the Compromise and Minimum modes. Other modes keep
         // whatever IsDetailedLog already holds.
-        if (workDefinition.LoggingMode is StatusLog.Compromise or StatusLog.Minimum)
+        if (workDefinition.LoggingMode is StatusLog.LogAlways or StatusLog.ExtendedLogging)
         {
             paramsForSend.IsDetailedLog = true;
         }

@@ -33,7 +33,7 @@ namespace GalmeRo.BusinessLogic.Specifications
 
                 switch (item.ValueType)
                 {
-                    case FilterValueTypes.Enumeration:
+                    case FilterValueTypes.Select:
                         if (item.FilterElement != null)
                         {
                             if (agentActions.Contains(item.FilterElement.ToString()))
@@ -44,7 +44,7 @@ namespace GalmeRo.BusinessLogic.Specifications
                                 {
                                     sql.Append(MemberPath(item.FieldId) + " = " + NumericLiteral(item.Value));
                                 }
-                                else if(item.FilterElement == FilterElements.Status && item.Value == UserStatus.NotActive.ToString())
+                                else if(item.FilterElement == FilterElements.UserStatus && item.Value == UserStatus.Blocked.ToString())
                                 {
                                     // The not-active status is stored as a missing value, so it is
                                     // matched with a null check rather than a string comparison.
@@ -71,7 +71,7 @@ namespace GalmeRo.BusinessLogic.Specifications
                         
                         break;
 
-                    case FilterValueTypes.Entity:
+                    case FilterValueTypes.SelectOrString:
                         if (item.Value != null)
                         {
                             string escapedItemValue = ExpressionTextBuilder.EscapeStringForExpression(item.Value);
@@ -98,7 +98,7 @@ namespace GalmeRo.BusinessLogic.Specifications
                                 // NumericLiteral throws.
                                 sql.Append($"({dataBaseName}Id != null && {dataBaseName}Id = {NumericLiteral(item.Value)})");
                             }
-                            else if (item.ConditionOperator == FilterConditions.DoesNotContain)
+                            else if (item.ConditionOperator == FilterConditions.NotEqual)
                             {
                                 // DoesNotContain is a whole-value inequality, unlike NotContains
                                 // which tests for a substring; null names count as a match for
@@ -135,7 +135,7 @@ namespace GalmeRo.BusinessLogic.Specifications
                             {
                                 sql.Append($"(string.IsNullOrEmpty({fieldId}) || !{fieldId}.Contains(\"{escapedItemValue}\"))");
                             }
-                            else if (item.ConditionOperator == FilterConditions.DoesNotContain)
+                            else if (item.ConditionOperator == FilterConditions.NotEqual)
                             {
                                 sql.Append($"(string.IsNullOrEmpty({fieldId}) || {fieldId} != \"{escapedItemValue}\")");
                             }
@@ -147,7 +147,7 @@ namespace GalmeRo.BusinessLogic.Specifications
                         break;
 
                     case FilterValueTypes.DateTime:
-                    case FilterValueTypes.Integer:
+                    case FilterValueTypes.Number:
                         // Date and integer filters are not applied; the placeholder still takes a
                         // slot so the joining " AND " stays valid.
                         sql.Append("(true = true)");

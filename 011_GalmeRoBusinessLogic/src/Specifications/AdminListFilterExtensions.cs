@@ -24,7 +24,7 @@ namespace GalmeRo.BusinessLogic.Specifications
                 spec = spec.And(new AdminListSearchTermFilterSpecification(filter.SearchTerm));
             }
 
-            if (filter.FastFilters.TryGetValue(FilterElements.Roles, out string userRolesRef))
+            if (filter.FastFilters.TryGetValue(FilterElements.UserRoles, out string userRolesRef))
                 spec = spec.And(new AdminListUserRolesFilterSpecification(userRolesRef));
 
             // Each fast filter applies only when its key is present with a value of the requested
@@ -32,10 +32,10 @@ namespace GalmeRo.BusinessLogic.Specifications
             if (filter.FastFilters.TryGetValue(FilterElements.UserGroups, out int userGroupRef))
                 spec = spec.And(new AdminListUserGroupFilterSpecification(userGroupRef));
 
-            if (filter.FastFilters.TryGetValue(FilterElements.Status, out UserStatus userStatus))
+            if (filter.FastFilters.TryGetValue(FilterElements.UserStatus, out UserStatus userStatus))
                 spec = spec.And(new AdminListUserStatusFilterSpecification(userStatus));
 
-            if (filter.FastFilters.TryGetValue(FilterElements.IsAd, out ADStatus status))
+            if (filter.FastFilters.TryGetValue(FilterElements.ADStatus, out ADStatus status))
                 spec = spec.And(new AdminListADFilterSpecification(status));
 
             return spec;

@@ -21,12 +21,12 @@ namespace GalmeRo.BusinessLogic.Specifications
             if (!string.IsNullOrEmpty(filter.SearchTerm))
                 spec = spec.And(new Agents.AgentFacadeListSearchTermFilterSpecification(filter.SearchTerm));
 
-            if (filter.FastFilters.TryGetValue(Common.Models.Enums.FilterElements.Group, out int agentGroupId))
+            if (filter.FastFilters.TryGetValue(Common.Models.Enums.FilterElements.AgentGroup, out int agentGroupId))
                 spec = spec.And(new Agents.AgentFacadeListAgentGroupFilterSpecification(agentGroupId));
 
             // The environment Id is passed to the group specification, so the two filters are
             // matched by that specification's own rule.
-            if (filter.FastFilters.TryGetValue(Common.Models.Enums.FilterElements.AgentEnvironment, out int environmentId))
+            if (filter.FastFilters.TryGetValue(Common.Models.Enums.FilterElements.AccessGroup, out int environmentId))
                 spec = spec.And(new Agents.AgentFacadeListGroupFilterSpecification(environmentId));
 
             if (filter.FastFilters.TryGetValue<long>(Common.Models.Enums.FilterElements.Host, out var host))

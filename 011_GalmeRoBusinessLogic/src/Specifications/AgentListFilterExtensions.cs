@@ -44,7 +44,7 @@ namespace GalmeRo.BusinessLogic.Specifications
 
             // Parse FastFilter by type;
             // Note:Decouple the types  and the Specification
-            if (filter.FastFilters.TryGetValue(FilterElements.AgentGroups, out int agentGroupId)) 
+            if (filter.FastFilters.TryGetValue(FilterElements.AgentGroup, out int agentGroupId)) 
             {
                 // This block runs only when an AgentGroups item exists with a non-empty value that
                 // converts to int; a value that fails to convert throws instead of being skipped.
@@ -52,7 +52,7 @@ namespace GalmeRo.BusinessLogic.Specifications
             }
 
             // Parse FastFilter by type; 
-            if (filter.FastFilters.TryGetValue(FilterElements.AgentUsers, out int agentAccessGroupId))
+            if (filter.FastFilters.TryGetValue(FilterElements.AccessGroup, out int agentAccessGroupId))
             {
                 // The AgentUsers fast filter carries an access group id, not a user id.
                 filterSpecifications = filterSpecifications.And(new Agents.AgentListAccessGroupFilterSpecification(agentAccessGroupId));
@@ -60,7 +60,7 @@ namespace GalmeRo.BusinessLogic.Specifications
 
 
             // Parse FastFilter by type;             
-            if (filter.FastFilters.TryGetValue(FilterElements.ComputerNameFilter, out long computerFilterId))
+            if (filter.FastFilters.TryGetValue(FilterElements.Host, out long computerFilterId))
             {
                 // The computer filter value is read as long, to match the long ComputerId it is
                 // compared against.

@@ -48,7 +48,7 @@ namespace GalmeRo.BusinessLogic.Specifications
 
             // Parse FastFilter by type;
             // Note:Decouple the types from the Specification
-            if (filter.FastFilters.TryGetValue(FilterElements.PeriodFilter, out Period period))
+            if (filter.FastFilters.TryGetValue(FilterElements.Period, out Period period))
             {
                 // The period is parsed from text without regard to case; an unknown name throws
                 // rather than being skipped.
@@ -57,14 +57,14 @@ namespace GalmeRo.BusinessLogic.Specifications
             }
 
             // The user value is used as text, unchanged, and compared for an exact match.
-            if (filter.FastFilters.TryGetValue(FilterElements.AuditUser, out string userId))
+            if (filter.FastFilters.TryGetValue(FilterElements.User, out string userId))
             {
                 filterSpecifications = filterSpecifications.And(
                     new AuditListUserFilterSpecification(userId));
             }
 
             // An action name that is not a LoggableAction member throws during parsing.
-            if (filter.FastFilters.TryGetValue(FilterElements.AuditActions, out LoggableAction loggableAction))
+            if (filter.FastFilters.TryGetValue(FilterElements.LoggableAction, out LoggableAction loggableAction))
             {
                 filterSpecifications = filterSpecifications.And(
                     new AuditListLoggableActionFilterSpecification(loggableAction));
@@ -72,7 +72,7 @@ namespace GalmeRo.BusinessLogic.Specifications
 
             // Sections are matched by their enum name, so only one section can be chosen per
             // filter.
-            if (filter.FastFilters.TryGetValue(FilterElements.AuditSections, out Sections sections))
+            if (filter.FastFilters.TryGetValue(FilterElements.Sections, out Sections sections))
             {
                 filterSpecifications = filterSpecifications.And(
                     new AuditListSectionsFilterSpecification(sections));

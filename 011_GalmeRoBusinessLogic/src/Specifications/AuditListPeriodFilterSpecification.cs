@@ -27,7 +27,7 @@ namespace GalmeRo.BusinessLogic.Specifications
         {
             var currentDateTime = DateTime.UtcNow;
 
-            if (_period == Period.LastHour)
+            if (_period == Period.Hour)
             {
                 return auditItem => auditItem.ActionTime >= currentDateTime.AddHours(-1);
             }
@@ -44,7 +44,7 @@ namespace GalmeRo.BusinessLogic.Specifications
             }
 
             // Month is a fixed 30 days, no matter how long the calendar month is.
-            if (_period == Period.Month)
+            if (_period == Period.Last30days)
             {
                 return auditItem => auditItem.ActionTime >= currentDateTime.AddDays(-30);
             }

@@ -41,7 +41,7 @@ namespace GalmeRo.BusinessLogic.Specifications
 
                     // The value is moved back by the runtime time zone offset before being
                     // compared, and is written out as round-trip ("o") text.
-                    case FilterValueTypes.DateTimeInUtc:
+                    case FilterValueTypes.DateTime:
                         // Text that does not parse adds nothing for this row, yet the row still
                         // adds its AND joiner.
                         if (DateTime.TryParse(customFilter.Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime entryUtc))
@@ -82,7 +82,7 @@ namespace GalmeRo.BusinessLogic.Specifications
                         }
                         break;
                     // Int rows are fast filters on the agents view.
-                    case FilterValueTypes.Int: // Fast filter AgentsView
+                    case FilterValueTypes.Select: // Fast filter AgentsView
                         if (customFilter.FilterElement.HasValue)
                         {                            
                             // Agent action filters are compared by value, not by joining on Id.
@@ -98,7 +98,7 @@ namespace GalmeRo.BusinessLogic.Specifications
                                     // Text values are escaped before they are placed inside
                                     // quotes.
                                     var escapedValue = customFilter.Value != null ? ExpressionTextBuilder.EscapeStringForExpression(customFilter.Value) : customFilter.Value;
-                                    if (customFilter.FilterElement == FilterElements.AgentStatus)
+                                    if (customFilter.FilterElement == FilterElements.Status)
                                     {
                                         // The NotActive status also matches agents that have no
                                         // current status.
@@ -123,7 +123,7 @@ namespace GalmeRo.BusinessLogic.Specifications
                         break;
                     // Text comparisons on related entities use Name in lower case, so they ignore
                     // case.
-                    case FilterValueTypes.EntityExpandoDynamicLinq:
+                    case FilterValueTypes.SelectOrString:
                         if (customFilter.Value != null)
                         {
                             var value = ExpressionTextBuilder.EscapeStringForExpression(customFilter.Value);
@@ -189,7 +189,7 @@ namespace GalmeRo.BusinessLogic.Specifications
                         break;
                     // AccessGroupId is stored as comma-separated text, so the id is looked for in
                     // the middle, at the start, at the end, or as the only entry.
-                    case FilterValueTypes.ArrayOfEntities:
+                    case FilterValueTypes.SelectOneOf:
 
                         if (customFilter.FieldId.Equals("AccessGroupId"))
                         {
@@ -208,10 +208,6 @@ namespace GalmeRo.BusinessLogic.Specifications
                             sb.Append(customFilter.FieldId + ".Any(it == " + ToNumberLiteral(customFilter.Value) + ")");
                         }
 
-                        break;
-                    case FilterValueTypes.Decimal:
-                        // A null or non-numeric value throws FormatException.
-                        sb.Append(customFilter.FieldId + " = " + ToNumberLiteral(customFilter.Value));
                         break;
                     case FilterValueTypes.Number:
                         // A null value is treated as 0; text that is not numeric still throws.

@@ -1,3 +1,4 @@
+using System.Linq.Dynamic.Core;
 using System.Linq.Expressions;
 using System.Text.Json;
 using Master.Common;
@@ -281,7 +282,7 @@ namespace GalmeRo.BusinessLogic.Warehouse
                     return await GetDefaultAsync(context, 2);
                 case WarehouseStatic.WarehouseEntities.CredentialFile:
                     return await GetDefaultAsync(context, 2);
-                case WarehouseStatic.WarehouseEntities.Attachment:
+                case WarehouseStatic.WarehouseEntities.QueueItemAttachmentFile:
                     return await GetDefaultAsync(context, 2);
                 default:
                     return await GetDefaultAsync(context, 1);

@@ -1,4 +1,5 @@
 using System;
+using GalmeRo.Common.Models.Enums;
 
 namespace GalmeRo.Workflows.Contracts.Models.Parameters
 {
@@ -60,24 +61,24 @@ namespace GalmeRo.Workflows.Contracts.Models.Parameters
             public override string ToString() => Result.ResultName;
         }
 
-        public record QueueItemStatusData(Enums.QueueItemStatus Status) : SelectorData
+        public record QueueItemStatusData(QueueItemStatus Status) : SelectorData
         {
-            public QueueItemStatusData() : this(Enums.QueueItemStatus.New) { }
-            public Enums.QueueItemStatus Status { get; set; } = Status;
+            public QueueItemStatusData() : this(QueueItemStatus.New) { }
+            public QueueItemStatus Status { get; set; } = Status;
             public override string ToString() => Status.ToString();
         }
 
-        public record QueueItemPriorityData(Enums.QueueItemPriority Priority) : SelectorData
+        public record QueueItemPriorityData(QueueItemPriority Priority) : SelectorData
         {
-            public QueueItemPriorityData() : this(Enums.QueueItemPriority.Medium) { }
-            public Enums.QueueItemPriority Priority { get; set; } = Priority;
+            public QueueItemPriorityData() : this(QueueItemPriority.Medium) { }
+            public QueueItemPriority Priority { get; set; } = Priority;
             public override string ToString() => Priority.ToString();
         }
 
-        public record QueueItemStatusProcessingData(Enums.QueueItemStatusProcessing ItemStatus) : SelectorData
+        public record QueueItemStatusProcessingData(QueueItemStatusProcessing ItemStatus) : SelectorData
         {
-            public QueueItemStatusProcessingData() : this(Enums.QueueItemStatusProcessing.Processed) { }
-            public Enums.QueueItemStatusProcessing ItemStatus { get; set; } = ItemStatus;
+            public QueueItemStatusProcessingData() : this(QueueItemStatusProcessing.Processed) { }
+            public QueueItemStatusProcessing ItemStatus { get; set; } = ItemStatus;
             public override string ToString() => ItemStatus.ToString();
         }
 

@@ -53,7 +53,7 @@ public sealed class ActivityWrapper
     {
         // InProgress goes out before the task runs, so listeners see the task even if HandleAsync
         // throws.
-        await SendStatusChangedAsync(results, ActivityStatuses.InProgress);
+        await SendStatusChangedAsync(results, ActivityStatuses.Started);
 
         List<ActivityResult> result;
 
@@ -63,7 +63,7 @@ public sealed class ActivityWrapper
 
             // Saving the awaiting state stays inside the try so a storage failure is reported as
             // Error and rethrown like a task failure.
-            if (_implementation.Behavior == ActivityBehaviors.Awaiting)
+            if (_implementation.Behavior == ActivityBehaviors.Blocking)
             {
                 await AddAwaitingStateAsync();
             }
@@ -72,20 +72,20 @@ public sealed class ActivityWrapper
         {
             // The full exception text, stack included, becomes the event message; the original
             // exception is rethrown unchanged.
-            await SendStatusChangedAsync(results, ActivityStatuses.Error, e.ToString());
+            await SendStatusChangedAsync(results, ActivityStatuses.Failed, e.ToString());
 
             throw;
         }
 
         // Behavior is read again after HandleAsync, so a task that changed its behavior while
         // running gets the status matching its final behavior.
-        if (_implementation.Behavior == ActivityBehaviors.Awaiting)
+        if (_implementation.Behavior == ActivityBehaviors.Blocking)
         {
-            await SendStatusChangedAsync(results, ActivityStatuses.WaitingForExternalInput);
+            await SendStatusChangedAsync(results, ActivityStatuses.Blocked);
         }
         else
         {
-            await SendStatusChangedAsync(results, ActivityStatuses.Success);
+            await SendStatusChangedAsync(results, ActivityStatuses.Succeed);
         }
 
         return result;
@@ -104,7 +104,7 @@ public sealed class ActivityWrapper
             { _implementation.Id, new(1) { result } }
         };
 
-        await SendStatusChangedAsync(results, ActivityStatuses.Success);
+        await SendStatusChangedAsync(results, ActivityStatuses.Succeed);
     }
 
     private async Task SendStatusChangedAsync(Dictionary<Guid, List<ActivityResult>> activitiesResults,
@@ -120,7 +120,7 @@ public sealed class ActivityWrapper
                 WorkflowSchemaName = _workflowContext.Name,
                 ActivityId = x.Key,
                 UniqueName = "Undefined",
-                ActivityStatus = ActivityStatuses.Success,
+                ActivityStatus = ActivityStatuses.Succeed,
                 ActivityName = string.Empty,
                 Parameters = new List<ActivityParameter>(),
                 Results = new List<ActivityResult>(),

@@ -21,5 +21,13 @@ namespace GalmeRo.Workflows.Core.Activities
             /// </summary>
             public const string OUTCOME = "Outcome";
         }
+
+        public static class Translations
+        {
+            /// <summary>
+            /// Key of the message shown when a list of email addresses does not validate.
+            /// </summary>
+            public const string MULTIPLE_EMAILS_VALIDATION_FAILED = "MULTIPLE_EMAILS_VALIDATION_FAILED";
+        }
     }
 }

@@ -11,10 +11,10 @@ public static class Workflows
     /// <summary>
     /// Статусы, при достижении которых процесс считается завершенным.
     /// </summary>
-    public static ImmutableArray<WorkflowStatuses> COMPLETITION_STATUSES = [WorkflowStatuses.Success, WorkflowStatuses.Error, WorkflowStatuses.Canceled];
+    public static ImmutableArray<WorkflowStatuses> COMPLETITION_STATUSES = [WorkflowStatuses.Succeed, WorkflowStatuses.Failed, WorkflowStatuses.Canceled];
 
     /// <summary>
     /// Статусы, в которых процесс доступен для запуска.
     /// </summary>
-    public static ImmutableArray<WorkflowStatuses> AWAILABLE_FOR_START_STATUSES = [WorkflowStatuses.NotStarted, WorkflowStatuses.OnRevision, WorkflowStatuses.Error, WorkflowStatuses.Canceled, WorkflowStatuses.Success];
+    public static ImmutableArray<WorkflowStatuses> AWAILABLE_FOR_START_STATUSES = [WorkflowStatuses.Undefined, WorkflowStatuses.TimedOut, WorkflowStatuses.Failed, WorkflowStatuses.Canceled, WorkflowStatuses.Succeed];
 }

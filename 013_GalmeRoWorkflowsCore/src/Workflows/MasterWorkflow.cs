@@ -1,5 +1,6 @@
 using GalmeRo.Workflows.Contracts.Models;
 using GalmeRo.Workflows.Core.Activities;
+using GalmeRo.Workflows.Core.Models.Workflow;
 
 namespace GalmeRo.Workflows.Core.Workflows;
 
@@ -16,6 +17,27 @@ public class MasterWorkflow : MasterWorkflowDefinition
     /// </summary>
     private readonly List<ActivityWrapper> _activities;
     private readonly List<MasterActivityConnection> _connections;
+
+    #endregion
+
+    #region Constructors
+
+    /// <summary>
+    /// A model without an instance id starts a new instance with a fresh id.
+    /// </summary>
+    public MasterWorkflow(WorkflowStartModel model)
+        : this(model, model.InstanceId ?? Guid.NewGuid())
+    {
+    }
+
+    private MasterWorkflow(WorkflowStartModel model, Guid instanceId)
+        : base(model.SchemaId, model.Name, instanceId)
+    {
+        _activities = model.Activities;
+        _connections = model.Connections;
+        _context = new MasterWorkflowContext(model.SchemaId, instanceId, model.Name, model.Parameters,
+            model.UserId, model.UserName, model.StartType);
+    }
 
     #endregion
 

@@ -23,7 +23,7 @@ public sealed class CheckDateActivity : ActivityImplementation, IActivityImpleme
 	/// <summary>
 	/// Runs as a job.
 	/// </summary>
-	ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Job;
+	ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Regular;
 
 
 
@@ -42,7 +42,7 @@ public sealed class CheckDateActivity : ActivityImplementation, IActivityImpleme
 	{
 		Parameters =
 		[
-			new ActivityParameter.SelectorParameter<SelectorData.LongData>("ScheduleTypeId", true, ParameterSourceTypes.Selection, false, false)
+			new ActivityParameter.SelectorParameter<SelectorData.LongData>("ScheduleTypeId", true, ParameterSourceTypes.ScheduleDefinition, false, false)
 			  {
 					DisplayOnBlock = true,
 					DisplayNameAsIs = false,
@@ -66,13 +66,13 @@ new()
 {
 	Ports =
 	[
-			  new ActivityPort(ActivityPortAlignment.NorthWest, PortOutcomes.NoSchedule),
-					new ActivityPort(ActivityPortAlignment.NorthEast, PortOutcomes.SuccessWithSchedule),
-					new ActivityPort(ActivityPortAlignment.SouthEast, PortOutcomes.Error),
-					new ActivityPort(ActivityPortAlignment.SouthWest, PortOutcomes.Success)
+			  new ActivityPort(ActivityPortAlignment.TopLeft, PortOutcomes.InTop),
+					new ActivityPort(ActivityPortAlignment.TopRight, PortOutcomes.InBottom),
+					new ActivityPort(ActivityPortAlignment.BottomRight, PortOutcomes.Else),
+					new ActivityPort(ActivityPortAlignment.BottomLeft, PortOutcomes.Then)
 	],
 	HasErrorPath = false,
-	PortComposition = PortCompositions.DualPorts
+	PortComposition = PortCompositions.Conditional
 };
 
 	/// <summary>
@@ -94,10 +94,10 @@ new()
 			// Seconds are dropped, so the check matches only within the start minute; for example,
 			// 09:00:59 still matches a start of 09:00.
 			var currentTime = new TimeOnly(now.AddHours(input.UtcTimeZone).Hour, now.AddHours(input.UtcTimeZone).Minute);
-			outcomePort = schedule.CalendarDates.Contains(DateOnly.FromDateTime(now.AddHours(input.UtcTimeZone))) && calendarStartTime == currentTime ? PortOutcomes.Success.ToString() : PortOutcomes.Error.ToString();
+			outcomePort = schedule.CalendarDates.Contains(DateOnly.FromDateTime(now.AddHours(input.UtcTimeZone))) && calendarStartTime == currentTime ? PortOutcomes.Then.ToString() : PortOutcomes.Else.ToString();
 		}
 
-		return [new("Outcome", ActivityDataTypes.String, outcomePort)];
+		return [new("Outcome", ActivityDataTypes.Text, outcomePort)];
 	}
 
 	private class CheckDateParameters

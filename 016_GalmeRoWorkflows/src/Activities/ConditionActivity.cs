@@ -19,7 +19,7 @@ namespace GalmeRo.Workflows.Activities
     /// </summary>
     public sealed class ConditionActivity : ActivityImplementation, IActivityImplementation
     {
-        ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Logic;
+        ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Regular;
 
         public override ActivityInterface ActivityInterface => new ActivityInterface
         {
@@ -31,13 +31,13 @@ namespace GalmeRo.Workflows.Activities
         {
             Ports =
             [
-                new(ActivityPortAlignment.Bottom, PortOutcomes.None),
-                new(ActivityPortAlignment.Top, PortOutcomes.OutcomeError),
-                new(ActivityPortAlignment.Left, PortOutcomes.OutcomeFalse),
-                new(ActivityPortAlignment.Rigth, PortOutcomes.OutcomeTrue),
+                new(ActivityPortAlignment.Bottom, PortOutcomes.InBottom),
+                new(ActivityPortAlignment.Top, PortOutcomes.InTop),
+                new(ActivityPortAlignment.Left, PortOutcomes.Else),
+                new(ActivityPortAlignment.Right, PortOutcomes.Then),
             ],
             HasErrorPath = false,
-            PortComposition = PortCompositions.Fixed
+            PortComposition = PortCompositions.Conditional
         };
 
         public override async Task<List<ActivityResult>?> HandleAsync(List<ActivityParameter> parameters, Dictionary<Guid, List<ActivityResult>> results, CancellationToken cancellationToken)
@@ -46,7 +46,7 @@ namespace GalmeRo.Workflows.Activities
 
             // Only activity-reference parameters are compared, and each one must be a
             // ConditionParameter or the cast throws at run time.
-            foreach (var conditionParameter in parameters.Where(x => x.ValueSourceType == ParameterSourceTypes.ActivityReference).Cast<ActivityParameter.ConditionParameter>().ToList())
+            foreach (var conditionParameter in parameters.Where(x => x.ValueSourceType == ParameterSourceTypes.Comparison).Cast<ActivityParameter.ConditionParameter>().ToList())
             {
                 var sourceValue = results.GetResultValue(conditionParameter.ActivityResult);
                 var comparisonValue = conditionParameter.ComparisonValue;
@@ -61,7 +61,7 @@ namespace GalmeRo.Workflows.Activities
 
             return await Task.FromResult(new List<ActivityResult>()
             {
-                new("Outcome", ActivityDataTypes.String, (isConditionSatisfied ? PortOutcomes.OutcomeTrue : PortOutcomes.OutcomeFalse).ToString())
+                new("Outcome", ActivityDataTypes.Text, (isConditionSatisfied ? PortOutcomes.Then : PortOutcomes.Else).ToString())
             });
         }
 
@@ -79,7 +79,7 @@ namespace GalmeRo.Workflows.Activities
             // operators may continue past this check.
             if (!isIntSource || !isIntComparison)
             {
-                if (compareOperator == ComparisonOperators.GreaterThen || compareOperator == ComparisonOperators.LessThen)
+                if (compareOperator == ComparisonOperators.MoreThan || compareOperator == ComparisonOperators.LessThan)
                     throw new ActivityExecutionException(
                         "ConditionParameters_ThanRelationsMustHaveIntValues"
                     );
@@ -93,10 +93,10 @@ namespace GalmeRo.Workflows.Activities
             {
                 ComparisonOperators.Equal => sourceValue == comparisonValue,
                 ComparisonOperators.NotEqual => sourceValue != comparisonValue,
-                ComparisonOperators.GreaterThen => intSourceValue > intComparisonValue,
-                ComparisonOperators.LessThen => intSourceValue < intComparisonValue,
+                ComparisonOperators.MoreThan => intSourceValue > intComparisonValue,
+                ComparisonOperators.LessThan => intSourceValue < intComparisonValue,
                 ComparisonOperators.Contains => bothStrings && sourceValue.Contains(comparisonValue),
-                ComparisonOperators.DoNotContain => bothStrings && !sourceValue.Contains(comparisonValue),
+                ComparisonOperators.NotContain => bothStrings && !sourceValue.Contains(comparisonValue),
                 ComparisonOperators.StartsWith => bothStrings && sourceValue.StartsWith(comparisonValue),
                 ComparisonOperators.EndsWith => bothStrings && sourceValue.EndsWith(comparisonValue),
                 _ => throw new ArgumentOutOfRangeException(nameof(compareOperator))

@@ -1,5 +1,4 @@
 using GalmeRo.BusinessLogic.Abstractions.Services;
-using GalmeRo.Workflows.Contracts.Abstracts;
 using GalmeRo.Workflows.Contracts.Extensions;
 using GalmeRo.Workflows.Contracts.Models;
 using GalmeRo.Workflows.Contracts.Models.Activitites;
@@ -27,7 +26,7 @@ public sealed class ConfirmationActivity : ActivityImplementation, IActivityImpl
         _tagService = tagService;
     }
 
-    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Flow;
+    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Blocking;
 
     public override ActivityInterface ActivityInterface => new()
     {
@@ -35,8 +34,9 @@ public sealed class ConfirmationActivity : ActivityImplementation, IActivityImpl
         [
             new ActivityParameter.SelectorParameter<SelectorData.LongData>(
                 "SenderMailAccountId",
-                isRequired: true,
-                source: ParameterSourceTypes.MailAccount
+                IsRequired: true,
+                SourceType: ParameterSourceTypes.MailAccount,
+                AllowClear: false
             )
             {
                 DisplayOnBlock = true,
@@ -44,18 +44,18 @@ public sealed class ConfirmationActivity : ActivityImplementation, IActivityImpl
             },
             new ActivityParameter.PlainTextParameter(
                 "RecipientEmail",
-                isRequired: true
+                IsRequired: true
             )
             {
                 DisplayOnBlock = true,
                 DisplayNameAsIs = false
             },
-            new ActivityParameter.AdvancedTextParameter("EmailSubject") { DisplayNameAsIs = false },
-            new ActivityParameter.AdvancedTextParameter("Question") { DisplayNameAsIs = false }
+            new ActivityParameter.AdvancedTextParameter("EmailSubject", false) { DisplayNameAsIs = false },
+            new ActivityParameter.AdvancedTextParameter("Question", false) { DisplayNameAsIs = false }
         ],
         Results =
         [
-            new("AnswerNumber", ActivityDataTypes.String)
+            new("AnswerNumber", ActivityDataTypes.Text)
         ]
     };
 
@@ -63,13 +63,13 @@ public sealed class ConfirmationActivity : ActivityImplementation, IActivityImpl
     {
         Ports =
         [
-            new ActivityPort(ActivityPortAlignment.Bottom, PortOutcomes.None),
-            new ActivityPort(ActivityPortAlignment.Left, PortOutcomes.OutcomeCompleted),
-            new ActivityPort(ActivityPortAlignment.Rigth, PortOutcomes.OutcomeFailed),
-            new ActivityPort(ActivityPortAlignment.Top, PortOutcomes.OutcomeError),
+            new ActivityPort(ActivityPortAlignment.Bottom, PortOutcomes.InBottom),
+            new ActivityPort(ActivityPortAlignment.Left, PortOutcomes.Failed),
+            new ActivityPort(ActivityPortAlignment.Right, PortOutcomes.Out),
+            new ActivityPort(ActivityPortAlignment.Top, PortOutcomes.InTop),
         ],
         HasErrorPath = true,
-        PortComposition = PortCompositions.Fixed
+        PortComposition = PortCompositions.Conditional
     };
 
     public override async Task<List<ActivityResult>?> HandleAsync(List<ActivityParameter> parameters, Dictionary<Guid, List<ActivityResult>> results,

@@ -12,18 +12,18 @@ namespace GalmeRo.Workflows.Activities;
 /// </summary>
 public sealed class CounterActivity : ActivityImplementation, IActivityImplementation
 {
-    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Logic;
+    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Regular;
 
     public override ActivityInterface ActivityInterface => new()
     {
         Parameters = [],
         Results =
         [
-            new("Count", ActivityDataTypes.Count)
+            new("Count", ActivityDataTypes.Number)
         ]
     };
 
-    public override BlockInterface BlockInterface => DefaultBlockInterface with { HasErrorPath = false, PortComposition = PortCompositions.DefaultSingle };
+    public override BlockInterface BlockInterface => DefaultBlockInterface with { HasErrorPath = false, PortComposition = PortCompositions.Regular };
 
     public override async Task<List<ActivityResult>?> HandleAsync(List<ActivityParameter> parameters, Dictionary<Guid, List<ActivityResult>> results,
         CancellationToken cancellationToken)
@@ -41,7 +41,7 @@ public sealed class CounterActivity : ActivityImplementation, IActivityImplement
 
         return await Task.FromResult(new List<ActivityResult>()
         {
-            new("Count", ActivityDataTypes.Count, currentValue.ToString())
+            new("Count", ActivityDataTypes.Number, currentValue.ToString())
         });
     }
 }

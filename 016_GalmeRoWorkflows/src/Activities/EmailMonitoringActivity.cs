@@ -24,32 +24,32 @@ namespace GalmeRo.Workflows.Activities
         /// <summary>
         /// Declared concurrent, since a single run can wait a long time for mail to arrive.
         /// </summary>
-        ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Concurrent;
+        ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Regular;
 
         public override ActivityInterface ActivityInterface => new()
         {
             Parameters =
             [
-                new ActivityParameter.SelectorParameter<SelectorData.LongData>("RecipientMailAccountId", true, ParameterSourceTypes.MailAccount, displayOnBlock: true),
-                new ActivityParameter.SelectorParameter<SelectorData.StringData>("MailFolder", false, ParameterSourceTypes.MailAccountFolder,true, displayNameAsIs:true,displayOnBlock: true),
-                new ActivityParameter.PlainNumberParameter("Period", minValue:0,maxValue: 1440){ DefaultValue = 60 },
-                new ActivityParameter.PlainNumberParameter("RequestPeriod", minValue:5,maxValue: 86400, displayOnBlock: true) { DefaultValue = 30},
+                new ActivityParameter.SelectorParameter<SelectorData.LongData>("RecipientMailAccountId", true, ParameterSourceTypes.MailAccount, false) { DisplayOnBlock = true },
+                new ActivityParameter.SelectorParameter<SelectorData.StringData>("MailFolder", false, ParameterSourceTypes.PostServerFolders,true) { DisplayNameAsIs = true, DisplayOnBlock = true },
+                new ActivityParameter.PlainNumberParameter("Period", false, 0, 1440){ DefaultValue = 60 },
+                new ActivityParameter.PlainNumberParameter("RequestPeriod", false, 5, 86400) { DefaultValue = 30, DisplayOnBlock = true },
                 new ActivityParameter.BooleanParameter("MarkAsRead", false),
             ],
             Results =
             [
-                new ActivityResult("Subject", ActivityDataTypes.String),
-                new ActivityResult("MessageBody", ActivityDataTypes.String),
-                new ActivityResult("Senders", ActivityDataTypes.String),
-                new ActivityResult("Receivers", ActivityDataTypes.String),
-                new ActivityResult("CopiedTo", ActivityDataTypes.String),
+                new ActivityResult("Subject", ActivityDataTypes.Text),
+                new ActivityResult("MessageBody", ActivityDataTypes.Text),
+                new ActivityResult("Senders", ActivityDataTypes.Text),
+                new ActivityResult("Receivers", ActivityDataTypes.Text),
+                new ActivityResult("CopiedTo", ActivityDataTypes.Text),
             ]
         };
 
         public override BlockInterface BlockInterface => ActivityImplementation.DefaultBlockInterface with
         {
             HasErrorPath = false,
-            PortComposition = Contracts.Models.Enums.PortCompositions.InOut
+            PortComposition = Contracts.Models.Enums.PortCompositions.Regular
         };
 
         public override async Task<List<ActivityResult>> HandleAsync(
@@ -66,11 +66,11 @@ namespace GalmeRo.Workflows.Activities
             // A null message only happens after cancellation; then no results are returned instead
             // of five empty ones.
             return result == null ? [] : [
-                    new ActivityResult("Subject", ActivityDataTypes.String, result.Subject),
-                new ActivityResult("MessageBody", ActivityDataTypes.String, result.MessageBody),
-                new ActivityResult("Senders", ActivityDataTypes.String, result.Senders),
-                new ActivityResult("Receivers", ActivityDataTypes.String, result.Receivers),
-                new ActivityResult("CopiedTo", ActivityDataTypes.String, result.CopiedTo),];
+                    new ActivityResult("Subject", ActivityDataTypes.Text, result.Subject),
+                new ActivityResult("MessageBody", ActivityDataTypes.Text, result.MessageBody),
+                new ActivityResult("Senders", ActivityDataTypes.Text, result.Senders),
+                new ActivityResult("Receivers", ActivityDataTypes.Text, result.Receivers),
+                new ActivityResult("CopiedTo", ActivityDataTypes.Text, result.CopiedTo),];
         }
 
         private async Task<Common.SerializationTypes.EmailMessageData> RunEmailMonitorAsync(long mailAccountId, string? mailFolder, bool markAsRead, int period, int requestPeriod, List<Common.SerializationTypes.EmailMonitoringFilterParameter> filterParameters, CancellationToken cancellationToken)
@@ -161,7 +161,7 @@ namespace GalmeRo.Workflows.Activities
                 // Filter parameters are picked by source type rather than by name, so any number
                 // of them can be added. Each one must be an EmailFilterParameter or the Cast
                 // throws.
-                var result = _parameters.Where(x => x.ValueSourceType == ParameterSourceTypes.EmailMessageFilter)
+                var result = _parameters.Where(x => x.ValueSourceType == ParameterSourceTypes.EmailFilter)
                  .Cast<ActivityParameter.EmailFilterParameter>()
                  .Select(x => new Common.SerializationTypes.EmailMonitoringFilterParameter
                  {

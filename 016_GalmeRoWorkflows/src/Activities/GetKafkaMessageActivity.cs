@@ -13,26 +13,26 @@ namespace GalmeRo.Workflows.Activities;
   /// </summary>
   public sealed class GetKafkaMessageActivity : ActivityImplementation, IActivityImplementation
   {
-      ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Concurrent;
+      ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Regular;
 
       public override ActivityInterface ActivityInterface => new()
       {
           Parameters =
           [
-              new ActivityParameter.PlainTextParameter("BootstrapServers",required: true,displayOnBlock:true),
-              new ActivityParameter.PlainTextParameter("GroupId", displayOnBlock: true),
-              new ActivityParameter.PlainTextParameter("Topic", required: true,displayOnBlock:true),
+              new ActivityParameter.PlainTextParameter("BootstrapServers", true) { DisplayOnBlock = true },
+              new ActivityParameter.PlainTextParameter("GroupId", false) { DisplayOnBlock = true },
+              new ActivityParameter.PlainTextParameter("Topic", true) { DisplayOnBlock = true },
           ],
           Results =
           [
-              new ActivityResult("Value",ActivityDataTypes.String),
+              new ActivityResult("Value",ActivityDataTypes.Text),
           ]
       };
 
       public override BlockInterface BlockInterface => ActivityImplementation.DefaultBlockInterface with
       {
           HasErrorPath = false,
-          PortComposition = Contracts.Models.Enums.PortCompositions.InOut
+          PortComposition = Contracts.Models.Enums.PortCompositions.Regular
       };
 
       public override async Task<List<ActivityResult>> HandleAsync(List<ActivityParameter> parameters,
@@ -62,7 +62,7 @@ namespace GalmeRo.Workflows.Activities;
           }
 
           // The method itself never awaits, so the result is wrapped to fit the async signature.
-          return await Task.FromResult(receivedMessage == null ? [] : [new ActivityResult("Value", ActivityDataTypes.String, receivedMessage.Message.Value)]);
+          return await Task.FromResult<List<ActivityResult>>(receivedMessage == null ? [] : [new ActivityResult("Value", ActivityDataTypes.Text, receivedMessage.Message.Value)]);
       }
 
       private static ConsumerConfig BuildConsumerConfig(GetKafkaMessageParameters parameters)

@@ -9,7 +9,6 @@ using GalmeRo.Infrastructure.MasterLockLib.Interfaces;
 using GalmeRo.Workflows.Contracts.Extensions;
 using GalmeRo.Workflows.Contracts.Models;
 using GalmeRo.Workflows.Contracts.Models.Activitites;
-using GalmeRo.Workflows.Contracts.Models.Enums;
 using GalmeRo.Workflows.Contracts.Models.Parameters;
 using GalmeRo.Workflows.Core.Exceptions;
 using Microsoft.Extensions.Logging;
@@ -42,32 +41,32 @@ public sealed class GetQueueElementActivity
     /// <summary>
     /// Declares that this activity may run repeatedly inside a workflow cycle.
     /// </summary>
-    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.CanLoopInCycle;
+    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Regular;
 
    public override ActivityInterface ActivityInterface => new()
    {
        Parameters =
        [
-           new ActivityParameter.SelectorParameter<SelectorData.LongData>("QueueId",required:true,sourceType:ParameterSourceTypes.DataQueue) { DisplayOnBlock = true, DisplayNameAsIs = false },
-           new ActivityParameter.SelectorParameter<SelectorData.QueueItemStatusData>("QueueElementStatusAfterReceiving", required:true, sourceType:ParameterSourceTypes.QueueItemStatus) { DisplayNameAsIs = false },
-           new ActivityParameter.PlainTextParameter("Reference", required:false) { DisplayNameAsIs = false },
-           new ActivityParameter.SelectorParameter<SelectorData.QueueItemPriorityData>("Priority",required:false, sourceType:ParameterSourceTypes.QueueItemPriority, true) { DisplayOnBlock = true, DisplayNameAsIs = false },
-           new ActivityParameter.PlainTextParameter("Comment", required: false),
+           new ActivityParameter.SelectorParameter<SelectorData.LongData>("QueueId",IsRequired:true,SourceType:ParameterSourceTypes.DataQueue, AllowClear: false) { DisplayOnBlock = true, DisplayNameAsIs = false },
+           new ActivityParameter.SelectorParameter<SelectorData.QueueItemStatusData>("QueueElementStatusAfterReceiving", IsRequired:true, SourceType:ParameterSourceTypes.DataQueueItemStatus, AllowClear: false) { DisplayNameAsIs = false },
+           new ActivityParameter.PlainTextParameter("Reference", IsRequired:false) { DisplayNameAsIs = false },
+           new ActivityParameter.SelectorParameter<SelectorData.QueueItemPriorityData>("Priority",IsRequired:false, SourceType:ParameterSourceTypes.DataQueueItemPriority, true) { DisplayOnBlock = true, DisplayNameAsIs = false },
+           new ActivityParameter.PlainTextParameter("Comment", IsRequired: false),
        ],
        Results =
        [
-            new ActivityResult("ItemID", ActivityDataTypes.Integer),
-            new ActivityResult("Value", ActivityDataTypes.String),
-            new ActivityResult("InputData", ActivityDataTypes.String),
-            new ActivityResult("OutputData", ActivityDataTypes.String),
-            new ActivityResult("Table", ActivityDataTypes.String)
+            new ActivityResult("ItemID", ActivityDataTypes.Number),
+            new ActivityResult("Value", ActivityDataTypes.Text),
+            new ActivityResult("InputData", ActivityDataTypes.Text),
+            new ActivityResult("OutputData", ActivityDataTypes.Text),
+            new ActivityResult("Table", ActivityDataTypes.Text)
        ]
    };
 
     public override BlockInterface BlockInterface => DefaultBlockInterface with
     {
         HasErrorPath = false,
-        PortComposition = PortCompositions.InComeAndOneOut
+        PortComposition = Contracts.Models.Enums.PortCompositions.Regular
     };
 
     /// <summary>
@@ -92,11 +91,11 @@ public sealed class GetQueueElementActivity
             ? new List<ActivityResult>()
             : new List<ActivityResult>(5)
             {
-                new("ItemID", ActivityDataTypes.Integer, queueItemData.ItemID.ToString()),
-                new("Value", ActivityDataTypes.String, queueItemData.Value),
-                new("InputData", ActivityDataTypes.String, queueItemData.InputData),
-                new("OutputData", ActivityDataTypes.String, queueItemData.OutputData),
-                new("Table", ActivityDataTypes.String, queueItemData.Table)
+                new("ItemID", ActivityDataTypes.Number, queueItemData.ItemID.ToString()),
+                new("Value", ActivityDataTypes.Text, queueItemData.Value),
+                new("InputData", ActivityDataTypes.Text, queueItemData.InputData),
+                new("OutputData", ActivityDataTypes.Text, queueItemData.OutputData),
+                new("Table", ActivityDataTypes.Text, queueItemData.Table)
             };
     }
 
@@ -144,16 +143,16 @@ public sealed class GetQueueElementActivity
             {
                 // Any status other than InProgress closes the item immediately, recording its end
                 // time and total duration.
-                if (statusAfterReceiving == QueueItemStatus.InProgress)
+                if (statusAfterReceiving == QueueItemStatus.Processing)
                 {
                     queueItem.ProcessStartTime = _dateTimeProvider.Now;
-                    queueItem.Status = QueueItemStatus.InProgress;
+                    queueItem.Status = QueueItemStatus.Processing;
                 }
 
                 else
                 {
                     queueItem.ProcessEndTime = _dateTimeProvider.Now;
-                    queueItem.Status = QueueItemStatus.Closed;
+                    queueItem.Status = QueueItemStatus.Processed;
                     // Duration is measured from creation, not from processing start; an item
                     // created 90 seconds ago gets DurationTotal 90.
                     queueItem.DurationTotal = (_dateTimeProvider.Now - queueItem.CreationTime).TotalSeconds;
@@ -197,13 +196,13 @@ public sealed class GetQueueElementActivity
         /// A missing selection becomes id 0, which then fails the queue lookup.
         /// </summary>
         public long DataQueueId => _parameters.GetRequiredParameter<ActivityParameter.SelectorParameter<SelectorData.LongData>>("QueueId").Value?.Value ?? 0;
-        public QueueItemStatus QueueElementStatusAfterReceiving => _parameters.GetRequiredParameter<ActivityParameter.SelectorParameter<SelectorData.QueueItemStatusData>>("QueueElementStatusAfterReceiving").Value.Status.ToContractQueueItemStatus();
+        public QueueItemStatus QueueElementStatusAfterReceiving => _parameters.GetRequiredParameter<ActivityParameter.SelectorParameter<SelectorData.QueueItemStatusData>>("QueueElementStatusAfterReceiving").Value.Status;
         public string? Reference => _parameters.GetParameter<ActivityParameter.PlainTextParameter>("Reference")?.Value;
         /// <summary>
         /// Priority is optional; null is passed through so the item lookup does not filter by
         /// priority.
         /// </summary>
-        public QueueItemPriority? Priority => _parameters.GetParameter<ActivityParameter.SelectorParameter<SelectorData.QueueItemPriorityData>>("Priority")?.Value?.Priority.ToCoreQueueItemPriority();
+        public QueueItemPriority? Priority => _parameters.GetParameter<ActivityParameter.SelectorParameter<SelectorData.QueueItemPriorityData>>("Priority")?.Value?.Priority;
 
         public string? Comment => _parameters.GetParameter<ActivityParameter.PlainTextParameter>("Comment")?.Value;
     }

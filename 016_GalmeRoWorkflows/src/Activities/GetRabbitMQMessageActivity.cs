@@ -30,20 +30,20 @@ public sealed class GetRabbitMQMessageActivity(
     private const int LOOP_WAITING_TIME_SEC = 30;
     private const int TIME_BEFORE_REFRESH_CHANEL_SEC = 900;
 
-    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Trigger;
+    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Regular;
 
     public override ActivityInterface ActivityInterface => new()
     {
         Parameters =
         [
-            new ActivityParameter.AdvancedTextParameter("HostName") { DisplayOnBlock = true, DisplayNameAsIs = false },
-            new ActivityParameter.AdvancedTextParameter("Port") { DisplayNameAsIs = false },
-            new ActivityParameter.AdvancedTextParameter("UserName") { DisplayNameAsIs = false },
-            new ActivityParameter.SecureTextParameter("Password"),
-            new ActivityParameter.AdvancedTextParameter("VirtualHost") { DisplayNameAsIs = false },
-            new ActivityParameter.AdvancedTextParameter("QueueName") { DisplayOnBlock = true, DisplayNameAsIs = false },
-            new ActivityParameter.BooleanParameter("UseSsl") { DisplayNameAsIs = false },
-            new ActivityParameter.BooleanParameter("DisableCertificateCheck") { DisplayNameAsIs = false }
+            new ActivityParameter.AdvancedTextParameter("HostName", false) { DisplayOnBlock = true, DisplayNameAsIs = false },
+            new ActivityParameter.AdvancedTextParameter("Port", false) { DisplayNameAsIs = false },
+            new ActivityParameter.AdvancedTextParameter("UserName", false) { DisplayNameAsIs = false },
+            new ActivityParameter.SecureTextParameter("Password", false),
+            new ActivityParameter.AdvancedTextParameter("VirtualHost", false) { DisplayNameAsIs = false },
+            new ActivityParameter.AdvancedTextParameter("QueueName", false) { DisplayOnBlock = true, DisplayNameAsIs = false },
+            new ActivityParameter.BooleanParameter("UseSsl", false) { DisplayNameAsIs = false },
+            new ActivityParameter.BooleanParameter("DisableCertificateCheck", false) { DisplayNameAsIs = false }
         ],
         Results =
         [
@@ -56,7 +56,7 @@ public sealed class GetRabbitMQMessageActivity(
     public override BlockInterface BlockInterface => DefaultBlockInterface with
     {
         HasErrorPath = false,
-        PortComposition = Contracts.Models.Enums.PortCompositions.Single
+        PortComposition = Contracts.Models.Enums.PortCompositions.Regular
     };
 
     public override async Task<List<ActivityResult>> HandleAsync(

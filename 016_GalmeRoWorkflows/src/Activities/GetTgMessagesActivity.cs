@@ -21,13 +21,13 @@ using Common.Services.Abstractions;
 public sealed class GetTgMessagesActivity(IEncryptionService encryptionService) : ActivityImplementation, IActivityImplementation
 {
 
-    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Trigger;
+    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Regular;
 
     public override ActivityInterface ActivityInterface => new()
     {
         Parameters =
         [
-            new ActivityParameter.SecureTextParameter("TgBotKey", Required: true) { DisplayNameAsIs = false }
+            new ActivityParameter.SecureTextParameter("TgBotKey", IsRequired: true) { DisplayNameAsIs = false }
         ],
         Results =
         [
@@ -39,13 +39,13 @@ public sealed class GetTgMessagesActivity(IEncryptionService encryptionService) 
     {
         Ports =
         [
-            new ActivityPort(ActivityPortAlignment.Left, PortOutcomes.True),
-            new ActivityPort(ActivityPortAlignment.Bottom, PortOutcomes.None),
-            new ActivityPort(ActivityPortAlignment.Top, PortOutcomes.Error),
-            new ActivityPort(ActivityPortAlignment.Right, PortOutcomes.False)
+            new ActivityPort(ActivityPortAlignment.Left, PortOutcomes.Failed),
+            new ActivityPort(ActivityPortAlignment.Bottom, PortOutcomes.InBottom),
+            new ActivityPort(ActivityPortAlignment.Top, PortOutcomes.InTop),
+            new ActivityPort(ActivityPortAlignment.Right, PortOutcomes.Out)
         ],
         HasErrorPath = true,
-        PortComposition = Contracts.Models.Enums.PortCompositions.Multi
+        PortComposition = Contracts.Models.Enums.PortCompositions.Conditional
     };
 
     public override async Task<List<ActivityResult>> HandleAsync(

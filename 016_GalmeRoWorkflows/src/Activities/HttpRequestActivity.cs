@@ -23,41 +23,41 @@ public sealed class HttpRequestActivity : ActivityImplementation, IActivityImple
         _parameterService = parameterService;
     }
 
-    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Main;
+    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Regular;
 
     public override ActivityInterface ActivityInterface => new ActivityInterface
     {
         Parameters =
         [
-            new ActivityParameter.PlainTextParameter("RequestUri", mandatory: true)
+            new ActivityParameter.PlainTextParameter("RequestUri", IsRequired: true)
             {
                 DisplayOnBlock = true,
                 DisplayNameAsIs = false
             },
-            new ActivityParameter.MultilineTextParameter("RequestBody", mandatory: false)
+            new ActivityParameter.MultilineTextParameter("RequestBody", IsRequired: false)
             {
                 DisplayNameAsIs = false
             },
-            new ActivityParameter.PlainNumberParameter("RequestTimeout", mandatory: false)
+            new ActivityParameter.PlainNumberParameter("RequestTimeout", IsRequired: false)
             {
                 DisplayNameAsIs = false,
                 Min = 0
             },
-            new ActivityParameter.SelectorParameter<SelectorData.HttpRequestMethodData>("Method", mandatory: true)
+            new ActivityParameter.SelectorParameter<SelectorData.HttpRequestMethodData>("Method", IsRequired: true, SourceType: ParameterSourceTypes.HttpRequestMethod, AllowClear: false)
             {
                 DisplayOnBlock = true,
                 DisplayNameAsIs = false
             },
-            new ActivityParameter.SelectorParameter<SelectorData.HttpRequestContentTypeData>("ContentType", mandatory: true)
+            new ActivityParameter.SelectorParameter<SelectorData.HttpRequestContentTypeData>("ContentType", IsRequired: true, SourceType: ParameterSourceTypes.HttpRequestContentType, AllowClear: false)
             {
                 DisplayNameAsIs = false
             }
         ],
         Results =
         [
-            new ActivityResult("Content", ActivityDataTypes.String),
-            new ActivityResult("StatusCode", ActivityDataTypes.Numeric),
-            new ActivityResult("Headers", ActivityDataTypes.String)
+            new ActivityResult("Content", ActivityDataTypes.Text),
+            new ActivityResult("StatusCode", ActivityDataTypes.Number),
+            new ActivityResult("Headers", ActivityDataTypes.Text)
         ]
     };
 
@@ -68,7 +68,7 @@ public sealed class HttpRequestActivity : ActivityImplementation, IActivityImple
     public override BlockInterface BlockInterface => DefaultBlockInterface with
     {
         HasErrorPath = false,
-        PortComposition = Contracts.Models.Enums.PortCompositions.MethodInOut
+        PortComposition = Contracts.Models.Enums.PortCompositions.Regular
     };
 
     public override async Task<List<ActivityResult>> HandleAsync(
@@ -100,9 +100,9 @@ public sealed class HttpRequestActivity : ActivityImplementation, IActivityImple
         // steps can reference them.
         return
         [
-            new ActivityResult("Content", ActivityDataTypes.String, response.Content),
-            new ActivityResult("StatusCode", ActivityDataTypes.Numeric, response.StatusCode.ToString()),
-            new ActivityResult("Headers", ActivityDataTypes.String, ActivityResultSerializer.Serialize(response.Headers))
+            new ActivityResult("Content", ActivityDataTypes.Text, response.Content),
+            new ActivityResult("StatusCode", ActivityDataTypes.Number, response.StatusCode.ToString()),
+            new ActivityResult("Headers", ActivityDataTypes.Text, ActivityResultSerializer.Serialize(response.Headers))
         ];
     }
 

@@ -1,6 +1,4 @@
-using GalmeRo.EventHandling.Abstractions.Models.Enums;
 using GalmeRo.EventHandling.Abstractions.Models.Messages;
-using GalmeRo.EventHandling.Abstractions.Models.Notification;
 using GalmeRo.EventHandling.Abstractions.Services.Internal;
 using GalmeRo.Workflows.Contracts.Extensions;
 using GalmeRo.Workflows.Contracts.Models;
@@ -21,7 +19,7 @@ namespace GalmeRo.Workflows.Activities;
 public sealed class ParallelExecutionActivity(IWorkActivityService activityService, InternalEventObservable<ChildActivityStateChangedMessage> childActivityStateObservableProvider)
     : ActivityImplementation, IActivityImplementation
 {
-    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Block;
+    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Composite;
 
     public override ActivityInterface ActivityInterface => new()
     {
@@ -33,13 +31,13 @@ public sealed class ParallelExecutionActivity(IWorkActivityService activityServi
     {
         Ports =
         [
-            new(Converted: ActivityPortAlignment.OutLeft,
-                PortOutcome: PortOutcomes.Finally),
-            new(Converted: ActivityPortAlignment.InBottom,
-                PortOutcome: PortOutcomes.Success)
+            new(allignment: ActivityPortAlignment.Left,
+                outcome: PortOutcomes.Out),
+            new(allignment: ActivityPortAlignment.Bottom,
+                outcome: PortOutcomes.InBottom)
         ],
         HasErrorPath = false,
-        PortComposition = PortCompositions.Multiple
+        PortComposition = PortCompositions.Group
     };
 
     public override async Task<List<ActivityResult>> HandleAsync(List<ActivityParameter> parameters, Dictionary<Guid, List<ActivityResult>> results, CancellationToken cancellationToken)
@@ -69,7 +67,7 @@ public sealed class ParallelExecutionActivity(IWorkActivityService activityServi
             // The Running message is awaited inside the loop, so each child reports Running before
             // its own task is queued.
             await SendChildStatusChangedAsync(runWorkActivityUniqName,
-                ActivityStatuses.Running,
+                ActivityStatuses.Started,
                 targetActivityParameters,
                 []);
 
@@ -85,7 +83,7 @@ public sealed class ParallelExecutionActivity(IWorkActivityService activityServi
                     if(taskResult.IsFaulted)
                     {
                         SendChildStatusChangedAsync(runWorkActivityUniqName,
-                            ActivityStatuses.Error,
+                            ActivityStatuses.Failed,
                             targetActivityParameters,
                             [],
                             taskResult.Exception!.ToString()).ConfigureAwait(false).GetAwaiter().GetResult();
@@ -98,7 +96,7 @@ public sealed class ParallelExecutionActivity(IWorkActivityService activityServi
                         var childResults = workResults.Count > 0 ? workResults[0].ScriptParameters.Select(x => new ActivityResult(x.Name, x.ActivityDataType, x.Value)).ToList() : [];
                     
                         SendChildStatusChangedAsync(runWorkActivityUniqName,
-                            ActivityStatuses.Success,
+                            ActivityStatuses.Succeed,
                             targetActivityParameters,
                             childResults).ConfigureAwait(false).GetAwaiter().GetResult();
                     }

@@ -3,7 +3,7 @@ using GalmeRo.Workflows.Contracts.Models;
 using GalmeRo.Workflows.Contracts.Models.Activitites;
 using GalmeRo.Workflows.Contracts.Models.Enums;
 using GalmeRo.Workflows.Contracts.Models.Parameters;
-using GalmeRo.Workflows.Contracts.Models.Parameters.SelectorData;
+using static GalmeRo.Workflows.Contracts.Models.Parameters.SelectorData;
 using GalmeRo.Workflows.Contracts.Models.Presentation;
 using GalmeRo.Workflows.Core.Data.Serializers;
 using GalmeRo.Workflows.Core.Exceptions;
@@ -16,14 +16,14 @@ namespace GalmeRo.Workflows.Activities;
 /// </summary>
 public sealed class ParseDictionaryActivity : ActivityImplementation, IActivityImplementation
 {
-    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Block;
+    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Regular;
 
     public override ActivityInterface ActivityInterface => new()
     {
         Parameters =
         [
-            new ActivityParameter.SelectorParameter<ActivityResultParameterData>("TargetActivity", Required: true, 
-                ParameterSourceTypes.ResultOfPreviousSiblings)
+            new ActivityParameter.SelectorParameter<ActivityResultParameterData>("TargetActivity", IsRequired: true, 
+                ParameterSourceTypes.ActivityResult, false)
         {
                 DisplayNameAsIs = false
         }
@@ -35,17 +35,17 @@ public sealed class ParseDictionaryActivity : ActivityImplementation, IActivityI
     {
         Ports =
         [
-            new(Converted: ActivityPortAlignment.InTop,
-                PortOutcome: PortOutcomes.Pending),
-            new(Converted: ActivityPortAlignment.OutLeft,
-                PortOutcome: PortOutcomes.Switching),
-            new(Converted: ActivityPortAlignment.InBottom,
-                PortOutcome: PortOutcomes.Success),
-            new(Converted: ActivityPortAlignment.OutRight,
-                PortOutcome: PortOutcomes.Error)
+            new(allignment: ActivityPortAlignment.Top,
+                outcome: PortOutcomes.InTop),
+            new(allignment: ActivityPortAlignment.Left,
+                outcome: PortOutcomes.Failed),
+            new(allignment: ActivityPortAlignment.Bottom,
+                outcome: PortOutcomes.InBottom),
+            new(allignment: ActivityPortAlignment.Right,
+                outcome: PortOutcomes.Out)
         ],
         HasErrorPath = true,
-        PortComposition = PortCompositions.Single
+        PortComposition = PortCompositions.Regular
     };
 
     public override async Task<List<ActivityResult>> HandleAsync(List<ActivityParameter> parameters, Dictionary<Guid, List<ActivityResult>> results, CancellationToken cancellationToken)
@@ -84,12 +84,12 @@ public sealed class ParseDictionaryActivity : ActivityImplementation, IActivityI
         var activityResults = new List<ActivityResult>();
         foreach (var item in keyValues)
         {
-            activityResults.Add(new ActivityResult(item.Key, ActivityDataTypes.String, item.Value));
+            activityResults.Add(new ActivityResult(item.Key, ActivityDataTypes.Text, item.Value));
         }
 
         // Always added last, after the per-key results, so a requested key named Dictionary yields
         // two results with that name.
-        activityResults.Add(new ActivityResult("Dictionary", ActivityDataTypes.String, ActivityResultSerializer.Serialize(keyValues)));
+        activityResults.Add(new ActivityResult("Dictionary", ActivityDataTypes.Text, ActivityResultSerializer.Serialize(keyValues)));
         return await Task.FromResult(activityResults);
     }
 

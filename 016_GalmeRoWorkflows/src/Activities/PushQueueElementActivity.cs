@@ -1,15 +1,13 @@
 using GalmeRo.Workflows.Contracts.Models;
 using GalmeRo.Workflows.Contracts.Models.Activitites;
 using GalmeRo.Workflows.Contracts.Models.Parameters;
-using GalmeRo.Workflows.Contracts.Models.Parameters.SelectorData;
+using static GalmeRo.Workflows.Contracts.Models.Parameters.SelectorData;
 using GalmeRo.Workflows.Services.Contracts;
 using GalmeRo.BusinessLogic.Abstractions.Models.DataQueueItems;
 using GalmeRo.BusinessLogic.Abstractions.Services;
-using GalmeRo.BusinessLogic.Abstractions.Services.Definitions;
 using GalmeRo.Common.Extensions;
 using GalmeRo.Common.Models.Enums;
 using GalmeRo.Workflows.Contracts.Extensions;
-using GalmeRo.Workflows.Contracts.Statics;
 
 namespace GalmeRo.Workflows.Activities;
 
@@ -27,13 +25,13 @@ public sealed class PushQueueElementActivity : ActivityImplementation, IActivity
         _tagService = tagService;
     }
 
-    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Default;
+    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Regular;
 
     public override ActivityInterface ActivityInterface => new()
     {
         Parameters =
         [
-            new ActivityParameter.SelectorParameter<LongData>(nameof(PushQueueElementParameters.QueueId), true, ParameterSourceTypes.Queues, false)
+            new ActivityParameter.SelectorParameter<LongData>(nameof(PushQueueElementParameters.QueueId), true, ParameterSourceTypes.DataQueue, false)
             {
                 DisplayOnBlock = true,
                 DisplayNameAsIs = false
@@ -43,31 +41,31 @@ public sealed class PushQueueElementActivity : ActivityImplementation, IActivity
                 DisplayNameAsIs = false
             },
             new ActivityParameter.SelectorParameter<QueueItemPriorityData>(nameof(PushQueueElementParameters.Priority), false,
-                ParameterSourceTypes.QueueItemPriority, true)
+                ParameterSourceTypes.DataQueueItemPriority, true)
             {
                 DisplayOnBlock = true, DisplayNameAsIs = false
             },
-            new ActivityParameter.DateTimeParameter(nameof(PushQueueElementParameters.PostponeDate))
+            new ActivityParameter.DateTimeParameter(nameof(PushQueueElementParameters.PostponeDate), false)
             {
                 DisplayNameAsIs = false
             },
-            new ActivityParameter.DateTimeParameter(nameof(PushQueueElementParameters.DeadlineDate))
+            new ActivityParameter.DateTimeParameter(nameof(PushQueueElementParameters.DeadlineDate), false)
             {
                 DisplayNameAsIs = false
             },
-            new ActivityParameter.PlainTextParameter(nameof(PushQueueElementParameters.Comment))
+            new ActivityParameter.PlainTextParameter(nameof(PushQueueElementParameters.Comment), false)
             {
                 DisplayNameAsIs = false
             },
-            new ActivityParameter.PlainTextParameter(nameof(PushQueueElementParameters.Reference))
+            new ActivityParameter.PlainTextParameter(nameof(PushQueueElementParameters.Reference), false)
             {
                 DisplayNameAsIs = false
             },
-            new ActivityParameter.BooleanParameter(nameof(PushQueueElementParameters.IsReferenceUnique))
+            new ActivityParameter.BooleanParameter(nameof(PushQueueElementParameters.IsReferenceUnique), false)
             {
                 DisplayNameAsIs = false
             },
-            new ActivityParameter.PlainNumberParameter(nameof(PushQueueElementParameters.SlaTotal))
+            new ActivityParameter.PlainNumberParameter(nameof(PushQueueElementParameters.SlaTotal), false)
             {
                 DisplayNameAsIs = false
             }
@@ -76,7 +74,7 @@ public sealed class PushQueueElementActivity : ActivityImplementation, IActivity
     };
 
     public override BlockInterface BlockInterface =>
-        ActivityImplementation.DefaultBlockInterface with { HasErrorPath = false, PortComposition = Contracts.Models.Enums.PortCompositions.Single };
+        ActivityImplementation.DefaultBlockInterface with { HasErrorPath = false, PortComposition = Contracts.Models.Enums.PortCompositions.Regular };
 
     public override async Task<List<ActivityResult>> HandleAsync(List<ActivityParameter> parameters,
         Dictionary<Guid, List<ActivityResult>> results, CancellationToken cancellationToken)
@@ -97,7 +95,7 @@ public sealed class PushQueueElementActivity : ActivityImplementation, IActivity
             input.IsReferenceUnique,
             null,
             null,
-            Deferred: false,
+            createNewQueue: false,
             input.SlaTotal
         );
 
@@ -125,7 +123,7 @@ public sealed class PushQueueElementActivity : ActivityImplementation, IActivity
         /// <summary>
         /// Priority is optional; an absent parameter or empty selection falls back to Normal.
         /// </summary>
-        public QueueItemPriority Priority => (activityParameters.GetParameter<ActivityParameter.SelectorParameter<QueueItemPriorityData>>(nameof(Priority)))?.Value?.Priority.ToCoreQueueItemPriority() ?? QueueItemPriority.Normal;
+        public QueueItemPriority Priority => (activityParameters.GetParameter<ActivityParameter.SelectorParameter<QueueItemPriorityData>>(nameof(Priority)))?.Value?.Priority ?? QueueItemPriority.Medium;
         public string? Comment => activityParameters.GetParameter<ActivityParameter.PlainTextParameter>(nameof(Comment))?.Value;
         /// <summary>
         /// Only an explicit true counts; a missing parameter or null value means the reference is

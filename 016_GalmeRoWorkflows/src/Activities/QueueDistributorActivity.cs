@@ -2,13 +2,11 @@ using GalmeRo.Workflows.Contracts.Extensions;
 using GalmeRo.Workflows.Contracts.Models;
 using GalmeRo.Workflows.Contracts.Models.Activitites;
 using GalmeRo.Workflows.Contracts.Models.Parameters;
-using GalmeRo.Workflows.Contracts.Models.Parameters.SelectorData;
+using static GalmeRo.Workflows.Contracts.Models.Parameters.SelectorData;
 using GalmeRo.Workflows.Core.Exceptions;
 using GalmeRo.Workflows.Services.Handlers;
 using GalmeRo.BusinessLogic.Abstractions.Services;
-using GalmeRo.BusinessLogic.Abstractions.Services.Definitions;
 using GalmeRo.Common.Models.Entities;
-using GalmeRo.Workflows.Contracts.Statics;
 
 namespace GalmeRo.Workflows.Activities;
 
@@ -27,7 +25,7 @@ public sealed class QueueDistributorActivity : ActivityImplementation, IActivity
         _workActivityService = workActivityService;
     }
 
-    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Default;
+    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Regular;
 
     public override ActivityInterface ActivityInterface => new()
     {
@@ -37,12 +35,12 @@ public sealed class QueueDistributorActivity : ActivityImplementation, IActivity
             {
                 DisplayNameAsIs = false
             },
-            new ActivityParameter.SelectorParameter<LongData>(nameof(QueueDistributorParameters.WorkId), true, ParameterSourceTypes.Work, false)
+            new ActivityParameter.SelectorParameter<LongData>(nameof(QueueDistributorParameters.WorkId), true, ParameterSourceTypes.WorkDefinition, false)
             {
                 DisplayOnBlock = true,
                 DisplayNameAsIs = false
             },
-            new ActivityParameter.SelectorParameter<LongData>(nameof(QueueDistributorParameters.QueueId), true, ParameterSourceTypes.Queues, false)
+            new ActivityParameter.SelectorParameter<LongData>(nameof(QueueDistributorParameters.QueueId), true, ParameterSourceTypes.DataQueue, false)
             {
                 DisplayOnBlock = true,
                 DisplayNameAsIs = false
@@ -52,7 +50,7 @@ public sealed class QueueDistributorActivity : ActivityImplementation, IActivity
     };
 
     public override BlockInterface BlockInterface =>
-        ActivityImplementation.DefaultBlockInterface with { HasErrorPath = false, PortComposition = Contracts.Models.Enums.PortCompositions.Single };
+        ActivityImplementation.DefaultBlockInterface with { HasErrorPath = false, PortComposition = Contracts.Models.Enums.PortCompositions.Regular };
 
     public override async Task<List<ActivityResult>> HandleAsync(List<ActivityParameter> parameters,
         Dictionary<Guid, List<ActivityResult>> results, CancellationToken cancellationToken)

@@ -4,7 +4,6 @@ using GalmeRo.Common.Models.Enums;
 using GalmeRo.Workflows.Contracts.Extensions;
 using GalmeRo.Workflows.Contracts.Models;
 using GalmeRo.Workflows.Contracts.Models.Activitites;
-using GalmeRo.Workflows.Contracts.Models.Enums;
 using GalmeRo.Workflows.Contracts.Models.Parameters;
 using GalmeRo.Workflows.Contracts.Models.Presentation;
 
@@ -26,7 +25,7 @@ public sealed class QueueTriggerActivity : ActivityImplementation, IActivityImpl
     /// <summary>
     /// AwaitActivity: HandleAsync may not return until the queue condition holds.
     /// </summary>
-    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.AwaitActivity;
+    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Regular;
 
     /// <summary>
     /// Parameter names here must match the strings QueueTriggerParameters reads, or lookups return
@@ -37,52 +36,55 @@ public sealed class QueueTriggerActivity : ActivityImplementation, IActivityImpl
         Parameters =
         [
             new ActivityParameter.SelectorParameter<SelectorData.LongData>(
-                name: "QueueId",
-                required: true,
-                dataSourceType: ParameterSourceTypes.DataQueues)
+                Name: "QueueId",
+                IsRequired: true,
+                SourceType: ParameterSourceTypes.DataQueue,
+                AllowClear: false)
             {
                 DisplayOnBlock = true,
                 DisplayNameAsIs = false
             },
 
-            new ActivityParameter.PlainTextParameter("Reference")
+            new ActivityParameter.PlainTextParameter("Reference", false)
             {
                 DisplayNameAsIs = false
             },
 
             new ActivityParameter.SelectorParameter<SelectorData.QueueItemPriorityData>(
-                name: "Priority",
-                required: false,
-                dataSourceType: ParameterSourceTypes.DataQueuePriorityList,
+                Name: "Priority",
+                IsRequired: false,
+                SourceType: ParameterSourceTypes.DataQueueItemPriority,
                 true)
             {
                 DisplayNameAsIs = false
             },
 
-            new ActivityParameter.PlainTextParameter("Comment")
+            new ActivityParameter.PlainTextParameter("Comment", false)
             {
                 DisplayNameAsIs = false
             },
 
             new ActivityParameter.PlainNumberParameter(
-                name: "QueueLength",
-                defaultValue: 0)
+                Name: "QueueLength",
+                IsRequired: false,
+                Min: 0)
             {
                 DisplayOnBlock = true,
                 DisplayNameAsIs = false
             },
 
             new ActivityParameter.PlainNumberParameter(
-                name: "QueueUpdateDelay",
-                defaultValue: 0)
+                Name: "QueueUpdateDelay",
+                IsRequired: false,
+                Min: 0)
             {
                 DisplayOnBlock = true,
                 DisplayNameAsIs = false
             },
 
             new ActivityParameter.BooleanParameter(
-                name: "AddFalseBranch",
-                defaultValue: false)
+                Name: "AddFalseBranch",
+                IsRequired: false)
             {
                 DisplayNameAsIs = false
             }
@@ -91,7 +93,7 @@ public sealed class QueueTriggerActivity : ActivityImplementation, IActivityImpl
         [
             new ActivityResult(
                 name: "Count",
-                dataType: ActivityDataTypes.Number)
+                type: ActivityDataTypes.Number)
         ]
     };
 
@@ -100,23 +102,23 @@ public sealed class QueueTriggerActivity : ActivityImplementation, IActivityImpl
         Ports =
         [
             new ActivityPort(
-                alignment: ActivityPortAlignment.Left,
-                outcome: PortOutcomes.OnSuccess),
+                allignment: ActivityPortAlignment.Left,
+                outcome: PortOutcomes.Out),
 
             new ActivityPort(
-                alignment: ActivityPortAlignment.Right,
-                outcome: PortOutcomes.OnOutcome),
+                allignment: ActivityPortAlignment.Right,
+                outcome: PortOutcomes.Else),
 
             new ActivityPort(
-                alignment: ActivityPortAlignment.Bottom,
-                outcome: PortOutcomes.OnError),
+                allignment: ActivityPortAlignment.Bottom,
+                outcome: PortOutcomes.Failed),
 
             new ActivityPort(
-                alignment: ActivityPortAlignment.Top,
-                outcome: PortOutcomes.OnDone)
+                allignment: ActivityPortAlignment.Top,
+                outcome: PortOutcomes.InTop)
         ],
         HasErrorPath = true,
-        PortComposition = PortCompositions.BottomCenter
+        PortComposition = Contracts.Models.Enums.PortCompositions.Conditional
     };
 
     /// <summary>
@@ -140,7 +142,7 @@ public sealed class QueueTriggerActivity : ActivityImplementation, IActivityImpl
                 // This result carries no Count value, only the outcome name.
                 return
                 [
-                    new("Outcome", ActivityDataTypes.Text, PortOutcomes.OnOutcome.ToString())
+                    new("Outcome", ActivityDataTypes.Text, PortOutcomes.Else.ToString())
                 ];
             }
         }
@@ -251,10 +253,10 @@ public sealed class QueueTriggerActivity : ActivityImplementation, IActivityImpl
         {
             get
             {
-                string? queuePriority = _parameters
+                QueueItemPriority? queuePriority = _parameters
                     .GetParameter<ActivityParameter.SelectorParameter<SelectorData.QueueItemPriorityData>>("Priority")?.Value?.Priority;
 
-                return queuePriority?.ToCoreQueueItemPriority();
+                return queuePriority;
             }
         }
 

@@ -22,16 +22,17 @@ public sealed class RunWorkActivity : ActivityImplementation, IActivityImplement
         _activityService = activityService;
     }
 
-    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.AwaitActivity;
+    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Regular;
 
     public override ActivityInterface ActivityInterface => new()
     {
         Parameters =
         [
             new ActivityParameter.SelectorParameter<SelectorData.LongData>(
-                name: "WorkId",
-                required: true,
-                dataSourceType: ParameterSourceTypes.WorkList)
+                Name: "WorkId",
+                IsRequired: true,
+                SourceType: ParameterSourceTypes.WorkDefinition,
+                AllowClear: false)
             {
                 DisplayOnBlock = true,
                 DisplayNameAsIs = false
@@ -41,7 +42,7 @@ public sealed class RunWorkActivity : ActivityImplementation, IActivityImplement
         [
             new ActivityResult(
                 name: "Status",
-                dataType: ActivityDataTypes.Text)
+                type: ActivityDataTypes.Text)
         ]
     };
 
@@ -50,23 +51,23 @@ public sealed class RunWorkActivity : ActivityImplementation, IActivityImplement
         Ports =
         [
             new ActivityPort(
-                alignment: ActivityPortAlignment.Left,
-                outcome: PortOutcomes.OnSuccess),
+                allignment: ActivityPortAlignment.Left,
+                outcome: PortOutcomes.Failed),
 
             new ActivityPort(
-                alignment: ActivityPortAlignment.Right,
-                outcome: PortOutcomes.OnOutcome),
+                allignment: ActivityPortAlignment.Right,
+                outcome: PortOutcomes.Out),
 
             new ActivityPort(
-                alignment: ActivityPortAlignment.Bottom,
-                outcome: PortOutcomes.OnError),
+                allignment: ActivityPortAlignment.Bottom,
+                outcome: PortOutcomes.InBottom),
 
             new ActivityPort(
-                alignment: ActivityPortAlignment.Top,
-                outcome: PortOutcomes.OnDone)
+                allignment: ActivityPortAlignment.Top,
+                outcome: PortOutcomes.InTop)
         ],
         HasErrorPath = true,
-        PortComposition = PortCompositions.BottomCenter
+        PortComposition = PortCompositions.Conditional
     };
 
     public override async Task<List<ActivityResult>> HandleAsync(List<ActivityParameter> parameters, Dictionary<Guid, List<ActivityResult>> results, CancellationToken cancellationToken)
@@ -99,7 +100,7 @@ public sealed class RunWorkActivity : ActivityImplementation, IActivityImplement
 
         // Any status other than Completed fails the step, so a returned Status is always
         // Completed.
-        if(reportBase.Status != WorkStatus.Completed)
+        if(reportBase.Status != WorkStatus.Succeed)
             throw new ActivityExecutionException("The work item was not completed successfully.");
 
         List<ActivityResult> result =

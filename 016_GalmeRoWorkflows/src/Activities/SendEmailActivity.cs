@@ -4,7 +4,8 @@ using GalmeRo.Workflows.Contracts.Extensions;
 using GalmeRo.Workflows.Contracts.Models;
 using GalmeRo.Workflows.Contracts.Models.Activitites;
 using GalmeRo.Workflows.Contracts.Models.Parameters;
-using GalmeRo.Workflows.Contracts.Models.Parameters.SelectorData;
+using static GalmeRo.Workflows.Contracts.Models.Parameters.SelectorData;
+using GalmeRo.Workflows.Core.Activities;
 using GalmeRo.Workflows.Core.Exceptions;
 using GalmeRo.Workflows.Services.Contracts;
 
@@ -31,23 +32,23 @@ public sealed class SendEmailActivity : ActivityImplementation, IActivityImpleme
         _tagService = tagService;
     }
 
-    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.ACTIVITY;
+    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Regular;
 
     public override ActivityInterface ActivityInterface => new()
     {
         Parameters =
         [
             new ActivityParameter.SelectorParameter<LongData>("SenderMailAccountId", true,
-                ParameterSourceTypes.Api, displayOnBlock: true),
-            new ActivityParameter.AdvancedTextParameter("Email", true, maximum: null,
-                displayOnBlock: true)
+                ParameterSourceTypes.MailAccount, false) { DisplayOnBlock = true },
+            new ActivityParameter.AdvancedTextParameter("Email", true, MaxLength: null)
             {
+                DisplayOnBlock = true,
                 Pattern = EmailPattern,
                 ValidationMessageKey = Constants.Translations.MULTIPLE_EMAILS_VALIDATION_FAILED,
                 PasteOnlyPlainTextFromClipboard = true
             },
-            new ActivityParameter.AdvancedTextParameter("Subject", false, maximum: null),
-            new ActivityParameter.RichTextParameter("Body", false, maximum: null)
+            new ActivityParameter.AdvancedTextParameter("Subject", false, MaxLength: null),
+            new ActivityParameter.RichTextParameter("Body", false, MaxLength: null)
         ],
         Results = []
     };
@@ -55,7 +56,7 @@ public sealed class SendEmailActivity : ActivityImplementation, IActivityImpleme
     public override BlockInterface BlockInterface => DefaultBlockInterface with
     {
         HasErrorPath = false,
-        PortComposition = Contracts.Models.Enums.PortCompositions.Single
+        PortComposition = Contracts.Models.Enums.PortCompositions.Regular
     };
 
     public override async Task<List<ActivityResult>> HandleAsync(

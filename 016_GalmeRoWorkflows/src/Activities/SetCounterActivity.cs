@@ -2,7 +2,7 @@ using GalmeRo.Workflows.Contracts.Extensions;
 using GalmeRo.Workflows.Contracts.Models;
 using GalmeRo.Workflows.Contracts.Models.Activitites;
 using GalmeRo.Workflows.Contracts.Models.Parameters;
-using GalmeRo.Workflows.Contracts.Models.Parameters.SelectorData;
+using static GalmeRo.Workflows.Contracts.Models.Parameters.SelectorData;
 using GalmeRo.Workflows.Core.Exceptions;
 
 namespace GalmeRo.Workflows.Activities;
@@ -12,15 +12,15 @@ namespace GalmeRo.Workflows.Activities;
 /// </summary>
 public sealed class SetCounterActivity : ActivityImplementation, IActivityImplementation
 {
-    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.ACTIVITY;
+    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Regular;
 
     public override ActivityInterface ActivityInterface => new()
     {
         Parameters =
         [
             new ActivityParameter.SelectorParameter<GuidData>("CounterActivityId", true,
-                ParameterSourceTypes.Counter, displayOnBlock: true),
-            new ActivityParameter.PlainNumberParameter("CounterValue", true, 0, displayOnBlock: true)
+                ParameterSourceTypes.CounterActivity, false) { DisplayOnBlock = true },
+            new ActivityParameter.PlainNumberParameter("CounterValue", true, 0) { DisplayOnBlock = true }
         ],
         Results = []
     };
@@ -28,7 +28,7 @@ public sealed class SetCounterActivity : ActivityImplementation, IActivityImplem
     public override BlockInterface BlockInterface => DefaultBlockInterface with
     {
         HasErrorPath = false,
-        PortComposition = Contracts.Models.Enums.PortCompositions.Single
+        PortComposition = Contracts.Models.Enums.PortCompositions.Regular
     };
 
     public override async Task<List<ActivityResult>> HandleAsync(

@@ -2,7 +2,6 @@ using GalmeRo.Workflows.Contracts.Models;
 using GalmeRo.Workflows.Contracts.Models.Activitites;
 using GalmeRo.Workflows.Contracts.Models.Parameters;
 using GalmeRo.Workflows.Contracts.Models.Presentation;
-using GalmeRo.Workflows.Services.Impl;
 
 namespace GalmeRo.Workflows.Activities;
 
@@ -11,7 +10,7 @@ namespace GalmeRo.Workflows.Activities;
 /// </summary>
 public sealed class StartActivity : ActivityImplementation, IActivityImplementation
 {
-    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.ACTIVITY;
+    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Regular;
 
     /// <summary>
     /// Replaces the default block interface completely, so only the listed port exists.
@@ -20,10 +19,10 @@ public sealed class StartActivity : ActivityImplementation, IActivityImplementat
     {
         Ports =
         [
-            new ActivityPort(ActivityPortAlignment.Top, PortOutcomes.LoopOut)
+            new ActivityPort(ActivityPortAlignment.Top, PortOutcomes.Out)
         ],
         HasErrorPath = false,
-        PortComposition = Contracts.Models.Enums.PortCompositions.Single
+        PortComposition = Contracts.Models.Enums.PortCompositions.Regular
     };
 
     public override async Task<List<ActivityResult>> HandleAsync(

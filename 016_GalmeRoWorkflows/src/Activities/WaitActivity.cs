@@ -10,13 +10,13 @@ namespace GalmeRo.Workflows.Activities;
 /// </summary>
 public sealed class WaitActivity : ActivityImplementation, IActivityImplementation
 {
-    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.ACTIVITY;
+    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Regular;
 
     public override ActivityInterface ActivityInterface => new()
     {
         Parameters =
         [
-            new ActivityParameter.PlainNumberParameter("WaitingTime", true, 1, displayOnBlock: true)
+            new ActivityParameter.PlainNumberParameter("WaitingTime", true, 1) { DisplayOnBlock = true }
         ],
         Results = []
     };
@@ -24,7 +24,7 @@ public sealed class WaitActivity : ActivityImplementation, IActivityImplementati
     public override BlockInterface BlockInterface => DefaultBlockInterface with
     {
         HasErrorPath = false,
-        PortComposition = Contracts.Models.Enums.PortCompositions.Single
+        PortComposition = Contracts.Models.Enums.PortCompositions.Regular
     };
 
     public override async Task<List<ActivityResult>> HandleAsync(

@@ -46,9 +46,9 @@ public sealed class ActivityLogger
         await (state.ActivityStatus switch
         {
             ActivityStatuses.Started => LogStartAsync(state),
-            ActivityStatuses.Finished => LogEndAsync(state),
-            ActivityStatuses.Error => LogErrorAsync(state),
-            ActivityStatuses.Awaiting => LogEndAsync(state with { Message = "Awaiting" }),
+            ActivityStatuses.Succeed => LogEndAsync(state),
+            ActivityStatuses.Failed => LogErrorAsync(state),
+            ActivityStatuses.Blocked => LogEndAsync(state with { Message = "Awaiting" }),
             _ => throw new NotSupportedException("Unexpected activity status")
         });
     }

@@ -34,7 +34,7 @@ public sealed class TagService : ITagService
             // a) Datový parametr
             if (referenceParameter.Value.SourceType == ReferencedParameterSourceTypes.Data && referenceParameterValue.RpaParameterId != null)
             {
-                value = await _parameterService.GetValueById(referenceParameterValue.RpaParameterId.Value);
+                value = await _parameterService.GetValueById(referenceParameterValue.RpaParameterId.Value, null);
             }
             // b) Parametr z předchozího kroku
             else if(referenceParameter.Value.SourceType == ReferencedParameterSourceTypes.ActivityResult)

@@ -83,4 +83,13 @@ internal partial class WorkflowAwaitingStateService : IWorkflowAwaitingStateServ
             }
         }, null);
     }
+
+    /// <summary>
+    /// Runs the query over awaiting states without loading any related data.
+    /// </summary>
+    private async Task<List<WorkflowAwaitingState>> GetAwaitingStatesWithoutIncludesAsync(
+        Func<IQueryable<WorkflowAwaitingState>, Task<List<WorkflowAwaitingState>>> query)
+    {
+        return await _databaseFactory.QueryAsync(query, QueryInclude<WorkflowAwaitingState>.Empty());
+    }
 }

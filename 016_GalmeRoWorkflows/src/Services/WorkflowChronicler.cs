@@ -43,7 +43,7 @@ internal class WorkflowChronicler : IWorkflowChronicler
             var schema = await database.FindOrThrowAsync<WorkflowSchema>(x => x.Id == model.SchemaId);
             // Marks the schema as running for this instance before the history row exists in the
             // same transaction; both land on commit or neither does.
-            schema.SetLastStatus(model.InstanceId, WorkflowStatuses.Running, _dateTimeProvider.Now);
+            schema.SetLastStatus(model.InstanceId, WorkflowStatuses.InProgress, _dateTimeProvider.Now);
 
             var history = new WorkflowHistory(_dateTimeProvider.Now, model);
 
@@ -84,7 +84,7 @@ internal class WorkflowChronicler : IWorkflowChronicler
             var schema = await database.FindOrThrowAsync<WorkflowSchema>(x => x.Id == history.WorkflowSchemaId);
             // Any error forces the schema's last status to Error regardless of the status passed
             // elsewhere.
-            schema.SetLastStatus(workflowInstanceId, WorkflowStatuses.Error, endTime: _dateTimeProvider.Now);
+            schema.SetLastStatus(workflowInstanceId, WorkflowStatuses.Failed, endTime: _dateTimeProvider.Now);
 
             await database.CommitAsync();
         });

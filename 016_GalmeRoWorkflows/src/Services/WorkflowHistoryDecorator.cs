@@ -49,8 +49,8 @@ internal sealed class WorkflowHistoryDecorator : IMasterWorkflowRunner
             // runner reported another status.
             if (cancellationToken.IsCancellationRequested)
             {
-                await _chronicler.LogWorkflowEndAsync(workflow.InstanceId, WorkflowStatuses.Cancelled, null);
-                return WorkflowStatuses.Cancelled;
+                await _chronicler.LogWorkflowEndAsync(workflow.InstanceId, WorkflowStatuses.Canceled, null);
+                return WorkflowStatuses.Canceled;
             }
 
             // Statuses outside the completion set leave the history open, so a later resume can
@@ -62,7 +62,7 @@ internal sealed class WorkflowHistoryDecorator : IMasterWorkflowRunner
         }
         catch (TaskCanceledException)
         {
-            return WorkflowStatuses.Cancelled;
+            return WorkflowStatuses.Canceled;
         }
         catch (Exception ex)
         {
@@ -84,7 +84,7 @@ internal sealed class WorkflowHistoryDecorator : IMasterWorkflowRunner
             // An already-cancelled token skips the resume and writes no history.
             if (cancellationToken.IsCancellationRequested)
             {
-                return WorkflowStatuses.Cancelled;
+                return WorkflowStatuses.Canceled;
             }
 
             status = await _decorated.TryResumeWokflowAsync(model, workflow, cancellationToken);

@@ -41,10 +41,10 @@ internal class WorkflowNotificationService : IWorkflowNotificationService
         // Observers are wired in the constructor, and buffered events are not replayed, so
         // messages sent before construction are never forwarded.
         var workflowEventObserver = new InternalEventObserver<WorkflowStateChangedMessage>(SendWorkflowStateChangedAsync);
-        workflowEventObserver.Subscribe(workflowEventObservable, withBufferedEvents: false);
+        workflowEventObserver.Subscribe(workflowEventObservable, handleOnceOnly: false);
 
         var activityEventObserver = new InternalEventObserver<ActivityStateChangedMessage>(SendActivityStatesChangedAsync);
-        activityEventObserver.Subscribe(activityEventObservable, withBufferedEvents: false);
+        activityEventObserver.Subscribe(activityEventObservable, handleOnceOnly: false);
     }
 
     private async Task SendActivityStatesChangedAsync(ActivityStateChangedMessage stateChangedMessage)

@@ -21,12 +21,12 @@ internal sealed class WorkflowReferenceService : IWorkflowReferenceService
     /// </summary>
     private readonly ParameterSourceTypes[] _restrictedSourceList = new[]
     {
-        ParameterSourceTypes.Robot,
+        ParameterSourceTypes.RpaParameter,
         ParameterSourceTypes.WorkDefinition,
         ParameterSourceTypes.Scheduler,
-        ParameterSourceTypes.Storage,
-        ParameterSourceTypes.Queue,
-        ParameterSourceTypes.SystemData,
+        ParameterSourceTypes.DataQueue,
+        ParameterSourceTypes.WorkQueue,
+        ParameterSourceTypes.AccessGroup,
         ParameterSourceTypes.MailAccount
     };
 

@@ -5,7 +5,7 @@ using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.Common.Extensions;
 using GalmeRo.Common.Infrastructure;
 using GalmeRo.Workflows.Core.Data.Models;
-using GalmeRo.Workflows.Core.Enums;
+using GalmeRo.Workflows.Contracts.Models;
 using GalmeRo.Workflows.Core.Workflows;
 using GalmeRo.Workflows.Services.Contracts;
 

@@ -8,9 +8,7 @@ using GalmeRo.Common.Enums;
 using GalmeRo.Common.Infrastructure;
 using GalmeRo.Common.Services.Abstractions;
 using GalmeRo.EventHandling.Abstractions;
-using GalmeRo.EventHandling.Abstractions.Models.Outbound;
 using GalmeRo.Workflows.Activities;
-using GalmeRo.Workflows.Contracts.Activities;
 using GalmeRo.Workflows.Contracts.Models;
 using GalmeRo.Workflows.Contracts.Models.Parameters;
 using GalmeRo.Workflows.Contracts.Models.Presentation;
@@ -83,7 +81,7 @@ internal sealed class WorkflowSchemaService(
     /// <returns>A task that represents the asynchronous operation. The task result contains a list of workflow schemas with their basic information.</returns>
     public async Task<List<WorkflowListItem>> ListAsync(long? accessGroupId = null)
     {
-        var workflowSchemas = await databaseFactory.QuerySingleOrThrowAsync<WorkflowSchema, IEnumerable<WorkflowSchema>>(
+        var workflowSchemas = await databaseFactory.QueryAsync<WorkflowSchema, List<WorkflowSchema>>(
             async query => await query.Where(x => !x.IsDeleted
              && (!accessGroupId.HasValue ||  x.AccessGroupId == accessGroupId)
              )
@@ -159,7 +157,7 @@ internal sealed class WorkflowSchemaService(
             logger.LogInformation("Workflow schema successfully created. ID: {WorkflowId}", workflow.Id);
             // The audit record is written after the commit and is not part of that unit.
             await auditHelperService.AddAuditRecord(
-                Common.Models.Enums.LoggableAction.Add,
+                Common.Models.Enums.LoggableAction.Create,
                 Sections.WorkflowSchemas.ToString(),
                 workflow.Id,
                 "WorkflowSchemas item was created successfully. " + auditHelperService.GetSelectedGroupString(workflow.AccessGroup),
@@ -218,8 +216,8 @@ internal sealed class WorkflowSchemaService(
             // compares the previous group with the requested one.
             var updatedAccessGroup = await auditHelperService.GetAccessGroupAsync(model.AccessGroupId);
             var groupChangesString = auditHelperService.GetChangesString(
-                oldAccessGroup: workflow.AccessGroup,
-                newAccessGroup: updatedAccessGroup
+                oldGroup: workflow.AccessGroup,
+                newGroup: updatedAccessGroup
             );
             
             // Update is called after the reference diff and the audit text are built, because
@@ -233,7 +231,7 @@ internal sealed class WorkflowSchemaService(
                           + auditHelperService.GetSelectedGroupString(updatedAccessGroup);
             
             await auditHelperService.AddAuditRecord(
-                Common.Models.Enums.LoggableAction.Edit,
+                Common.Models.Enums.LoggableAction.Update,
                 Sections.WorkflowSchemas.ToString(),
                 workflow.Id,
                 message,
@@ -282,7 +280,7 @@ internal sealed class WorkflowSchemaService(
             await database.CommitAsync();
             
             await auditHelperService.AddAuditRecord(
-                Common.Models.Enums.LoggableAction.Edit,
+                Common.Models.Enums.LoggableAction.Update,
                 Sections.WorkflowSchemas.ToString(),
                 workflow.Id,
                 "WorkflowSchemas was edited successfully.",

@@ -142,7 +142,7 @@ internal sealed class WorkflowService(
 
         // The end is logged before the awaiting states are removed and the Terminated message is
         // published, so listeners see a termination the history already holds.
-        await _workflowChronicler.LogWorkflowEndAsync(workflowInstanceId, WorkflowStatuses.Terminated);
+        await _workflowChronicler.LogWorkflowEndAsync(workflowInstanceId, WorkflowStatuses.Canceled, null);
 
          // If the workflow is in awaiting state, removes it from the awaiting state service
         await _workflowAwaitingStateService.TryRemoveAllStatesBySchemaIdAsync(schemaId);
@@ -151,7 +151,7 @@ internal sealed class WorkflowService(
             new WorkflowStateChangedMessage(
             schemaId,
             workflowInstanceId,
-            WorkflowStatuses.Terminated,
+            WorkflowStatuses.Canceled,
             _dateTimeProvider.Now
         ));
     }
@@ -227,7 +227,7 @@ internal sealed class WorkflowService(
             await _workflowStateEventObservable.PublishAsync(new WorkflowStateChangedMessage(
                 workflow.SchemaId,
                 workflow.InstanceId,
-                WorkflowStatuses.Running,
+                WorkflowStatuses.InProgress,
                 _dateTimeProvider.Now)
             );
 

@@ -11,7 +11,7 @@ public abstract class BaseLdapAuthenticationStrategy(
     protected async Task<bool> IsTurnOffAdUserLockoutProtectionAsync()
     {
         var settings = await ActiveDirectorySettingsService.GetSettingsDictAsync();
-        settings.TryGetValue(SettingType.TurnoffAdUserLockoutProtection, out var value);
+        settings.TryGetValue(SettingType.TurnOffAdUserLockoutProtection, out var value);
         // A missing setting, a missing value or an unparsable value all count as false, so lockout
         // protection stays on by default.
         return bool.TryParse(value?.Setting?.Value, out var result) && result;
@@ -22,7 +22,7 @@ public abstract class BaseLdapAuthenticationStrategy(
         if (login.Contains('\\'))
             return true;
 
-        return !((await ActiveDirectorySettingsService.GetByTypeAsync(SettingType.AdAuthenticationWithoutDomain)) is { } setting
+        return !((await ActiveDirectorySettingsService.GetByTypeAsync(SettingType.RequireFullAdUserName)) is { } setting
             && bool.TryParse(setting.Value, out var isNegatingDomainRequired)
             && isNegatingDomainRequired);
     }

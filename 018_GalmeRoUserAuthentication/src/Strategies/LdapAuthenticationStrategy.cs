@@ -73,7 +73,7 @@ public sealed class LdapAuthenticationStrategy(
             // not as NotFound.
             return ResolveUserResult.InvalidCredentials(
                 new AuthenticationPipelineStepStateResult(
-                    Core.Enums.AuthenticationPipelineStepState.InvalidCredentials,
+                    Core.Enums.AuthenticationPipelineStepState.ResolveUserADInvalidCredentials,
                     AuditMessages.FailedActiveDirectoryLoginTemplate(context.Login)));
         }
 
@@ -85,7 +85,7 @@ public sealed class LdapAuthenticationStrategy(
             ? ResolveUserResult.FoundAndAuthenticated(
                 user,
                 new AuthenticationPipelineStepStateResult(
-                    Core.Enums.AuthenticationPipelineStepState.Success,
+                    Core.Enums.AuthenticationPipelineStepState.ResolveUserADAuthenticated,
                     AuditMessages.SuccessfulActiveDirectoryLoginTemplate(context.Login)))
             : ResolveUserResult.NotFound();
     }

@@ -32,7 +32,7 @@ public sealed class LocalActiveDirectoryAuthenticationStrategy(
             return false;
 
         var settings = await ActiveDirectorySettingsService.GetSettingsDictAsync();
-        settings.TryGetValue(SettingType.AdAuthenticationActive, out var value);
+        settings.TryGetValue(SettingType.ActiveDirectoryEnabled, out var value);
         return bool.TryParse(value?.Setting?.Value, out var result) && result;
     }
 
@@ -87,7 +87,7 @@ public sealed class LocalActiveDirectoryAuthenticationStrategy(
             // the pipeline can record it.
             return ResolveUserResult.InvalidCredentials(
                 new AuthenticationPipelineStepStateResult(
-                    Core.Enums.AuthenticationPipelineStepState.InvalidCredentials,
+                    Core.Enums.AuthenticationPipelineStepState.ResolveUserADInvalidCredentials,
                     AuditMessages.FailedActiveDirectoryLoginTemplate(context.Login)));
         }
 
@@ -100,7 +100,7 @@ public sealed class LocalActiveDirectoryAuthenticationStrategy(
             ? ResolveUserResult.FoundAndAuthenticated(
                 user,
                 new AuthenticationPipelineStepStateResult(
-                    Core.Enums.AuthenticationPipelineStepState.Success,
+                    Core.Enums.AuthenticationPipelineStepState.ResolveUserADAuthenticated,
                     AuditMessages.SuccessfulActiveDirectoryLoginTemplate(context.Login)))
             : ResolveUserResult.NotFound();
     }

@@ -24,7 +24,7 @@ public sealed class WindowsAutoLogonAuthenticationStrategy(
 {
     private const string PrimarySidClaimType = "http://schemas.microsoft.com/ws/2008/06/identity/claims/primarysid";
 
-    public AuthenticationMethod Method => AuthenticationMethod.Windows;
+    public AuthenticationMethod Method => AuthenticationMethod.WindowsAutoLogon;
     public bool RequiresCredentials => false;
     public bool AutoLogon => true;
 
@@ -50,7 +50,7 @@ public sealed class WindowsAutoLogonAuthenticationStrategy(
             return ResolveUserResult.FoundAndAuthenticated(
                 user,
                 new AuthenticationPipelineStepStateResult(
-                    Core.Enums.AuthenticationPipelineStepState.Success,
+                    Core.Enums.AuthenticationPipelineStepState.ResolveUserAuthenticated,
                     "Windows identity matched an existing MasterApp user."));
         }
 

@@ -11,5 +11,5 @@ public record AuthenticationResult(
     /// False while still in progress or when no user was found, since neither outcome settles
     /// whether this strategy fits the request.
     /// </summary>
-    public bool SuitableStrategy => State != AuthenticationState.InProgress && State != AuthenticationState.UserNotFound;
+    public bool SuitableStrategy => State != AuthenticationState.InProgress && State != AuthenticationState.NotFound;
 }

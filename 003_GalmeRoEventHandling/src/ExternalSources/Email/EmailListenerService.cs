@@ -1,4 +1,5 @@
 using System.Text.Json;
+using MailKit;
 using MailKit.Net.Imap;
 using MailKit.Search;
 using Microsoft.Extensions.DependencyInjection;

@@ -195,7 +195,7 @@ public class RabbitMqConsumerService : BackgroundService
         };
 
         await eventBus.PublishCustomEventAsync(
-            eventTypeId: eventTypeId,
+            customEventTypeId: eventTypeId,
             eventData: JsonSerializer.Serialize(eventData),
             metadata: metadata,
             cancellationToken: cancellationToken);

@@ -55,7 +55,7 @@ public class TelegramWebhookService : IHostedService
             _botClient = new TelegramBotClient(_config.BotToken);
 
             // Настройка webhook
-            await _botClient.SetWebhookAsync(
+            await _botClient.SetWebhook(
                 url: _config.WebhookUrl,
                 allowedUpdates: _config.AllowedUpdates
                     .Select(u => Enum.Parse<global::Telegram.Bot.Types.Enums.UpdateType>(u, ignoreCase: true))
@@ -66,7 +66,7 @@ public class TelegramWebhookService : IHostedService
 
             // The logged URL and pending count are read back from Telegram, so they reflect what
             // was actually registered.
-            var webhookInfo = await _botClient.GetWebhookInfoAsync(cancellationToken);
+            var webhookInfo = await _botClient.GetWebhookInfo(cancellationToken);
             _logger.LogInformation(
                 "Telegram webhook configured: Url={Url}, PendingUpdateCount={PendingCount}",
                 webhookInfo.Url,
@@ -86,7 +86,7 @@ public class TelegramWebhookService : IHostedService
         {
             try
             {
-                await _botClient.DeleteWebhookAsync(cancellationToken: cancellationToken);
+                await _botClient.DeleteWebhook(cancellationToken: cancellationToken);
                 _logger.LogInformation("Telegram webhook deleted");
             }
             catch (Exception ex)

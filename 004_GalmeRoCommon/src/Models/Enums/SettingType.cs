@@ -77,5 +77,7 @@ public enum SettingType
     /// <summary>
     /// Last member. New settings should go after it.
     /// </summary>
-    UseCsvExportRecordsLimit
+    UseCsvExportRecordsLimit,
+
+    MaxQueueItemExecutionTime
 }

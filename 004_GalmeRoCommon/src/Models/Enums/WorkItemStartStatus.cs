@@ -90,5 +90,8 @@ public enum WorkItemStartStatus
     AgentStoppedForNewSession,
 
     [Description("All agents are busy")]
-    AllAgentsAreBusy
+    AllAgentsAreBusy,
+
+    [Description("No new data queue item, work cannot be run")]
+    DataQueueItemNotFound
 }

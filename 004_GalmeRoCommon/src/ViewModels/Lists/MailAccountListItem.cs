@@ -116,6 +116,7 @@ public sealed class MailAccountModel
 public sealed class MailAccountProtocolModel
 {
     public long MailAccountSettingsId { get; set; }
+    public MailProtocols Protocol { get; set; }
     public string Login { get; set; }
     public string Email { get; set; }
     public string Host { get; set; }

@@ -44,14 +44,14 @@ namespace GalmeRo.Common.ViewModels.Lists
 			// TimedOut or Failed it is Failed. With no TimedOut or Failed it is Succeeded, even if
 			// none actually succeeded.
 			Success = !workDefinitionData.Last10WorkItems.Any()
-				? WorkSuccess.NotStartedYet
+				? WorkSuccess.Undefined
 				: workDefinitionData.Last10WorkItems.Any(a =>
 						a.WorkStatus == WorkStatus.TimedOut || a.WorkStatus == WorkStatus.Failed)
 					? workDefinitionData.Last10WorkItems.Any(a =>
 						a.WorkStatus == WorkStatus.Succeed)
-						? WorkSuccess.PartlySucceeded
-						: WorkSuccess.Failed
-					: WorkSuccess.Succeeded;
+						? WorkSuccess.Partial
+						: WorkSuccess.None
+					: WorkSuccess.Full;
 
 			CurrentWorkItemId = workDefinitionData.CurrentWorkItemId;
 			// Same rule as the full list: without a current work item the status shows as New.

@@ -16,12 +16,12 @@ public record AgentModel
     /// Required rejects null and empty values, and StringLength allows 3 to 256 characters, so "ab"
     /// fails with the NameTooLong_1 message rather than a separate too-short one.
     /// </summary>
-    [Required(ErrorMessageResourceName = nameof(Common.HostType.NameRequired),
-              ErrorMessageResourceType = typeof(Common.HostType))]
-    [Display(Name = nameof(Common.HostType.Name), ResourceType = typeof(Common.HostType))]
+    [Required(ErrorMessageResourceName = nameof(AgentModelResources.NameRequired),
+              ErrorMessageResourceType = typeof(AgentModelResources))]
+    [Display(Name = nameof(AgentModelResources.Name), ResourceType = typeof(AgentModelResources))]
     [StringLength(maximumLength: 256,
-                  ErrorMessageResourceName = nameof(Common.HostType.NameTooLong_1),
-                  ErrorMessageResourceType = typeof(Common.HostType),
+                  ErrorMessageResourceName = nameof(AgentModelResources.NameTooLong_1),
+                  ErrorMessageResourceType = typeof(AgentModelResources),
                   MinimumLength = 3)]
     public string Name { get; set; } = null!;
 
@@ -30,17 +30,16 @@ public record AgentModel
     /// </summary>
     public Guid Key { get; set; }
 
-    [Display(Name = nameof(WorkflowDataModels.Abstractions.Common
-                                      .Description), ResourceType = typeof(WorkflowDataModels.Abstractions.Common))]
+    [Display(Name = nameof(AgentModelResources.Description), ResourceType = typeof(AgentModelResources))]
     public string? Description { get; set; }
 
-    [Display(Name = nameof(WorkflowDataModels.Abstractions.Common.HostId),
-             ResourceType = typeof(WorkflowDataModels.Abstractions.Common))]
+    [Display(Name = nameof(AgentModelResources.HostId),
+             ResourceType = typeof(AgentModelResources))]
     public long? HostId { get; set; }
 
 
-    [Display(Name = nameof(WorkflowDataModels.Abstractions.Common.NotificationEmail),
-             ResourceType = typeof(WorkflowDataModels.Abstractions.Common))]
+    [Display(Name = nameof(AgentModelResources.NotificationEmail),
+             ResourceType = typeof(AgentModelResources))]
     public string? NotificationEmail { get; set; }
 
     /// <summary>
@@ -48,29 +47,29 @@ public record AgentModel
     /// </summary>
     public NotificationStatus? NotificationStatuses { get; set; }
 
-    [Display(Name = nameof(Common.WithCredential), ResourceType = typeof(Common))]
+    [Display(Name = nameof(AgentModelResources.WithCredential), ResourceType = typeof(AgentModelResources))]
     public bool WithCredential { get; set; }
 
-    [Display(Name = nameof(Common.Login), ResourceType = typeof(Common))]
+    [Display(Name = nameof(AgentModelResources.Login), ResourceType = typeof(AgentModelResources))]
     public string? Login { get; set; }
 
     /// <summary>
     /// Holds the password as plain text on the form model, next to Login.
     /// </summary>
     [Display(
-        Name = nameof(Common.Password),
-        ResourceType = typeof(Common))]
+        Name = nameof(AgentModelResources.Password),
+        ResourceType = typeof(AgentModelResources))]
     public string? Password { get; set; }
 
     /// <summary>
     /// Width and height are nullable and unvalidated, so either may be absent or any int.
     /// </summary>
-    [Display(Name = nameof(Common.ScreenWidth),
-             ResourceType = typeof(Common))]
+    [Display(Name = nameof(AgentModelResources.ScreenWidth),
+             ResourceType = typeof(AgentModelResources))]
     public int? ScreenWidth { get; set; }
 
-    [Display(Name = nameof(Common.ScreenHeight),
-             ResourceType = typeof(Common))]
+    [Display(Name = nameof(AgentModelResources.ScreenHeight),
+             ResourceType = typeof(AgentModelResources))]
     public int? ScreenHeight { get; set; }
 
     public long? AccessGroupId { get; set; }
@@ -84,10 +83,10 @@ public record AgentModel
     /// <summary>
     /// Ids chosen from GroupsList; duplicates are not prevented here.
     /// </summary>
-    [Display(Name = nameof(Common.AssignedToGroups), ResourceType = typeof(Common))]
+    [Display(Name = nameof(AgentModelResources.AssignedToGroups), ResourceType = typeof(AgentModelResources))]
     public List<long> AgentGroupIds { get; set; } = [];
 
     /// <summary>Gets or sets the work-definition-level bindings of this agent.</summary>
-    [Display(Name = nameof(Common.DependentWorkDefinitions), ResourceType = typeof(Common))]
+    [Display(Name = nameof(AgentModelResources.DependentWorkDefinitions), ResourceType = typeof(AgentModelResources))]
     public List<AgentDependentWorkDefinitionModel> DependentWorkDefinitions { get; set; } = [];
 }

@@ -11,4 +11,4 @@ namespace GalmeRo.BusinessLogic.Abstractions.Models.Agent;
 /// </param>
 public sealed record ExecutingAgentModel(
     global::GalmeRo.Common.Models.Entities.Agent Agent,
-    WorkItemStartStatus StartStatus = WorkItemStartStatus.Unknown);
+    WorkItemStartStatus StartStatus = WorkItemStartStatus.Undefined);

@@ -7,6 +7,6 @@ namespace GalmeRo.BusinessLogic.Abstractions.Models.CompetitiveLicenses;
 /// License request tied to a work item; UserName defaults to empty, not null.
 /// </summary>
 public record WorkItemCompetitiveLicenseRequest(
-    WorkItem WorkItem,
+    Common.Models.Entities.WorkItem WorkItem,
     LicenseRequester Requester,
     string UserName = "");

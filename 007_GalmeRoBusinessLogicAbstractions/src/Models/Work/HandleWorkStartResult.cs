@@ -7,4 +7,4 @@ namespace GalmeRo.BusinessLogic.Abstractions.Models.Work;
 /// </summary>
 /// <param name="WorkItemStartStatus">Статус запуска</param>
 /// <param name="WorkItemId">Идентификатор запущенного элемента работы</param>
-public record HandleWorkStartResult(WorkItemStartStatus WorkItemStartStatus, long? WorkItemId);
+public record HandleWorkStartResult(WorkItemStartStatus WorkItemStartStatus, long? WorkItemId = null);

@@ -11,7 +11,7 @@ public class WorkItemFinishResult
     /// <summary>
     /// Элемент работы
     /// </summary>
-    public WorkItem WorkItem { get; set; }
+    public Common.Models.Entities.WorkItem WorkItem { get; set; }
 
     /// <summary>
     /// Признак повторения работы
@@ -29,5 +29,5 @@ public class WorkItemFinishResult
     public bool AgentShouldBeStopped =>
         WorkItem.WorkDefinition.CreateSession 
         && WorkItem.AgentId.HasValue 
-        && WorkItem.WorkStatus != WorkStatus.Finished;
+        && WorkItem.WorkStatus != WorkStatus.Succeed;
 }

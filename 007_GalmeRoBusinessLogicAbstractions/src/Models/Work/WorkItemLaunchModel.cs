@@ -13,7 +13,7 @@ public sealed class WorkItemLaunchModel
     /// <summary>
     /// Агент
     /// </summary>
-    public Agent Agent { get; set; }
+    public Common.Models.Entities.Agent Agent { get; set; }
 
     /// <summary>
     /// Идентификатор агента
@@ -33,7 +33,7 @@ public sealed class WorkItemLaunchModel
     /// <summary>
     /// Элемент работы
     /// </summary>
-    public WorkItem WorkItem { get; set; }
+    public Common.Models.Entities.WorkItem WorkItem { get; set; }
     
     /// <summary>
     /// Отправляемые параметры

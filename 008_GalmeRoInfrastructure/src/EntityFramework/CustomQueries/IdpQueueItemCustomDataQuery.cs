@@ -28,7 +28,7 @@ internal sealed class IdpQueueItemCustomDataQuery : CustomDataQueryBase<IdpQueue
             {
                 CreatedDate = q.queueItem.CreateDate,
                 FinishedDate = q.queueItem.FinishedDate,
-                Status = q.queueItem.Status,
+                Status = (int)q.queueItem.Status,
                 IdpFileId = q.queueItem.FileId,
                 IdpQueueItemId = q.queueItem.Id,
                 ProcessId = q.queueItem.ProcessId,

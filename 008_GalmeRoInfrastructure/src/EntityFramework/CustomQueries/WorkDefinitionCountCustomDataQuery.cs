@@ -13,4 +13,7 @@ internal sealed class WorkDefinitionCountCustomDataQuery : CustomDataQueryBase<W
         : base(featureManager)
     {
     }
+
+    protected override IQueryable<WorkDefinitionCountQueryResultItem> QueryInternal()
+        => WorkDefinitionCustomDataQuery.Query<WorkDefinitionCountQueryResultItem>(_dbContext);
 }

@@ -7,9 +7,13 @@ using GalmeRo.BusinessLogic.Abstractions.Models.Audit;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.Common.Enums;
 using GalmeRo.Common.Models.Entities;
+using GalmeRo.Common.Models.Idp.Entities;
 using GalmeRo.Common.Models.Enums;
 using GalmeRo.Common.Models.Interfaces;
+using GalmeRo.IDP.Core.Models.Entities;
 using GalmeRo.Infrastructure.Data;
+using GalmeRo.NuGetServer.Core.Entities;
+using GalmeRo.Workflows.Core.Data.Models;
 
 namespace GalmeRo.Infrastructure.EntityFramework.Interceptors;
 

@@ -1,6 +1,7 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Diagnostics;
 using Microsoft.FeatureManagement;
+using GalmeRo.Common.Constants;
 using GalmeRo.Common.Enums;
 using GalmeRo.Common.Exceptions;
 using GalmeRo.Common.Identity;
@@ -105,7 +106,7 @@ public sealed class PermissionCheckInterceptor(IFeatureManager featureManager) :
             // Async calls are run on the thread pool and blocked on so the same check serves the
             // synchronous SavingChanges path.
             var userGroupToAccessGroupRolePermissionsEnabled = Task.Run(() =>
-                            featureManager.IsEnabledAsync(nameof(MasterFeatures.UserGroupToAccessGroupPermissions)))
+                            featureManager.IsEnabledAsync(nameof(FeatureFlags.UserGroupToAccessGroupPermissions)))
                         .GetAwaiter().GetResult();
                     var userAccessGroupIds = Task.Run(() =>
                             userGroupToAccessGroupRolePermissionsEnabled ?

@@ -1,6 +1,5 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Query;
-using GalmeRo.Infrastructure.Abstractions.EntityFramework.Selectors;
 using GalmeRo.NuGetServer.Core.Entities;
 
 namespace GalmeRo.Infrastructure.EntityFramework.Selectors;

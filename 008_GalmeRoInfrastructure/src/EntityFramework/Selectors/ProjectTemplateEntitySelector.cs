@@ -1,7 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Query;
 using GalmeRo.Common.Models.Entities;
-using GalmeRo.Infrastructure.Abstractions.EntityFramework.Selectors;
 
 namespace GalmeRo.Infrastructure.EntityFramework.Selectors;
 

@@ -9,7 +9,7 @@ namespace GalmeRo.Infrastructure.EntityFramework.SqlRawQueries;
 /// Copies the rows to keep into a real table, truncates, and reinserts with the old Ids kept. If
 /// the batch stops partway, Logs_to_keep can be left holding the only copy of the rows.
 /// </summary>
-[SqlProvider(SqlProvider.MsSql)]
+[SqlProvider(SqlProvider.MSSQL)]
 public class MsSqlDeleteWorkItemLogsSqlRawQuery : IRawSqlQuery<DeleteWorkItemLogsSqlParameters>
 {
     public FormattableString GetQueryString(DeleteWorkItemLogsSqlParameters parameters)

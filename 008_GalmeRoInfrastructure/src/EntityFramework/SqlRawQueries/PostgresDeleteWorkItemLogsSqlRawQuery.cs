@@ -9,7 +9,7 @@ namespace GalmeRo.Infrastructure.EntityFramework.SqlRawQueries;
 /// Same trim as the SQL Server query, using a temp table that lives only for the session. SELECT *
 /// reinsertion relies on the temp table having the same column order as WorkItemLog.
 /// </summary>
-[SqlProvider(SqlProvider.Postgres)]
+[SqlProvider(SqlProvider.PostgreSQL)]
 public class PostgresDeleteWorkItemLogsSqlRawQuery : IRawSqlQuery<DeleteWorkItemLogsSqlParameters>
 {
     public FormattableString GetQueryString(DeleteWorkItemLogsSqlParameters parameters)

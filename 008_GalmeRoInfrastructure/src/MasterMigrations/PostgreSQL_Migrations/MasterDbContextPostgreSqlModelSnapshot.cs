@@ -23,5 +23,13 @@ namespace GalmeRo.Infrastructure.MasterMigrations.PostgreSQL_Migrations
         public MasterDbContextPostgreSqlModelSnapshot()
         {
         }
+
+        /// <summary>
+        /// Not filled: the snapshot carries no [DbContext] attribute, so MigrateAsync does not look
+        /// for it; the chain of migrations alone builds the schema.
+        /// </summary>
+        protected override void BuildModel(ModelBuilder modelBuilder)
+        {
+        }
     }
 }

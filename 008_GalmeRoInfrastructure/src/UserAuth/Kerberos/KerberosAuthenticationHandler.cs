@@ -11,7 +11,6 @@ using Kerberos.NET.Crypto;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Net.Http.Headers;
 using GalmeRo.BusinessLogic.Abstractions.Services;
-using GalmeRo.BusinessLogic.Abstractions.Services.Settings;
 using GalmeRo.Common.Models.Enums;
 
 namespace GalmeRo.Infrastructure.UserAuth.Kerberos
@@ -39,7 +38,7 @@ namespace GalmeRo.Infrastructure.UserAuth.Kerberos
         /// </summary>
         protected override async Task<AuthenticateResult> HandleAuthenticateAsync()
         {
-            var setting = await _activeDirectorySettingsService.GetByTypeAsync(SettingType.Keytab);
+            var setting = await _activeDirectorySettingsService.GetByTypeAsync(SettingType.KerberosKeytabPath);
             var keytabPath = setting?.Value;
             if (string.IsNullOrEmpty(keytabPath))
                 return AuthenticateResult.Fail("KeytabPath is empty");

@@ -21,6 +21,6 @@ internal sealed class MergeGatewayActivity : ActivityBase, IJoinNode
 
     protected override async ValueTask ExecuteAsync(ActivityExecutionContext context)
     {
-        await context.CompleteActivityWithOutcomesAsync(PortOutcomes.TruePath.ToValidString());
+        await context.CompleteActivityWithOutcomesAsync(PortOutcomes.Out.ToValidString());
     }
 }

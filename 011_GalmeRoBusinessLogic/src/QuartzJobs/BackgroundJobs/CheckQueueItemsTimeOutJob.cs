@@ -78,7 +78,7 @@ public class CheckQueueItemsTimeOutJob : MasterJob<CheckQueueItemsTimeOutJob>
 	private async Task UpdateProcessingItemsAsync(IMasterDataBase db, int? maxExecutionTimeInMinutes)
 	{
 		var now = _dateTimeProvider.Now;
-		var itemsWithQueue = await db.FindAll<DataQueueItem>(w => w.Status == QueueItemStatus.InProgress && w.ProcessStartTime != null)
+		var itemsWithQueue = await db.FindAll<DataQueueItem>(w => w.Status == QueueItemStatus.Processing && w.ProcessStartTime != null)
 				.ToArrayAsync();
 
 		var grouped = itemsWithQueue.GroupBy(g => g.Queue);

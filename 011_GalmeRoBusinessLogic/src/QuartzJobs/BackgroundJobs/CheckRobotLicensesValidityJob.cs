@@ -40,7 +40,8 @@ public class CheckRobotLicensesValidityJob(
 
                     foreach (RobotLicense robotLicense in robotLicenses)
                     {
-                        var licenseInfo = competitiveLicenseManager.ValidateRobotLicense(robotLicense);
+                        var licenseInfo = competitiveLicenseManager.ValidateRobotLicense(robotLicense)
+                                          ?? new LicenseInfo { Status = LicenseStatus.Absent };
                         robotLicense.LicenseStatus = licenseInfo.Status;
 
                         // The license type is only overwritten when validation returned an entity.

@@ -52,7 +52,7 @@ public class CheckWorkingAgentsJob : MasterJob<CheckWorkingAgentsJob>
 				{
 					// An idle agent cannot still be running its item, so the item is closed as
 					// Completed and the reason is recorded.
-					await _workService.FinishWorkAsync(new WorkItemFinishModel(processItem.Id, WorkStatus.Completed, null, "Agent lifestate is Idle"));
+					await _workService.FinishWorkAsync(new WorkItemFinishModel(processItem.Id, WorkStatus.Succeed, null, "Agent lifestate is Idle"));
 				}
 			}
 		}
@@ -69,7 +69,7 @@ public class CheckWorkingAgentsJob : MasterJob<CheckWorkingAgentsJob>
 			return await q
 				.Where(workItem => workItem.Id == agent.CurrentWorkItemId
 						   && workItem.AgentId == agent.Id
-						   && (workItem.WorkStatus == WorkStatus.Processing || workItem.WorkStatus == WorkStatus.Abandoned))
+						   && (workItem.WorkStatus == WorkStatus.InProgress || workItem.WorkStatus == WorkStatus.Disconnected))
 				.FirstOrDefaultAsync();
 		}, QueryInclude<WorkItem>.Empty());
 	}

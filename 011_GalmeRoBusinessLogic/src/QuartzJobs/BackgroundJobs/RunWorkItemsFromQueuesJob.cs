@@ -123,7 +123,7 @@ public class RunWorkItemsFromQueuesJob : MasterJob<RunWorkItemsFromQueuesJob>
                 // In a FIFO queue, another item that is in progress or already bound to an agent
                 // blocks the whole queue for the rest of this run. The item itself does not count.
                 // Returning here leaves the model null, so the item is not touched at all.
-                if (workItemRecord.WorkQueueType == WorkQueueType.FIFO)
+                if (workItemRecord.WorkQueueType == WorkQueueType.Strict)
                 {
                     var existingInProcessWorkItem = await db.FindAsync<WorkItem>(workItem => workItem.WorkQueueId == workItemRecord.WorkQueueId
                             && (workItem.WorkStatus == WorkStatus.InProgress
@@ -144,7 +144,7 @@ public class RunWorkItemsFromQueuesJob : MasterJob<RunWorkItemsFromQueuesJob>
                 workItemLaunchModel = new WorkItemLaunchModel
                 {
                     WorkItem = workItem,
-                    StartStatus = WorkItemStartStatus.NotStarted,
+                    StartStatus = WorkItemStartStatus.Undefined,
                     WorkDefinition = await _workDefinitionsService.GetForExecutionAsync(workItem.WorkDefinitionId)
                 };
 
@@ -152,7 +152,7 @@ public class RunWorkItemsFromQueuesJob : MasterJob<RunWorkItemsFromQueuesJob>
                     && workItem.WorkQueue.AccessGroupId
                        != workItemLaunchModel.WorkDefinition.AccessGroupId)
                 {
-                    workItemLaunchModel.StartStatus = WorkItemStartStatus.AccessGroupMismatch;
+                    workItemLaunchModel.StartStatus = WorkItemStartStatus.InvalidWorkDefinitionSettings;
                     workItemLaunchModel.StartStatusComment = workItemLaunchModel.StartStatus.GetDescription();
                     return;
                 }
@@ -185,7 +185,7 @@ public class RunWorkItemsFromQueuesJob : MasterJob<RunWorkItemsFromQueuesJob>
                             // in the finally block.
                             workItemLaunchModel.StartStatus = await _workItemResourcesManager.LockAsync(db, workItem, workItemLaunchModel.Agent);
 
-                            if (workItemLaunchModel.StartStatus != WorkItemStartStatus.Running)
+                            if (workItemLaunchModel.StartStatus != WorkItemStartStatus.Success)
                             {
                                 return;
                             }
@@ -198,7 +198,7 @@ public class RunWorkItemsFromQueuesJob : MasterJob<RunWorkItemsFromQueuesJob>
 
                             if (workItemLaunchModel.Agent == null)
                             {
-                                workItemLaunchModel.StartStatus = WorkItemStartStatus.AgentNotFound;
+                                workItemLaunchModel.StartStatus = WorkItemStartStatus.ReservedAgentNotFound;
                                 return;
                             }
                         }
@@ -247,7 +247,7 @@ public class RunWorkItemsFromQueuesJob : MasterJob<RunWorkItemsFromQueuesJob>
                     }
                     catch (DecryptionException)
                     {
-                        workItemLaunchModel.StartStatus = WorkItemStartStatus.SensitiveDataDecryptionError;
+                        workItemLaunchModel.StartStatus = WorkItemStartStatus.DecryptionFailed;
                         workItemLaunchModel.StartStatusComment = "Attempt to decrypt credential has failed";
                     }
                 }
@@ -263,15 +263,15 @@ public class RunWorkItemsFromQueuesJob : MasterJob<RunWorkItemsFromQueuesJob>
 
                 // A FIFO queue gets at most one launch attempt per run, whatever the outcome.
                 // Later items of the same queue wait for the next run.
-                if (workItemLaunchModel.WorkItem.WorkQueue.Type == WorkQueueType.FIFO)
+                if (workItemLaunchModel.WorkItem.WorkQueue.Type == WorkQueueType.Strict)
                 {
                     stoppedWorkQueueIds.Add(workItem.WorkQueueId);
                 }
 
                 // In a parallel queue, a failed start stops the same definition from being tried
                 // again this run. It would most likely fail the same way.
-                if (workItemLaunchModel.StartStatus != WorkItemStartStatus.Running
-                    && workItemLaunchModel.WorkItem.WorkQueue.Type == WorkQueueType.Parallel)
+                if (workItemLaunchModel.StartStatus != WorkItemStartStatus.Success
+                    && workItemLaunchModel.WorkItem.WorkQueue.Type == WorkQueueType.Default)
                 {
                     stoppedWorkDefinitionIds.Add(workItem.WorkDefinitionId);
                 }
@@ -291,7 +291,7 @@ public class RunWorkItemsFromQueuesJob : MasterJob<RunWorkItemsFromQueuesJob>
             return;
         }
 
-        if (workItemLaunchModel.StartStatus == WorkItemStartStatus.Running)
+        if (workItemLaunchModel.StartStatus == WorkItemStartStatus.Success)
         {
             await _workService.NotifyWorkItemChangeAsync(workItemLaunchModel.WorkItem);
             if (await _workService.SendStartToAgentAsync(workItemLaunchModel, workItemLaunchModel.ParametersString))
@@ -351,14 +351,14 @@ public class RunWorkItemsFromQueuesJob : MasterJob<RunWorkItemsFromQueuesJob>
             && workItemLaunchModel.WorkItem.CreationTime.AddMinutes(workItemLaunchModel.WorkItem.WorkDefinition.WorkQueueStartTimeout.Value)
                 < _dateTimeProvider.Now)
         {
-            await _workService.FinishWorkAsync(new WorkItemFinishModel(workItemLaunchModel.WorkItem.Id, WorkStatus.Timeout));
+            await _workService.FinishWorkAsync(new WorkItemFinishModel(workItemLaunchModel.WorkItem.Id, WorkStatus.TimedOut));
         }
         else if (workItemLaunchModel.StartStatus == WorkItemStartStatus.DataQueueItemNotFound
-                || workItemLaunchModel.StartStatus == WorkItemStartStatus.SensitiveDataDecryptionError
-                || workItemLaunchModel.StartStatus == WorkItemStartStatus.AccessGroupMismatch)
+                || workItemLaunchModel.StartStatus == WorkItemStartStatus.DecryptionFailed
+                || workItemLaunchModel.StartStatus == WorkItemStartStatus.InvalidWorkDefinitionSettings)
         {
             await _workService.FinishWorkAsync(new WorkItemFinishModel(workItemLaunchModel.WorkItem.Id,
-                WorkStatus.Skipped, optionalComment: workItemLaunchModel.StartStatusComment));
+                WorkStatus.Canceled, Comment: workItemLaunchModel.StartStatusComment));
         }
         else
         {

@@ -79,7 +79,7 @@ public class DataWidgetService : IDataWidgetService
                 Label = Localizer["MonitoringQueueItemsSuccess", successQueueItems, successQueueItems.ToPercentOfValue(total)],
                 Value = successQueueItems,
                 Color = MonitoringSectorColor.Green,
-                Link = WidgetLinkHelper.CreateDataWidgetLink(queueId, QueueItemStatus.Success, period)
+                Link = WidgetLinkHelper.CreateDataWidgetLink(queueId, QueueItemStatus.Processed, period)
             },
             new MonitoringDataItem
             {
@@ -116,7 +116,7 @@ public class DataWidgetService : IDataWidgetService
         // Only the period start is checked, so items that ended after the period's end date are
         // still counted. The period end is never used in these queries.
         return await _databaseFactory.CountAsync<DataQueueItem>(qi => qi.ProcessEndTime != null && qi.ProcessEndTime >= period.StartDate
-        && (qi.Status == QueueItemStatus.Abandoned || qi.Status == QueueItemStatus.Retried) && (queueId < 0 || qi.DataQueueId == queueId), SystemMasterUser.Create(), cancellationToken);
+        && (qi.Status == QueueItemStatus.TimedOut || qi.Status == QueueItemStatus.Retried) && (queueId < 0 || qi.DataQueueId == queueId), SystemMasterUser.Create(), cancellationToken);
     }
 
     private async Task<int> GetFailedQueueItemsCountAsync(long queueId, DatePeriod period, CancellationToken cancellationToken)
@@ -128,7 +128,7 @@ public class DataWidgetService : IDataWidgetService
     private async Task<int> GetSuccessQueueItemsCountAsync(long queueId, DatePeriod period, CancellationToken cancellationToken)
     {
         return await _databaseFactory.CountAsync<DataQueueItem>(qi => qi.ProcessEndTime != null && qi.ProcessEndTime >= period.StartDate
-        && qi.Status == QueueItemStatus.Success && (queueId < 0 || qi.DataQueueId == queueId), SystemMasterUser.Create(), cancellationToken);
+        && qi.Status == QueueItemStatus.Processed && (queueId < 0 || qi.DataQueueId == queueId), SystemMasterUser.Create(), cancellationToken);
     }
 
     private async Task<int> GetNewQueueItemsCountAsync(long queueId, CancellationToken cancellationToken)

@@ -41,9 +41,9 @@ namespace GalmeRo.BusinessLogic.Services.BlazorMonitoringWidgetServices
         public async Task<IEnumerable<MonitoringDataItem>> GetFinishedTasksStatDataAsync(DatePeriod period, long taskId, CancellationToken cancellationToken)
         {
             var finishedTasksByApiItems = await GetFinishedTasksByTypeCountAsync(period, taskId, StartType.Api, cancellationToken);
-            var finishedTasksByManualItems = await GetFinishedTasksByTypeCountAsync(period, taskId, StartType.Manual, cancellationToken);
+            var finishedTasksByManualItems = await GetFinishedTasksByTypeCountAsync(period, taskId, StartType.Manually, cancellationToken);
             var finishedTasksByProcessesItems = await GetFinishedTasksByTypeCountAsync(period, taskId, StartType.Process, cancellationToken);
-            var finishedTasksBySchedulerItems = await GetFinishedTasksByTypeCountAsync(period, taskId, StartType.ScheduledTask, cancellationToken);
+            var finishedTasksBySchedulerItems = await GetFinishedTasksByTypeCountAsync(period, taskId, StartType.Scheduler, cancellationToken);
             // Example: counts of 3, 1, 0 and 0 give a total of 4, so API is shown as 75 percent of
             // that total.
             var finishedTasksCount = finishedTasksByApiItems + finishedTasksByManualItems + finishedTasksByProcessesItems + finishedTasksBySchedulerItems;

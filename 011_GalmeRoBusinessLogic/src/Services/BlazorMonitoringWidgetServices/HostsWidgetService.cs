@@ -59,7 +59,7 @@ namespace GalmeRo.BusinessLogic.Services.BlazorMonitoringWidgetServices
             {
                 // The lambda assigns the captured local, so count stays 0 if the delegate never
                 // runs.
-                count = await db.ConnectedHosts.CountAsync(a => a.JobId != null, cancellationToken);
+                count = await db.ConnectedHosts.CountAsync(a => a.LastPing != null, cancellationToken);
             });
             return new MonitoringDataItem
             {

@@ -1,7 +1,6 @@
 using AutoMapper.QueryableExtensions;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Localization;
-using GalmeRo.BusinessLogic.Services.ImportExportServices.Helpers;
 using GalmeRo.Common.Extensions;
 using GalmeRo.Common.Helpers;
 using GalmeRo.Common.Services.Abstractions.BlazorWidgetServices;
@@ -55,7 +54,7 @@ public class ProcessesWidgetService : IProcessesWidgetService
                     runningProcessesCount.ToPercentOfValue(processesCountsSum)],
                 Value = runningProcessesCount,
                 Color = MonitoringSectorColor.Yellow,
-                Link = WidgetLinkHelper.CreateProcessesDonutWidgetLink(ProcessStatus.Running)
+                Link = WidgetLinkHelper.CreateProcessesDonutWidgetLink(ProcessStatus.InProgress)
             },
             new MonitoringDataItem()
             {
@@ -63,7 +62,7 @@ public class ProcessesWidgetService : IProcessesWidgetService
                     successProcessesCount.ToPercentOfValue(processesCountsSum)],
                 Value = successProcessesCount,
                 Color = MonitoringSectorColor.Green,
-                Link = WidgetLinkHelper.CreateProcessesDonutWidgetLink(ProcessStatus.Success)
+                Link = WidgetLinkHelper.CreateProcessesDonutWidgetLink(ProcessStatus.Succeed)
             },
             new MonitoringDataItem()
             {
@@ -98,7 +97,7 @@ public class ProcessesWidgetService : IProcessesWidgetService
         // of who asked. Only Id and LastStatus are projected, and the list is materialized before
         // counting.
         return await _databaseFactory.QueryAsync<WorkflowSchema, IdStatusModel>(
-            process => process
+            async process => await process
                 .Where(t => !t.IsDeleted)
                 .Select(g => new IdStatusModel()
                 {
@@ -106,7 +105,7 @@ public class ProcessesWidgetService : IProcessesWidgetService
                     Status = g.LastStatus
                 })
                 .ToListAsync(cancellationToken),
-            masterUser: SystemMasterUser.Create());
+            customUser: SystemMasterUser.Create());
 
     }
     
@@ -116,13 +115,13 @@ public class ProcessesWidgetService : IProcessesWidgetService
     private async Task<int> GetRunningProcessesCountAsync(CancellationToken cancellationToken)
     {
         var proccessModels = await GetProcessStatusModel(cancellationToken);
-        return proccessModels.Count(t => t.Status == WorkflowStatuses.Processing);
+        return proccessModels.Count(t => t.Status == WorkflowStatuses.InProgress);
     }
     
     private async Task<int> GetSuccessProcessesCountAsync(CancellationToken cancellationToken)
     {
         var proccessModels = await GetProcessStatusModel(cancellationToken);
-        return proccessModels.Count(t => t.Status == WorkflowStatuses.Success);
+        return proccessModels.Count(t => t.Status == WorkflowStatuses.Succeed);
     }
     
     private async Task<int> GetFailedProcessesCountAsync(CancellationToken cancellationToken)
@@ -137,8 +136,8 @@ public class ProcessesWidgetService : IProcessesWidgetService
         // A process whose LastStatus is null also lands here, because a null nullable enum
         // compares unequal to each of the three values. This keeps the four segments adding up to
         // every non-deleted process.
-        return processesStates.Count(p => p.Status != WorkflowStatuses.Processing &&
+        return processesStates.Count(p => p.Status != WorkflowStatuses.InProgress &&
             p.Status != WorkflowStatuses.Failed &&
-            p.Status != WorkflowStatuses.Success);
+            p.Status != WorkflowStatuses.Succeed);
     }
 }

@@ -61,7 +61,7 @@ public class TasksDonutWidgetService
                     runningTasksCount.ToPercentOfValue(allTasksCount)],
                 Value = runningTasksCount,
                 Color = MonitoringSectorColor.Yellow,
-                Link = WidgetLinkHelper.CreateTasksDonutWidgetLink(WorkStatus.RUNNING),
+                Link = WidgetLinkHelper.CreateTasksDonutWidgetLink(WorkStatus.InProgress),
             },
             new MonitoringDataItem
             {
@@ -71,7 +71,7 @@ public class TasksDonutWidgetService
                     successTasksCount.ToPercentOfValue(allTasksCount)],
                 Value = successTasksCount,
                 Color = MonitoringSectorColor.Green,
-                Link = WidgetLinkHelper.CreateTasksDonutWidgetLink(WorkStatus.COMPLETED),
+                Link = WidgetLinkHelper.CreateTasksDonutWidgetLink(WorkStatus.Succeed),
             },
             new MonitoringDataItem
             {
@@ -81,7 +81,7 @@ public class TasksDonutWidgetService
                     failedTasksCount.ToPercentOfValue(allTasksCount)],
                 Value = failedTasksCount,
                 Color = MonitoringSectorColor.Red,
-                Link = WidgetLinkHelper.CreateTasksDonutWidgetLink(WorkStatus.FAULTED),
+                Link = WidgetLinkHelper.CreateTasksDonutWidgetLink(WorkStatus.Failed),
             },
             new MonitoringDataItem
             {
@@ -144,14 +144,14 @@ public class TasksDonutWidgetService
     {
         IEnumerable<IdStatusModel> tasks = await GetTasksStatusModel(cancellationToken);
 
-        return tasks.Count(t => t.Status == WorkStatus.RUNNING);
+        return tasks.Count(t => t.Status == WorkStatus.InProgress);
     }
 
     private async Task<int> GetFailedTasksCountAsync(CancellationToken cancellationToken)
     {
         IEnumerable<IdStatusModel> tasks = await GetTasksStatusModel(cancellationToken);
 
-        return tasks.Count(t => t.Status == WorkStatus.FAULTED);
+        return tasks.Count(t => t.Status == WorkStatus.Failed);
     }
 
     private async Task<int> GetOtherTasksCountAsync(CancellationToken cancellationToken)
@@ -160,15 +160,15 @@ public class TasksDonutWidgetService
 
         // A null status matches none of the three values, so it is counted here.
         return tasks.Count(t =>
-            t.Status != WorkStatus.FAULTED &&
-            t.Status != WorkStatus.COMPLETED &&
-            t.Status != WorkStatus.RUNNING);
+            t.Status != WorkStatus.Failed &&
+            t.Status != WorkStatus.Succeed &&
+            t.Status != WorkStatus.InProgress);
     }
 
     private async Task<int> GetSuccessTasksCountAsync(CancellationToken cancellationToken)
     {
         IEnumerable<IdStatusModel> tasks = await GetTasksStatusModel(cancellationToken);
 
-        return tasks.Count(t => t.Status == WorkStatus.COMPLETED);
+        return tasks.Count(t => t.Status == WorkStatus.Succeed);
     }
 }

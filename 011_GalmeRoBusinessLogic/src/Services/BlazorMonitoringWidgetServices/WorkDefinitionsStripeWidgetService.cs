@@ -54,31 +54,31 @@ namespace GalmeRo.BusinessLogic.Services.BlazorMonitoringWidgetServices
                     // The count and its percentage are passed as the two format arguments of each
                     // localized label. With 2 new, 3 in progress, 10 done, 1 failed and 4 other
                     // items, the total is 20 and the new label receives 2 and its share of 20.
-                    Label = Localizer[nameof(Labels.MonitoringQueueItemsNew), newWorkItems, newWorkItems.ToPercentOfValue(allWorkItems)], 
+                    Label = Localizer["MonitoringQueueItemsNew", newWorkItems, newWorkItems.ToPercentOfValue(allWorkItems)], 
                     Value = newWorkItems, 
                     Color = MonitoringSectorColor.Blue
                 },
                 new MonitoringDataItem
                 {
-                    Label = Localizer[nameof(Labels.MonitoringQueueItemsProcessing), processingWorkItems, processingWorkItems.ToPercentOfValue(allWorkItems)],
+                    Label = Localizer["MonitoringQueueItemsProcessing", processingWorkItems, processingWorkItems.ToPercentOfValue(allWorkItems)],
                     Value = processingWorkItems,
                     Color = MonitoringSectorColor.Yellow
                 },
                 new MonitoringDataItem
                 {
-                    Label = Localizer[nameof(Labels.MonitoringQueueItemsSuccess), successWorkItems, successWorkItems.ToPercentOfValue(allWorkItems)], 
+                    Label = Localizer["MonitoringQueueItemsSuccess", successWorkItems, successWorkItems.ToPercentOfValue(allWorkItems)], 
                     Value = successWorkItems, 
                     Color = MonitoringSectorColor.Green
                 },
                 new MonitoringDataItem
                 {
-                    Label = Localizer[nameof(Labels.MonitoringQueueItemsFailed), failedWorkItems, failedWorkItems.ToPercentOfValue(allWorkItems)], 
+                    Label = Localizer["MonitoringQueueItemsFailed", failedWorkItems, failedWorkItems.ToPercentOfValue(allWorkItems)], 
                     Value = failedWorkItems, 
                     Color = MonitoringSectorColor.Red
                 },
                 new MonitoringDataItem
                 {
-                    Label = Localizer[nameof(Labels.MonitoringQueueItemsOther), otherWorkItems, otherWorkItems.ToPercentOfValue(allWorkItems)], 
+                    Label = Localizer["MonitoringQueueItemsOther", otherWorkItems, otherWorkItems.ToPercentOfValue(allWorkItems)], 
                     Value = otherWorkItems, 
                     Color = MonitoringSectorColor.Gray
                 }
@@ -91,12 +91,12 @@ namespace GalmeRo.BusinessLogic.Services.BlazorMonitoringWidgetServices
         /// </summary>
         public async Task<ParameterList> GetWorkDefinitionListAsync(CancellationToken cancellationToken)
         {
-            var definitions = await _databaseFactory.QueryAsync(
+            var definitions = await _databaseFactory.QueryAsync<WorkDefinition, ComboBoxItem>(
                     async workDefinitions =>
                         await workDefinitions.Where(t => !t.IsDeleted)
                             .Select(q => new ComboBoxItem(q.Id, q.Name))
                             .ToListAsync(cancellationToken),
-                    u: SystemMasterUser.Create())
+                    customUser: SystemMasterUser.Create())
                 ;
 
             return new ParameterList(definitions);
@@ -112,18 +112,18 @@ namespace GalmeRo.BusinessLogic.Services.BlazorMonitoringWidgetServices
             [
                 WorkStatus.New,
                 WorkStatus.InProgress,
-                WorkStatus.Receiving,
-                WorkStatus.Closing,
-                WorkStatus.Canceling,
-                WorkStatus.RollingBack,
-                WorkStatus.Pending,
-                WorkStatus.Relaying,
-                WorkStatus.Retried
+                WorkStatus.Undefined,
+                WorkStatus.Stopped,
+                WorkStatus.Canceled,
+                WorkStatus.Disconnected,
+                WorkStatus.NoVacantLicense,
+                WorkStatus.TimedOut,
+                WorkStatus.InTimedOut
             ];
             // Here -1 alone selects all definitions. Any other value, negative ones included, is
             // matched against WorkDefinitionId.
             var itemsCount = await _databaseFactory.QueryAsync<WorkItem, int>(async workItems =>
-                await workItems.CountAsync(th => th.WorkQueueId == 1 && th.CreationTime >= period.StartDate && detailedStatuses.Contains(th.WorkStatus) && (workDefinitionId == -1 || th.WorkDefinitionId == workDefinitionId), cancellationToken), u: SystemMasterUser.Create());
+                await workItems.CountAsync(th => th.WorkQueueId == 1 && th.CreationTime >= period.StartDate && detailedStatuses.Contains(th.WorkStatus) && (workDefinitionId == -1 || th.WorkDefinitionId == workDefinitionId), cancellationToken), customUser: SystemMasterUser.Create());
 
             return itemsCount;
         }
@@ -145,17 +145,17 @@ namespace GalmeRo.BusinessLogic.Services.BlazorMonitoringWidgetServices
                     th.WorkDefinitionId == workDefinitionId &&
                     th.WorkQueueId == 1 &&
                     th.CreationTime >= period.StartDate &&
-                    th.WorkStatus == WorkStatus.BusinessException, cancellationToken);
+                    th.WorkStatus == WorkStatus.Failed, cancellationToken);
                 }
                 else
                 {
                     return await workItems.CountAsync(th =>
                         th.CreationTime >= period.StartDate &&
                     th.WorkQueueId == 1 &&
-                    th.WorkStatus == WorkStatus.BusinessException, cancellationToken);
+                    th.WorkStatus == WorkStatus.Failed, cancellationToken);
 
                 }
-            }, u: SystemMasterUser.Create());
+            }, customUser: SystemMasterUser.Create());
             return itemsCount;
         }
 
@@ -168,7 +168,7 @@ namespace GalmeRo.BusinessLogic.Services.BlazorMonitoringWidgetServices
                 (workDefinitionId < 0 || th.WorkDefinitionId == workDefinitionId) &&
                 th.CreationTime >= period.StartDate &&
                 th.WorkQueueId == 1 &&
-                th.WorkStatus == WorkStatus.Done, SystemMasterUser.Create(), cancellationToken);
+                th.WorkStatus == WorkStatus.Succeed, SystemMasterUser.Create(), cancellationToken);
             return itemsCount;
         }
 
@@ -203,7 +203,7 @@ namespace GalmeRo.BusinessLogic.Services.BlazorMonitoringWidgetServices
                     th.WorkStatus == WorkStatus.InProgress, cancellationToken);
 
                 }
-            }, u: SystemMasterUser.Create());
+            }, customUser: SystemMasterUser.Create());
             return itemsCount;
         }
     }

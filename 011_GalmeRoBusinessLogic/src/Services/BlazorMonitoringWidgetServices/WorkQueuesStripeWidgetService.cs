@@ -83,7 +83,7 @@ public class WorkQueuesStripeWidgetService : IWorkQueuesStripeWidgetService
                 Label = Localizer["MonitoringQueueItemsSuccess", successWorkQueueItems, successWorkQueueItems.ToPercentOfValue(countAll)],
                 Value = successWorkQueueItems,
                 Color = MonitoringSectorColor.Green,
-                Link = showLinkInLegend ? WidgetLinkHelper.CreateTaskQueuesStripeWidgetLink(workQueueId, TaskQueueItemStatus.Success, period, clientTimeZoneOffset) : null,
+                Link = showLinkInLegend ? WidgetLinkHelper.CreateTaskQueuesStripeWidgetLink(workQueueId, TaskQueueItemStatus.Succeed, period, clientTimeZoneOffset) : null,
             },
             new MonitoringDataItem
             {
@@ -122,7 +122,7 @@ public class WorkQueuesStripeWidgetService : IWorkQueuesStripeWidgetService
     /// </summary>
     private async Task<int> GetOtherWorkQueuesItemsCountAsync(DatePeriod period, long workQueueId, CancellationToken cancellationToken)
     {
-        var detailedStatuses = new[] { WorkStatus.New, WorkStatus.InProgress, WorkStatus.Success, WorkStatus.Failed };
+        var detailedStatuses = new[] { WorkStatus.New, WorkStatus.InProgress, WorkStatus.Succeed, WorkStatus.Failed };
 
         return await _databaseFactory.QueryAsync<WorkItem, int>(async workItems =>
         {
@@ -164,10 +164,10 @@ public class WorkQueuesStripeWidgetService : IWorkQueuesStripeWidgetService
         {
             if (workQueueId == -1)
             {
-                return await workItems.CountAsync(qi => qi.CreationTime >= period.StartDate && qi.WorkStatus == WorkStatus.Success, cancellationToken);
+                return await workItems.CountAsync(qi => qi.CreationTime >= period.StartDate && qi.WorkStatus == WorkStatus.Succeed, cancellationToken);
             }
 
-            return await workItems.CountAsync(qi => qi.WorkQueueId == workQueueId && qi.CreationTime >= period.StartDate && qi.WorkStatus == WorkStatus.Success, cancellationToken);
+            return await workItems.CountAsync(qi => qi.WorkQueueId == workQueueId && qi.CreationTime >= period.StartDate && qi.WorkStatus == WorkStatus.Succeed, cancellationToken);
         }, null, SystemMasterUser.Create());
     }
 

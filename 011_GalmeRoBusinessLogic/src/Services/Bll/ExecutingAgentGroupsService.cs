@@ -26,10 +26,10 @@ namespace GalmeRo.BusinessLogic.Services.Bll
             // Returns only ids that belong to the access group and appear in the request; an empty
             // request array yields an empty list.
             return await _databaseFactory.QueryAsync<AgentGroup, List<long>>(
-                async ag => await ag.Where(p => p.AccessGroupId == accessGroupId && agentGroupIds.Contains(p.Id))
+                async ag => await ag.Where(p => (p.AccessGroups.Any(a => a.Id == accessGroupId) || accessGroupId == null && !p.AccessGroups.Any()) && agentGroupIds.Contains(p.Id))
                     .Select(p => p.Id)
                     .ToListAsync(),
-                masterUser: SystemMasterUser.Create()
+                customUser: SystemMasterUser.Create()
             );
         }
         

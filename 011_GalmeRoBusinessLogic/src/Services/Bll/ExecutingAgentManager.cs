@@ -44,7 +44,7 @@ namespace GalmeRo.BusinessLogic.Services.Bll
             if (agentGroupsIds == null || agentGroupsIds.Count == 0)
             {
                 //agents not exist
-                return new(null, WorkItemStartStatus.OwnAgentNotExist);
+                return new(null, WorkItemStartStatus.AgentGroupsNotFound);
             }
             var agents = await _executingAgentsService.GetAgentAsync(agentGroupsIds);
             
@@ -62,7 +62,7 @@ namespace GalmeRo.BusinessLogic.Services.Bll
                 // AgentsBusyOrLocked here covers both an empty agent list and a list where every
                 // agent fails the filter.
                 return result == null ? 
-                    new ExecutingAgentModel(null, WorkItemStartStatus.AgentsBusyOrLocked) : 
+                    new ExecutingAgentModel(null, WorkItemStartStatus.FreeConnectedAgentsNotFound) : 
                     new ExecutingAgentModel(result, WorkItemStartStatus.Success);
             }
             
@@ -115,7 +115,7 @@ namespace GalmeRo.BusinessLogic.Services.Bll
             // HostsBusy means no agent in these groups sits on a host that AvailableHosts
             // returned.
             if (!agentsForStart.Any())
-                return new ExecutingAgentModel(null, WorkItemStartStatus.HostsBusy);
+                return new ExecutingAgentModel(null, WorkItemStartStatus.AgentsForStartNotFound);
 
             // first try only NOT LOCKED
             foreach (var item in agentsForStart
@@ -143,12 +143,12 @@ namespace GalmeRo.BusinessLogic.Services.Bll
                 // Stopping a used session frees host capacity for a later attempt; this call still
                 // assigns no agent and reports AgentDisconnecting.
                 await _executingHostsService.StopAgentSessionAsync(db, executingHostModel);
-                return new  ExecutingAgentModel(null, WorkItemStartStatus.AgentDisconnecting);
+                return new  ExecutingAgentModel(null, WorkItemStartStatus.AgentStoppedForNewSession);
             }
             
             // Reached when hosts are available but every agent is connected or locked, or its host
             // refuses a new session, and no idle used-session agent is unlocked.
-            return new  ExecutingAgentModel(null, WorkItemStartStatus.AgentIsNotExists);
+            return new  ExecutingAgentModel(null, WorkItemStartStatus.AllAgentsAreBusy);
         }
         
     }

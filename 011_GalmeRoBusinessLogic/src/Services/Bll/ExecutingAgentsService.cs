@@ -76,15 +76,12 @@ namespace GalmeRo.BusinessLogic.Services.Bll
                         .Where(p => availableHostsIds.Contains(p.Agent.Host.Id))
                         .OrderBy(p => p.Agent.ActionChangeTime)
                         .Select(p => p.Agent)
+                        .Include(p => p.Detailed)
+                        .Include(p => p.Host)
                         .ToListAsync();
                     
                     return result;
-                },
-                QueryInclude<AgentGroupAgent>.Define(x
-                    => x.Include(p => p.Agent)
-                        .ThenInclude(p => p.Detailed)
-                        .Include(p => p.Agent.Host)
-                ));
+                });
         }
     }
 }

@@ -84,7 +84,7 @@ namespace GalmeRo.BusinessLogic.Services.Bll
                 await hosts
                     .Where(x => !x.IsAwaitingReconnection)
                     .Select(p => p.HostId)
-                    .ToListAsync(), user: SystemMasterUser.Create());
+                    .ToListAsync(), customUser: SystemMasterUser.Create());
         }
 
         /// <summary>
@@ -111,8 +111,8 @@ namespace GalmeRo.BusinessLogic.Services.Bll
             // and the agent action stays unchanged.
             await _hostHubService.StartAgentAsync(host.Id.ToString(), agent.Key);
      
-            await _auditService.AddAuditRecord(host.Name, LoggableAction.RobotStarted,
-                              section: Sections.Hosts, description: $"Agent: { agent.Name}");
+            await _auditService.AddAuditRecord(host.Name, LoggableAction.AgentStarting,
+                              actionSection: Sections.Hosts, comment: $"Agent: { agent.Name}");
             
             // The Start action is stored only after the hub call and the audit record succeed, and
             // listeners are notified last.
@@ -132,7 +132,7 @@ namespace GalmeRo.BusinessLogic.Services.Bll
             }
 
             await _hostHubService.StartAgentAsync(agent.HostId.ToString(), agent.Key);
-            await _auditService.AddAuditRecord(agent.Host.Name, LoggableAction.RobotStarted, section: Sections.Hosts, description: $"Agent: {agent.Name}");
+            await _auditService.AddAuditRecord(agent.Host.Name, LoggableAction.AgentStarting, actionSection: Sections.Hosts, comment: $"Agent: {agent.Name}");
             // The synchronous SetAgentAction works on the caller's db, so the caller decides when
             // the change is saved.
             _agentConnectionsService.SetAgentAction(db, agent, AgentAction.Start);
@@ -162,8 +162,8 @@ namespace GalmeRo.BusinessLogic.Services.Bll
 
             await _hostHubService.StopAgentAsync(host.Id.ToString(), agent.Key);
 
-            await _auditService.AddAuditRecord(host.Name, LoggableAction.RobotStopped,
-                              section: Sections.Hosts, description: $"Agent: { agent.Name}");
+            await _auditService.AddAuditRecord(host.Name, LoggableAction.AgentStoping,
+                              actionSection: Sections.Hosts, comment: $"Agent: { agent.Name}");
 
             await _agentNotificationsService.NotifyAgentsActionChangedAsync(agent);
         }
@@ -178,7 +178,7 @@ namespace GalmeRo.BusinessLogic.Services.Bll
             }
 
             await _hostHubService.StopAgentAsync(agent.HostId.ToString(), agent.Key);
-            await _auditService.AddAuditRecord(agent.Host.Name, LoggableAction.RobotStopped, section: Sections.Hosts, description: $"Agent: {agent.Name}");
+            await _auditService.AddAuditRecord(agent.Host.Name, LoggableAction.AgentStoping, actionSection: Sections.Hosts, comment: $"Agent: {agent.Name}");
             _agentConnectionsService.SetAgentAction(db, agent, AgentAction.Stop);
             await _agentNotificationsService.NotifyAgentsActionChangedAsync(agent);
         }

@@ -46,7 +46,7 @@ namespace GalmeRo.BusinessLogic.Services.Bll
             if (agent.CurrentWorkItemId is not null ||
                 !_agentLocker.Lock(agent, ref lockId))
             {
-                return WorkItemStartStatus.AgentBusy;
+                return WorkItemStartStatus.AgentIsBusy;
             }
 
             var request = new WorkItemCompetitiveLicenseRequest(workItem, LicenseRequester.Agent, "");
@@ -56,7 +56,7 @@ namespace GalmeRo.BusinessLogic.Services.Bll
                 // The agent lock is undone when no licence is free, so a failed attempt leaves the
                 // agent available.
                 _agentLocker.Release(agent);
-                return WorkItemStartStatus.NoLicenseAvailable;
+                return WorkItemStartStatus.NoVacantLicense;
             }
 
             // The licence reservation is saved before the work item and agent are changed. Both

@@ -2,6 +2,7 @@ using GalmeRo.BusinessLogic.Abstractions.Services.ClientInfoService;
 using EVVIVIO.RPA.Contracts.SignalR.Model;
 using StackExchange.Redis;
 using System.Text.Json;
+using ClientInfo = EVVIVIO.RPA.Contracts.SignalR.Model.ClientInfo;
 
 namespace GalmeRo.BusinessLogic.Services.ClientInfoService;
 

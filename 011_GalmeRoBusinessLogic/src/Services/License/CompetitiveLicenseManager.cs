@@ -216,7 +216,7 @@ public partial class CompetitiveLicenseManager : ICompetitiveLicenseManager
             && (int)z.LicenseStatus == 1
             && z.IsFree
             && licenseTypes.Contains(z.LicenseType)
-            && (licenseIds == null || licenseIds.Contains(z.LicenseUid))));
+            && (licenseIds == null || licenseIds.Contains(z.Id))));
 
         var licenses = await query.ToListAsync();
 
@@ -240,7 +240,7 @@ public partial class CompetitiveLicenseManager : ICompetitiveLicenseManager
             && z.ExpirationDateEnd >= now
             && (int)z.LicenseStatus == 1
             && licenseTypes.Contains(z.LicenseType)
-            && (licenseIds == null || licenseIds.Contains(z.LicenseUid)));
+            && (licenseIds == null || licenseIds.Contains(z.Id)));
     }
 
     private bool CheckRobotLicenseHash(RobotLicense robotLicense)

@@ -90,7 +90,8 @@ namespace GalmeRo.BusinessLogic.Services.License
         /// <inheritdoc />
         public async Task<LicenseViewModel> GetMasterLicenseValidationResultAsync(string license)
         {
-            var licenseInfo = await this.ValidateMasterLicenseAsync(license);
+            var licenseInfo = await this.ValidateMasterLicenseAsync(license)
+                              ?? new LicenseInfo { Status = LicenseStatus.Absent };
 
             var message = this.GetValidationMessage(licenseInfo);
             var masterLicenseConfig = await this.GetMasterLicenseConfigAsync();

@@ -28,7 +28,7 @@ namespace GalmeRo.BusinessLogic.Services.License
         {
             // Collects the licenses assigned to the item's queue; an empty result is passed on as
             // null rather than an empty list.
-            var robotLicensesIDs = await db.FindAll<WorkQueueRobotLicense>(p => p.WorkQueueId == request.WorkItem.WorkQueueId, null).Select(p => p.RobotLicenseId)
+            var robotLicensesIDs = await db.FindAll<WorkQueueRobotLicense>(p => p.WorkQueueId == request.WorkItem.WorkQueueId).Select(p => p.RobotLicenseId)
                 .ToListAsync();
             // Passes null when the queue has no assigned licenses, so the request carries no
             // license restriction instead of an empty one.
@@ -63,7 +63,7 @@ namespace GalmeRo.BusinessLogic.Services.License
             {
                
                 return await db.Set<WorkItem>()
-                .Where(p => p.LicenseUtilizationId != null && p.AgentId == agent.Id && (p.WorkStatus == WorkItemStatus.Locked || p.WorkStatus == WorkItemStatus.Paused))
+                .Where(p => p.LicenseUtilizationId != null && p.AgentId == agent.Id && (p.WorkStatus == WorkStatus.InProgress || p.WorkStatus == WorkStatus.New))
                 .Join(db.Set<LicenseUtilization>().Include(i => i.RobotLicense),
                      workItem => workItem.LicenseUtilizationId.Value,
                      lu => lu.Id,
@@ -108,7 +108,7 @@ namespace GalmeRo.BusinessLogic.Services.License
                 })!;
             // An empty user name and the Web requester are used because no caller identity is
             // involved here.
-            var licRequest = new CompetitiveLicenseRequest(string.Empty, LicenseRequester.Web, robotLicensesIDs.Any() ? robotLicensesIDs : null);
+            var licRequest = new CompetitiveLicenseRequest(string.Empty, LicenseRequester.Agent, robotLicensesIDs.Any() ? robotLicensesIDs : null);
             return await _competitiveLicenseManager.AnyLicenseExistsAsync(licRequest);
         }
     }

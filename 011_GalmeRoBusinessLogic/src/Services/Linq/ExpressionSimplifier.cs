@@ -23,7 +23,7 @@ public static class ExpressionSimplifier
 		return parameterlessExpressionEvaluator.Visit(expression);
 	}
 
-	public static Expression<T> Simplify<T>(Expression<T> expression)
+	public static Expression<T> Simplify<T>(this Expression<T> expression)
 		=> (Expression<T>)Simplify(expression as Expression);
 }
 

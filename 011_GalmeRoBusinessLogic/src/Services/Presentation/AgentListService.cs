@@ -346,7 +346,7 @@ namespace GalmeRo.BusinessLogic.Services.Presentation
                 var deletionValidator = new AgentDeletionValidator();
                 // Deletion stops here with AgentIsInUseException when the validator rejects the
                 // agent, so nothing is renamed or removed.
-                deletionValidator.Validate(agent, checkIsNewVersionExist: true);
+                deletionValidator.Validate(agent, allErrors: true);
                 if (!deletionValidator.IsValid)
                 {
                     throw new AgentIsInUseException(deletionValidator.Error);

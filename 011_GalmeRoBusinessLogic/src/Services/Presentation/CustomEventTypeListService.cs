@@ -1,7 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using GalmeRo.BusinessLogic.Abstractions.Services.EventHandling;
 using GalmeRo.BusinessLogic.Specifications;
-using GalmeRo.BusinessLogic.Specifications.CustomEventType;
 using GalmeRo.BusinessLogic.Specifications.CustomEventTypes;
 using GalmeRo.Common.Filters;
 using GalmeRo.Common.Filters.Models.Filters;

@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.BusinessLogic.Specifications;
 using GalmeRo.BusinessLogic.Specifications.IdpProcesses;
-using GalmeRo.BusinessLogic.Specifications.Models;
 using GalmeRo.Common.Extensions;
 using GalmeRo.Common.Filters;
 using GalmeRo.Common.Filters.Models.Filters;
@@ -37,9 +36,9 @@ public class IdpProcessListService(IMasterDatabaseFactory databaseFactory, globa
 
             return new ListItemsResult<IdpProcessListItem>(
                 items: (await query.Skip(skip).Take(take).ToListAsync()).Select(x => new IdpProcessListItem(x)).ToList(),
-                totalCount: totalCount);
+                total: totalCount);
 
-        }, user: null);
+        }, customUser: null);
     }
 
     /// <summary>

@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.BusinessLogic.Specifications;
 using GalmeRo.BusinessLogic.Specifications.IdpTemplates;
-using GalmeRo.BusinessLogic.Specifications.Models;
 using GalmeRo.Common.Extensions;
 using GalmeRo.Common.Filters;
 using GalmeRo.Common.Filters.Models.Filters;
@@ -42,7 +41,7 @@ public class IdpTemplateListService(IMasterDatabaseFactory databaseFactory, glob
 
             return new ListItemsResult<IdpTemplateListItem>(
                 items: (await query.Skip(skip).Take(take).ToListAsync()).Select(x => new IdpTemplateListItem(x)).ToList(),
-                totalCount: totalCount);
+                total: totalCount);
 
         }, _include);
     }

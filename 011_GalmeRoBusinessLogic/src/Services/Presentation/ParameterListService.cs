@@ -15,6 +15,7 @@ using GalmeRo.Common.Models.Entities;
 using GalmeRo.Common.Models.Enums;
 using GalmeRo.Common.Services.Abstractions;
 using GalmeRo.Common.ViewModels.Lists;
+using GalmeRo.Workflows.Contracts.Models.Parameters;
 using GalmeRo.Workflows.Core.Data.Models;
 
 namespace GalmeRo.BusinessLogic.Services.Presentation;
@@ -379,7 +380,7 @@ public class ParameterListService : IRpaParameterListService
     {
         var paramsList = await _db.QueryAsync<WorkflowParameterSourceReference, List<WorkflowParameterSourceReference>>(parameters =>
                 parameters
-                    .Where(x => x.ParameterSourceId == parameterId && x.ParameterSourceType == ParameterSourceType.RpaParameter)
+                    .Where(x => x.ParameterSourceId == parameterId && x.ParameterSourceType == ParameterSourceTypes.RpaParameter)
                     .ToListAsync(), QueryInclude<WorkflowParameterSourceReference>.Define(d => d
                 .Include(x => x.WorkflowSchema)));
 

@@ -327,7 +327,7 @@ namespace GalmeRo.BusinessLogic.Services.Presentation
                 });
             }
 
-            return new ProjectVersionUpdateResult(success: true)
+            return new ProjectVersionUpdateResult(isSuccess: true)
             {
                 Id = createdVersion.Id,
                 Version = createdVersion.Version,
@@ -350,7 +350,7 @@ namespace GalmeRo.BusinessLogic.Services.Presentation
                 _logger.LogInformation("The version has been successfully assigned as active. ProjectID: {projectId} VersionId: {versionId}",
                     projectVersion.Project.Id, projectVersion.Id);
 
-                return new ProjectVersionUpdateResult(success: true)
+                return new ProjectVersionUpdateResult(isSuccess: true)
                 {
                     Id = projectVersion.Id,
                     Version = projectVersion.Version,
@@ -374,7 +374,7 @@ namespace GalmeRo.BusinessLogic.Services.Presentation
                 _logger.LogInformation("The version has been successfully updated. ProjectID: {projectId} VersionId: {versionId}",
                     projectVersion.Project.Id, projectVersion.Id);
 
-                return new ProjectVersionUpdateResult(success: true)
+                return new ProjectVersionUpdateResult(isSuccess: true)
                 {
                     Id = projectVersion.Id,
                     Version = projectVersion.Version,
@@ -412,7 +412,7 @@ namespace GalmeRo.BusinessLogic.Services.Presentation
                 _logger.LogInformation("Project version successfully deleted. ProjectID: {projectId} VersionId: {versionId}",
                     projectVersion.Project.Id, projectVersion.Id);
 
-                return new ProjectVersionUpdateResult(success: true)
+                return new ProjectVersionUpdateResult(isSuccess: true)
                 {
                     Id = projectVersion.Id,
                     Version = projectVersion.Version,

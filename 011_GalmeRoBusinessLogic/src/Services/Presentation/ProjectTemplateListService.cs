@@ -477,7 +477,7 @@ public sealed class ProjectTemplateListService : IProjectTemplateListService
       {
          { "name", nameof(ProjectTemplateListItem.Name) },
          { "description", nameof(ProjectTemplateListItem.Description) },
-         { "author", nameof(ProjectTemplateListItem.AuthorName) },
+         { "author", nameof(ProjectTemplateCustomQueryResultItem.AuthorName) },
          { "actualVersion", nameof(ProjectTemplateCustomQueryResultItem.ActiveVersionNum) },
          { "accessGroup", nameof(ProjectTemplateCustomQueryResultItem.AccessGroupName) }
       }.GetValueOrDefault(field) ?? field;

@@ -60,7 +60,9 @@ namespace GalmeRo.BusinessLogic.Services.Presentation
             ListSortingModel[] sorters)
         {
             return _databaseFactory.StreamCustomQueryAsync<WorkflowHistoryCustomQueryResultItem, WorkflowHistoryListItem>(
-                queryProvider => BuildQuery(filter, sorters, queryProvider));
+                queryProvider => BuildQuery(filter, sorters, queryProvider)
+                    .Select(x => _mapper.Map<WorkflowHistoryListItem>(x))
+                    .AsAsyncEnumerable());
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ public sealed class WorkflowListService : IWorkflowListService
 	public async Task<ListItemsResult<WorkflowListItem>> ListAsync(WorkflowListFilter filter,
 		ListSortingModel[] sorters, int skip, int take)
 	{
-		return await _databaseFactory.QueryAsync(
+		return await _databaseFactory.QueryAsync<WorkflowSchema, ListItemsResult<WorkflowListItem>>(
 			async Task<ListItemsResult<WorkflowListItem>> (query) =>
 			{
 				query = BuildQuery(filter, sorters, query);
@@ -195,7 +195,7 @@ public sealed class WorkflowListService : IWorkflowListService
 		try
 		{
 			await _workflowService.RunWorkflowAsync(workflowSchemaId, startType, parameters, cancellationToken);
-			await _auditHelperService.AddAuditRecord(LoggableAction.StartWorkflow,
+			await _auditHelperService.AddAuditRecord(LoggableAction.Start,
 			Sections.WorkflowSchemaEdit.ToString(),
 				workflowSchemaId, "Workflow was started successfully");
 		}
@@ -250,7 +250,7 @@ public sealed class WorkflowListService : IWorkflowListService
 			await _masterUserCacheService.CancelWorkflowRunningAsync(workflowSchemaId);
 			_masterUserCacheService.RemoveWorkflowCancellationToken(workflowSchemaId);
 		}
-		await _auditHelperService.AddAuditRecord(LoggableAction.StartWorkflow,
+		await _auditHelperService.AddAuditRecord(LoggableAction.Start,
 		Sections.WorkflowSchemaEdit.ToString(),
 			workflowSchemaId, "Workflow was stopped successfully");
 	}

@@ -63,7 +63,7 @@ public class UserLockoutService : IUserLockoutService
                 // Passes false for the lockout flag.
                 await _lockOutManager.SetLockoutEnabledAsync(user.Id, false);
 
-                await _auditService.AddAuditRecord(user.UserName, Common.Models.Enums.LoggableAction.Blocked,
+                await _auditService.AddAuditRecord(user.UserName, Common.Models.Enums.LoggableAction.UpdateUserStatus,
                     "Admin", user.Id, "User has been blocked", user.UserName, "");
 
                 await _adminHistoryService.AddHistory(user, "User blocked for inactivity", false);

@@ -45,9 +45,9 @@ public static class AdminHistoryListExpressionTextBuilder {
                     }
 
                     break;
-                case FilterValueTypes.List:
+                case FilterValueTypes.SelectOneOf:
                     if (item.FieldId.Equals("Status") && !string.IsNullOrEmpty(item.Value))
-                        filterStringBuilder.Append(item.FieldId + " = " + (item.Value.Equals(UserStatus.A.ToString()) ? "true" : "false"));
+                        filterStringBuilder.Append(item.FieldId + " = " + (item.Value.Equals(UserStatus.Active.ToString()) ? "true" : "false"));
                     else
                         filterStringBuilder.Append(item.FieldId + ".Any(it == " + item.Value + ")");
                     break;
@@ -70,9 +70,8 @@ public static class AdminHistoryListExpressionTextBuilder {
                         }
                     }
                     break;
-                case FilterValueTypes.Null:
-                case FilterValueTypes.Decimal:
-                case FilterValueTypes.Integer:
+                case FilterValueTypes.Undefined:
+                case FilterValueTypes.Number:
                 case FilterValueTypes.Boolean:
                     filterStringBuilder.Append("(true = true)");
                     break;

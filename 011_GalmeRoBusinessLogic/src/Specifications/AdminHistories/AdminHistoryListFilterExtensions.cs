@@ -24,7 +24,7 @@ public static class AdminHistoryListFilterExtensions {
     public static FilterSpecification<AdminHistory> ToSpecifications(this AdminHistoryListFilter filter, IDateTimeProvider dateTimeProvider, int clientTimeZoneOffset) {
         FilterSpecification<AdminHistory> specification = new EmptyFilterSpecification<AdminHistory>();
 
-        if (filter.FastFilters.TryGetValue(FilterElements.Status, out UserStatus status)) {
+        if (filter.FastFilters.TryGetValue(FilterElements.UserStatus, out UserStatus status)) {
             specification = specification.And(new AdminHistoryListUserStatusFilterSpecification(status));
         }
 

@@ -24,6 +24,6 @@ public sealed class AdminHistoryListUserStatusFilterSpecification : FilterSpecif
     /// Converts the specification to an Expression&lt;Func&lt;User, bool&gt;&gt;.
     /// </summary>
     public override Expression<Func<AdminHistory, bool>> ToExpression() {
-        return item => item.Status == ((int)_userStatus == (int)UserStatus.A);
+        return item => item.Status == ((int)_userStatus == (int)UserStatus.Active);
     }
 }

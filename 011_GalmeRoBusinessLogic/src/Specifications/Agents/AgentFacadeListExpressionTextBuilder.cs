@@ -36,7 +36,7 @@ public static class AgentFacadeListExpressionTextBuilder {
 
                     break;
 
-                case FilterValueTypes.List:
+                case FilterValueTypes.SelectOneOf:
                     switch (item.FieldId) {
                         case "AgentGroups":
                             filterStringBuilder.Append($"{item.FieldId}.Any(Id == {item.Value})");
@@ -54,7 +54,7 @@ public static class AgentFacadeListExpressionTextBuilder {
 
                     break;
 
-                case FilterValueTypes.Integer:
+                case FilterValueTypes.Number:
                     if (int.TryParse(item.Value, out var _)) {
                         filterStringBuilder.Append($"{item.FieldId} = {item.Value}");
                     }

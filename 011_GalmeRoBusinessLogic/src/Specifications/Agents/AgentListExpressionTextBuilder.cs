@@ -18,7 +18,7 @@ public static class AgentListExpressionTextBuilder {
             var item = customFilterItems[i];
 
             switch (item.ValueType) {
-                case FilterValueTypes.Boolean:
+                case FilterValueTypes.SelectOrString:
                     if (item.Value != null) {
                         var escapedValue = ExpressionTextBuilder.EscapeStringForExpression(item.Value);
 
@@ -63,7 +63,7 @@ public static class AgentListExpressionTextBuilder {
 
                     break;
 
-                case FilterValueTypes.List:
+                case FilterValueTypes.SelectOneOf:
                     switch (item.FieldId) {
                         case nameof(AgentCustomQueryResultItem.AgentGroups):
                             filterStringBuilder.Append($"{item.FieldId}.Any(Id == {item.Value})");

@@ -35,11 +35,11 @@ public static class AuditListExpressionTextBuilder {
 
                     break;
 
-                case FilterValueTypes.Null:
+                case FilterValueTypes.Undefined:
                 case FilterValueTypes.DateTime:
-                case FilterValueTypes.Integer:
+                case FilterValueTypes.Number:
                 case FilterValueTypes.Boolean:
-                case FilterValueTypes.List:
+                case FilterValueTypes.SelectOneOf:
                     filterStringBuilder.Append("(true = true)");
 
                     break;

@@ -6,7 +6,7 @@ using GalmeRo.Common.Filters.Models.Filters;
 using GalmeRo.Common.Models.Enums;
 using GalmeRo.EventHandling.Abstractions.Enums;
 
-namespace GalmeRo.BusinessLogic.Specifications.CustomEventType;
+namespace GalmeRo.BusinessLogic.Specifications.CustomEventTypes;
 
 public static class EventTypeListExpressionTextBuilder {
     public static string GetCustomFilterString(EventTypeListFilter filter) {
@@ -39,7 +39,7 @@ public static class EventTypeListExpressionTextBuilder {
 
                     break;
 
-                case FilterValueTypes.Integer:
+                case FilterValueTypes.Select:
                     if (item.FilterElement.HasValue && categoryEnumNames.Contains(item.FilterElement.ToString()!)) {
                         if (int.TryParse(item.Value, out _)) {
                             filterStringBuilder.Append($"{item.FieldId} = {item.Value}");

@@ -25,17 +25,17 @@ public static class EventTypeListFilterSpecification
 
         // Category is read as the EventCategory enum from the event handling abstractions, and a
         // value of a different type under this key is skipped.
-        if (filter.FastFilters.TryGetValue(FilterElements.EventTypeCategory, out GalmeRo.EventHandling.Abstractions.Enums.EventCategory eventCategory))
+        if (filter.FastFilters.TryGetValue(FilterElements.Category, out GalmeRo.EventHandling.Abstractions.Enums.EventCategory eventCategory))
             specification = specification.And(new EventTypeListCategoryFilterSpecification(eventCategory));
 
         // The active filter applies only when the key is present, and its value can select either
         // active or inactive types.
-        if (filter.FastFilters.TryGetValue(FilterElements.EventTypeIsActive, out bool isActive))
+        if (filter.FastFilters.TryGetValue(FilterElements.IsActive, out bool isActive))
             specification = specification.And(new EventTypeListIsActiveFilterSpecification(isActive));
 
         // The group id is read as a long here, while the data queue list reads the same key as an
         // int.
-        if (filter.FastFilters.TryGetValue(FilterElements.Group, out long accessGroupId))
+        if (filter.FastFilters.TryGetValue(FilterElements.AccessGroup, out long accessGroupId))
             specification = specification.And(new EventTypeListAccessGroupFilterSpecification(accessGroupId));
 
         return specification;

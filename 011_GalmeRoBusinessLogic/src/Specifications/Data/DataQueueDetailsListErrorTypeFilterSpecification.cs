@@ -18,7 +18,6 @@ public sealed class DataQueueDetailsListErrorTypeFilterSpecification : FilterSpe
 
     public override Expression<Func<DataQueueItemModel, bool>> ToExpression()
     {
-        // The enum is cast to int because the error type column holds an int.
-        return item => item.ErrorType == (int)_errorType;
+        return item => item.ErrorType == _errorType;
     }
 }

@@ -31,10 +31,10 @@ public static class DataQueueDetailsListFilterExtensions
         if (!string.IsNullOrEmpty(filter.SearchTerm))
             specification = specification.And(new DataQueueDetailsListSearchTermSpecifications(filter.SearchTerm));
 
-        if (filter.FastFilters.TryGetValue(FilterElements.DataQueueItemStatus, out QueueItemStatus status))
+        if (filter.FastFilters.TryGetValue(FilterElements.QueueItemStatus, out QueueItemStatus status))
             specification = specification.And(new DataQueueDetailsListStatusFilterSpecification(status));
 
-        if (filter.FastFilters.TryGetValue(FilterElements.DataQueueItemPriority, out QueueItemPriority priority))
+        if (filter.FastFilters.TryGetValue(FilterElements.QueueItemPriority, out QueueItemPriority priority))
             specification = specification.And(new DataQueueDetailsListPriorityFilterSpecification(priority));
 
         // The creation period and the update period are separate keys, and both may apply at the
@@ -43,10 +43,10 @@ public static class DataQueueDetailsListFilterExtensions
         if (filter.FastFilters.TryGetValue(FilterElements.Period, out Period period))
             specification = specification.And(new DataQueueDetailsListPeriodFilterSpecification(PeriodTargetDateHelper.ToStartDate(period, dateTimeProvider)));
 
-        if (filter.FastFilters.TryGetValue(FilterElements.DataQueueItemUpdateDate, out Period updatePeriod))
+        if (filter.FastFilters.TryGetValue(FilterElements.QueueItemUpdatePeriod, out Period updatePeriod))
             specification = specification.And(new DataQueueDetailsListUpdatePeriodFilterSpecification(PeriodTargetDateHelper.ToStartDate(updatePeriod, dateTimeProvider)));
 
-        if (filter.FastFilters.TryGetValue(FilterElements.DataQueueItemErrorType, out QueueItemErrorType errorType))
+        if (filter.FastFilters.TryGetValue(FilterElements.QueueItemErrorType, out QueueItemErrorType errorType))
             specification = specification.And(new DataQueueDetailsListErrorTypeFilterSpecification(errorType));
 
         return specification;

@@ -25,7 +25,7 @@ public static class DataQueueExpressionTextBuilder
                 // A link filter targets a related entity. Its id and name properties are written
                 // with a prefix: "Project" for Project, "Queue" for TaskQueue, and no prefix for
                 // Task or any other field.
-                case FilterValueTypes.Link:
+                case FilterValueTypes.SelectOrString:
                 {
                     if (item.Value != null)
                     {
@@ -53,7 +53,7 @@ public static class DataQueueExpressionTextBuilder
                             if (long.TryParse(item.Value, out var idValue)) expressions.Append($"({entity}Id != null && {entity}Id = {idValue})");
                             else expressions.Append("(false = true)");
                         }
-                        else if (item.ConditionOperator == FilterConditions.DoesNotContain) expressions.Append($"({entity}Name == null || {entity}Name != \"{valueString}\")");
+                        else if (item.ConditionOperator == FilterConditions.NotEqual) expressions.Append($"({entity}Name == null || {entity}Name != \"{valueString}\")");
                         else if (item.ConditionOperator == FilterConditions.DoesNotContain) expressions.Append($"({entity}Name == null || !{entity}Name.Contains(\"{valueString}\"))");
                         else if (IsMemberName(operatorName, false)) expressions.Append($"({entity}Name != null && {entity}Name.{operatorName}(\"{valueString}\"))");
                         else expressions.Append("(false = true)");
@@ -63,7 +63,7 @@ public static class DataQueueExpressionTextBuilder
                 }
                 // For a text filter, the field id is placed directly into the expression. It must
                 // be a dotted identifier path, otherwise the condition matches nothing.
-                case FilterValueTypes.Text:
+                case FilterValueTypes.String:
                 {
                     if (item.Value != null)
                     {
@@ -71,7 +71,7 @@ public static class DataQueueExpressionTextBuilder
                         var operatorName = $"{item.ConditionOperator}";
                         if (!IsMemberName(item.FieldId, true)) expressions.Append("(false = true)");
                         else if (item.ConditionOperator == FilterConditions.DoesNotContain) expressions.Append($"(string.IsNullOrEmpty({item.FieldId}) || !{item.FieldId}.Contains(\"{valueString}\"))");
-                        else if (item.ConditionOperator == FilterConditions.DoesNotContain) expressions.Append($"(string.IsNullOrEmpty({item.FieldId}) || {item.FieldId} != \"{valueString}\")");
+                        else if (item.ConditionOperator == FilterConditions.NotEqual) expressions.Append($"(string.IsNullOrEmpty({item.FieldId}) || {item.FieldId} != \"{valueString}\")");
                         else if (IsMemberName(operatorName, false)) expressions.Append($"({item.FieldId} != null && {item.FieldId}.{operatorName}(\"{valueString}\"))");
                         else expressions.Append("(false = true)");
                     }
@@ -80,7 +80,7 @@ public static class DataQueueExpressionTextBuilder
                 }
                 // Period filters always produce "(true = true)", so they do not restrict the text
                 // expression.
-                case FilterValueTypes.Period:
+                case FilterValueTypes.DateTime:
                     expressions.Append("(true = true)");
                     break;
             }

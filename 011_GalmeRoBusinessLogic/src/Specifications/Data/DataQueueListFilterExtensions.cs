@@ -23,7 +23,7 @@ public static class DataQueueListFilterExtensions
         FilterSpecification<DataQueue> specification = new EmptyFilterSpecification<DataQueue>();
         if (!string.IsNullOrEmpty(filter.SearchTerm)) specification = specification.And(new DataQueueListSpecifications(filter.SearchTerm));
 
-        if (filter.FastFilters.TryGetValue(FilterElements.Group, out int groupId)) specification = specification.And(new DataQueueListGroupFilterSpecification(groupId));
+        if (filter.FastFilters.TryGetValue(FilterElements.AccessGroup, out int groupId)) specification = specification.And(new DataQueueListGroupFilterSpecification(groupId));
 
         return specification;
     }

@@ -24,13 +24,13 @@ public static class RpaParameterListFilterExtensions
         if (!string.IsNullOrEmpty(filter.SearchTerm)) specification = specification.And(new RpaParameterListSearchTermFilterSpecification(filter.SearchTerm));
 
         // The id fast filter is read as an int and widened to long in the specification.
-        if (filter.FastFilters.TryGetValue(FilterElements.RpaParameterId, out int dataId)) specification = specification.And(new RpaParameterListFilterSpecification(dataId));
+        if (filter.FastFilters.TryGetValue(FilterElements.Data, out int dataId)) specification = specification.And(new RpaParameterListFilterSpecification(dataId));
 
         // The type filter is read as a DataType enum. A value stored under this key that does not
         // read as a DataType is ignored.
-        if (filter.FastFilters.TryGetValue(FilterElements.RpaParameterFilterType, out DataType type)) specification = specification.And(new RpaParameterListDataTypeFilterSpecification(type));
+        if (filter.FastFilters.TryGetValue(FilterElements.DataType, out DataType type)) specification = specification.And(new RpaParameterListDataTypeFilterSpecification(type));
 
-        if (filter.FastFilters.TryGetValue(FilterElements.Group, out int accessGroupId)) specification = specification.And(new RpaParameterListGroupFilterSpecification(accessGroupId));
+        if (filter.FastFilters.TryGetValue(FilterElements.AccessGroup, out int accessGroupId)) specification = specification.And(new RpaParameterListGroupFilterSpecification(accessGroupId));
 
         return specification;
     }

@@ -29,19 +29,19 @@ public static class DependenciesListFilterExtensions
             spec = spec.And(new DependenciesListSearchTermFilterSpecification(filter.SearchTerm));
         }
 
-        if (filter.FastFilters.TryGetValue(FilterElements.Author, out int authorId))
+        if (filter.FastFilters.TryGetValue(FilterElements.DependencyAuthor, out int authorId))
         {
             spec = spec.And(new DependenciesListAuthorFilterSpecification(authorId));
         }
 
-        if (filter.FastFilters.TryGetValue(FilterElements.Tag, out int tagId))
+        if (filter.FastFilters.TryGetValue(FilterElements.DependencyTag, out int tagId))
         {
             spec = spec.And(new DependenciesListTagFilterSpecification(tagId));
         }
 
         // The file type filter is read from the DependencyTypes key, not from a key named after
         // the file type.
-        if (filter.FastFilters.TryGetValue(FilterElements.DependencyTypes, out FileType fileType))
+        if (filter.FastFilters.TryGetValue(FilterElements.DependencyType, out FileType fileType))
         {
             spec = spec.And(new DependenciesListFileTypeFilterSpecification(fileType));
         }

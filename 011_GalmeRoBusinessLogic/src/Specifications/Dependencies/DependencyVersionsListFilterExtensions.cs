@@ -25,10 +25,10 @@ public static class DependencyVersionsListFilterExtensions
 
         // A fast filter is applied only when its key is present and its value reads as the
         // requested type; otherwise it is skipped.
-        if (filter.FastFilters.TryGetValue(FilterElements.DependencyVersionLicense, out int licenseId))
+        if (filter.FastFilters.TryGetValue(FilterElements.DependencyLicense, out int licenseId))
             specification = specification.And(new DependencyVersionsListLicenseFilterSpecification(licenseId));
 
-        if (filter.FastFilters.TryGetValue(FilterElements.DependencyVersionAuthor, out int authorId))
+        if (filter.FastFilters.TryGetValue(FilterElements.DependencyAuthor, out int authorId))
             specification = specification.And(new DependencyVersionsListAuthorFilterSpecification(authorId));
 
         return specification;

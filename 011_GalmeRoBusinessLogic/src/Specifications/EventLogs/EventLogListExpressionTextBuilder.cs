@@ -26,7 +26,7 @@ public static class EventLogListExpressionTextBuilder
             CustomFilterItem filterItem = filterItems[i];
             switch (filterItem.ValueType)
             {
-                case FilterValueTypes.Text:
+                case FilterValueTypes.String:
                     if (filterItem.Value != null)
                     {
                         string textValue = ExpressionTextBuilder.EscapeStringForExpression(filterItem.Value);
@@ -45,7 +45,7 @@ public static class EventLogListExpressionTextBuilder
                     }
 
                     break;
-                case FilterValueTypes.Ref2:
+                case FilterValueTypes.Select:
                     if (filterItem.FilterElement.HasValue)
                     {
                         if (enumTypes.Contains(filterItem.FilterElement.ToString()))

@@ -1,7 +1,6 @@
 using System;
 using System.Linq.Expressions;
 
-using GalmeRo.BusinessLogic.Abstractions.Specifications;
 using GalmeRo.Common.Filters.Models.Filters;
 using GalmeRo.Common.Models.Enums;
 using GalmeRo.EventHandling.Abstractions.Enums;
@@ -26,7 +25,7 @@ public static class EventLogListFilterExtensions
             specification = specification.And(new EventLogListSearchTermFilterSpecification(filter.SearchTerm));
         }
 
-        if (filter.FastFilters.TryGetValue<long>(FilterElements.SubscriptionEventType, out long eventTypeId))
+        if (filter.FastFilters.TryGetValue<long>(FilterElements.EventType, out long eventTypeId))
         {
             specification = specification.And(new EventLogListEventTypeFilterSpecification(eventTypeId));
         }

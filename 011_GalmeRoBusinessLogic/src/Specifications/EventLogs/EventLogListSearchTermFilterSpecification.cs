@@ -3,7 +3,6 @@ using System.Linq.Expressions;
 
 using Microsoft.EntityFrameworkCore;
 
-using GalmeRo.BusinessLogic.Abstractions.Specifications;
 using GalmeRo.EventHandling.Core.Data.Models;
 
 namespace GalmeRo.BusinessLogic.Specifications.EventLogs;

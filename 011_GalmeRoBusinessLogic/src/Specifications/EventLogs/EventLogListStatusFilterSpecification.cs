@@ -1,7 +1,6 @@
 using System;
 using System.Linq.Expressions;
 
-using GalmeRo.BusinessLogic.Abstractions.Specifications;
 using GalmeRo.EventHandling.Abstractions.Enums;
 using GalmeRo.EventHandling.Core.Data.Models;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq.Expressions;
 
-using GalmeRo.BusinessLogic.Abstractions.Specifications;
 using GalmeRo.Common.Models.CustomQueryModels;
 
 namespace GalmeRo.BusinessLogic.Specifications.EventSubscriptions;

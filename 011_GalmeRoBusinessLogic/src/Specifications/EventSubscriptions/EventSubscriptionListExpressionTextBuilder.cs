@@ -7,6 +7,7 @@ using GalmeRo.Common.Filters.Models.Filters;
 using GalmeRo.Common.Models.Enums;
 using GalmeRo.EventHandling.Abstractions.Enums;
 using GalmeRo.EventHandling.Contracts.Models;
+using GalmeRo.EventHandling.Abstractions.Models.Messages;
 
 namespace GalmeRo.BusinessLogic.Specifications.EventSubscriptions;
 
@@ -28,8 +29,8 @@ public static class EventSubscriptionListExpressionTextBuilder
             CustomFilterItem filterItem = filterItems[i];
             switch (filterItem.ValueType)
             {
-                case FilterValueTypes.Ref2:
-                    if (filterItem.FilterElement == FilterElements.SubscriptionEventType &&
+                case FilterValueTypes.Select:
+                    if (filterItem.FilterElement == FilterElements.EventType &&
                         Enum.TryParse<ObservableEntityTypes>(filterItem.Value, out ObservableEntityTypes entityType))
                     {
                         string eventMessageTypeName = entityType switch
@@ -42,13 +43,13 @@ public static class EventSubscriptionListExpressionTextBuilder
 
                         sb.Append($"EventMessageTypeName = \"{eventMessageTypeName}\"");
                     }
-                    else if (filterItem.FilterElement == FilterElements.SubscriptionHandlerType &&
+                    else if (filterItem.FilterElement == FilterElements.HandlerType &&
                              Enum.TryParse<EventHandlerActionTypes>(filterItem.Value, out EventHandlerActionTypes handlerType))
                     {
                         int handlerTypeValue = handlerType switch
                         {
-                            EventHandlerActionTypes.Action => (int)EventHandlerTypes.Action,
-                            EventHandlerActionTypes.Workflow => (int)EventHandlerTypes.Workflow,
+                            EventHandlerActionTypes.Action => (int)EventHandlerTypes.StartWorkItem,
+                            EventHandlerActionTypes.Workflow => (int)EventHandlerTypes.StartWorkflow,
                             _ => throw new ArgumentOutOfRangeException(nameof(handlerType), handlerType, null)
                         };
 
@@ -64,7 +65,7 @@ public static class EventSubscriptionListExpressionTextBuilder
                     }
 
                     break;
-                case FilterValueTypes.Text:
+                case FilterValueTypes.String:
                     if (filterItem.Value != null)
                     {
                         string value = ExpressionTextBuilder.EscapeStringForExpression(filterItem.Value);
@@ -83,7 +84,7 @@ public static class EventSubscriptionListExpressionTextBuilder
                     }
 
                     break;
-                case FilterValueTypes.Ref:
+                case FilterValueTypes.SelectOrString:
                     if (filterItem.Value != null)
                     {
                         string value = ExpressionTextBuilder.EscapeStringForExpression(filterItem.Value);

@@ -30,18 +30,18 @@ namespace GalmeRo.BusinessLogic.Specifications.EventSubscriptions
 
             // The UI event type is translated to the internal message name before filtering. An
             // unmapped type throws, so adding an enum member requires a mapping here.
-            if (filter.FastFilters.TryGetValue(FilterElements.EventSubscriptionsEventType, out ObservableEntityTypes observableEntityType))
+            if (filter.FastFilters.TryGetValue(FilterElements.EventType, out ObservableEntityTypes observableEntityType))
             {
                 var internalEventMessageName = ToInternalEventMessageName(observableEntityType);
                 specifications = specifications.And(new EventSubscriptionListEventTypeFilterSpecification(internalEventMessageName));
             }
 
-            if (filter.FastFilters.TryGetValue(FilterElements.EventSubscriptionsHandlerType, out EventHandlerActionTypes eventHandlerActionType))
+            if (filter.FastFilters.TryGetValue(FilterElements.HandlerType, out EventHandlerActionTypes eventHandlerActionType))
             {
                 specifications = specifications.And(new EventSubscriptionListHandlerTypeFilterSpecification(eventHandlerActionType));
             }
 
-            if (filter.FastFilters.TryGetValue(FilterElements.EventSubscriptionsState, out bool isActive))
+            if (filter.FastFilters.TryGetValue(FilterElements.IsActive, out bool isActive))
             {
                 specifications = specifications.And(new EventSubscriptionListIsActiveFilterSpecification(isActive));
             }
@@ -49,7 +49,7 @@ namespace GalmeRo.BusinessLogic.Specifications.EventSubscriptions
             // An explicit access-group choice replaces the visibility rule. Otherwise visibility
             // applies only when there are allowed groups or ungrouped rows to include. With
             // neither, there is no visibility restriction at all.
-            if (filter.FastFilters.TryGetValue(FilterElements.AccessGroups, out long accessGroupId))
+            if (filter.FastFilters.TryGetValue(FilterElements.AccessGroup, out long accessGroupId))
             {
                 specifications = specifications.And(new EventSubscriptionListAccessGroupFilterSpecification(accessGroupId));
             }
@@ -69,8 +69,8 @@ namespace GalmeRo.BusinessLogic.Specifications.EventSubscriptions
         /// </summary>
         private static string ToInternalEventMessageName(ObservableEntityTypes observableEntityType) => observableEntityType switch
         {
-            ObservableEntityTypes.Job => "WorkStateChangedMessage",
-            ObservableEntityTypes.Trigger => "WorkflowStateChangedMessage",
+            ObservableEntityTypes.Work => "WorkStateChangedMessage",
+            ObservableEntityTypes.Workflow => "WorkflowStateChangedMessage",
             ObservableEntityTypes.DataQueue => "DataQueueStateChangedMessage",
             _ => throw new ArgumentOutOfRangeException(nameof(observableEntityType), observableEntityType, null)
         };

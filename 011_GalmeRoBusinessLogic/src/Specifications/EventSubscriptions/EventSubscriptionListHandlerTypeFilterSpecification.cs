@@ -1,7 +1,6 @@
 using System;
 using System.Linq.Expressions;
 
-using GalmeRo.BusinessLogic.Abstractions.Specifications;
 using GalmeRo.Common.Models.CustomQueryModels;
 using GalmeRo.EventHandling.Abstractions.Enums;
 using GalmeRo.EventHandling.Contracts.Models;
@@ -16,8 +15,8 @@ public sealed class EventSubscriptionListHandlerTypeFilterSpecification : Filter
     {
         _handlerType = (int)handlerType switch
         {
-            (int)EventHandlerActionTypes.Action => (int)EventHandlerTypes.Action,
-            (int)EventHandlerActionTypes.Workflow => (int)EventHandlerTypes.Workflow,
+            (int)EventHandlerActionTypes.Action => (int)EventHandlerTypes.StartWorkItem,
+            (int)EventHandlerActionTypes.Workflow => (int)EventHandlerTypes.StartWorkflow,
             _ => throw new ArgumentOutOfRangeException(nameof(handlerType), handlerType, null)
         };
     }

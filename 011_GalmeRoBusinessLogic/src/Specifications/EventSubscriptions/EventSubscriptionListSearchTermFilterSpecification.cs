@@ -3,7 +3,6 @@ using System.Linq.Expressions;
 
 using Microsoft.EntityFrameworkCore;
 
-using GalmeRo.BusinessLogic.Abstractions.Specifications;
 using GalmeRo.Common.Models.CustomQueryModels;
 
 namespace GalmeRo.BusinessLogic.Specifications.EventSubscriptions;

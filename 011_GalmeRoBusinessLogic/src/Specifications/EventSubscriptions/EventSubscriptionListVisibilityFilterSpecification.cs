@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 
-using GalmeRo.BusinessLogic.Abstractions.Specifications;
 using GalmeRo.Common.Models.CustomQueryModels;
 
 namespace GalmeRo.BusinessLogic.Specifications.EventSubscriptions;
@@ -17,5 +16,15 @@ public sealed class EventSubscriptionListVisibilityFilterSpecification : FilterS
     {
         _allowedAccessGroupIds = allowedAccessGroupIds.Distinct().ToArray();
         _includeSubscriptionsWithoutAccessGroup = includeSubscriptionsWithoutAccessGroup;
+    }
+
+    /// <summary>
+    /// Visible are the subscriptions of an allowed access group, and those without a group when
+    /// they are included.
+    /// </summary>
+    public override Expression<Func<EventSubscriptionCustomQueryResultItem, bool>> ToExpression()
+    {
+        return item => (item.AccessGroupId != null && _allowedAccessGroupIds.Contains(item.AccessGroupId.Value))
+                       || (_includeSubscriptionsWithoutAccessGroup && item.AccessGroupId == null);
     }
 }

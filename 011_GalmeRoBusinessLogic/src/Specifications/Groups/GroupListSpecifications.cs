@@ -59,10 +59,10 @@ namespace GalmeRo.BusinessLogic.Specifications.Groups
                         }
 
                         break;
-                    case FilterValueTypes.ObjectName:
+                    case FilterValueTypes.SelectOrString:
                     case FilterValueTypes.Number:
                     case FilterValueTypes.DateTime:
-                    case FilterValueTypes.ListValue:
+                    case FilterValueTypes.SelectOneOf:
                     case FilterValueTypes.Boolean:
                         // These types add a no-op clause so that the surrounding AND joins stay
                         // valid.

@@ -39,7 +39,7 @@ namespace GalmeRo.BusinessLogic.Specifications.Hosts
                 
                 switch (filterItem.ValueType)
                 {
-                    case FilterValueTypes.ObjectName:
+                    case FilterValueTypes.SelectOrString:
                         if (filterItem.Value != null)
                         {
                             // Values are quoted inside the expression text, so they are escaped
@@ -114,7 +114,7 @@ namespace GalmeRo.BusinessLogic.Specifications.Hosts
                         }
 
                         break;
-                    case FilterValueTypes.ListValue:
+                    case FilterValueTypes.SelectOneOf:
                         // Only Agents supports a list filter, matched by agent Id. Other list
                         // fields become an always-true clause so the AND chain stays valid.
                         if (filterItem.FieldId == "Agents")
@@ -174,7 +174,7 @@ namespace GalmeRo.BusinessLogic.Specifications.Hosts
                 specifications = specifications.And(new HostFacadeListSearchTermFilterSpecification(filter.SearchTerm));
             }
 
-            if (filter.FastFilters.TryGetValue(FilterElements.AccessGroups, out long groupId))
+            if (filter.FastFilters.TryGetValue(FilterElements.AccessGroup, out long groupId))
             {
                 specifications = specifications.And(new HostFacadeListGroupFilterSpecification(groupId));
             }

@@ -37,7 +37,7 @@ namespace GalmeRo.BusinessLogic.Specifications.Hosts
                 
                 switch (filterItem.ValueType)
                 {
-                    case FilterValueTypes.ObjectName:
+                    case FilterValueTypes.SelectOrString:
                         if (filterItem.Value != null)
                         {
                             var value = ExpressionTextBuilder.EscapeStringForExpression(filterItem.Value);
@@ -107,7 +107,7 @@ namespace GalmeRo.BusinessLogic.Specifications.Hosts
                         }
 
                         break;
-                    case FilterValueTypes.ListValue:
+                    case FilterValueTypes.SelectOneOf:
                         // Agents is the only list field handled. Others become an always-true
                         // placeholder that keeps the AND chain valid.
                         if (filterItem.FieldId == "Agents")
@@ -162,7 +162,7 @@ namespace GalmeRo.BusinessLogic.Specifications.Hosts
                 specifications = specifications.And(new HostListSearchTermFilterSpecification(filter.SearchTerm));
             }
 
-            if (filter.FastFilters.TryGetValue(FilterElements.AccessGroups, out long groupId))
+            if (filter.FastFilters.TryGetValue(FilterElements.AccessGroup, out long groupId))
             {
                 specifications = specifications.And(new HostListAccessGroupFilterSpecification(groupId));
             }

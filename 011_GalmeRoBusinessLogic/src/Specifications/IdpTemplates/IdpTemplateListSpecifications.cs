@@ -30,7 +30,7 @@ namespace GalmeRo.BusinessLogic.Specifications.IdpTemplates
 
             // The access-group filter is applied only when the fast-filter entry exists and can be
             // read as a long.
-            if (filter.FastFilters.TryGetValue(FilterElements.AccessGroups, out long groupId))
+            if (filter.FastFilters.TryGetValue(FilterElements.AccessGroup, out long groupId))
             {
                 specifications = specifications.And(new IdpTemplateListAccessGroupFilterSpecification(groupId));
             }

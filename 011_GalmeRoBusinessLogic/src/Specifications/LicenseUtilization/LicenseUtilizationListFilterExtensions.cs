@@ -20,12 +20,12 @@ public static class LicenseUtilizationListFilterExtensions
 
         // The period and license filters each apply only when their fast filter reads as the
         // expected type.
-        if (filter.FastFilters.TryGetValue(FilterElements.LicenseUtilizationPeriod, out Period period))
+        if (filter.FastFilters.TryGetValue(FilterElements.Period, out Period period))
         {
             filterExpression = filterExpression.And(new LicenseUtilizationPeriodFilterSpecification(period, dateTimeProvider));
         }
 
-        if (filter.FastFilters.TryGetValue(FilterElements.LicenseUtilizationRobotLicenseId, out int robotLicenseId))
+        if (filter.FastFilters.TryGetValue(FilterElements.LicenseName, out int robotLicenseId))
         {
             filterExpression = filterExpression.And(new LicenseUtilizationLicenseNameFilterSpecification(robotLicenseId));
         }

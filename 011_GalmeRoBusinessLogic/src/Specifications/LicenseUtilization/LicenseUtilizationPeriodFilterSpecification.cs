@@ -23,19 +23,19 @@ public sealed class LicenseUtilizationPeriodFilterSpecification : FilterSpecific
         // Now is read once, so every bound is computed from the same instant.
         var currentDateTime = _dateTimeProvider.Now;
 
-        if (_period == Period.LastHour)
+        if (_period == Period.Hour)
             return license => license.UtilizeStartTime >= currentDateTime.AddHours(-1);
 
-        if (_period == Period.LastDay)
+        if (_period == Period.Day)
             return license => license.UtilizeStartTime >=
                               currentDateTime.AddDays(-1);
 
-        if (_period == Period.LastWeek)
+        if (_period == Period.Week)
             return license => license.UtilizeStartTime >=
                               currentDateTime.AddDays(-7);
 
         // "Last month" means the last 30 days, not a calendar month.
-        if (_period == Period.LastMonth)
+        if (_period == Period.Last30days)
             return license => license.UtilizeStartTime >=
                               currentDateTime.AddDays(-30);
 

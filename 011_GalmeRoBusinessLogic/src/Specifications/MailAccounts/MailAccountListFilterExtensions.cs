@@ -22,7 +22,7 @@ public static class MailAccountListFilterExtensions
         }
 
         // Reuses the project group fast filter key to filter by access group.
-        if (filter.FastFilters.TryGetValue(FilterElements.ProjectGroupId, out int groupId))
+        if (filter.FastFilters.TryGetValue(FilterElements.AccessGroup, out int groupId))
         {
             filterExpression = filterExpression.And(new MailAccountListAccessGroupFilterSpecification(groupId));
         }

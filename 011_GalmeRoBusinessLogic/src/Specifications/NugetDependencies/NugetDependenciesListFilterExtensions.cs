@@ -29,12 +29,12 @@ public static class NugetDependenciesListFilterExtensions
 
         // The author and tag fast filters are read as ints. If a value can't be read as an int,
         // that filter is skipped.
-        if (filter.FastFilters.TryGetValue(FilterElements.AuthorId, out int authorId))
+        if (filter.FastFilters.TryGetValue(FilterElements.NugetAuthor, out int authorId))
         {
             filterExpression = filterExpression.And(new NugetDependenciesListAuthorFilterSpecification(authorId));
         }
 
-        if (filter.FastFilters.TryGetValue(FilterElements.TagId, out int tagsId))
+        if (filter.FastFilters.TryGetValue(FilterElements.NugetTag, out int tagsId))
         {
             filterExpression = filterExpression.And(new NugetDependenciesListTagFilterSpecification(tagsId));
         }

@@ -44,7 +44,7 @@ public static class NugetDependencyVersionListExpressionTextBuilder
 
                             // The Health value "NotActive" is turned into a null check on the
                             // field.
-                            if (customFilter.FilterElement == FilterElements.Health && customFilter.Value == "NotActive")
+                            if (customFilter.FilterElement == FilterElements.Status && customFilter.Value == "NotActive")
                             {
                                 builder.Append(
                                     customFilter.FieldId + "== null");
@@ -65,9 +65,9 @@ public static class NugetDependencyVersionListExpressionTextBuilder
                         break;
                     }
 
-                case FilterValueTypes.SimpleDictionary:
-                case FilterValueTypes.SimpleString:
-                case FilterValueTypes.Status:
+                case FilterValueTypes.SelectOrString:
+                case FilterValueTypes.String:
+                case FilterValueTypes.Boolean:
                     builder.Append(
                         "(true = true)");
                     break;

@@ -17,14 +17,14 @@ public static class ProjectTemplateListExpressionTextBuilder
     {
         // LockoutEnabled rows and field ids that are not dotted identifier paths are dropped
         // before building.
-        List<CustomFilterItem> filters = filter.CustomFilters.Where(w => w.FieldId != nameof(ProjectTemplateListFilter.LockoutEnabled) && IsMemberPath(w.FieldId)).ToList();
+        List<CustomFilterItem> filters = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled" && IsMemberPath(w.FieldId)).ToList();
 
         StringBuilder sb = new StringBuilder();
 
         for (int i = 0; i < filters.Count; i++)
         {
             var currentFilter = filters[i];
-            if (currentFilter.ValueType == FilterValueTypes.Group)
+            if (currentFilter.ValueType == FilterValueTypes.SelectOrString)
             {
                 if (currentFilter.Value != null)
                 {
@@ -100,7 +100,7 @@ public static class ProjectTemplateListExpressionTextBuilder
                     sb.Append(currentFilter.FieldId + " = \"" + (currentFilter.Value ?? string.Empty).EscapeStringForExpression() + "\"");
                 }
             }
-            else if (currentFilter.ValueType == FilterValueTypes.SelectList)
+            else if (currentFilter.ValueType == FilterValueTypes.Select)
             {
                 sb.Append($"{currentFilter.FieldId} == \"{(currentFilter.Value ?? string.Empty).EscapeStringForExpression()}\"");
             }

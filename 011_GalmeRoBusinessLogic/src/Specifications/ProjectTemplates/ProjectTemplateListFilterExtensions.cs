@@ -26,13 +26,13 @@ public static class ProjectTemplateListFilterExtensions
         }
 
         // A present but null author entry is ignored.
-        if (filter.FastFilters.TryGetValue(FilterElements.Author, out string? author) && author is not null)
+        if (filter.FastFilters.TryGetValue(FilterElements.UserModel, out string? author) && author is not null)
         {
             specification = specification.And(new ProjectTemplateListAuthorFilterSpecification(author));
         }
 
         // The group fast filter is read as int and widened to long by the specification.
-        if (filter.FastFilters.TryGetValue(FilterElements.Group, out int accessGroupId))
+        if (filter.FastFilters.TryGetValue(FilterElements.AccessGroup, out int accessGroupId))
         {
             specification = specification.And(new ProjectTemplateListAccessGroupFilterSpecification(accessGroupId));
         }

@@ -26,7 +26,7 @@ public static class ProjectListExpressionTextBuilder
 
             switch (customFilter.ValueType)
             {
-                case FilterValueTypes.SimpleDictionary:
+                case FilterValueTypes.SelectOrString:
                     {
                         if (customFilter.Value != null)
                         {
@@ -80,7 +80,7 @@ public static class ProjectListExpressionTextBuilder
                         }
                         break;
                     }
-                case FilterValueTypes.SimpleString:
+                case FilterValueTypes.String:
                     {
                         if (customFilter.Value != null)
                         {
@@ -121,7 +121,7 @@ public static class ProjectListExpressionTextBuilder
 
                         break;
                     }
-                case FilterValueTypes.Status:
+                case FilterValueTypes.Boolean:
                     // A status filter adds an always-true term so the " AND " joins stay well
                     // formed.
                     builder.Append(

@@ -31,13 +31,13 @@ public static class ProjectTemplateListFilterExtensions
         }
 
         // An author fast filter is only applied when it holds a non-null id.
-        if (filter.FastFilters.TryGetValue(FilterElements.ProcessAuthorId, out string? userId) &&
+        if (filter.FastFilters.TryGetValue(FilterElements.UserModel, out string? userId) &&
             userId != null)
         {
             filterExpression = filterExpression.And(new ProjectListAuthorFilterSpecification(userId));
         }
 
-        if (filter.FastFilters.TryGetValue(FilterElements.ProjectGroupId, out int groupId))
+        if (filter.FastFilters.TryGetValue(FilterElements.AccessGroup, out int groupId))
         {
             filterExpression = filterExpression.And(new ProjectListGroupFilterSpecification(groupId));
         }

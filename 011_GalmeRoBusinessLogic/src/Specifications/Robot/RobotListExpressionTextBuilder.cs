@@ -3,6 +3,7 @@ using System.Text;
 using GalmeRo.Common.Extensions;
 using GalmeRo.Common.Models.Enums;
 using GalmeRo.Common.Filters.Models.Filters;
+using GalmeRo.Common.ViewModels;
 using EVVIVIO.Utilities.QLicenseCore;
 
 namespace GalmeRo.BusinessLogic.Specifications.Robot;
@@ -20,7 +21,7 @@ public static class RobotListExpressionTextBuilder
     {
         // LockoutEnabled rows are dropped, and so is any field id that is not a dotted identifier
         // path, so only member names reach the text.
-        List<CustomFilterItem> filters = filter.CustomFilters.Where(w => w.FieldId != nameof(RobotListFilter.LockoutEnabled) && IsMemberPath(w.FieldId)).ToList();
+        List<CustomFilterItem> filters = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled" && IsMemberPath(w.FieldId)).ToList();
 
         StringBuilder sb = new StringBuilder();
 
@@ -103,7 +104,7 @@ public static class RobotListExpressionTextBuilder
 
                 // Group filters compare the group's name in lower case, except Equal, which
                 // compares the group id.
-                case FilterValueTypes.Group:
+                case FilterValueTypes.SelectOrString:
                     if (currentFilter.Value != null)
                     {
                         string safeValue = currentFilter.Value.EscapeStringForExpression();
@@ -151,20 +152,20 @@ public static class RobotListExpressionTextBuilder
                     }
                     break;
 
-                case FilterValueTypes.SelectList:
+                case FilterValueTypes.Select:
                     // Select lists are handled only for the three fields named here; rows for
                     // other fields add nothing.
-                    if (currentFilter.FieldId == nameof(RobotListFilter.LicenseType))
+                    if (currentFilter.FieldId == nameof(RobotListItem.LicenseType))
                     {
                         sb.Append(currentFilter.FieldId + " = \"" + (currentFilter.Value ?? string.Empty).EscapeStringForExpression() + "\"");
 
                     }
-                    else if (currentFilter.FieldId.Equals(nameof(RobotListFilter.IsFree)))
+                    else if (currentFilter.FieldId.Equals(nameof(RobotListItem.IsFree)))
                     {
                         // Only the exact value "Free" gives true; any other value gives false.
                         sb.Append(currentFilter.FieldId + " = " + (currentFilter.Value == "Free" ? "true" : "false"));
                     }
-                    else if (currentFilter.FieldId == nameof(RobotListFilter.LicenseStatus) && !string.IsNullOrEmpty(currentFilter.Value))
+                    else if (currentFilter.FieldId == nameof(RobotListItem.LicenseStatus) && !string.IsNullOrEmpty(currentFilter.Value))
                     {
                         // The value is a number turned into the LicenseStatus name for the
                         // comparison; a non-numeric value throws.

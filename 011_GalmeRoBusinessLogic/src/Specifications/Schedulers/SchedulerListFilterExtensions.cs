@@ -33,25 +33,25 @@ public static class SchedulerListFilterExtensions
 
         // Fast filters are read only when their key is present; an absent key adds no condition
         // rather than matching a default value.
-        if (filter.FastFilters.TryGetValue(FilterElements.ActiveAgentsOrSchedulers, out Active active))
+        if (filter.FastFilters.TryGetValue(FilterElements.Active, out Active active))
         {
             specification = specification.And(new SchedulerListActiveFilterSpecification(active));
         }
         // The task fast filter is read as int but widened to long by the specification's
         // constructor.
-        if (filter.FastFilters.TryGetValue(FilterElements.SchedulerTask, out int workDefinitionId))
+        if (filter.FastFilters.TryGetValue(FilterElements.WorkDefinition, out int workDefinitionId))
         {
             specification = specification.And(new SchedulerListTaskFilterSpecification(workDefinitionId));
         }
-        if (filter.FastFilters.TryGetValue(FilterElements.SchedulerProcess, out int workflowSchemaId))
+        if (filter.FastFilters.TryGetValue(FilterElements.WorkflowSchema, out int workflowSchemaId))
         {
             specification = specification.And(new SchedulerListProcessFilterSpecification(workflowSchemaId));
         }
-        if (filter.FastFilters.TryGetValue(FilterElements.SchedulerFrequency, out int scheduleTypeId))
+        if (filter.FastFilters.TryGetValue(FilterElements.ScheduleType, out int scheduleTypeId))
         {
             specification = specification.And(new SchedulerListScheduleTypeFilterSpecification(scheduleTypeId));
         }
-        if (filter.FastFilters.TryGetValue(FilterElements.Group, out int groupId))
+        if (filter.FastFilters.TryGetValue(FilterElements.AccessGroup, out int groupId))
         {
             specification = specification.And(new SchedulerListGroupFilterSpecification(groupId));
         }

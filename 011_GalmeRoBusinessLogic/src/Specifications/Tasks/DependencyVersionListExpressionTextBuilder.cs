@@ -27,7 +27,7 @@ public static class DependencyVersionListExpressionTextBuilder
             CustomFilterItem filterItem = filterItems[i];
             switch (filterItem.ValueType)
             {
-                case FilterValueTypes.Ref2:
+                case FilterValueTypes.Select:
                     if (filterItem.FilterElement.HasValue)
                     {
                         if (enumTypes.Contains(filterItem.FilterElement.ToString()))
@@ -59,9 +59,9 @@ public static class DependencyVersionListExpressionTextBuilder
 
                     sb.Append($"{filterItem.FieldId}.Id != null && {filterItem.FieldId}.Id = {filterItem.Value}");
                     break;
-                case FilterValueTypes.Text:
-                case FilterValueTypes.Ref:
-                case FilterValueTypes.Tag:
+                case FilterValueTypes.String:
+                case FilterValueTypes.SelectOrString:
+                case FilterValueTypes.SelectOneOf:
                     sb.Append("(true = true)"); // Dependency does not have filters for these types, ignore filter
                     break;
             }

@@ -41,7 +41,7 @@ public static class LogListExpressionTextBuilder
                     {
                         Value = dateFrom.ToString(CultureInfo.InvariantCulture),
                         ConditionOperator = FilterConditions.GreaterThan,
-                        ValueType = FilterValueTypes.Date,
+                        ValueType = FilterValueTypes.DateTime,
                         FieldId = time
                     };
                 }
@@ -54,7 +54,7 @@ public static class LogListExpressionTextBuilder
 
             switch (customFilter.ValueType)
             {
-                case FilterValueTypes.Date:
+                case FilterValueTypes.DateTime:
                     // A date that does not parse adds nothing for this row, yet the AND below is
                     // still appended.
                     if (DateTime.TryParse(customFilter.Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var date))
@@ -102,7 +102,7 @@ public static class LogListExpressionTextBuilder
 
                     break;
 
-                case FilterValueTypes.Navigation:
+                case FilterValueTypes.Select:
                 {
                     // For enum-backed fields, a numeric value is compared as a number and any
                     // other value as an escaped string literal.
@@ -128,7 +128,7 @@ public static class LogListExpressionTextBuilder
                 break;
 
                 // Equal matches by Id. The other operators match the Name member text.
-                case FilterValueTypes.WorkDefinitionEntity:
+                case FilterValueTypes.SelectOrString:
                     if (customFilter.Value != null)
                     {
                         var value = ExpressionTextBuilder.EscapeStringForExpression(customFilter.Value);
@@ -194,7 +194,7 @@ public static class LogListExpressionTextBuilder
 
                     break;
 
-                case FilterValueTypes.Int:
+                case FilterValueTypes.Number:
                     if (customFilter.Value != null)
                     {
                         sb.Append($"({customFilter.FieldId} != null && {customFilter.FieldId} = {FormatIdValue(customFilter.Value)})");
@@ -203,7 +203,7 @@ public static class LogListExpressionTextBuilder
                     break;
 
                 // A Select row adds an always-true term here, so it does not narrow the log list.
-                case FilterValueTypes.Select:
+                case FilterValueTypes.SelectOneOf:
                     sb.Append("(true = true)");
                     break;
             }

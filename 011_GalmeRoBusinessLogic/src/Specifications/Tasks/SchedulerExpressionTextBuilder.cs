@@ -61,7 +61,7 @@ public static class SchedulerExpressionTextBuilder
                     }
 
                     break;
-                case FilterValueTypes.Ref:
+                case FilterValueTypes.SelectOrString:
                     if (filterItem.Value != null)
                     {
                         string value = ExpressionTextBuilder.EscapeStringForExpression(filterItem.Value);
@@ -94,7 +94,7 @@ public static class SchedulerExpressionTextBuilder
                     }
 
                     break;
-                case FilterValueTypes.Text:
+                case FilterValueTypes.String:
                     if (filterItem.Value != null)
                     {
                         string value = ExpressionTextBuilder.EscapeStringForExpression(filterItem.Value);
@@ -113,7 +113,7 @@ public static class SchedulerExpressionTextBuilder
                     }
 
                     break;
-                case FilterValueTypes.Tag:
+                case FilterValueTypes.SelectOneOf:
                     if (filterItem.FieldId == "Agents")
                     {
                         sb.Append($"{filterItem.FieldId}.Any(Id == {filterItem.Value})");
@@ -124,7 +124,7 @@ public static class SchedulerExpressionTextBuilder
                     }
 
                     break;
-                case FilterValueTypes.Ref2:
+                case FilterValueTypes.Select:
                     if (filterItem.FieldId == "AccessGroup")
                     {
                         sb.Append($"{filterItem.FieldId}Id = {filterItem.Value}");
@@ -134,7 +134,7 @@ public static class SchedulerExpressionTextBuilder
                 case FilterValueTypes.Boolean:
                     sb.Append($"{filterItem.FieldId} = {filterItem.Value}");
                     break;
-                case FilterValueTypes.Enum:
+                case FilterValueTypes.Number:
                     sb.Append($"{filterItem.FieldId} = {filterItem.Value ?? "0"}");
                     break;
             }

@@ -29,7 +29,7 @@ public static class TaskListExpressionTextBuilder
             EnsureMemberPath(customFilter.FieldId);
             switch (customFilter.ValueType)
             {
-                case FilterValueTypes.Navigation:
+                case FilterValueTypes.Select:
                     // For enum-backed fields, a numeric value is compared as a number. A
                     // non-numeric value is compared as an escaped string, except NotActive on
                     // AgentTaskStatus.
@@ -41,7 +41,7 @@ public static class TaskListExpressionTextBuilder
                         }
                         else
                         {
-                            if (customFilter.FilterElement == FilterElements.AgentTaskStatus && customFilter.Value == "NotActive")  // ручной костыль не меняя модель AgentTaskStatus нужно допилить таким образом не активное состояние
+                            if (customFilter.FilterElement == FilterElements.WorkStatus && customFilter.Value == "NotActive")  // ручной костыль не меняя модель AgentTaskStatus нужно допилить таким образом не активное состояние
                             {
                                 // NotActive is expressed as the status field being null rather
                                 // than as an enum value.
@@ -61,7 +61,7 @@ public static class TaskListExpressionTextBuilder
 
                     break;
 
-                case FilterValueTypes.WorkDefinitionEntity:
+                case FilterValueTypes.SelectOrString:
                     if (customFilter.Value != null)
                     {
                         var value = ExpressionTextBuilder.EscapeStringForExpression(customFilter.Value);
@@ -132,7 +132,7 @@ public static class TaskListExpressionTextBuilder
 
                 // Agents is a collection of objects matched by their Id. Any other Select field is
                 // treated as a collection of plain values compared directly.
-                case FilterValueTypes.Select:
+                case FilterValueTypes.SelectOneOf:
                     if (customFilter.FieldId == "Agents")
                     {
                         sb.Append(customFilter.FieldId + ".Any(Id == " + FormatIdValue(customFilter.Value) + ")");

@@ -35,7 +35,7 @@ public static class TaskListFilterExtensions
 
         // A fast filter is used only when TryGetValue yields a value of the requested type. A
         // missing key adds nothing.
-        if (filter.FastFilters.TryGetValue(FilterElements.AgentTaskStatus, out WorkStatus status))
+        if (filter.FastFilters.TryGetValue(FilterElements.WorkStatus, out WorkStatus status))
         {
             spec = spec.And(new TaskListStatusFilterSpecification(status));
         }

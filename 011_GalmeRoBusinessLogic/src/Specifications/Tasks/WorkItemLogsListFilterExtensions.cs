@@ -50,7 +50,7 @@ public static class WorkItemLogsListFilterExtensions
                 spec = spec.And(new WorkItemLogsListAgentFilterSpecification(agentId));
             }
 
-            if (filter.FastFilters.TryGetValue(FilterElements.Logs, out LogLevel logLevel))
+            if (filter.FastFilters.TryGetValue(FilterElements.LogLevel, out LogLevel logLevel))
             {
                 spec = spec.And(new WorkItemLogsListLogLevelsFilterSpecification(logLevel));
             }

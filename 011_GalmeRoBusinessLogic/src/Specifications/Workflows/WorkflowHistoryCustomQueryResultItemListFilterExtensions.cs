@@ -46,13 +46,13 @@ public static class WorkflowHistoryCustomQueryResultItemListFilterExtensions
         }
 
         // The Works quick filter is read as an int and compared with the schema id.
-        if (filter.FastFilters.TryGetValue<int>(FilterElements.Works, out var schemaValue))
+        if (filter.FastFilters.TryGetValue<int>(FilterElements.WorkflowSchema, out var schemaValue))
         {
             specification = specification.And(
                 new WorkflowHistoryCustomQueryResultItemListProcessFilterSpecification(schemaValue));
         }
 
-        if (filter.FastFilters.TryGetValue<WorkflowStatuses>(FilterElements.State, out var statusValue))
+        if (filter.FastFilters.TryGetValue<WorkflowStatuses>(FilterElements.ProcessStatus, out var statusValue))
         {
             specification = specification.And(
                 new WorkflowHistoryCustomQueryResultItemListStatusFilterSpecification(statusValue));

@@ -1,16 +1,19 @@
 namespace GalmeRo.BusinessLogic.Specifications.Workflows;
 
 using System.Globalization;
+using System.Text;
 
 using Common;
 using Master.Common;
 using Common.Constants;
 using Common.Enums;
 using Common.Extensions;
+using Common.Filters.Models.Filters;
 using Common.Filters.Models.Filters.Workflows;
 using Common.Models.Enums;
 
 using GalmeRo.Workflows.Contracts.Models;
+using GalmeRo.Workflows.Core.Data.CustomQueries;
 
 /// <summary>
 /// Builds dynamic LINQ text from the custom filters of workflow run history, with " AND " between
@@ -20,7 +23,7 @@ public static class WorkflowHistoryListExpressionTextBuilder
 {
     public static string GetCustomFilterString(WorkflowHistoryListFilter filter, IDateTimeProvider dateTimeProvider)
     {
-        var customFilters = filter.CustomFilters.Where(w => w.FieldId != nameof(ApplicationUsers.LockoutEnabled)).ToList();
+        var customFilters = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled").ToList();
         var filterString = new StringBuilder();
 
         for (var index = 0; index < customFilters.Count; index++)
@@ -38,8 +41,8 @@ public static class WorkflowHistoryListExpressionTextBuilder
                 {
                     Value = targetDate.ToString(CultureInfo.InvariantCulture),
                     ConditionOperator = FilterConditions.GreaterOrEqual,
-                    ValueType = FilterValueTypes.Date,
-                    FieldId = nameof(WorkflowHistoryViewModel.StartTime),
+                    ValueType = FilterValueTypes.DateTime,
+                    FieldId = nameof(WorkflowHistoryCustomQueryResultItem.StartTime),
                 };
             }
 
@@ -50,7 +53,7 @@ public static class WorkflowHistoryListExpressionTextBuilder
 
             switch (item.ValueType)
             {
-                case FilterValueTypes.Date:
+                case FilterValueTypes.DateTime:
                 {
                     if (DateTime.TryParse(item.Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var dateTime))
                     {
@@ -102,26 +105,26 @@ public static class WorkflowHistoryListExpressionTextBuilder
                     break;
                 }
 
-                case FilterValueTypes.CommonEnum:
+                case FilterValueTypes.Select:
                 {
                     if (int.TryParse(item.Value, out _))
                     {
                         filterString.Append(item.FieldId + " = " + item.Value);
                     }
-                    else if (item.FilterElement == FilterElements.State && item.Value == "NotActive")
+                    else if (item.FilterElement == FilterElements.ProcessStatus && item.Value == "NotActive")
                     {
                         // For the state, "NotActive" means the field has no value.
                         filterString.Append(item.FieldId + "== null");
                     }
-                    else if (item.FieldId == nameof(WorkflowHistoryViewModel.AccessGroup))
+                    else if (item.FieldId == "AccessGroup")
                     {
                         // Access group is matched on its id column; a value that is not a long
                         // adds no clause.
                         if (long.TryParse(item.Value, out var accessGroupId))
                         {
                             filterString.Append(
-                                nameof(WorkflowHistoryViewModel.AccessGroupId)
-                                + $" != null && {nameof(WorkflowHistoryViewModel.AccessGroupId)} = "
+                                nameof(WorkflowHistoryCustomQueryResultItem.AccessGroupId)
+                                + $" != null && {nameof(WorkflowHistoryCustomQueryResultItem.AccessGroupId)} = "
                                 + accessGroupId);
                         }
                     }
@@ -133,7 +136,7 @@ public static class WorkflowHistoryListExpressionTextBuilder
                     break;
                 }
 
-                case FilterValueTypes.Name:
+                case FilterValueTypes.SelectOrString:
                 {
                     if (item.Value == null)
                         break;
@@ -191,7 +194,7 @@ public static class WorkflowHistoryListExpressionTextBuilder
                     break;
                 }
 
-                case FilterValueTypes.Species:
+                case FilterValueTypes.SelectOneOf:
                     // Matches when any linked item in the collection has the given id.
                     if (long.TryParse(item.Value, out var speciesId))
                     {

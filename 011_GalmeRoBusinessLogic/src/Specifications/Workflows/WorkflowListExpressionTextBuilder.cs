@@ -23,12 +23,12 @@ public static class WorkflowListExpressionTextBuilder
             var item = clientFilters[i];
             switch (item.ValueType)
             {
-                case FilterValueTypes.Boolean:
+                case FilterValueTypes.Select:
                     if (int.TryParse(item.Value, out var intValue))
                     {
                         filterString.Append(item.FieldId + " = " + item.Value);
                     }
-                    else if (item.FilterElement == FilterElements.ApproveStatus && item.Value == "NotActive")
+                    else if (item.FilterElement == FilterElements.ProcessStatus && item.Value == "NotActive")
                     {
                         filterString.Append(item.FieldId + "== null");
                     }
@@ -37,7 +37,7 @@ public static class WorkflowListExpressionTextBuilder
                         filterString.Append(item.FieldId + " = \"" + ExpressionTextBuilder.EscapeStringForExpression(item.Value ?? string.Empty) + "\"");
                     }
                     break;
-                case FilterValueTypes.String:
+                case FilterValueTypes.SelectOrString:
                     if (item.Value != null)
                     {
                         var escapedValue = ExpressionTextBuilder.EscapeStringForExpression(item.Value);
@@ -91,7 +91,7 @@ public static class WorkflowListExpressionTextBuilder
                         }
                     }
                     break;
-                case FilterValueTypes.StringArray:
+                case FilterValueTypes.String:
                     if (item.Value != null)
                     {
                         var escapedValue = ExpressionTextBuilder.EscapeStringForExpression(item.Value);
@@ -109,7 +109,7 @@ public static class WorkflowListExpressionTextBuilder
                         }
                     }
                     break;
-                case FilterValueTypes.GridFilter:
+                case FilterValueTypes.SelectOneOf:
                     filterString.Append($"(true = true)");
                     break;
             }

@@ -26,7 +26,7 @@ public static class WorkflowListFilterExtensions
             specification = specification.And(new WorkflowListSearchTermFilterSpecification(filter.SearchTerm));
         }
 
-        if (filter.FastFilters.TryGetValue(FilterElements.ApproveStatus, out WorkflowStatuses approveStatus))
+        if (filter.FastFilters.TryGetValue(FilterElements.ProcessStatus, out WorkflowStatuses approveStatus))
         {
             specification = specification.And(new WorkflowListStatusFilterSpecification(approveStatus));
         }

@@ -68,12 +68,12 @@ public static class WorkflowLogListExpressionTextBuilder
                         }
                     }
                     break;
-                case FilterValueTypes.Boolean:
+                case FilterValueTypes.Select:
                     if (int.TryParse(item.Value, out var intValue))
                     {
                         filterString.Append(item.FieldId + " = " + item.Value);
                     }
-                    else if (item.FilterElement == FilterElements.ApproveStatus && item.Value == "NotActive")
+                    else if (item.FilterElement == FilterElements.ProcessStatus && item.Value == "NotActive")
                     {
                         filterString.Append(item.FieldId + "== null");
                     }
@@ -86,7 +86,7 @@ public static class WorkflowLogListExpressionTextBuilder
                         filterString.Append(item.FieldId + " = \"" + ExpressionTextBuilder.EscapeStringForExpression(item.Value ?? string.Empty) + "\"");
                     }
                     break;
-                case FilterValueTypes.String:
+                case FilterValueTypes.SelectOrString:
                     var itemFieldId = item.FieldId == "UserId" ? "User" : item.FieldId;
                     if (item.Value != null)
                     {
@@ -116,7 +116,7 @@ public static class WorkflowLogListExpressionTextBuilder
                         }
                     }
                     break;
-                case FilterValueTypes.StringArray:
+                case FilterValueTypes.String:
                     if (item.Value != null)
                     {
                         var escapedValue = ExpressionTextBuilder.EscapeStringForExpression(item.Value);
@@ -135,7 +135,7 @@ public static class WorkflowLogListExpressionTextBuilder
                     }
                     break;
 
-                case FilterValueTypes.GridFilter:
+                case FilterValueTypes.SelectOneOf:
                     filterString.Append($"{item.FieldId}.Any(it.Id == {item.Value})");
                     break;
             }

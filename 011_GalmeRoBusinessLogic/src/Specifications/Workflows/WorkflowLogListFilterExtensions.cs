@@ -32,7 +32,7 @@ public static class WorkflowLogListFilterExtensions
                 specification = specification.And(new WorkflowLogListSearchTermFilterSpecification(filter.SearchTerm));
             }
 
-            if (filter.FastFilters.TryGetValue(FilterElements.Time, out Period period))
+            if (filter.FastFilters.TryGetValue(FilterElements.Period, out Period period))
             {
                 var dateFrom = PeriodTargetDateHelper.ToStartDate(period, dateTimeProvider, RuntimeContext.TimeZoneOffset);
                 specification = specification.And(new WorkflowLogListPeriodFilterSpecification(dateFrom));
@@ -43,7 +43,7 @@ public static class WorkflowLogListFilterExtensions
                 specification = specification.And(new WorkflowLogListSchemaFilterSpecification(workflowId));
             }
 
-            if (filter.FastFilters.TryGetValue(FilterElements.ApproveStatus, out WorkflowStatuses status))
+            if (filter.FastFilters.TryGetValue(FilterElements.ProcessStatus, out WorkflowStatuses status))
             {
                 specification = specification.And(new WorkflowLogListStatusFilterSpecification(status));
             }

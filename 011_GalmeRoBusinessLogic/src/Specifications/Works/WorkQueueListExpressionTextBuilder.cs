@@ -7,6 +7,8 @@ using Common.Filters.Models.Filters;
 using Common.Models;
 using Common.Models.Enums;
 using Common.ViewModels;
+using Common.ViewModels.Lists;
+using System.Text;
 
 /// <summary>
 /// Builds dynamic LINQ text from the custom filters of a work queue list; the clauses are appended
@@ -20,7 +22,7 @@ public static class WorkQueueListExpressionTextBuilder
     public static string GetCustomFilterString(WorkQueueListFilter filter)
     {
         // Filters on LockoutEnabled are dropped here before any clause is built.
-        var customFilters = filter.CustomFilters.Where(w => w.FieldId != nameof(ApplicationUsers.LockoutEnabled)).ToList();
+        var customFilters = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled").ToList();
         var filterString = new StringBuilder();
 
         // Names of every enum type in the namespaces of AgentAction, DependencyType and LogLevel;
@@ -42,7 +44,7 @@ public static class WorkQueueListExpressionTextBuilder
 
             switch (item.ValueType)
             {
-                case FilterValueTypes.CommonEnum:
+                case FilterValueTypes.Select:
                     {
                         if (item.FilterElement is not null)
                             if (enums.Contains(item.FilterElement.ToString()!))
@@ -53,7 +55,7 @@ public static class WorkQueueListExpressionTextBuilder
                                 {
                                     filterString.Append(item.FieldId + " = " + item.Value);
                                 }
-                                else if (item.FilterElement == FilterElements.WorkQueueState && item.Value == "NotActive")
+                                else if (item.FilterElement == FilterElements.Status && item.Value == "NotActive")
                                 {
                                     // For the work queue state, "NotActive" means the field has no
                                     // value at all.
@@ -69,7 +71,7 @@ public static class WorkQueueListExpressionTextBuilder
 
                         // Access group is matched on its id column, and the null check comes
                         // before the comparison; a non-numeric value adds nothing.
-                        if (item.FieldId == nameof(WorkQueueViewModel.AccessGroup))
+                        if (item.FieldId == nameof(WorkQueueListItem.AccessGroup))
                         {
                             if (long.TryParse(item.Value, out var accessGroupId))
                             {
@@ -90,7 +92,7 @@ public static class WorkQueueListExpressionTextBuilder
                         continue;
                     }
 
-                case FilterValueTypes.Name:
+                case FilterValueTypes.SelectOrString:
                     {
                         if (item.Value == null)
                             continue;
@@ -100,9 +102,9 @@ public static class WorkQueueListExpressionTextBuilder
                         // "Id" and "Name", e.g. "(Name != null && Name.StartsWith("x"))".
                         var idProperty = string.Empty;
 
-                        if (item.FieldId == nameof(WorkQueueViewModel.AccessGroup))
+                        if (item.FieldId == nameof(WorkQueueListItem.AccessGroup))
                         {
-                            idProperty = nameof(WorkQueueViewModel.AccessGroup);
+                            idProperty = nameof(WorkQueueListItem.AccessGroup);
                         }
 
                         // Equal on a name compares the id, so the value must parse as a long,
@@ -162,7 +164,7 @@ public static class WorkQueueListExpressionTextBuilder
                         continue;
                     }
 
-                case FilterValueTypes.Species:
+                case FilterValueTypes.SelectOneOf:
                     // Licenses are matched when any linked license has the given id; Species
                     // filters on other fields are ignored.
                     if (item.FieldId == nameof(WorkQueueViewModel.Licenses) && long.TryParse(item.Value, out var speciesId))

@@ -11,7 +11,7 @@ namespace GalmeRo.Workflows.Activities.Gateways;
 /// </summary>
 public sealed class SyncGateway : ActivityImplementation, IActivityImplementation
 {
-    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.GATEWAY_SYNC;
+    ActivityBehaviors IActivityImplementation.Behavior => ActivityBehaviors.Sync;
 
     public override ActivityInterface ActivityInterface => new()
     {
@@ -27,13 +27,13 @@ public sealed class SyncGateway : ActivityImplementation, IActivityImplementatio
     {
         Ports =
         [
-            new ActivityPort(ActivityPortAlignment.Left, PortOutcomes.Default),
-            new ActivityPort(ActivityPortAlignment.Right, PortOutcomes.True),
-            new ActivityPort(ActivityPortAlignment.Bottom, PortOutcomes.False),
-            new ActivityPort(ActivityPortAlignment.Top, PortOutcomes.LoopOut),
+            new ActivityPort(ActivityPortAlignment.Left, PortOutcomes.InLeft),
+            new ActivityPort(ActivityPortAlignment.Right, PortOutcomes.Out),
+            new ActivityPort(ActivityPortAlignment.Bottom, PortOutcomes.InBottom),
+            new ActivityPort(ActivityPortAlignment.Top, PortOutcomes.InTop),
         ],
         HasErrorPath = false,
-        PortComposition = Contracts.Models.Enums.PortCompositions.Single
+        PortComposition = Contracts.Models.Enums.PortCompositions.Regular
     };
 
     /// <summary>

@@ -3,7 +3,7 @@ using System.Linq.Expressions;
 using GalmeRo.Workflows.Contracts.Services;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.Workflows.Contracts.Models.DataAccess;
-using DataAccessModel = GalmeRo.BusinessLogic.Abstractions.Models.DataAccess;
+using GalmeRo.Common.Models.Entities;
 
 namespace GalmeRo.Workflows.Services.DataAccess
 {
@@ -29,68 +29,52 @@ namespace GalmeRo.Workflows.Services.DataAccess
         /// </summary>
         public async Task<List<RpaParameterModel>> ListRpaParametersAsync(Expression<Func<RpaParameterModel, bool>> predicate, CancellationToken cancellationToken)
         {
-            // The expression is translated by AutoMapper, not compiled and run here. Each member
-            // the predicate uses needs a mapping between the contract model and the data-access
-            // model; a member with no mapping makes the translation fail before any query runs.
-            Expression<Func<DataAccessModel.RpaParameterModel, bool>> newPredicate = _mapper.Map<Expression<Func<DataAccessModel.RpaParameterModel, bool>>>(predicate);
-
-            // The data service already returns contract models, so the result is passed through as
-            // it is, with no mapping back.
-            List<RpaParameterModel> result = await _dataService.ListRpaParametersAsync(newPredicate, cancellationToken);
+            // The data service parses the predicate against the entity, so each member the
+            // predicate uses must exist on the entity under the same name; the matching rows are
+            // then mapped to contract models with the AutoMapper profile.
+            List<RpaParameterModel> result = await _dataService.ListEntriesAsync<RpaParameter, RpaParameterModel>(predicate, _mapper.Map<RpaParameterModel>, cancellationToken);
 
             return result;
         }
 
         public async Task<List<WorkDefinitionModel>> ListWorkDefinitionsAsync(Expression<Func<WorkDefinitionModel, bool>> predicate, CancellationToken cancellationToken)
         {
-            Expression<Func<DataAccessModel.WorkDefinitionModel, bool>> newPredicate = _mapper.Map<Expression<Func<DataAccessModel.WorkDefinitionModel, bool>>>(predicate);
-
-            List<WorkDefinitionModel> result = await _dataService.ListWorkDefinitionsAsync(newPredicate, cancellationToken);
+            List<WorkDefinitionModel> result = await _dataService.ListEntriesAsync<WorkDefinition, WorkDefinitionModel>(predicate, _mapper.Map<WorkDefinitionModel>, cancellationToken);
 
             return result;
         }
 
         public async Task<List<ScheduleDefinitionModel>> ListScheduleDefinitionsAsync(Expression<Func<ScheduleDefinitionModel, bool>> predicate, CancellationToken cancellationToken)
         {
-            Expression<Func<DataAccessModel.ScheduleDefinitionModel, bool>> newPredicate = _mapper.Map<Expression<Func<DataAccessModel.ScheduleDefinitionModel, bool>>>(predicate);
-
-            List<ScheduleDefinitionModel> result = await _dataService.ListScheduleDefinitionsAsync(newPredicate, cancellationToken);
+            List<ScheduleDefinitionModel> result = await _dataService.ListEntriesAsync<ScheduleDefinition, ScheduleDefinitionModel>(predicate, _mapper.Map<ScheduleDefinitionModel>, cancellationToken);
 
             return result;
         }
 
         public async Task<List<SchedulerModel>> ListSchedulersAsync(Expression<Func<SchedulerModel, bool>> predicate, CancellationToken cancellationToken)
         {
-            Expression<Func<DataAccessModel.SchedulerModel, bool>> newPredicate = _mapper.Map<Expression<Func<DataAccessModel.SchedulerModel, bool>>>(predicate);
-
-            List<SchedulerModel> result = await _dataService.ListSchedulersAsync(newPredicate, cancellationToken);
+            List<SchedulerModel> result = await _dataService.ListEntriesAsync<Scheduler, SchedulerModel>(predicate, _mapper.Map<SchedulerModel>, cancellationToken);
 
             return result;
         }
 
         public async Task<List<WorkQueueModel>> ListWorkQueuesAsync(Expression<Func<WorkQueueModel, bool>> predicate, CancellationToken cancellationToken)
         {
-            Expression<Func<DataAccessModel.WorkQueueModel, bool>> newPredicate = _mapper.Map<Expression<Func<DataAccessModel.WorkQueueModel, bool>>>(predicate);
-
-            List<WorkQueueModel> result = await _dataService.ListWorkQueuesAsync(newPredicate, cancellationToken);
+            List<WorkQueueModel> result = await _dataService.ListEntriesAsync<WorkQueue, WorkQueueModel>(predicate, _mapper.Map<WorkQueueModel>, cancellationToken);
 
             return result;
         }
 
         public async Task<List<DataQueueModel>> ListDataQueuesAsync(Expression<Func<DataQueueModel, bool>> predicate, CancellationToken cancellationToken)
         {
-            Expression<Func<DataAccessModel.DataQueueModel, bool>> newPredicate = _mapper.Map<Expression<Func<DataAccessModel.DataQueueModel, bool>>>(predicate);
-
-            List<DataQueueModel> result = await _dataService.ListDataQueuesAsync(newPredicate, cancellationToken);
+            List<DataQueueModel> result = await _dataService.ListEntriesAsync<DataQueue, DataQueueModel>(predicate, _mapper.Map<DataQueueModel>, cancellationToken);
 
             return result;
         }
 
         public async Task<List<MailAccountModel>> ListMailAccountsAsync(Expression<Func<MailAccountModel, bool>> predicate, CancellationToken cancellationToken)
         {
-            Expression<Func<DataAccessModel.MailAccountModel, bool>> newPredicate = _mapper.Map<Expression<Func<DataAccessModel.MailAccountModel, bool>>>(predicate);
-
-            List<MailAccountModel> result = await _dataService.ListMailAccountsAsync(newPredicate, cancellationToken);
+            List<MailAccountModel> result = await _dataService.ListEntriesAsync<MailAccountSettings, MailAccountModel>(predicate, _mapper.Map<MailAccountModel>, cancellationToken);
 
             return result;
         }

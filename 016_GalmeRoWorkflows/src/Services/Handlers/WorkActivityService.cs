@@ -8,7 +8,6 @@ using GalmeRo.EventHandling.Abstractions.Models.Messages;
 using GalmeRo.EventHandling.Abstractions.Services.Internal;
 using GalmeRo.Workflows.Contracts.Extensions;
 using GalmeRo.Workflows.Contracts.Models.Parameters;
-using Entities = GalmeRo.BusinessLogic.Abstractions.Models.Entities;
 
 namespace GalmeRo.Workflows.Services.Handlers;
 
@@ -26,7 +25,7 @@ internal class WorkActivityService : IWorkActivityService
     public WorkActivityService(IWorkService workService, InternalEventObservable<WorkStateChangedMessage> workStateEventObservable, WorkResultsParser workResultsParser)
     {
         // Any of these statuses counts as a finished job. Events with other statuses are ignored.
-        _workStopStatuses = [WorkStatus.Ended, WorkStatus.Stopped, WorkStatus.Error, WorkStatus.NotCompleted, WorkStatus.Failed, WorkStatus.Break, WorkStatus.Exception];
+        _workStopStatuses = [WorkStatus.Succeed, WorkStatus.Stopped, WorkStatus.Canceled, WorkStatus.Disconnected, WorkStatus.Failed, WorkStatus.NoVacantLicense, WorkStatus.TimedOut];
         _workService = workService;
         _workStateEventObservable = workStateEventObservable;
         _workResultsParser = workResultsParser;
@@ -68,7 +67,7 @@ internal class WorkActivityService : IWorkActivityService
                 var launchModel = new WorkLaunchModel
                 {
                     WorkDefinitionId = runWorkCommand.WorkDefinitionId,
-                    StartType = StartType.WorkflowStart,
+                    StartType = StartType.Process,
                     WorkflowSchemaId = runWorkCommand.WorkflowSchemaId,
                     WorkflowSchemaBlockId = runWorkCommand.ActivityId,
                     SentParameters = PrepareWorkParameters(runWorkCommand.ActivityParameters, runWorkCommand.WorkflowParameters, results),
@@ -143,7 +142,7 @@ internal class WorkActivityService : IWorkActivityService
 
         // Вложения заранее
         var attachmentResults = multiSourceParams
-                               .Where(x => x.SourceType == ParameterSourceTypes.WorkflowAttachment)
+                               .Where(x => x.SourceType == ParameterSourceTypes.RpaParameter)
                                .ToDictionary(
                                    k => k.Name,
                                    v => long.Parse(v.Value));
@@ -157,7 +156,7 @@ internal class WorkActivityService : IWorkActivityService
 
         // Результаты обработки
         var processingParams = multiSourceParams
-                              .Where(x => x.SourceType == ParameterSourceTypes.ProcessingResult)
+                              .Where(x => x.SourceType == ParameterSourceTypes.Value)
                               .ToDictionary(
                                   k => k.Name,
                                   v => v.Value);
@@ -166,7 +165,7 @@ internal class WorkActivityService : IWorkActivityService
         taskParameters.AddRange(activityResults.Select(x => new ComplexTaskParameters
         {
             Name = x.Key,
-            DataType = x.Value?.Type.ToString() ?? ActivityDataTypes.String.ToString(),
+            DataType = x.Value?.Type.ToString() ?? ActivityDataTypes.Text.ToString(),
             Value = x.Value?.Value,
             DelayLoadedDataId = null
         }));
@@ -176,7 +175,7 @@ internal class WorkActivityService : IWorkActivityService
         taskParameters.AddRange(attachmentResults.Select(x => new ComplexTaskParameters
         {
             Name = x.Key,
-            DataType = ActivityDataTypes.String.ToString(),
+            DataType = ActivityDataTypes.Text.ToString(),
             Value = null,
             DelayLoadedDataId = x.Value,
         }));
@@ -185,7 +184,7 @@ internal class WorkActivityService : IWorkActivityService
         taskParameters.AddRange(workflowParams.Select(x => new ComplexTaskParameters
         {
             Name = x.Key,
-            DataType = ActivityDataTypes.String.ToString(),
+            DataType = ActivityDataTypes.Text.ToString(),
             Value = x.Value,
             DelayLoadedDataId = null
         }));
@@ -193,7 +192,7 @@ internal class WorkActivityService : IWorkActivityService
         taskParameters.AddRange(processingParams.Select(x => new ComplexTaskParameters
         {
             Name = x.Key,
-            DataType = ActivityDataTypes.String.ToString(),
+            DataType = ActivityDataTypes.Text.ToString(),
             Value = x.Value,
             DelayLoadedDataId = null
         }));

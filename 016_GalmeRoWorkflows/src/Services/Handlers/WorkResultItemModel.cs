@@ -9,10 +9,10 @@ public record WorkResultItemModel(string Name, string? Value, string? DataType, 
     /// </summary>
     public ActivityDataTypes ActivityDataType => DataType switch
     {
-        "System.String" => ActivityDataTypes.String,
+        "System.String" => ActivityDataTypes.Text,
         "System.Int32" => ActivityDataTypes.Number,
-        "System.Boolean" => ActivityDataTypes.Boolean,
+        "System.Boolean" => ActivityDataTypes.Bool,
         "System.DateTime" => ActivityDataTypes.DateTime,
-        _ => ActivityDataTypes.String
+        _ => ActivityDataTypes.Text
     };
 }

@@ -30,7 +30,7 @@ public sealed class OpenIdAuthenticationStrategy : IAuthenticationStrategy
     private readonly IAppAuthenticationService _appAuthenticationService;
     private readonly ILogger<OpenIdAuthenticationStrategy> _logger;
 
-    public AuthenticationMethod Method => AuthenticationMethod.OpenId;
+    public AuthenticationMethod Method => AuthenticationMethod.OAuth;
 
     public bool RequiresCredentials => false;
 

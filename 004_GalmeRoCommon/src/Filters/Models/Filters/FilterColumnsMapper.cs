@@ -38,7 +38,7 @@ public static class FilterColumnsMapper
                 {
                     // EmptyProperty marks a column with no quick filter, so it is left out of the
                     // map.
-                    if (fastFilter.FastFilter is not FilterElements.EmptyProperty)
+                    if (fastFilter.FastFilter is not FilterElements.Undefined)
                     {
                         // Add throws on a duplicate key, for example two properties whose
                         // camelCase names are the same.

@@ -1,0 +1,20 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace GalmeRo.NuGetServer.Core.Entities;
+
+/// <summary>
+/// A dependency that a NuGet package version declares.
+/// </summary>
+public class NugetPackageDependency
+{
+    [Key]
+    public long Id { get; set; }
+
+    public long PackageId { get; set; }
+
+    public NugetPackage Package { get; set; }
+
+    public string Name { get; set; }
+
+    public string? VersionRange { get; set; }
+}
