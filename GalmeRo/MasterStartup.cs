@@ -8,6 +8,7 @@ using GalmeRo.Common.Services.Abstractions;
 using GalmeRo.Common.UserAuth;
 using GalmeRo.EventHandling.Bootstrap;
 using GalmeRo.IDP.Core.Models.Configuration;
+using GalmeRo.IDP.ImageProcessing;
 using GalmeRo.BusinessLogic.Services.SymmetricAlgorithm;
 using GalmeRo.IDP.Mappings;
 using GalmeRo.Infrastructure;
@@ -28,10 +29,16 @@ using Microsoft.Extensions.Hosting;
 using Microsoft.FeatureManagement;
 using Quartz;
 using StackExchange.Redis;
+using System.Security.Claims;
+using GalmeRo.BusinessLogic.Hubs;
+using Microsoft.AspNetCore.Authentication.JwtBearer;
+using Microsoft.AspNetCore.SignalR;
+using Microsoft.IdentityModel.Tokens;
 using GalmeRo.BusinessLogic.Abstractions.Cache;
 using GalmeRo.BusinessLogic.Abstractions.Services.ClientInfoService;
 using GalmeRo.BusinessLogic.Cache;
 using GalmeRo.BusinessLogic.Services;
+using GalmeRo.BusinessLogic.Services.Presentation;
 using GalmeRo.BusinessLogic.Services.ClientInfoService;
 using GalmeRo.BusinessLogic.Services.SignInState;
 using GalmeRo.BusinessLogic.Services.UserActivity;
@@ -50,7 +57,11 @@ public static class MasterStartup
     {
         var builder = WebApplication.CreateBuilder(args);
         builder.Services.AddMaster(builder.Configuration);
-        return builder.Build();
+        var app = builder.Build();
+        app.UseAuthentication();
+        app.UseAuthorization();
+        app.MapMasterHubs();
+        return app;
     }
 
     /// <summary>
@@ -68,7 +79,28 @@ public static class MasterStartup
         services.AddFeatureManagement();
         services.AddMemoryCache();
         services.AddHttpContextAccessor();
-        services.AddAuthentication();
+        // Agents, hosts, runners and studios sign in to the hubs with the tokens IIdentityService
+        // issues (HMAC over GlobalVariables.SecurityKey); WebSocket clients send them as access_token.
+        services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme).AddJwtBearer(o =>
+        {
+            o.TokenValidationParameters = new TokenValidationParameters
+            {
+                IssuerSigningKey = GlobalVariables.SecurityKey,
+                ValidateIssuer = false,
+                ValidateAudience = false,
+                NameClaimType = ClaimTypes.Name,
+            };
+            o.Events = new JwtBearerEvents
+            {
+                OnMessageReceived = context =>
+                {
+                    if (context.Request.Query.TryGetValue("access_token", out var token))
+                        context.Token = token;
+                    return Task.CompletedTask;
+                },
+            };
+        });
+        services.AddAuthorization();
         services.AddSingleton(configuration.GetSection(nameof(SecurityConfiguration)).Get<SecurityConfiguration>() ?? new SecurityConfiguration());
 
         var sqlProvider = configuration.GetSqlProvider();
@@ -96,6 +128,10 @@ public static class MasterStartup
         services.AddSingleton<IPasswordHasher<MasterAppUser>, PasswordHasher<MasterAppUser>>();
 
         services.AddClusterVariants(configuration);
+        services.AddSingleton(typeof(IAgentHubConnectionService<>), typeof(AgentHubConnectionService<>));
+        services.AddSingleton<IAgentHubService, AgentHubService>();
+        services.AddSingleton<IHostHubService, HostHubService>();
+        services.AddSingleton<IDataEventHubService, DataEventHubService>();
         services.AddBusinessServices();
         services.AddQuartzJobs();
         services.AddHostedService<MasterBackgroundService>();
@@ -173,11 +209,14 @@ public static class MasterStartup
         services.AddSingleton(GlobalVariables.SecurityKey);
         services.AddScoped<ISymmetricAlgorithm, AdvancedEncryptionStandard>();
         services.AddSingleton<IdpConfiguration>();
+        services.AddScoped<IPdfReader, DocnetPdfReader>();
+        services.AddScoped<IRpaParameterListService, ParameterListService>();
+        services.AddScoped<IdpImagePipelineBuilder>();
         services.AddScoped<LdapProvider>();
         services.AddScoped<ActiveDirectoryProvider>();
 
         var types = typeof(MasterStartup).Assembly.GetTypes()
-            .Where(t => t.IsClass && !t.IsAbstract && !t.IsNested && !IsMadeByItsCallers(t) &&
+            .Where(t => t.IsClass && !t.IsAbstract && !t.IsNested && !IsMadeByItsCallers(t) && !typeof(Hub).IsAssignableFrom(t) &&
                         (t.Namespace?.StartsWith("GalmeRo.") == true || t.Namespace?.StartsWith("Master.") == true));
         foreach (var type in types)
         {

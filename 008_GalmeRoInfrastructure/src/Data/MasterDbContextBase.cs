@@ -232,7 +232,6 @@ public class MasterDbContextBase : DbContext, IMasterDataBase
                 if ((property.ClrType == typeof(string) || property.ClrType.IsArray)
                     && !property.IsKey()
                     && !property.IsForeignKey()
-                    && !entityType.IsTableExcludedFromMigrations()
                     && property.PropertyInfo?.IsDefined(typeof(System.ComponentModel.DataAnnotations.RequiredAttribute), true) != true)
                 {
                     property.IsNullable = true;

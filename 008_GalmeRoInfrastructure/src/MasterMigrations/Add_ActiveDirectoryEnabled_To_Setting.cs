@@ -17,7 +17,8 @@ namespace GalmeRo.Infrastructure.MasterMigrations
         protected override void Up(MigrationBuilder migrationBuilder)
         {
             // Inserts only when no type 46 row exists, so a stored value is never overwritten.
-            // Either type 37 or 44 being 'true' or 'True' is enough.
+            // Either type 37 or 44 being 'true' or 'True' is enough; other casings such as 'TRUE'
+            // are not matched.
             migrationBuilder.Sql(
                 @"IF EXISTS (
     SELECT 1 

@@ -14,6 +14,13 @@ using GalmeRo.Infrastructure.Data;
 [MasterVersion("3.2.1")]
 public partial class Add_ExtendedSettings_To_TableSettings : Migration
 {
+    /// <summary>
+    /// EF Core creates migrations by reflection through this public parameterless constructor.
+    /// </summary>
+    public Add_ExtendedSettings_To_TableSettings()
+    {
+    }
+
     protected override void Up(MigrationBuilder migrationBuilder)
     {
         // Nullable so existing rows need no default value and the column can be added without

@@ -18,7 +18,7 @@ namespace GalmeRo.Infrastructure.MasterMigrations
         {
             // Numbers rows per WorkDefinitionId, newest ExecutionEndTime first, and keeps rows 1
             // to 10, so a definition with fewer finished items lists them all. Equal end times
-            // rank in no fixed order; NULL end times rank last.
+            // rank in no fixed order; NULL end times rank last. Only statuses 3, 4 and 8 are ranked.
             migrationBuilder.Sql(@"    CREATE VIEW [Last10WorkItemsByWorkDefinitionView]
     AS
     SELECT

@@ -2,7 +2,6 @@ using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
 using GalmeRo.Common.Extensions;
 using GalmeRo.Infrastructure.Attributes;
-using GalmeRo.Workflows.Contracts.Data;
 
 #nullable disable
 
@@ -32,7 +31,8 @@ public partial class Fix_TopTasksWidgetView_WorkStatus_Values : Migration
         // resolve through the connection's default schema. StartsCount comes from the LEFT JOIN,
         // so a definition with no runs in the last 12 hours can still appear, with 0. AvgTimeSec
         // averages whole seconds of successful runs as an integer: runs of 10 and 15 seconds give
-        // 12, and no such runs give 0. Rows with a NULL WorkStatus fall into no count.
+        // 12, and no such runs give 0. Rows with a NULL WorkStatus fall into no count. Ties at the
+        // tenth place are cut arbitrarily.
         migrationBuilder.Sql(@"CREATE VIEW [TopTasksWidgetView]
 AS
 SELECT TOP 10 t.Id, t.Name, " + schemaName + @".fnGetSparkLine12hByWorkDefinitionId(t.Id) AS SparklineData, COUNT(th.Id) AS StartsCount,

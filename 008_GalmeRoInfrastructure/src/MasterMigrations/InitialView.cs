@@ -73,7 +73,8 @@ AS
             // view before the function. ORDER BY is allowed in a view only because of TOP, and
             // here it only picks which ten rows are returned. Every count covers work items
             // started in the last 12 hours, and '0001-01-01' in ExecutionEndTime separates running
-            // from finished rows.
+            // from finished rows. The schema prefix is not bracketed, as in
+            // Fix_TopTasksWidgetView_WorkStatus_Values, so a schema name must not need quoting.
             migrationBuilder.Sql($@"CREATE VIEW [TopTasksWidgetView]
 AS
 SELECT TOP 10 t.Id, t.Name, {schemaName}.fnGetSparkLine12hByWorkDefinitionId(t.Id) AS SparklineData, COUNT(th.Id) AS StartsCount,

@@ -19,5 +19,14 @@ namespace GalmeRo.Infrastructure.MasterMigrations
         public MasterDbContextMsSqlModelSnapshot()
         {
         }
+
+        /// <summary>
+        /// Left empty: EF Core applies migrations from their own Up and Down, and reads the snapshot
+        /// only to compare models (the base of the tools' next migration, and the pending model
+        /// changes warning, which the context's configuration ignores).
+        /// </summary>
+        protected override void BuildModel(ModelBuilder modelBuilder)
+        {
+        }
     }
 }

@@ -5,8 +5,10 @@ using GalmeRo.Infrastructure.Attributes;
 
 namespace GalmeRo.Infrastructure.MasterMigrations
 {
+    // No piece gives this migration's id or operations, in either engine, so it stays out of the
+    // chain: abstract, EF Core neither finds nor runs it.
     [MasterVersion("3.2")]
-    public partial class Privatefolder : Migration
+    public abstract partial class Privatefolder : Migration
     {
 
     }

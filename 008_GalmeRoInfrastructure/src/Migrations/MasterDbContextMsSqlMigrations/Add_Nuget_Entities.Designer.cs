@@ -5,7 +5,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 using GalmeRo.Infrastructure.Attributes;
 using GalmeRo.Infrastructure.Data;
-using GalmeRo.Infrastructure.Extensions;
 
 #nullable disable
 
@@ -16,6 +15,172 @@ namespace GalmeRo.Infrastructure.Migrations.MasterDbContextMsSqlMigrations
         /// <inheritdoc />
         protected override void Up(MigrationBuilder migrationBuilder)
         {
+            // The keys are int, as the link tables below take them. NugetPackage still has the
+            // soft delete columns (Remove_ISoftDelete_From_Nuget drops them) and its unique Name
+            // and Version index (Add_NormalizedName_To_NugetPackage replaces it), so Name is
+            // nvarchar(450) to be indexable.
+            migrationBuilder.CreateTable(
+                name: "NugetApiKey",
+                columns: table => new
+                {
+                    Id = table.Column<int>(type: "int", nullable: false)
+                        .Annotation("SqlServer:Identity", "1, 1"),
+                    Key = table.Column<string>(type: "nvarchar(max)", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_NugetApiKey", x => x.Id);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "NugetAuthor",
+                columns: table => new
+                {
+                    Id = table.Column<int>(type: "int", nullable: false)
+                        .Annotation("SqlServer:Identity", "1, 1"),
+                    Name = table.Column<string>(type: "nvarchar(max)", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_NugetAuthor", x => x.Id);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "NugetLicense",
+                columns: table => new
+                {
+                    Id = table.Column<int>(type: "int", nullable: false)
+                        .Annotation("SqlServer:Identity", "1, 1"),
+                    Name = table.Column<string>(type: "nvarchar(max)", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_NugetLicense", x => x.Id);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "NugetTag",
+                columns: table => new
+                {
+                    Id = table.Column<int>(type: "int", nullable: false)
+                        .Annotation("SqlServer:Identity", "1, 1"),
+                    Name = table.Column<string>(type: "nvarchar(max)", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_NugetTag", x => x.Id);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "NugetFile",
+                columns: table => new
+                {
+                    Id = table.Column<int>(type: "int", nullable: false)
+                        .Annotation("SqlServer:Identity", "1, 1"),
+                    FileType = table.Column<int>(type: "int", nullable: false),
+                    FileId = table.Column<Guid>(type: "uniqueidentifier", nullable: true),
+                    HashSum = table.Column<string>(type: "nvarchar(max)", nullable: true),
+                    Size = table.Column<long>(type: "bigint", nullable: false),
+                    SettingId = table.Column<long>(type: "bigint", nullable: false),
+                    FileData_Data = table.Column<byte[]>(type: "varbinary(max)", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_NugetFile", x => x.Id);
+                    table.ForeignKey(
+                        name: "FK_NugetFile_WarehouseSetting_SettingId",
+                        column: x => x.SettingId,
+                        principalTable: "WarehouseSetting",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "NugetPackage",
+                columns: table => new
+                {
+                    Id = table.Column<int>(type: "int", nullable: false)
+                        .Annotation("SqlServer:Identity", "1, 1"),
+                    Name = table.Column<string>(type: "nvarchar(450)", nullable: true),
+                    Version = table.Column<string>(type: "nvarchar(450)", nullable: true),
+                    NormalizedVersionString = table.Column<string>(type: "nvarchar(max)", nullable: true),
+                    Description = table.Column<string>(type: "nvarchar(max)", nullable: true),
+                    LicenseId = table.Column<int>(type: "int", nullable: true),
+                    CreatedOn = table.Column<DateTime>(type: "datetime2", nullable: false),
+                    IsDeleted = table.Column<bool>(type: "bit", nullable: false),
+                    DeletedAt = table.Column<DateTime>(type: "datetime2", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_NugetPackage", x => x.Id);
+                    table.ForeignKey(
+                        name: "FK_NugetPackage_NugetLicense_LicenseId",
+                        column: x => x.LicenseId,
+                        principalTable: "NugetLicense",
+                        principalColumn: "Id");
+                });
+
+            migrationBuilder.CreateTable(
+                name: "NugetPackageDependency",
+                columns: table => new
+                {
+                    Id = table.Column<int>(type: "int", nullable: false)
+                        .Annotation("SqlServer:Identity", "1, 1"),
+                    PackageId = table.Column<int>(type: "int", nullable: false),
+                    Name = table.Column<string>(type: "nvarchar(max)", nullable: true),
+                    VersionRange = table.Column<string>(type: "nvarchar(max)", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_NugetPackageDependency", x => x.Id);
+                    table.ForeignKey(
+                        name: "FK_NugetPackageDependency_NugetPackage_PackageId",
+                        column: x => x.PackageId,
+                        principalTable: "NugetPackage",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "NugetPackageType",
+                columns: table => new
+                {
+                    Id = table.Column<int>(type: "int", nullable: false)
+                        .Annotation("SqlServer:Identity", "1, 1"),
+                    PackageId = table.Column<int>(type: "int", nullable: false),
+                    Name = table.Column<string>(type: "nvarchar(max)", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_NugetPackageType", x => x.Id);
+                    table.ForeignKey(
+                        name: "FK_NugetPackageType_NugetPackage_PackageId",
+                        column: x => x.PackageId,
+                        principalTable: "NugetPackage",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "NugetTargetFramework",
+                columns: table => new
+                {
+                    Id = table.Column<int>(type: "int", nullable: false)
+                        .Annotation("SqlServer:Identity", "1, 1"),
+                    PackageId = table.Column<int>(type: "int", nullable: false),
+                    Moniker = table.Column<string>(type: "nvarchar(max)", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_NugetTargetFramework", x => x.Id);
+                    table.ForeignKey(
+                        name: "FK_NugetTargetFramework_NugetPackage_PackageId",
+                        column: x => x.PackageId,
+                        principalTable: "NugetPackage",
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.Cascade);
+                });
+
             migrationBuilder.CreateTable(
                 name: "NugetAuthorLinks",
                 columns: table => new
@@ -63,6 +228,47 @@ namespace GalmeRo.Infrastructure.Migrations.MasterDbContextMsSqlMigrations
                         principalColumn: "Id",
                         onDelete: ReferentialAction.Cascade);
                 });
+
+            migrationBuilder.CreateIndex(
+                name: "IX_NugetAuthorLinks_PackagesId",
+                table: "NugetAuthorLinks",
+                column: "PackagesId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_NugetFile_SettingId",
+                table: "NugetFile",
+                column: "SettingId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_NugetPackage_LicenseId",
+                table: "NugetPackage",
+                column: "LicenseId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_NugetPackage_Name_Version",
+                table: "NugetPackage",
+                columns: new[] { "Name", "Version" },
+                unique: true);
+
+            migrationBuilder.CreateIndex(
+                name: "IX_NugetPackageDependency_PackageId",
+                table: "NugetPackageDependency",
+                column: "PackageId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_NugetPackageType_PackageId",
+                table: "NugetPackageType",
+                column: "PackageId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_NugetTagLinks_TagsId",
+                table: "NugetTagLinks",
+                column: "TagsId");
+
+            migrationBuilder.CreateIndex(
+                name: "IX_NugetTargetFramework_PackageId",
+                table: "NugetTargetFramework",
+                column: "PackageId");
         }
     }
 }

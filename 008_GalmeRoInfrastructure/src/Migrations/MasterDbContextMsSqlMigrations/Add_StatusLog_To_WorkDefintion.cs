@@ -24,7 +24,8 @@ namespace GalmeRo.Infrastructure.Migrations.MasterDbContextMsSqlMigrations
                 defaultValue: 0);
 
             // Runs after LoggingMode exists and before IsDetailedLog is dropped, so the old switch
-            // can still be read; detailed (true) becomes mode 0 and false becomes mode 2.
+            // can still be read; detailed (true) becomes mode 0 and false becomes mode 2. SQL Server
+            // converts the 'true' literal for the bit column.
             migrationBuilder.Sql("UPDATE WorkDefinition\r\nSET LoggingMode = CASE WHEN IsDetailedLog = 'true' THEN 0 ELSE 2 END");
 
             migrationBuilder.DropColumn(

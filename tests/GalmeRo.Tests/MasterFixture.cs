@@ -1,0 +1,55 @@
+using Master;
+using Microsoft.AspNetCore.Builder;
+using Npgsql;
+
+namespace GalmeRo.Tests;
+
+/// <summary>
+/// The start on a fresh PostgreSQL database made for this test run (dropped at the end): the same
+/// container and initialisation as Master's Program.
+/// </summary>
+public sealed class MasterFixture : IAsyncLifetime
+{
+    private readonly string _adminConnectionString;
+
+    public MasterFixture()
+    {
+        var settings = new NpgsqlConnectionStringBuilder(
+            new ConfigurationBuilder().AddJsonFile("appsettings.json").Build()["Database:ConnectionString"]);
+        DatabaseName = "galmero_test_" + Guid.NewGuid().ToString("N")[..12];
+        _adminConnectionString = new NpgsqlConnectionStringBuilder(settings.ConnectionString) { Database = "postgres" }.ConnectionString;
+        ConnectionString = new NpgsqlConnectionStringBuilder(settings.ConnectionString) { Database = DatabaseName }.ConnectionString;
+    }
+
+    public string DatabaseName { get; }
+    public string ConnectionString { get; }
+    public WebApplication App { get; private set; } = null!;
+    public IServiceProvider Services => App.Services;
+
+    public async Task InitializeAsync()
+    {
+        await ExecuteAdminAsync($"CREATE DATABASE \"{DatabaseName}\"");
+        App = MasterStartup.BuildMaster([$"--Database:ConnectionString={ConnectionString}", "--Urls=http://127.0.0.1:0"]);
+        await App.Services.InitializeMasterAsync();
+        await App.StartAsync();
+    }
+
+    public async Task DisposeAsync()
+    {
+        await App.StopAsync();
+        await App.DisposeAsync();
+        NpgsqlConnection.ClearAllPools();
+        await ExecuteAdminAsync($"DROP DATABASE IF EXISTS \"{DatabaseName}\" WITH (FORCE)");
+    }
+
+    private async Task ExecuteAdminAsync(string sql)
+    {
+        await using var connection = new NpgsqlConnection(_adminConnectionString);
+        await connection.OpenAsync();
+        await using var command = new NpgsqlCommand(sql, connection);
+        await command.ExecuteNonQueryAsync();
+    }
+}
+
+[CollectionDefinition(nameof(MasterCollection))]
+public sealed class MasterCollection : ICollectionFixture<MasterFixture>;
