@@ -14,6 +14,8 @@ using GalmeRo.IDP.Mappings;
 using GalmeRo.Infrastructure;
 using GalmeRo.Infrastructure.Bootstrap;
 using GalmeRo.Infrastructure.Data;
+using GalmeRo.Infrastructure.EntityFramework;
+using GalmeRo.Common.Infrastructure;
 using GalmeRo.Infrastructure.MasterLockLib.Distributed;
 using GalmeRo.Infrastructure.MasterLockLib.InMemory;
 using GalmeRo.Infrastructure.MasterLockLib.Interfaces;
@@ -113,6 +115,7 @@ public static class MasterStartup
             .RegisterRawSqlQueries(configuration)
             .RegisterHttpClient();
         services.AddScoped<IDbInitializer, DbInitializer>();
+        services.AddSingleton(sp => (IMasterDbManager)sp.GetRequiredService<IMasterDatabaseFactory>());
 
         services.AddEventHandling();
         services.AddExternalEventSources(configuration);

@@ -59,7 +59,13 @@ public class StartupTests(MasterFixture master)
         var tables = await context.Database
             .SqlQuery<string>($"SELECT table_name AS \"Value\" FROM information_schema.tables WHERE table_schema = 'public'")
             .ToListAsync();
-        Assert.Superset(new HashSet<string> { "AspNetUsers", "Agent", "WorkItem", "DataQueue", "WorkflowSchema", "EventLog", "NugetPackage", "qrtz_triggers", "TopTasksWidgetView" }, tables.ToHashSet());
+        var views = await context.Database
+            .SqlQuery<string>($"SELECT table_name AS \"Value\" FROM information_schema.views WHERE table_schema = 'public'")
+            .ToListAsync();
+        var mapped = context.Model.GetEntityTypes().Select(e => e.GetTableName() ?? e.GetViewName()).OfType<string>().ToHashSet();
+        Assert.Superset(mapped, tables.ToHashSet());
+        Assert.Contains("AspNetUsers", tables);
+        Assert.Contains("TopTasksWidgetView", views);
 
         var roles = provider.GetRequiredService<IRoleReadService>();
         foreach (var role in new[] { "Admin", "Developer", "Business analyst" })
@@ -70,6 +76,25 @@ public class StartupTests(MasterFixture master)
         var scheduler = await provider.GetRequiredService<Quartz.ISchedulerFactory>().GetScheduler();
         Assert.True(scheduler.IsStarted);
         Assert.True(await scheduler.CheckExists(GalmeRo.BusinessLogic.QuartzJobs.BackgroundJobs.RunWorkItemsFromQueuesJob.Key));
+    }
+
+    [Fact]
+    public async Task Clean_up_and_restore_seed_data_leaves_only_the_seed_rows()
+    {
+        using var scope = master.Services.CreateScope();
+        var factory = scope.ServiceProvider.GetRequiredService<GalmeRo.Common.Infrastructure.IMasterDatabaseFactory>();
+        await factory.RunInTransactionSkipPermissionAsync(async db =>
+        {
+            db.Insert(new GalmeRo.Common.Models.Entities.WorkQueue { Name = "cleanup-" + Guid.NewGuid(), Description = "" });
+            await db.CommitAsync();
+        }, GalmeRo.Common.Common.SystemMasterUser.Create());
+
+        await scope.ServiceProvider.GetRequiredService<GalmeRo.Infrastructure.EntityFramework.IMasterDbManager>().CleanUpAndRestoreSeedData();
+
+        var system = GalmeRo.Common.Common.SystemMasterUser.Create();
+        Assert.Equal(GalmeRo.Infrastructure.EntityFramework.Constants.DefaultWorkQueues.Count, await factory.CountAsync<GalmeRo.Common.Models.Entities.WorkQueue>(q => true, system));
+        Assert.Equal(GalmeRo.Infrastructure.EntityFramework.Constants.DefaultWarehouseSettings.Count, await factory.CountAsync<GalmeRo.Common.Models.Entities.WarehouseSetting>(w => true, system));
+        Assert.NotNull(await scope.ServiceProvider.GetRequiredService<IUserReadService>().FindByNameAsync("admin"));
     }
 
     [Fact]
