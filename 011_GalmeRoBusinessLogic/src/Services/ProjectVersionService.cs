@@ -41,9 +41,8 @@ public class ProjectVersionService : IProjectVersionService
         // project with versions always has one set.
         if (projectVersionModel.IsActive || project.ActiveVersionId == null)
         {
-            // The id is read before the version is stored, so it holds whatever value the model
-            // supplied at that point.
-            project.ActiveVersionId = version.Id;
+            // Set through the navigation, so the version's id is filled in once it is stored.
+            project.ActiveVersion = version;
         }
 
         return await _storedEntityService.CreateAsync(context, version, projectVersionModel.FileStream);
