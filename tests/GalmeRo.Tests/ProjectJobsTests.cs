@@ -1,3 +1,4 @@
+using System.Formats.Tar;
 using System.IO.Compression;
 using System.Text;
 using GalmeRo.BusinessLogic.Abstractions.Models;
@@ -26,6 +27,12 @@ namespace GalmeRo.Tests;
 [Collection(nameof(MasterCollection))]
 public class ProjectJobsTests(MasterFixture master)
 {
+    private const string EntryPoint = """
+        <Project><Params xmlns="http://schemas.datacontract.org/2004/07/BR.Logic">
+          <Parameter><Name>Inbox</Name></Parameter><Parameter><Name>Limit</Name></Parameter>
+        </Params></Project>
+        """;
+
     /// <summary>A .nupkg made in memory: its .nuspec, an entry point and a project file (with a dependency when asked).</summary>
     private static byte[] Package(string id, string version, bool withDependency = false)
     {
@@ -50,11 +57,7 @@ public class ProjectJobsTests(MasterFixture master)
                   </metadata>
                 </package>
                 """);
-            Add("content/Main.evvivio", """
-                <Project><Params xmlns="http://schemas.datacontract.org/2004/07/BR.Logic">
-                  <Parameter><Name>Inbox</Name></Parameter><Parameter><Name>Limit</Name></Parameter>
-                </Params></Project>
-                """);
+            Add("content/Main.evvivio", EntryPoint);
             Add($"{id}.pixproj", withDependency ? "<Project><ProjectDependency Name=\"Base.Lib\" /></Project>" : "<Project />");
         }
 
@@ -138,6 +141,39 @@ public class ProjectJobsTests(MasterFixture master)
         Assert.Equal(first, await ReadAllAsync(await provider.GetRequiredService<IProjectVersionService>().GetFileStreamAsync(projectId, "1.0.0")));
         var latest = NugetReader.ReadNuspec(new MemoryStream(await ReadAllAsync(await provider.GetRequiredService<IProjectService>().GetFileAsync(projectId, null!))));
         Assert.Equal("1.10.0", latest.Version);
+    }
+
+    [Fact]
+    public async Task Packages_packed_as_tar_gz_or_with_code_page_866_names_are_read_like_utf8_zips()
+    {
+        using var scope = master.Services.CreateScope();
+        var zip = scope.ServiceProvider.GetRequiredService<IZipService>();
+        var evvivio = scope.ServiceProvider.GetRequiredService<IEvvivioProjectService>();
+        (string Name, string Text)[] files = [("Проект/Главный.evvivio", EntryPoint), ("Проект/app.pixproj", "<Project><ProjectDependency /></Project>")];
+
+        var tar = new MemoryStream();
+        await using (var gzip = new GZipStream(tar, CompressionLevel.Fastest, leaveOpen: true))
+        await using (var writer = new TarWriter(gzip))
+            foreach (var (name, text) in files)
+                await writer.WriteEntryAsync(new PaxTarEntry(TarEntryType.RegularFile, name) { DataStream = new MemoryStream(Encoding.UTF8.GetBytes(text)) });
+        Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        var dos = new MemoryStream();
+        using (var archive = new ZipArchive(dos, ZipArchiveMode.Create, leaveOpen: true, Encoding.GetEncoding(866)))
+            foreach (var (name, text) in files)
+                await using (var writer = new StreamWriter(archive.CreateEntry(name).Open()))
+                    await writer.WriteAsync(text);
+
+        foreach (var (stream, type, extension) in new[] { (tar, ArchiveType.TarGZip, ".tar.gz"), (dos, ArchiveType.Zip866, ".zip") })
+        {
+            stream.Position = 0;
+            Assert.Equal(type, zip.GetArchiveType(stream));
+            Assert.Equal(extension, zip.GetArchiveExtension(stream));
+            Assert.Equal("Проект/Главный.evvivio", await zip.GetMainEntryPoint(stream));
+            stream.Position = 0;
+            Assert.True(await evvivio.HasDependenciesAsync(stream, ArchiveType.Unknown));
+            stream.Position = 0;
+            Assert.Equal(["Inbox", "Limit"], (await evvivio.GetParametersAsync(stream, "Главный.evvivio")).Parameters.Select(p => p.Name));
+        }
     }
 
     [Fact]
