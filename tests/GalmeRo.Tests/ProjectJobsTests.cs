@@ -215,8 +215,9 @@ public class ProjectJobsTests(MasterFixture master)
         Assert.Contains((await templates.ListAsync(new ProjectTemplateListFilter(), null, 0, 100)).Items, t => t.Id == templateId && t.Name == name);
         Assert.True(await templateService.TemplateExistsAsync(name));
 
-        // The latest version's file when none is named; the active version cannot be deleted.
-        Assert.Equal("2.1.0", NugetReader.ReadNuspec(new MemoryStream(await versionService.GetFileAsync(templateId, "2.1.0"))).Version);
+        // Download: the highest version when none is named, or the named one; the active version cannot be deleted.
+        Assert.Equal("2.1.0", NugetReader.ReadNuspec(await templateService.GetFileAsync(templateId, null!)).Version);
+        Assert.Equal(Package(name, "2.0.0"), await versionService.GetFileAsync(templateId, "2.0.0"));
         await Assert.ThrowsAsync<ActiveTemplateVersionDeleteException>(() => templateService.DeleteVersionByIdAsync(second.Id));
         // Deleting keeps the row, flagged deleted; a deleted version cannot be made active.
         Assert.True(await versionService.DeleteAsync(templateId, "1.0.0"));
@@ -247,6 +248,10 @@ public class ProjectJobsTests(MasterFixture master)
         {
             Version = "1.2.0", Authors = ["Ann", "Bob"], License = "MIT", FileStream = new MemoryStream(Package(name, "1.2.0"))
         });
+        var stored = await dependencies.VersionsListAsync(dependency.Id);
+        Assert.Equal(["1.0.0", "1.2.0"], stored.Select(v => v.Version).Order());
+        Assert.Equal(["Ann", "Bob"], stored.Single(v => v.Version == "1.2.0").Authors!.Order());
+        Assert.Equal("1.2.0", (await dependencies.FindVersionAsync(dependency.Id))!.Version);
         await provider.GetRequiredService<IMasterDatabaseFactory>().RunInTransactionAsync(async db =>
         {
             foreach (var version in new[] { "1.0.0", "1.2.0" })
