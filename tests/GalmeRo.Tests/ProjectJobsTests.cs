@@ -291,6 +291,9 @@ public class ProjectJobsTests(MasterFixture master)
         Assert.Equal(["1.0.0"], (await nuget.GetNugetDependencyInfoModel(name))!.Versions);
         await nuget.DeleteAllVersionsOfNugetDependencyAsync(name);
         Assert.Null(await nuget.GetNugetDependencyInfoModel(name));
+        await dependencies.DeleteAsync((int)dependency.Id);
+        Assert.Null(await dependencies.GetAsync(name));
+        Assert.Null(await content.GetPackageContentStreamOrNullAsync(name, "1.0.0", CancellationToken.None));
     }
 
     [Fact]
