@@ -95,6 +95,7 @@ public class StartupTests(MasterFixture master)
         Assert.Equal(GalmeRo.Infrastructure.EntityFramework.Constants.DefaultWorkQueues.Count, await factory.CountAsync<GalmeRo.Common.Models.Entities.WorkQueue>(q => true, system));
         Assert.Equal(GalmeRo.Infrastructure.EntityFramework.Constants.DefaultWarehouseSettings.Count, await factory.CountAsync<GalmeRo.Common.Models.Entities.WarehouseSetting>(w => true, system));
         Assert.NotNull(await scope.ServiceProvider.GetRequiredService<IUserReadService>().FindByNameAsync("admin"));
+        await scope.ServiceProvider.GetRequiredService<ICredentialManager>().EnsureCredentialInfoExistAsync();
     }
 
     [Fact]
