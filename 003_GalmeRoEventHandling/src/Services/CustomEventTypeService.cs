@@ -78,11 +78,12 @@ public sealed class CustomEventTypeService : ICustomEventTypeService
         // leaves a registered type without a row.
         var newItemId = await _databaseFactory.RunInTransactionAsync(async db =>
         {
-            var newItemId = db.Insert(newEventType).Id;
+            db.Insert(newEventType);
 
             await db.CommitAsync(cancellationToken);
 
-            return newItemId;
+            // The key is set by the commit, not by the insert.
+            return newEventType.Id;
         });
 
         // The name and schema come from the incoming model, and the id is the one the insert

@@ -25,6 +25,7 @@ public sealed class EventBus : IEventBus
 	private readonly IEventHandlerFactory _handlerFactory;
 	private readonly ILogger<EventBus> _logger;
 	private readonly IEventSubscriptionProvider _eventSubscriptionProvider;
+	private readonly IJsonSchemaValidator _jsonSchemaValidator;
 	private readonly ConcurrentBag<IInternalEventObserver> _observers = [];
 	private readonly ConcurrentDictionary<Type, List<Delegate>> _customSubscriptions = new();
 
@@ -34,7 +35,8 @@ public sealed class EventBus : IEventBus
 		IEventTypeRegistry eventTypeRegistry,
 		IEventHandlerFactory handlerFactory,
 		ILogger<EventBus> logger,
-		IEventSubscriptionProvider eventSubscriptionProvider)
+		IEventSubscriptionProvider eventSubscriptionProvider,
+		IJsonSchemaValidator jsonSchemaValidator)
 	{
 		_serviceProvider = serviceProvider;
 		_scopeFactory = scopeFactory;
@@ -42,6 +44,7 @@ public sealed class EventBus : IEventBus
 		_handlerFactory = handlerFactory;
 		_logger = logger;
 		_eventSubscriptionProvider = eventSubscriptionProvider;
+		_jsonSchemaValidator = jsonSchemaValidator;
 	}
 
 	public async Task RefreshInternalSubscriptionsAsync(CancellationToken cancellationToken = default)
@@ -89,6 +92,14 @@ public sealed class EventBus : IEventBus
 			};
 
 			var createdLog = await eventLogService.CreateAsync(eventLog, cancellationToken);
+
+			// A payload that does not match the type's data schema fails its log and runs no handler.
+			var schemaErrors = await _jsonSchemaValidator.ValidateAsync(eventData, eventTypeInfo.DataSchema, cancellationToken);
+			if (schemaErrors.Count > 0)
+			{
+				await eventLogService.UpdateStatusAsync(createdLog.Id, EventStatus.Failed, string.Join("; ", schemaErrors), cancellationToken);
+				return;
+			}
 
 			// 2. Find matching subscriptions
 			var subscriptions = await _eventSubscriptionProvider.ListCustomSubscriptionsAsync(customEventTypeId, cancellationToken);

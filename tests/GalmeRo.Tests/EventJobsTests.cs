@@ -1,0 +1,226 @@
+using System.Collections.Concurrent;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.Json;
+using GalmeRo.BusinessLogic.Abstractions.Models.DataQueues;
+using GalmeRo.BusinessLogic.Abstractions.Services;
+using GalmeRo.BusinessLogic.Abstractions.Services.EventHandling;
+using GalmeRo.Common.Filters.Models.Filters;
+using GalmeRo.Common.Filters.Models.Paging;
+using GalmeRo.Common.Infrastructure;
+using GalmeRo.Common.Models.Entities;
+using GalmeRo.Common.Models.Enums;
+using GalmeRo.EventHandling.Abstractions.Enums;
+using GalmeRo.EventHandling.Abstractions.Models;
+using GalmeRo.EventHandling.Abstractions.Services;
+using GalmeRo.EventHandling.Core.Data.Models;
+using GalmeRo.EventHandling.Services;
+using GalmeRo.Workflows.Contracts.Models;
+using GalmeRo.Workflows.Contracts.Models.Schemas;
+using GalmeRo.Workflows.Services.Contracts;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+
+namespace GalmeRo.Tests;
+
+[Collection(nameof(MasterCollection))]
+public class EventJobsTests(MasterFixture master)
+{
+    private const string AmountSchema =
+        """{"type":"object","properties":{"amount":{"type":"number"}},"required":["amount"]}""";
+
+    [Fact]
+    public async Task J31_Event_types_and_subscriptions_are_stored_listed_and_registered_at_the_start()
+    {
+        using var scope = master.Services.CreateScope();
+        var provider = scope.ServiceProvider;
+        var types = provider.GetRequiredService<ICustomEventTypeService>();
+        var registry = provider.GetRequiredService<IEventTypeRegistry>();
+        var tag = Guid.NewGuid().ToString("N")[..8];
+
+        var created = await types.CreateAsync(new CustomEventTypeModelNew { Name = $"j31.created.{tag}", DisplayName = "Created", DataSchema = AmountSchema });
+        var archived = await types.CreateAsync(new CustomEventTypeModelNew { Name = $"j31.archived.{tag}", DataSchema = AmountSchema, IsActive = false });
+        Assert.Equal(created.Id, registry.GetCustomEventType($"j31.created.{tag}")!.Id);
+        Assert.True(registry.IsRegistered(archived.Id));
+        Assert.Equal(created.Id, (await types.GetByNameAsync($"j31.created.{tag}"))!.Id);
+        var active = (await types.GetAllActiveAsync()).Select(t => t.Id).ToList();
+        Assert.Contains(created.Id, active);
+        Assert.DoesNotContain(archived.Id, active);
+        var listed = await provider.GetRequiredService<ICustomEventTypeListService>().ListAsync(
+            new EventTypeListFilter { SearchTerm = tag, FastFilters = [new FastFilterItem(FilterElements.IsActive, "false")] }, [], 0, 10);
+        Assert.Equal(archived.Id, Assert.Single(listed.Items).Id);
+
+        // A subscription binds a data queue's state to starting a workflow; both must exist.
+        var queueId = await provider.GetRequiredService<IDataQueueListService>().AddAsync(new DataQueueModelCreate { Name = $"j31-{tag}", UniqueStatuses = "" });
+        var workflowId = await provider.GetRequiredService<IWorkflowSchemaService>().CreateAsync(
+            new WorkflowSchemaModelCreate { Name = $"j31-{tag}", ActivitySequence = new ActivitySequenceModel() });
+        var subscriptions = provider.GetRequiredService<IEventSubscriptionService>();
+        EventSubscriptionModelNew NewSubscription(long actionId) => new()
+        {
+            Name = $"j31-{tag}-{actionId}", InternalEventMessageName = "DataQueueStateChangedMessage",
+            ObservableEntityId = queueId.ToString(), ObservableEntityStatus = (int)DataQueueStatus.Failed,
+            HandlerType = EventHandlerTypes.StartWorkflow, ActionEntityId = actionId.ToString(), Priority = 3, IsActive = true
+        };
+        var subscription = await subscriptions.CreateAsync(NewSubscription(workflowId));
+        var missing = await Assert.ThrowsAsync<ArgumentException>(() => subscriptions.CreateAsync(NewSubscription(workflowId + 1000)));
+        Assert.Contains((workflowId + 1000).ToString(), missing.Message);
+
+        var subscriptionList = provider.GetRequiredService<IEventSubscriptionListService>();
+        await subscriptionList.SetStatusAsync(subscription.Id, false);
+        var item = Assert.Single((await subscriptionList.ListAsync(new EventSubscriptionListFilter { SearchTerm = tag }, [], 0, 10)).Items);
+        Assert.Equal((subscription.Id, "Failed", "StartWorkflow", workflowId.ToString(), false),
+            (item.Id, item.ObservableEntityStatusName, item.HandlerType, item.HandlerEntityId, item.IsActive));
+
+        // At the start the registry is filled from the stored active types, whoever wrote them.
+        var stored = new CustomEventType { Name = $"j31.stored.{tag}", DataSchema = AmountSchema, IsActive = true };
+        await provider.GetRequiredService<IMasterDatabaseFactory>().RunInTransactionAsync(async db =>
+        {
+            db.Insert(stored);
+            await db.CommitAsync();
+        });
+        Assert.False(registry.IsRegistered(stored.Id));
+        await master.Services.GetServices<IHostedService>().OfType<EventTypeInitializer>().Single().StartAsync(default);
+        Assert.Equal(stored.Id, registry.GetCustomEventType($"j31.stored.{tag}")!.Id);
+        Assert.True(registry.IsRegistered("WorkItemCompleted"));
+
+        // An event with no subscription is logged as processed and listed under its type.
+        await provider.GetRequiredService<IEventBus>().PublishCustomEventAsync(created.Id, """{"amount":1}""");
+        var log = Assert.Single((await provider.GetRequiredService<IEventLogListService>().ListAsync(
+            new EventLogListFilter { FastFilters = [new FastFilterItem(FilterElements.EventType, created.Id.ToString())] }, [], 0, 10)).Items);
+        Assert.Equal(("Created", "Processed", false), (log.EventType, log.Status, log.HasError));
+    }
+
+    [Fact]
+    public async Task J32_A_published_event_runs_its_handlers_by_priority_chains_events_and_internal_state_changes()
+    {
+        using var scope = master.Services.CreateScope();
+        var provider = scope.ServiceProvider;
+        using var hooks = new WebhookListener();
+        var tag = Guid.NewGuid().ToString("N")[..8];
+        var types = provider.GetRequiredService<ICustomEventTypeService>();
+        var paid = await types.CreateAsync(new CustomEventTypeModelNew { Name = $"j32.paid.{tag}", DataSchema = AmountSchema });
+        var audit = await types.CreateAsync(new CustomEventTypeModelNew { Name = $"j32.audit.{tag}", DataSchema = """{"type":"object"}""" });
+        var queueId = await provider.GetRequiredService<IDataQueueListService>().AddAsync(new DataQueueModelCreate { Name = $"j32-{tag}", UniqueStatuses = "" });
+
+        // The subscription service takes only workflow and work handlers, so these rows are stored directly.
+        EventSubscription Subscription(long? typeId, EventHandlerTypes handler, int priority, object config) => new()
+        {
+            Name = $"j32-{tag}-{handler}-{priority}", CustomEventTypeId = typeId, HandlerType = handler, Priority = priority,
+            HandlerConfiguration = JsonSerializer.Serialize(config), ActionEntityId = queueId.ToString(), IsActive = true
+        };
+        var onQueue = Subscription(null, EventHandlerTypes.WebhookCall, 0, new { url = hooks.Url + "queue" });
+        onQueue.InternalEventMessageName = "DataQueueStateChangedMessage";
+        onQueue.ObservableEntityId = queueId.ToString();
+        onQueue.ObservableEntityStatus = (int)DataQueueStatus.Added;
+        await provider.GetRequiredService<IMasterDatabaseFactory>().RunInTransactionAsync(async db =>
+        {
+            db.InsertRange([
+                Subscription(paid.Id, EventHandlerTypes.AddToQueue, 10, new { }),
+                Subscription(paid.Id, EventHandlerTypes.WebhookCall, 30, new { url = hooks.Url + "paid" }),
+                Subscription(paid.Id, EventHandlerTypes.WebhookCall, 0, new { method = "POST" }),
+                Subscription(paid.Id, EventHandlerTypes.CustomEventEmit, 20, new { customEventTypeId = audit.Id, useSourceEventData = true }),
+                Subscription(audit.Id, EventHandlerTypes.WebhookCall, 0, new { url = hooks.Url + "audit" }),
+                onQueue
+            ]);
+            await db.CommitAsync();
+        });
+        var bus = provider.GetRequiredService<IEventBus>();
+        await bus.RefreshInternalSubscriptionsAsync();
+
+        await bus.PublishCustomEventAsync(paid.Id, """{"amount":12.5}""", new() { ["source"] = "test" });
+
+        // Highest priority first: the webhook, the chained audit event, then the queue item whose state change fires the internal subscription.
+        Assert.Equal(["/paid", "/audit", "/queue"], hooks.Calls.Select(c => c.Path));
+        var paidCall = JsonDocument.Parse(hooks.Calls.First().Body).RootElement;
+        var auditCall = JsonDocument.Parse(hooks.Calls.ElementAt(1).Body).RootElement;
+        var queueCall = JsonDocument.Parse(hooks.Calls.Last().Body).RootElement;
+        var paidLogId = paidCall.GetProperty("EventLogId").GetInt64();
+        Assert.Equal(12.5, JsonDocument.Parse(paidCall.GetProperty("EventData").GetString()!).RootElement.GetProperty("amount").GetDouble());
+        Assert.Equal(paidCall.GetProperty("EventData").GetString(), auditCall.GetProperty("EventData").GetString());
+        Assert.Equal(paidLogId, JsonDocument.Parse(auditCall.GetProperty("Metadata").GetString()!).RootElement.GetProperty("sourceEventId").GetInt64());
+        Assert.Equal("DataQueueStateChangedMessage", queueCall.GetProperty("InternalEventMessageName").GetString());
+
+        var handlerLogs = await provider.GetRequiredService<IEventHandlerLogService>().GetByEventLogIdAsync(paidLogId);
+        Assert.Equal([30, 20, 10, 0], handlerLogs.Select(l => int.Parse(l.EventSubscriptionName.Split('-').Last())));
+        Assert.Equal([HandlerExecutionStatus.Success, HandlerExecutionStatus.Success, HandlerExecutionStatus.Success, HandlerExecutionStatus.Failed],
+            handlerLogs.Select(l => l.Status));
+        Assert.Contains("URL is required", handlerLogs.Last().Error);
+        var paidLog = await provider.GetRequiredService<IEventLogService>().GetByIdAsync(paidLogId);
+        Assert.Equal(EventStatus.Failed, paidLog.Status);
+        var queued = await provider.GetRequiredService<IMasterDatabaseFactory>().QueryAsync<DataQueueItem, List<string?>>(
+            q => q.Where(i => i.DataQueueId == queueId).Select(i => i.Data).ToListAsync());
+        Assert.Equal(["""{"amount":12.5}"""], queued);
+
+        // A state change of another status is not observed.
+        await provider.GetRequiredService<GalmeRo.EventHandling.Abstractions.Services.Internal.InternalEventObservable<GalmeRo.EventHandling.Abstractions.Models.Messages.DataQueueStateChangedMessage>>()
+            .PublishAsync(new(queueId, DataQueueStatus.Completed, 1, "", null));
+        Assert.Equal(3, hooks.Calls.Count);
+    }
+
+    [Fact]
+    public async Task An_event_whose_payload_fails_its_type_schema_is_logged_as_failed_and_runs_no_handler()
+    {
+        using var scope = master.Services.CreateScope();
+        var provider = scope.ServiceProvider;
+        using var hooks = new WebhookListener();
+        var type = await provider.GetRequiredService<ICustomEventTypeService>().CreateAsync(
+            new CustomEventTypeModelNew { Name = $"schema.{Guid.NewGuid():N}", DataSchema = AmountSchema });
+        await provider.GetRequiredService<IMasterDatabaseFactory>().RunInTransactionAsync(async db =>
+        {
+            db.Insert(new EventSubscription
+            {
+                Name = type.Name, CustomEventTypeId = type.Id, HandlerType = EventHandlerTypes.WebhookCall, IsActive = true,
+                HandlerConfiguration = JsonSerializer.Serialize(new { url = hooks.Url })
+            });
+            await db.CommitAsync();
+        });
+        var bus = provider.GetRequiredService<IEventBus>();
+
+        await bus.PublishCustomEventAsync(type.Id, """{"amount":"a lot"}""");
+        await bus.PublishCustomEventAsync(type.Id, """{"amount":2}""");
+
+        var logs = (await provider.GetRequiredService<IEventLogListService>().ListAsync(
+            new EventLogListFilter { FastFilters = [new FastFilterItem(FilterElements.EventType, type.Id.ToString())] },
+            [new ListSortingModel { Field = "createdOn" }], 0, 10)).Items;
+        Assert.Equal([("Failed", true), ("Processed", false)], logs.Select(l => (l.Status, l.HasError)));
+        Assert.Contains("amount", (await provider.GetRequiredService<IEventLogService>().GetByIdAsync(logs[0].Id)).Error);
+        Assert.Empty(await provider.GetRequiredService<IEventHandlerLogService>().GetByEventLogIdAsync(logs[0].Id));
+        Assert.Equal("""{"amount":2}""", JsonDocument.Parse(Assert.Single(hooks.Calls).Body).RootElement.GetProperty("EventData").GetString());
+    }
+
+    private sealed class WebhookListener : IDisposable
+    {
+        private readonly HttpListener _listener = new();
+
+        public WebhookListener()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+            probe.Stop();
+            _listener.Prefixes.Add(Url);
+            _listener.Start();
+            _ = ServeAsync();
+        }
+
+        public string Url { get; }
+        public ConcurrentQueue<(string Path, string Body)> Calls { get; } = new();
+
+        private async Task ServeAsync()
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = await _listener.GetContextAsync(); }
+                catch (Exception) { return; }
+                using var reader = new StreamReader(context.Request.InputStream);
+                Calls.Enqueue((context.Request.Url!.AbsolutePath, await reader.ReadToEndAsync()));
+                context.Response.StatusCode = 200;
+                context.Response.Close();
+            }
+        }
+
+        public void Dispose() => _listener.Close();
+    }
+}
