@@ -10,10 +10,12 @@ using GalmeRo.Common.Filters.Models.Paging;
 using GalmeRo.Common.Infrastructure;
 using GalmeRo.Common.Models.Entities;
 using GalmeRo.Common.Models.Enums;
+using GalmeRo.Common.ViewModels.Lists;
 using GalmeRo.EventHandling.Abstractions.Enums;
 using GalmeRo.EventHandling.Abstractions.Models;
 using GalmeRo.EventHandling.Abstractions.Services;
 using GalmeRo.EventHandling.Core.Data.Models;
+using GalmeRo.EventHandling.ExternalSources.RabbitMQ;
 using GalmeRo.EventHandling.Services;
 using GalmeRo.Workflows.Contracts.Models;
 using GalmeRo.Workflows.Contracts.Models.Schemas;
@@ -21,6 +23,8 @@ using GalmeRo.Workflows.Services.Contracts;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Options;
+using RabbitMQ.Client;
 
 namespace GalmeRo.Tests;
 
@@ -187,6 +191,57 @@ public class EventJobsTests(MasterFixture master)
         Assert.Contains("amount", (await provider.GetRequiredService<IEventLogService>().GetByIdAsync(logs[0].Id)).Error);
         Assert.Empty(await provider.GetRequiredService<IEventHandlerLogService>().GetByEventLogIdAsync(logs[0].Id));
         Assert.Equal("""{"amount":2}""", JsonDocument.Parse(Assert.Single(hooks.Calls).Body).RootElement.GetProperty("EventData").GetString());
+    }
+
+    [Fact]
+    public async Task J33_Messages_of_a_RabbitMQ_queue_are_published_as_events_of_its_type()
+    {
+        using var scope = master.Services.CreateScope();
+        var provider = scope.ServiceProvider;
+        using var hooks = new WebhookListener();
+        var queue = $"j33-{Guid.NewGuid():N}";
+        var type = await provider.GetRequiredService<ICustomEventTypeService>().CreateAsync(new CustomEventTypeModelNew
+        {
+            Name = queue, DataSchema = """{"type":"object","properties":{"RawMessage":{"type":"object"}},"required":["RawMessage"]}"""
+        });
+        await provider.GetRequiredService<IMasterDatabaseFactory>().RunInTransactionAsync(async db =>
+        {
+            db.Insert(new EventSubscription
+            {
+                Name = queue, CustomEventTypeId = type.Id, HandlerType = EventHandlerTypes.WebhookCall, IsActive = true,
+                HandlerConfiguration = JsonSerializer.Serialize(new { url = hooks.Url })
+            });
+            await db.CommitAsync();
+        });
+        var queueConfig = new RabbitMqQueueConfiguration { Name = queue, EventTypeId = type.Id, Durable = false, AutoDelete = true };
+        using var consumer = ActivatorUtilities.CreateInstance<RabbitMqConsumerService>(master.Services,
+            Options.Create(new RabbitMqConfiguration { Enabled = true, HostName = "127.0.0.1", Queues = [queueConfig] }));
+        await consumer.StartAsync(default);
+
+        var factory = new ConnectionFactory { HostName = "127.0.0.1" };
+        using (var connection = factory.CreateConnection())
+        using (var channel = connection.CreateModel())
+        {
+            channel.QueueDeclare(queue, durable: false, exclusive: false, autoDelete: true, arguments: null);
+            // The second body is no JSON object, so its event fails the type's schema and is not handed on.
+            foreach (var body in new[] { """{"amount":7}""", "seven" })
+                channel.BasicPublish("", queue, null, System.Text.Encoding.UTF8.GetBytes(body));
+        }
+
+        var logs = new List<EventLogListItem>();
+        for (var i = 0; i < 100 && logs.Count(l => l.Status is "Processed" or "Failed") < 2; i++)
+        {
+            await Task.Delay(100);
+            logs = (await provider.GetRequiredService<IEventLogListService>().ListAsync(
+                new EventLogListFilter { FastFilters = [new FastFilterItem(FilterElements.EventType, type.Id.ToString())] }, [], 0, 10)).Items;
+        }
+        await consumer.StopAsync(default);
+
+        Assert.Equal(["Failed", "Processed"], logs.Select(l => l.Status).Order());
+        var call = JsonDocument.Parse(Assert.Single(hooks.Calls).Body).RootElement;
+        var eventData = JsonDocument.Parse(call.GetProperty("EventData").GetString()!).RootElement;
+        Assert.Equal((queue, 7), (eventData.GetProperty("Queue").GetString(), eventData.GetProperty("RawMessage").GetProperty("amount").GetInt32()));
+        Assert.Contains("rabbitmq_consumer", call.GetProperty("Metadata").GetString());
     }
 
     private sealed class WebhookListener : IDisposable
