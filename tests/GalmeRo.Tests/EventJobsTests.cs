@@ -15,15 +15,20 @@ using GalmeRo.EventHandling.Abstractions.Enums;
 using GalmeRo.EventHandling.Abstractions.Models;
 using GalmeRo.EventHandling.Abstractions.Services;
 using GalmeRo.EventHandling.Core.Data.Models;
+using GalmeRo.EventHandling.ExternalSources.Email;
 using GalmeRo.EventHandling.ExternalSources.RabbitMQ;
 using GalmeRo.EventHandling.Services;
 using GalmeRo.Workflows.Contracts.Models;
 using GalmeRo.Workflows.Contracts.Models.Schemas;
 using GalmeRo.Workflows.Services.Contracts;
+using MailKit;
+using MailKit.Net.Imap;
+using MailKit.Search;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Options;
+using MimeKit;
 using RabbitMQ.Client;
 
 namespace GalmeRo.Tests;
@@ -242,6 +247,63 @@ public class EventJobsTests(MasterFixture master)
         var eventData = JsonDocument.Parse(call.GetProperty("EventData").GetString()!).RootElement;
         Assert.Equal((queue, 7), (eventData.GetProperty("Queue").GetString(), eventData.GetProperty("RawMessage").GetProperty("amount").GetInt32()));
         Assert.Contains("rabbitmq_consumer", call.GetProperty("Metadata").GetString());
+    }
+
+    [Fact]
+    public async Task J33_New_mails_of_an_IMAP_mailbox_are_published_as_events_and_marked_as_read()
+    {
+        using var scope = master.Services.CreateScope();
+        var provider = scope.ServiceProvider;
+        using var hooks = new WebhookListener();
+        var mailbox = $"j33-{Guid.NewGuid():N}";
+        var type = await provider.GetRequiredService<ICustomEventTypeService>().CreateAsync(new CustomEventTypeModelNew
+        {
+            Name = mailbox, DataSchema = """{"type":"object","properties":{"subject":{"type":"string","minLength":1}},"required":["subject"]}"""
+        });
+        await provider.GetRequiredService<IMasterDatabaseFactory>().RunInTransactionAsync(async db =>
+        {
+            db.Insert(new EventSubscription
+            {
+                Name = mailbox, CustomEventTypeId = type.Id, HandlerType = EventHandlerTypes.WebhookCall, IsActive = true,
+                HandlerConfiguration = JsonSerializer.Serialize(new { url = hooks.Url })
+            });
+            await db.CommitAsync();
+        });
+
+        // The local IMAP server (see .ci/run) accepts any user with the password "events".
+        using var imap = new ImapClient();
+        await imap.ConnectAsync("127.0.0.1", 1143, false);
+        await imap.AuthenticateAsync(mailbox, "events");
+        // The second mail has no subject, which the event type's schema refuses.
+        foreach (var subject in new[] { "Invoice 42", "" })
+        {
+            var mail = new MimeMessage { Subject = subject, Body = new TextPart("plain") { Text = "Amount: 42" } };
+            mail.From.Add(MailboxAddress.Parse("supplier@example.test"));
+            mail.To.Add(MailboxAddress.Parse("robot@example.test"));
+            await imap.Inbox.AppendAsync(mail);
+        }
+
+        using var listener = ActivatorUtilities.CreateInstance<EmailListenerService>(master.Services, Options.Create(new EmailConfiguration
+        {
+            Enabled = true, Host = "127.0.0.1", Port = 1143, UseSsl = false, Username = mailbox, Password = "events",
+            EventTypeId = type.Id, PollIntervalSeconds = 1
+        }));
+        await listener.StartAsync(default);
+        var logs = new List<EventLogListItem>();
+        for (var i = 0; i < 100 && logs.Count(l => l.Status is "Processed" or "Failed") < 2; i++)
+        {
+            await Task.Delay(100);
+            logs = (await provider.GetRequiredService<IEventLogListService>().ListAsync(
+                new EventLogListFilter { FastFilters = [new FastFilterItem(FilterElements.EventType, type.Id.ToString())] }, [], 0, 10)).Items;
+        }
+        await listener.StopAsync(default);
+
+        Assert.Equal(["Failed", "Processed"], logs.Select(l => l.Status).Order());
+        var eventData = JsonDocument.Parse(JsonDocument.Parse(Assert.Single(hooks.Calls).Body).RootElement.GetProperty("EventData").GetString()!).RootElement;
+        Assert.Equal(("Invoice 42", "supplier@example.test", "Amount: 42"),
+            (eventData.GetProperty("subject").GetString(), eventData.GetProperty("from").GetString(), eventData.GetProperty("body").GetString()!.Trim()));
+        await imap.Inbox.OpenAsync(FolderAccess.ReadOnly);
+        Assert.Empty(await imap.Inbox.SearchAsync(SearchQuery.NotSeen));
     }
 
     private sealed class WebhookListener : IDisposable
