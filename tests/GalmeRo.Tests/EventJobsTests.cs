@@ -2,6 +2,7 @@ using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.Json;
+using GalmeRo.BusinessLogic.Abstractions.Models.DataQueueItems;
 using GalmeRo.BusinessLogic.Abstractions.Models.DataQueues;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.BusinessLogic.Abstractions.Services.EventHandling;
@@ -168,22 +169,45 @@ public class EventJobsTests(MasterFixture master)
     }
 
     [Fact]
+    public async Task A_subscription_made_through_the_service_starts_its_workflow_when_its_data_queue_gets_an_item()
+    {
+        using var scope = master.Services.CreateScope();
+        var provider = scope.ServiceProvider;
+        var tag = Guid.NewGuid().ToString("N")[..8];
+        var queueId = await provider.GetRequiredService<IDataQueueListService>().AddAsync(new DataQueueModelCreate { Name = $"wf-{tag}", UniqueStatuses = "" });
+        var workflowId = await provider.GetRequiredService<IWorkflowSchemaService>().CreateAsync(
+            new WorkflowSchemaModelCreate { Name = $"wf-{tag}", ActivitySequence = new ActivitySequenceModel() });
+        var subscriptions = provider.GetRequiredService<IEventSubscriptionService>();
+        var subscription = await subscriptions.CreateAsync(new EventSubscriptionModelNew
+        {
+            Name = $"wf-{tag}", InternalEventMessageName = "DataQueueStateChangedMessage",
+            ObservableEntityId = queueId.ToString(), ObservableEntityStatus = (int)DataQueueStatus.Added,
+            HandlerType = EventHandlerTypes.StartWorkflow, ActionEntityId = workflowId.ToString(), IsActive = true
+        });
+
+        var queues = provider.GetRequiredService<IDataQueuesWorkflowService>();
+        var database = provider.GetRequiredService<IMasterDatabaseFactory>();
+
+        await queues.PushElementToQueueAsync(queueId, new DataQueueItemModelNew("item"));
+
+        var log = Assert.Single(await database.QueryAsync<EventHandlerLog, List<EventHandlerLog>>(
+            q => q.Where(l => l.EventSubscriptionId == subscription.Id).ToListAsync()));
+        Assert.True(log.Status == HandlerExecutionStatus.Success, log.Error);
+        Assert.NotNull((await database.GetByIdAsync<GalmeRo.Workflows.Core.Data.Models.WorkflowSchema>(workflowId))!.LastInstanceId);
+
+        // Deleting the subscription takes its handler logs and its observer with it.
+        await subscriptions.DeleteAsync(subscription.Id);
+        await queues.PushElementToQueueAsync(queueId, new DataQueueItemModelNew("item 2"));
+        Assert.False(await database.HasAnyAsync<EventHandlerLog>(l => l.EventSubscriptionId == subscription.Id));
+    }
+
+    [Fact]
     public async Task An_event_whose_payload_fails_its_type_schema_is_logged_as_failed_and_runs_no_handler()
     {
         using var scope = master.Services.CreateScope();
         var provider = scope.ServiceProvider;
         using var hooks = new WebhookListener();
-        var type = await provider.GetRequiredService<ICustomEventTypeService>().CreateAsync(
-            new CustomEventTypeModelNew { Name = $"schema.{Guid.NewGuid():N}", DataSchema = AmountSchema });
-        await provider.GetRequiredService<IMasterDatabaseFactory>().RunInTransactionAsync(async db =>
-        {
-            db.Insert(new EventSubscription
-            {
-                Name = type.Name, CustomEventTypeId = type.Id, HandlerType = EventHandlerTypes.WebhookCall, IsActive = true,
-                HandlerConfiguration = JsonSerializer.Serialize(new { url = hooks.Url })
-            });
-            await db.CommitAsync();
-        });
+        var type = await CreateTypeWithWebhookAsync(provider, $"schema.{Guid.NewGuid():N}", AmountSchema, hooks.Url);
         var bus = provider.GetRequiredService<IEventBus>();
 
         await bus.PublishCustomEventAsync(type.Id, """{"amount":"a lot"}""");
@@ -205,19 +229,8 @@ public class EventJobsTests(MasterFixture master)
         var provider = scope.ServiceProvider;
         using var hooks = new WebhookListener();
         var queue = $"j33-{Guid.NewGuid():N}";
-        var type = await provider.GetRequiredService<ICustomEventTypeService>().CreateAsync(new CustomEventTypeModelNew
-        {
-            Name = queue, DataSchema = """{"type":"object","properties":{"RawMessage":{"type":"object"}},"required":["RawMessage"]}"""
-        });
-        await provider.GetRequiredService<IMasterDatabaseFactory>().RunInTransactionAsync(async db =>
-        {
-            db.Insert(new EventSubscription
-            {
-                Name = queue, CustomEventTypeId = type.Id, HandlerType = EventHandlerTypes.WebhookCall, IsActive = true,
-                HandlerConfiguration = JsonSerializer.Serialize(new { url = hooks.Url })
-            });
-            await db.CommitAsync();
-        });
+        var type = await CreateTypeWithWebhookAsync(provider, queue,
+            """{"type":"object","properties":{"RawMessage":{"type":"object"}},"required":["RawMessage"]}""", hooks.Url);
         var queueConfig = new RabbitMqQueueConfiguration { Name = queue, EventTypeId = type.Id, Durable = false, AutoDelete = true };
         using var consumer = ActivatorUtilities.CreateInstance<RabbitMqConsumerService>(master.Services,
             Options.Create(new RabbitMqConfiguration { Enabled = true, HostName = "127.0.0.1", Queues = [queueConfig] }));
@@ -233,13 +246,7 @@ public class EventJobsTests(MasterFixture master)
                 channel.BasicPublish("", queue, null, System.Text.Encoding.UTF8.GetBytes(body));
         }
 
-        var logs = new List<EventLogListItem>();
-        for (var i = 0; i < 100 && logs.Count(l => l.Status is "Processed" or "Failed") < 2; i++)
-        {
-            await Task.Delay(100);
-            logs = (await provider.GetRequiredService<IEventLogListService>().ListAsync(
-                new EventLogListFilter { FastFilters = [new FastFilterItem(FilterElements.EventType, type.Id.ToString())] }, [], 0, 10)).Items;
-        }
+        var logs = await WaitForFinishedLogsAsync(provider, type.Id, 2);
         await consumer.StopAsync(default);
 
         Assert.Equal(["Failed", "Processed"], logs.Select(l => l.Status).Order());
@@ -256,19 +263,8 @@ public class EventJobsTests(MasterFixture master)
         var provider = scope.ServiceProvider;
         using var hooks = new WebhookListener();
         var mailbox = $"j33-{Guid.NewGuid():N}";
-        var type = await provider.GetRequiredService<ICustomEventTypeService>().CreateAsync(new CustomEventTypeModelNew
-        {
-            Name = mailbox, DataSchema = """{"type":"object","properties":{"subject":{"type":"string","minLength":1}},"required":["subject"]}"""
-        });
-        await provider.GetRequiredService<IMasterDatabaseFactory>().RunInTransactionAsync(async db =>
-        {
-            db.Insert(new EventSubscription
-            {
-                Name = mailbox, CustomEventTypeId = type.Id, HandlerType = EventHandlerTypes.WebhookCall, IsActive = true,
-                HandlerConfiguration = JsonSerializer.Serialize(new { url = hooks.Url })
-            });
-            await db.CommitAsync();
-        });
+        var type = await CreateTypeWithWebhookAsync(provider, mailbox,
+            """{"type":"object","properties":{"subject":{"type":"string","minLength":1}},"required":["subject"]}""", hooks.Url);
 
         // The local IMAP server (see .ci/run) accepts any user with the password "events".
         using var imap = new ImapClient();
@@ -289,13 +285,7 @@ public class EventJobsTests(MasterFixture master)
             EventTypeId = type.Id, PollIntervalSeconds = 1
         }));
         await listener.StartAsync(default);
-        var logs = new List<EventLogListItem>();
-        for (var i = 0; i < 100 && logs.Count(l => l.Status is "Processed" or "Failed") < 2; i++)
-        {
-            await Task.Delay(100);
-            logs = (await provider.GetRequiredService<IEventLogListService>().ListAsync(
-                new EventLogListFilter { FastFilters = [new FastFilterItem(FilterElements.EventType, type.Id.ToString())] }, [], 0, 10)).Items;
-        }
+        var logs = await WaitForFinishedLogsAsync(provider, type.Id, 2);
         await listener.StopAsync(default);
 
         Assert.Equal(["Failed", "Processed"], logs.Select(l => l.Status).Order());
@@ -304,6 +294,33 @@ public class EventJobsTests(MasterFixture master)
             (eventData.GetProperty("subject").GetString(), eventData.GetProperty("from").GetString(), eventData.GetProperty("body").GetString()!.Trim()));
         await imap.Inbox.OpenAsync(FolderAccess.ReadOnly);
         Assert.Empty(await imap.Inbox.SearchAsync(SearchQuery.NotSeen));
+    }
+
+    private static async Task<CustomEventTypeModelEdit> CreateTypeWithWebhookAsync(IServiceProvider provider, string name, string schema, string url)
+    {
+        var type = await provider.GetRequiredService<ICustomEventTypeService>().CreateAsync(new CustomEventTypeModelNew { Name = name, DataSchema = schema });
+        await provider.GetRequiredService<IMasterDatabaseFactory>().RunInTransactionAsync(async db =>
+        {
+            db.Insert(new EventSubscription
+            {
+                Name = name, CustomEventTypeId = type.Id, HandlerType = EventHandlerTypes.WebhookCall, IsActive = true,
+                HandlerConfiguration = JsonSerializer.Serialize(new { url })
+            });
+            await db.CommitAsync();
+        });
+        return type;
+    }
+
+    private static async Task<List<EventLogListItem>> WaitForFinishedLogsAsync(IServiceProvider provider, long typeId, int count)
+    {
+        var logs = new List<EventLogListItem>();
+        for (var i = 0; i < 100 && logs.Count(l => l.Status is "Processed" or "Failed") < count; i++)
+        {
+            await Task.Delay(100);
+            logs = (await provider.GetRequiredService<IEventLogListService>().ListAsync(
+                new EventLogListFilter { FastFilters = [new FastFilterItem(FilterElements.EventType, typeId.ToString())] }, [], 0, 10)).Items;
+        }
+        return logs;
     }
 
     private sealed class WebhookListener : IDisposable
