@@ -13,7 +13,7 @@ using GalmeRo.Workflows.Core.Workflows;
 
 namespace GalmeRo.Workflows.Services;
 
-internal sealed class WorkflowReferenceService : IWorkflowReferenceService
+internal sealed class WorkflowReferenceService(IMasterDataAccessService masterDataAccessService) : IWorkflowReferenceService
 {
     /// <summary>
     /// Only settings whose source type is in this list are checked or collected as references; all
@@ -30,7 +30,7 @@ internal sealed class WorkflowReferenceService : IWorkflowReferenceService
         ParameterSourceTypes.MailAccount
     };
 
-    private readonly IMasterDataAccessService _masterDataAccessService;
+    private readonly IMasterDataAccessService _masterDataAccessService = masterDataAccessService;
 
     public async Task<List<ActivityParameterAccessValidationResult>> ValidateAccessGroupsAsync(ActivitySequenceModel activitySequence, long targetAccessGroupId,
         CancellationToken cancellationToken)

@@ -195,15 +195,17 @@ internal sealed class WorkflowService(
     /// <param name="workflow">The workflow</param>
     private async Task RunWorkflowAsync(MasterWorkflow workflow, WorkflowStartTypes startType, CancellationToken cancellationToken)
     {
-        // A new resume observer is subscribed on every run and captures this run's start type, so
-        // a resume message is always rebuilt with the start type of the run that subscribed, not
-        // of the original instance.
-        new InternalEventObserver<WorkflowReadyToResumeMessage>(async message =>
+        // Each run subscribes a resume observer that handles only the messages of its own instance,
+        // rebuilt with this run's start type, and stays subscribed until the instance no longer waits.
+        var resumeObserver = new InternalEventObserver<WorkflowReadyToResumeMessage>();
+        resumeObserver.Subscribe(_workflowReadyToResumeEventObservable, async message =>
         {
             // CancellationToken.None is passed so that cancelling the original run does not cancel
             // a later resume, which happens outside that call.
-            await ResumeWokflowAsync(message, startType, CancellationToken.None);
-        }).Subscribe(_workflowReadyToResumeEventObservable, true);
+            if (message.WorkflowInstanceId == workflow.InstanceId &&
+                await ResumeWokflowAsync(message, startType, CancellationToken.None) != WorkflowStatuses.InProgress)
+                resumeObserver.Unsubscribe();
+        });
 
         using var workflowActivityGroup = _logger.BeginScope(
             "Running the workflow {SchemaId} | {InstanceId} | {Name}",
@@ -220,6 +222,7 @@ internal sealed class WorkflowService(
             if (cancellationToken.IsCancellationRequested)
             {
                 _logger.LogInformation("The workflow was cancelled before it started");
+                resumeObserver.Unsubscribe();
 
                 return;
             }
@@ -234,6 +237,9 @@ internal sealed class WorkflowService(
             // The runner's returned status is published as it is, so a run that ends waiting or
             // stopped is reported with that status rather than as completed.
             var workflowStatus = await _workflowRunner.RunAsync(workflow, startType, cancellationToken);
+
+            if (workflowStatus != WorkflowStatuses.InProgress)
+                resumeObserver.Unsubscribe();
 
             _logger.LogInformation("The workflow completed successfully");
 
@@ -253,6 +259,7 @@ internal sealed class WorkflowService(
         catch (Exception exception)
         {
             _logger.LogError(exception, "An error occurred while executing the workflow");
+            resumeObserver.Unsubscribe();
 
             await _workflowStateEventObservable.PublishAsync(new WorkflowStateChangedMessage(
                 workflow.SchemaId,
@@ -263,7 +270,7 @@ internal sealed class WorkflowService(
         }
     }
 
-    private async Task ResumeWokflowAsync(WorkflowReadyToResumeMessage model, WorkflowStartTypes startType, CancellationToken cancellationToken)
+    private async Task<WorkflowStatuses> ResumeWokflowAsync(WorkflowReadyToResumeMessage model, WorkflowStartTypes startType, CancellationToken cancellationToken)
     {
         try
         {
@@ -297,6 +304,8 @@ internal sealed class WorkflowService(
                 status,
                 _dateTimeProvider.Now)
             );
+
+            return status;
         }
         catch (Exception exception)
         {
