@@ -228,6 +228,60 @@ public class WorkflowJobsTests(MasterFixture master)
             File.Delete(broken);
         }
     }
+
+    [Fact]
+    public async Task J30_the_migrator_converts_30_schemas_to_typed_parameters_and_gives_31_mail_steps_a_sender_account()
+    {
+        using var scope = master.Services.CreateScope();
+        var schemas = scope.ServiceProvider.GetRequiredService<IWorkflowSchemaService>();
+        var migrator = scope.ServiceProvider.GetRequiredService<IWorkflowMigrator>();
+        Guid s = Guid.NewGuid(), w = Guid.NewGuid(), c = Guid.NewGuid();
+        string V30(string conditionType) => $$"""
+            {"Activities":[
+              {"Id":"{{s}}","Name":"Start","Type":"Start","Parameters":[]},
+              {"Id":"{{w}}","Name":"Wait","Type":"Wait","Parameters":[{"Name":"WaitingTime","Value":"5"}]},
+              {"Id":"{{c}}","Name":"If","Type":"{{conditionType}}","Parameters":[{"Name":"c1","ValueSourceType":"Comparison","Value":"{{w}}:Count:MoreThan:3"}]}],
+             "Connections":[{"Id":"{{Guid.NewGuid()}}","SourceId":"{{s}}","SourcePort":"Out","TargetId":"{{w}}","TargetPort":"InLeft"}]}
+            """;
+        async Task<long> Insert30Async(string name, string schema, bool deleted = false) =>
+            (await InsertAsync(new WorkflowSchema(new WorkflowSchemaModelCreate { Name = name, Description = "" }) { Schema = schema, Version = null, IsDeleted = deleted })).Id;
+        var good = await Insert30Async("v30", V30("Condition"));
+        var unknown = await Insert30Async("v30-unknown", V30("Custom"));
+        var deleted = await Insert30Async("v30-deleted", V30("Condition"), true);
+
+        await migrator.MigrateAll_30_31Async();
+
+        var converted = (await schemas.GetByIdAsync(good)).ActivitySequence;
+        Assert.Equal([typeof(StartActivity).FullName, typeof(WaitActivity).FullName, typeof(ConditionActivity).FullName], converted.Activities.Select(a => a.UniqueName));
+        Assert.Equal(5, Assert.IsType<PlainNumberParameter>(Assert.Single(converted.Activities[1].Parameters)).Value);
+        var comparison = Assert.IsType<ConditionParameter>(Assert.Single(converted.Activities[2].Parameters));
+        Assert.Equal((w, "Count", ComparisonOperators.MoreThan, "3"), (comparison.ActivityResult!.ActivityId, comparison.ActivityResult.ResultName, comparison.Operator, comparison.ComparisonValue));
+        Assert.Equal((s, w), (converted.Connections.Single().SourceId, converted.Connections.Single().TargetId));
+        // A schema with a step type the converter does not know, and a deleted one, stay as they were.
+        var factory = master.Services.GetRequiredService<IMasterDatabaseFactory>();
+        var left = await factory.QueryAsync<WorkflowSchema, List<WorkflowSchema>>(
+            async q => await q.Where(x => x.Id == unknown || x.Id == deleted).ToListAsync(), null, SystemMasterUser.Create());
+        Assert.All(left, x => Assert.Null(x.Version));
+
+        var first = await InsertAsync(new MailAccountSettings { Name = "first", Email = "first@localhost" });
+        var last = await InsertAsync(new MailAccountSettings { Name = "last", Email = "last@localhost" });
+        await InsertAsync(new MailAccountSettings { Name = "default", Email = "default@localhost", IsDefault = true });
+        var send = Activity<SendEmailActivity>("Send", new PlainTextParameter("RecipientEmail", true) { Id = Guid.NewGuid(), Value = "to@localhost" });
+        var confirm = Activity<ConfirmationActivity>("Confirm",
+            new SelectorParameter<SelectorData.LongData>("SenderMailAccountId", true, ParameterSourceTypes.MailAccount, false) { Id = Guid.NewGuid(), Value = new(first.Id) });
+        var mail = await schemas.CreateAsync(new WorkflowSchemaModelCreate
+        {
+            Name = "v31", Description = "", ActivitySequence = new ActivitySequenceModel { Activities = [Activity<StartActivity>("Start"), send, confirm] }
+        });
+
+        await migrator.MigrateAll_31_32Async();
+
+        var migrated = (await schemas.GetByIdAsync(mail)).ActivitySequence.Activities;
+        var sender = Assert.IsType<SelectorParameter<SelectorData.LongData>>(migrated.Single(a => a.Name == "Send").Parameters[0]);
+        Assert.Equal(("SenderMailAccountId", last.Id), (sender.Name, sender.Value!.Value));
+        Assert.Equal(first.Id, ((SelectorParameter<SelectorData.LongData>)Assert.Single(migrated.Single(a => a.Name == "Confirm").Parameters)).Value!.Value);
+        Assert.Equal(new[] { first.Id, last.Id }.Order(), (await ReferencesAsync(mail)).Select(r => r.ParameterSourceId).Order());
+    }
 }
 
 /// <summary>A plug-in step that waits for an outside answer (loaded from the CustomActivities folder).</summary>
