@@ -251,6 +251,7 @@ public static class MasterStartup
         services.AddQuartz(q =>
         {
             AddRepeatingJob<CheckQueueItemsTimeOutJob>(q, CheckQueueItemsTimeOutJob.Key, TimeSpan.FromMinutes(1));
+            AddRepeatingJob<CheckConfirmationResponsesJob>(q, CheckConfirmationResponsesJob.Key, TimeSpan.FromMinutes(1));
             AddRepeatingJob<CheckRobotLicensesValidityJob>(q, CheckRobotLicensesValidityJob.Key, TimeSpan.FromHours(1));
             AddRepeatingJob<CheckWorkItemsValidityJob>(q, CheckWorkItemsValidityJob.Key, TimeSpan.FromMinutes(1));
             AddRepeatingJob<CheckWorkingAgentsJob>(q, CheckWorkingAgentsJob.Key, TimeSpan.FromMinutes(1));

@@ -13,7 +13,10 @@ using GalmeRo.Workflows.Contracts.Models.Activitites;
 using GalmeRo.Workflows.Contracts.Models;
 using GalmeRo.Workflows.Contracts.Models.Parameters;
 using GalmeRo.Workflows.Contracts.Models.Schemas;
+using GalmeRo.Common.Enums;
 using GalmeRo.Workflows.Core.Data.Models;
+using GalmeRo.Workflows.Core.Data.Serializers;
+using GalmeRo.Workflows.Core.Models.State;
 using GalmeRo.Workflows.Core.Exceptions;
 using GalmeRo.Workflows.Core.Workflows;
 using GalmeRo.Workflows.Services.Contracts;
@@ -281,6 +284,58 @@ public class WorkflowJobsTests(MasterFixture master)
         Assert.Equal(("SenderMailAccountId", last.Id), (sender.Name, sender.Value!.Value));
         Assert.Equal(first.Id, ((SelectorParameter<SelectorData.LongData>)Assert.Single(migrated.Single(a => a.Name == "Confirm").Parameters)).Value!.Value);
         Assert.Equal(new[] { first.Id, last.Id }.Order(), (await ReferencesAsync(mail)).Select(r => r.ParameterSourceId).Order());
+    }
+
+    [Fact]
+    public async Task J29_a_confirmation_answer_in_the_sender_inbox_publishes_the_ready_to_resume_message()
+    {
+        using var scope = master.Services.CreateScope();
+        var encryption = scope.ServiceProvider.GetRequiredService<GalmeRo.Common.Services.Abstractions.IEncryptionService>();
+        var bot = await InsertAsync(new MailAccountSettings
+        {
+            Name = "bot-" + Guid.NewGuid().ToString("N")[..8], Email = "bot@localhost", Login = "bot@localhost", Password = await encryption.EncryptValue("botpass"),
+            Protocols = [new MailAccountSettingsProtocol { Protocol = MailProtocols.Imap, Host = "127.0.0.1", Port = 10143 }]
+        });
+        var awaiting = scope.ServiceProvider.GetRequiredService<IWorkflowAwaitingStateService>();
+        var sender = ActivityParametersSerializer.Serialize(
+            [new SelectorParameter<SelectorData.LongData>("SenderMailAccountId", true, ParameterSourceTypes.MailAccount, false) { Value = new(bot.Id) }]);
+        var (answered, unanswered) = (new WorkflowAwaitingStateModelCreate(), new WorkflowAwaitingStateModelCreate());
+        foreach (var state in new[] { answered, unanswered })
+        {
+            (state.WorkflowSchemaId, state.WorkflowInstanceId, state.ActivityId) = (7, Guid.NewGuid(), Guid.NewGuid());
+            (state.UniqueName, state.Payload) = (typeof(ConfirmationActivity).FullName!, sender);
+            await awaiting.AddAwaitingStateAsync(state);
+        }
+
+        var published = new List<WorkflowReadyToResumeMessage>();
+        var observer = new InternalEventObserver<WorkflowReadyToResumeMessage>(m => { lock (published) published.Add(m); return Task.CompletedTask; })
+            .Subscribe(master.Services.GetRequiredService<InternalEventObservable<WorkflowReadyToResumeMessage>>());
+        // The reply the recipient sends with the answer link: its subject is the JSON of the request mail.
+        using (var imap = new MailKit.Net.Imap.ImapClient())
+        {
+            await imap.ConnectAsync("127.0.0.1", 10143, MailKit.Security.SecureSocketOptions.None);
+            await imap.AuthenticateAsync("bot@localhost", "botpass");
+            var reply = new MimeKit.MimeMessage(
+                [MimeKit.MailboxAddress.Parse("boss@localhost")], [MimeKit.MailboxAddress.Parse("bot@localhost")],
+                System.Text.Json.JsonSerializer.Serialize(new { activityKey = $"{answered.WorkflowInstanceId}|{answered.ActivityId}", path = "2" }),
+                new MimeKit.TextPart("plain") { Text = "" });
+            await imap.Inbox.AppendAsync(new MailKit.AppendRequest(reply));
+        }
+        try
+        {
+            var scheduler = await master.Services.GetRequiredService<Quartz.ISchedulerFactory>().GetScheduler();
+            await scheduler.TriggerJob(GalmeRo.BusinessLogic.QuartzJobs.BackgroundJobs.CheckConfirmationResponsesJob.Key);
+            for (var i = 0; i < 100 && published.Count == 0; i++) await Task.Delay(100);
+        }
+        finally
+        {
+            observer.Unsubscribe();
+        }
+
+        var message = Assert.Single(published);
+        Assert.Equal((7L, answered.WorkflowInstanceId, answered.ActivityId, "2"), (message.WorkflowSchemaId, message.WorkflowInstanceId, message.ActivityId, Assert.Single(message.Parameters)));
+        foreach (var state in new[] { answered, unanswered })
+            await awaiting.RemoveAwaitingStateAsync(state.WorkflowInstanceId, state.ActivityId!.Value);
     }
 }
 

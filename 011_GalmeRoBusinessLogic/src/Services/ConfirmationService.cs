@@ -40,7 +40,7 @@ namespace GalmeRo.BusinessLogic.Services
                 // The subject carries the activity key and the chosen answer key as JSON, so a
                 // reply can be matched to its activity.
                 string confirmationSer =
-                    System.Text.Json.JsonSerializer.Serialize(new { activityUniqKey = activityUniqKey, answer = keyValue.Key });
+                    System.Text.Json.JsonSerializer.Serialize(new { activityKey = activityUniqKey, path = keyValue.Key });
                 // The JSON is HTML-encoded so its quotes do not end the href attribute. The link
                 // text is inserted as given.
                 jsonButtonList.Add(

@@ -61,8 +61,8 @@ public sealed class MailAccountsService : IMailAccountsService
     /// <inheritdoc />
     public async Task<MailAccountSettings[]> GetListByIdAsync(long[] ids)
     {
-        // The projection copies only the listed columns, so Protocols stays unset here and only
-        // the account password and client secret get decrypted for these results.
+        // The projection copies only the listed columns with the protocols, whose passwords are
+        // decrypted with the account password and client secret.
         var settingsArray = await _db.QueryAsync<MailAccountSettings, MailAccountSettings[]>(query => query.Where(x => ids.Contains(x.Id)).Select(s => new MailAccountSettings
         {
             Id = s.Id,
@@ -76,7 +76,11 @@ public sealed class MailAccountsService : IMailAccountsService
             SmtpEnableSsl = s.SmtpEnableSsl,
             UseDefaultCredentials = s.UseDefaultCredentials,
             IsDefault = s.IsDefault,
-            ExtendedSettings = s.ExtendedSettings
+            ExtendedSettings = s.ExtendedSettings,
+            AuthenticationType = s.AuthenticationType,
+            EnableSsl = s.EnableSsl,
+            UseDifferentEmailCredentials = s.UseDifferentEmailCredentials,
+            Protocols = s.Protocols
         }).ToArrayAsync());
 
         foreach (var settings in settingsArray)
