@@ -272,7 +272,8 @@ public static class MasterStartup
 
 /// <summary>
 /// What the start runs beside the requests: frees the resources of a previous run, puts the stored
-/// schedules on the scheduler, then keeps the cleaner going until the host stops.
+/// schedules on the scheduler, loads the custom activity plug-ins, then keeps the cleaner going until
+/// the host stops.
 /// </summary>
 public sealed class MasterBackgroundService(IServiceScopeFactory scopeFactory) : BackgroundService
 {
@@ -281,6 +282,7 @@ public sealed class MasterBackgroundService(IServiceScopeFactory scopeFactory) :
         using var scope = scopeFactory.CreateScope();
         await scope.ServiceProvider.GetRequiredService<IFreeResourcesService>().StartAsync();
         await scope.ServiceProvider.GetRequiredService<ISchedulerService>().CheckScheduleAsync();
+        scope.ServiceProvider.GetRequiredService<GalmeRo.Workflows.Services.Contracts.IWorkflowService>().RegisterCustomActivities();
         await scope.ServiceProvider.GetRequiredService<ICleanerHostedService>().ExecuteAsync(stoppingToken);
     }
 }
