@@ -167,6 +167,15 @@ public class WorkflowJobsTests(MasterFixture master)
         Assert.Equal(["Count", "If", "Parse", "Recover", "Start", "Then"], logs.Select(l => l.ActivityName).Order());
         Assert.Contains("JsonSerializationException", logs.Single(l => l.ActivityName == "Parse").Comment);
         Assert.All(logs, l => Assert.NotNull(l.EndTime));
+
+        // Without a connection from its error port the same failure fails the run.
+        sequence.Connections.RemoveAll(x => x.SourceId == parse.Id && x.SourcePort == nameof(PortOutcomes.Failed));
+        var strict = await scope.ServiceProvider.GetRequiredService<IWorkflowSchemaService>()
+            .CreateAsync(new WorkflowSchemaModelCreate { Name = "strict-" + tag, Description = "", ActivitySequence = sequence });
+        await workflows.RunWorkflowAsync(strict, WorkflowStartTypes.Api, [], CancellationToken.None);
+        (history, logs) = await ReadRunAsync(scope.ServiceProvider, strict);
+        Assert.Equal(ProcessStatus.Failed, Assert.Single(history).Status);
+        Assert.DoesNotContain(logs, l => l.ActivityName is "Parsed" or "Recover");
     }
 
     [Fact]
