@@ -302,8 +302,8 @@ public class WorkflowJobsTests(MasterFixture master)
         var encryption = scope.ServiceProvider.GetRequiredService<GalmeRo.Common.Services.Abstractions.IEncryptionService>();
         var bot = await InsertAsync(new MailAccountSettings
         {
-            Name = "bot-" + Guid.NewGuid().ToString("N")[..8], Email = "bot@localhost", Login = "bot@localhost", Password = await encryption.EncryptValue("botpass"),
-            Protocols = [new MailAccountSettingsProtocol { Protocol = MailProtocols.Imap, Host = "127.0.0.1", Port = 10143 }]
+            Name = "bot-" + Guid.NewGuid().ToString("N")[..8], Email = "bot@localhost", Login = "bot@localhost", Password = await encryption.EncryptValue("events"),
+            Protocols = [new MailAccountSettingsProtocol { Protocol = MailProtocols.Imap, Host = "127.0.0.1", Port = 1143 }]
         });
         var awaiting = scope.ServiceProvider.GetRequiredService<IWorkflowAwaitingStateService>();
         var sender = ActivityParametersSerializer.Serialize(
@@ -322,8 +322,8 @@ public class WorkflowJobsTests(MasterFixture master)
         // The reply the recipient sends with the answer link: its subject is the JSON of the request mail.
         using (var imap = new MailKit.Net.Imap.ImapClient())
         {
-            await imap.ConnectAsync("127.0.0.1", 10143, MailKit.Security.SecureSocketOptions.None);
-            await imap.AuthenticateAsync("bot@localhost", "botpass");
+            await imap.ConnectAsync("127.0.0.1", 1143, MailKit.Security.SecureSocketOptions.None);
+            await imap.AuthenticateAsync("bot@localhost", "events");
             var reply = new MimeKit.MimeMessage(
                 [MimeKit.MailboxAddress.Parse("boss@localhost")], [MimeKit.MailboxAddress.Parse("bot@localhost")],
                 System.Text.Json.JsonSerializer.Serialize(new { activityKey = $"{answered.WorkflowInstanceId}|{answered.ActivityId}", path = "2" }),
