@@ -1,0 +1,155 @@
+using GalmeRo.BusinessLogic.Abstractions.Auth;
+using GalmeRo.BusinessLogic.Abstractions.Models.MasterUser;
+using GalmeRo.BusinessLogic.Abstractions.Services;
+using GalmeRo.Common.Enums;
+using GalmeRo.Common.Filters.Models.Filters;
+using GalmeRo.Common.Models.Entities;
+using GalmeRo.Common.Models.Enums;
+using GalmeRo.Common.Services.Abstractions;
+using GalmeRo.Common.UserAuth;
+using GalmeRo.Common.ViewModels.Lists;
+using GalmeRo.Infrastructure.UserAuth;
+using System.Security.Claims;
+using GalmeRo.BusinessLogic.Abstractions.Cache;
+using GalmeRo.Common.Constants;
+using GalmeRo.Common.Identity;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Identity;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace GalmeRo.Tests;
+
+[Collection(nameof(MasterCollection))]
+public class UserAndSystemJobsTests(MasterFixture master)
+{
+    private static MasterUserModel NewUser(string name, params string[] roles) => new()
+    {
+        UserName = name, Email = name + "@example.org", Password = "Pa$$word1", ConfirmPassword = "Pa$$word1",
+        PasswordChangeRequired = false, Status = UserStatus.Active, UserRoles = [.. roles], UserGroups = [],
+    };
+
+    [Fact]
+    public async Task J2_users_are_created_listed_edited_locked_unblocked_and_deleted()
+    {
+        using var scope = master.Services.CreateScope();
+        var sp = scope.ServiceProvider;
+        var list = sp.GetRequiredService<IUserListService>();
+        var read = sp.GetRequiredService<IUserReadService>();
+        var write = sp.GetRequiredService<IUserWriteService>();
+        var lockOut = sp.GetRequiredService<ILockOutManager>();
+
+        var ann = ((MasterUserOperationResult.Succeed)await list.CreateMasterUser(NewUser("j2ann", "Developer"))).User;
+        var bob = ((MasterUserOperationResult.Succeed)await list.CreateMasterUser(NewUser("j2bob", "Business analyst"))).User;
+        var duplicate = (MasterUserOperationResult.Failed)await list.CreateMasterUser(NewUser("J2ANN"));
+        Assert.Equal("DuplicateUserName", Assert.Single(duplicate.Result.Errors).Code);
+
+        var listed = await list.ListAsync(new UserListFilter { SearchTerm = "j2" }, [], 0, 10);
+        Assert.Equal(["j2ann", "j2bob"], listed.Items.Select(i => i.UserName).Order());
+        Assert.Equal(["Business analyst"], (await list.GetByIdAsync(Guid.Parse(bob.Id))).UserRoleNames);
+
+        var edited = await list.FullUpdateUser(Guid.Parse(ann.Id), new MasterUserUpdateModel
+            { UserName = "j2anna", Email = "anna@example.org", UserRoles = ["Admin", "Developer"], UserGroups = [] });
+        Assert.IsType<MasterUserOperationResult.Succeed>(edited);
+        Assert.Equal("anna@example.org", (await read.FindByNameAsync("j2anna"))!.Email);
+        Assert.Equal(["Admin", "Developer"], (await read.GetRolesAsync(ann.Id))!.Order());
+
+        // five failed sign-ins lock the account for a while; the unblocker lifts it only once expired
+        HandleFailedLoginAttemptResult attempt = null!;
+        for (var i = 0; i < 5; i++)
+            attempt = await lockOut.HandleFailedLoginAttemptAsync((await read.FindByIdAsync(bob.Id))!, SignInResult.Failed, false,
+                new AuthenticationContext("j2bob", "wrong", false, "127.0.0.1"));
+        Assert.True(attempt.IsLockedOut);
+        Assert.True(lockOut.IsLockedOut((await read.FindByIdAsync(bob.Id))!));
+        var unblock = sp.GetRequiredService<IUserUnblockService>();
+        await unblock.UnlockUser(bob.Id);
+        Assert.NotNull((await read.FindByIdAsync(bob.Id))!.LockoutEnd);
+        await lockOut.SetLockoutEndAsync(bob.Id, DateTimeOffset.UtcNow.AddMinutes(-1));
+        await unblock.UnlockUser(bob.Id);
+        Assert.False(lockOut.IsLockedOut((await read.FindByIdAsync(bob.Id))!));
+
+        // an administrator's block and unblock
+        Assert.IsType<UserLockoutResult.OperationSucceeded>(await list.LockUser(Guid.Parse(bob.Id), "holiday"));
+        Assert.True(lockOut.IsLockedOut((await read.FindByIdAsync(bob.Id))!));
+        Assert.IsType<UserLockoutResult.OperationSucceeded>(await list.UnlockUser(Guid.Parse(bob.Id), "back"));
+        Assert.False(lockOut.IsLockedOut((await read.FindByIdAsync(bob.Id))!));
+        Assert.IsType<UserLockoutResult.UserNotFound>(await list.LockUser(Guid.NewGuid(), "nobody"));
+
+        // password history: a password used before is refused while the history is on
+        var hashing = sp.GetRequiredService<IPasswordHashingService>();
+        Assert.True(hashing.VerifyPassword(bob.Id, "secret", hashing.HashPassword(bob.Id, "secret")));
+        Assert.NotEqual(hashing.HashPassword(bob.Id, "secret"), hashing.HashPassword(ann.Id, "secret"));
+        var security = sp.GetRequiredService<SecurityConfiguration>();
+        security.PasswordHistoryLength = 3;
+        try
+        {
+            Assert.True((await write.ChangePasswordAsync(bob.Id, "Pa$$word1", "Pa$$word2")).Succeeded);
+            var reused = await write.ChangePasswordAsync(bob.Id, "Pa$$word2", "Pa$$word2");
+            Assert.False(reused.Succeeded);
+            Assert.True(await write.CheckPasswordAsync(bob.Id, "Pa$$word2"));
+        }
+        finally
+        {
+            security.PasswordHistoryLength = 0;
+        }
+
+        // user settings and table settings
+        var settings = sp.GetRequiredService<IUserSettingsService>();
+        await settings.AddOrUpdateAsync(new UserSettings { UserId = Guid.Parse(bob.Id), NavBarCollapsed = true });
+        await settings.AddOrUpdateAsync(new UserSettings { UserId = Guid.Parse(bob.Id), NavBarCollapsed = false, ShowIdpSubmenu = true });
+        var stored = (await settings.GetUserSettingsAsync(Guid.Parse(bob.Id)))!;
+        Assert.True(stored.ShowIdpSubmenu && !stored.NavBarCollapsed);
+        var tables = sp.GetRequiredService<ITableSettingsService>();
+        var user = sp.GetRequiredService<IMasterUser>();
+        await tables.UpdateTimerStatusAsync("Agents", false, user);
+        await tables.UpdateTimerStatusAsync("Hosts", true, user);
+        Assert.False((await tables.ListTableSettingsAsync("Agents")).AutoRefreshEnabled);
+        Assert.Equal(30, (await tables.ListTableSettingsAsync("Hosts")).AutoRefreshInterval);
+
+        Assert.IsType<MasterUserOperationResult.Succeed>(await list.DeleteMasterUser(Guid.Parse(bob.Id)));
+        Assert.Null(await read.FindByIdAsync(bob.Id));
+        Assert.Null(await settings.GetUserSettingsAsync(Guid.Parse(bob.Id)));
+        Assert.IsType<MasterUserOperationResult.Failed>(await list.DeleteMasterUser(Guid.Parse(bob.Id)));
+    }
+    [Fact]
+    public async Task J3_a_role_gives_its_permissions_to_its_users_and_the_seeded_roles_carry_their_sets()
+    {
+        using var scope = master.Services.CreateScope();
+        var sp = scope.ServiceProvider;
+        var roleWrite = sp.GetRequiredService<IRoleWriteService>();
+        var roleRead = sp.GetRequiredService<IRoleReadService>();
+
+        var role = new MasterAppRole { Name = "j3 operator" };
+        Assert.True((await roleWrite.CreateAsync(role)).Succeeded);
+        foreach (var permission in new[] { PermissionEnum.DataQueueRead, PermissionEnum.RpaParameterRead })
+            Assert.True((await roleWrite.AddClaimAsync(role.Id, new Claim(UserRoles.ROLE_PERMISSION_CLAIM_TYPE, permission.ToString()))).Succeeded);
+        Assert.False((await roleWrite.AddClaimAsync(Guid.NewGuid().ToString(), new Claim(UserRoles.ROLE_PERMISSION_CLAIM_TYPE, "AgentRead"))).Succeeded);
+        var user = ((MasterUserOperationResult.Succeed)await sp.GetRequiredService<IUserListService>().CreateMasterUser(NewUser("j3carl", "j3 operator"))).User;
+
+        Assert.Equal([PermissionEnum.DataQueueRead, PermissionEnum.RpaParameterRead],
+            (await sp.GetRequiredService<IMasterUserCacheService>().GetOrCreateAsync(user.Id)).UserRolesPermissionList.Order());
+        Assert.Equal([Guid.Parse(user.Id)], await sp.GetRequiredService<IRolesService>().GetDependentUserIdsAsync(role.Id));
+        var listed = await sp.GetRequiredService<IRoleListService>().ListAsync(new RolesListFilter { SearchTerm = "j3" }, null, 0, 10);
+        Assert.Equal("j3 operator", Assert.Single(listed.Items).Name);
+
+        SignIn(sp, user);
+        var current = sp.GetRequiredService<IMasterUser>();
+        Assert.True(await current.HasPermissionAsync(PermissionEnum.RpaParameterRead));
+        Assert.False(await current.HasPermissionAsync(PermissionEnum.RpaParameterDelete));
+
+        foreach (var (name, permissions) in new[] { (UserRoles.ADMIN_ROLE, UserRoles.ADMIN_ROLE_PERMISSIONS),
+                     (UserRoles.DEVELOPER_ROLE, UserRoles.DEVELOPER_ROLE_PERMISSIONS), (UserRoles.BUSINESS_ANALYST_ROLE, UserRoles.BUSINESS_ANALYST_ROLE_PERMISSIONS) })
+        {
+            var claims = await roleRead.GetClaimsAsync((await roleRead.FindByNameAsync(name))!.Id);
+            Assert.Equal(permissions.Order(), claims.Where(c => c.Type == UserRoles.ROLE_PERMISSION_CLAIM_TYPE).Select(c => c.Value).Order());
+        }
+    }
+
+    /// <summary>
+    /// The request's signed-in user, as the sign-in puts it on the HttpContext.
+    /// </summary>
+    private static void SignIn(IServiceProvider sp, MasterAppUser user) =>
+        sp.GetRequiredService<IHttpContextAccessor>().HttpContext = new DefaultHttpContext
+        {
+            User = new ClaimsPrincipal(new ClaimsIdentity([new Claim(ClaimTypes.NameIdentifier, user.Id), new Claim(ClaimTypes.Name, user.UserName!)], "test")),
+        };
+}
