@@ -13,8 +13,13 @@ using System.Security.Claims;
 using GalmeRo.BusinessLogic.Abstractions.Cache;
 using GalmeRo.Common.Constants;
 using GalmeRo.Common.Identity;
+using GalmeRo.Common.Exceptions;
+using GalmeRo.Common.Infrastructure;
+using GalmeRo.BusinessLogic.Abstractions.Models.Audit;
+using GalmeRo.Infrastructure;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Identity;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace GalmeRo.Tests;
@@ -142,6 +147,85 @@ public class UserAndSystemJobsTests(MasterFixture master)
             var claims = await roleRead.GetClaimsAsync((await roleRead.FindByNameAsync(name))!.Id);
             Assert.Equal(permissions.Order(), claims.Where(c => c.Type == UserRoles.ROLE_PERMISSION_CLAIM_TYPE).Select(c => c.Value).Order());
         }
+    }
+
+    [Fact]
+    public async Task J4_a_user_sees_only_the_records_of_the_access_groups_given_to_its_user_group()
+    {
+        using var scope = master.Services.CreateScope();
+        var sp = scope.ServiceProvider;
+        var accessGroups = sp.GetRequiredService<IAccessGroupsService>();
+        var factory = sp.GetRequiredService<IMasterDatabaseFactory>();
+
+        var sales = await accessGroups.CreateAsync(new AccessGroup { Name = "j4 sales" });
+        var finance = await accessGroups.CreateAsync(new AccessGroup { Name = "j4 finance" });
+        var team = await sp.GetRequiredService<IUserGroupsService>().CreateAsync(new UserGroup { Name = "j4 team" });
+        var developer = await sp.GetRequiredService<IRoleReadService>().FindByNameAsync(UserRoles.DEVELOPER_ROLE);
+        await accessGroups.AddAccessGroupUserGroupAsync(sales.Id, team.Id, Guid.Parse(developer!.Id));
+        var member = NewUser("j4dora", UserRoles.DEVELOPER_ROLE) with { UserGroups = [team.Id] };
+        var user = ((MasterUserOperationResult.Succeed)await sp.GetRequiredService<IUserListService>().CreateMasterUser(member)).User;
+        var parameters = new[] { ("j4.sales", (long?)sales.Id), ("j4.finance", finance.Id), ("j4.open", null) }
+            .Select(p => new RpaParameter { Key = p.Item1, Value = "v", AccessGroupId = p.Item2 }).ToList();
+        await factory.RunInTransactionAsync(async db =>
+        {
+            foreach (var parameter in parameters) db.Insert(parameter);
+            await db.CommitAsync();
+        });
+
+        SignIn(sp, user);
+        var seen = await factory.QueryAsync<RpaParameter, List<string>>(q => q.Where(p => p.Key.StartsWith("j4.")).Select(p => p.Key).ToListAsync());
+        Assert.Equal(["j4.open", "j4.sales"], seen.Order());
+        Assert.Equal([sales.Id], await sp.GetRequiredService<IMasterUser>().GetAccessGroupIdsAsync());
+        Assert.Equal("j4.sales", (await factory.GetByIdAsync<RpaParameter>(parameters[0].Id))!.Key);
+        await Assert.ThrowsAsync<NotAuthorizedException>(() => factory.GetByIdAsync<RpaParameter>(parameters[1].Id));
+    }
+
+    [Fact]
+    public async Task J21_actions_write_audit_entries_and_admin_history_that_the_lists_read_back()
+    {
+        using var scope = master.Services.CreateScope();
+        var sp = scope.ServiceProvider;
+        var users = sp.GetRequiredService<IUserListService>();
+        var helper = sp.GetRequiredService<IAuditHelperService>();
+        var audit = sp.GetRequiredService<IAuditService>();
+
+        var eve = ((MasterUserOperationResult.Succeed)await users.CreateMasterUser(NewUser("j21eve"))).User;
+        await users.LockUser(Guid.Parse(eve.Id), "holiday");
+        await users.UnlockUser(Guid.Parse(eve.Id), "back");
+        Assert.IsType<UserLockoutResult.UserNotFound>(await users.LockUser(Guid.NewGuid(), "j21 nobody"));
+        await helper.AddAuditRecord(LoggableAction.Create, Sections.Roles.ToString(), 5, "role made", "j21 role");
+
+        // with detailed audit on, plain create/update/delete records give way to the detailed ones, except in the
+        // sections that no entity change covers (the roles here)
+        MasterFeatureManager.InitializedFeatureManagement(new ConfigurationBuilder()
+            .AddInMemoryCollection([new("FeatureManagement:IsDetailedAuditEnabled", "true")]).Build());
+        try
+        {
+            await helper.AddAuditRecord(LoggableAction.Update, Sections.Roles.ToString(), 5, "kept", "j21 role");
+            await helper.AddAuditRecord(LoggableAction.Update, Sections.Users.ToString(), 6, "skipped", "j21eve");
+            await audit.AddAuditRecordAnywayAsync(new AuditRecord("admin", LoggableAction.Update, Sections.Users.ToString(),
+                "renamed", ChangedObject: "6", ChangedObjectName: "j21eve", PropertyName: "Name", OldValue: "a", NewValue: "b"));
+        }
+        finally
+        {
+            MasterFeatureManager.InitializedFeatureManagement(sp.GetRequiredService<IConfiguration>());
+        }
+
+        var filter = new AuditListFilter { CustomFilters = [new CustomFilterItem { FieldId = "ChangedObjectName",
+            ValueType = FilterValueTypes.String, ConditionOperator = FilterConditions.StartsWith, Value = "j21" }] };
+        var entries = (await audit.ListAsync(filter, [], 0, 50)).Items;
+        Assert.Equal(["Create Users j21eve", "Update Admin j21eve holiday", "Update Admin j21eve back", "Create Roles j21 role role made",
+                "Update Roles j21 role kept", "Update Users j21eve renamed Name a>b"],
+            entries.OrderBy(e => e.Id).Select(e => $"{e.Action} {e.Sections} {e.ChangedObjectName} {e.Comment}".Replace("User has been created with roles:  and groups: ", "").Trim()
+                + (string.IsNullOrEmpty(e.PropertyName) ? "" : $" {e.PropertyName} {e.OldValue}>{e.NewValue}")));
+        var roleEntries = await audit.ListAsync(new AuditListFilter { CustomFilters = [.. filter.CustomFilters,
+            new CustomFilterItem { FilterElement = FilterElements.Sections, ValueType = FilterValueTypes.SelectOneOf, Value = "Roles" }] }, [], 0, 1);
+        Assert.Equal(2, roleEntries.Total);
+        Assert.Single(roleEntries.Items);
+
+        var history = await sp.GetRequiredService<IAdminHistoryListService>().ListAsync(new AdminHistoryListFilter { UserId = eve.Id }, [], 0, 10);
+        Assert.Equal(["Blocked User blocked. Comment: holiday", "Active User unblocked. Comment: back"],
+            history.Items.OrderBy(h => h.Id).Select(h => $"{h.Status} {h.Comment}"));
     }
 
     /// <summary>
