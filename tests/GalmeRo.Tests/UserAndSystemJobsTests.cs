@@ -43,26 +43,26 @@ public class UserAndSystemJobsTests(MasterFixture master)
         var write = sp.GetRequiredService<IUserWriteService>();
         var lockOut = sp.GetRequiredService<ILockOutManager>();
 
-        var ann = ((MasterUserOperationResult.Succeed)await list.CreateMasterUser(NewUser("j2ann", "Developer"))).User;
-        var bob = ((MasterUserOperationResult.Succeed)await list.CreateMasterUser(NewUser("j2bob", "Business analyst"))).User;
-        var duplicate = (MasterUserOperationResult.Failed)await list.CreateMasterUser(NewUser("J2ANN"));
+        var ann = ((MasterUserOperationResult.Succeed)await list.CreateMasterUser(NewUser("j2-ann", "Developer"))).User;
+        var bob = ((MasterUserOperationResult.Succeed)await list.CreateMasterUser(NewUser("j2-bob", "Business analyst"))).User;
+        var duplicate = (MasterUserOperationResult.Failed)await list.CreateMasterUser(NewUser("J2-ANN"));
         Assert.Equal("DuplicateUserName", Assert.Single(duplicate.Result.Errors).Code);
 
-        var listed = await list.ListAsync(new UserListFilter { SearchTerm = "j2" }, [], 0, 10);
-        Assert.Equal(["j2ann", "j2bob"], listed.Items.Select(i => i.UserName).Order());
+        var listed = await list.ListAsync(new UserListFilter { SearchTerm = "j2-" }, [], 0, 10);
+        Assert.Equal(["j2-ann", "j2-bob"], listed.Items.Select(i => i.UserName).Order());
         Assert.Equal(["Business analyst"], (await list.GetByIdAsync(Guid.Parse(bob.Id))).UserRoleNames);
 
         var edited = await list.FullUpdateUser(Guid.Parse(ann.Id), new MasterUserUpdateModel
-            { UserName = "j2anna", Email = "anna@example.org", UserRoles = ["Admin", "Developer"], UserGroups = [] });
+            { UserName = "j2-anna", Email = "anna@example.org", UserRoles = ["Admin", "Developer"], UserGroups = [] });
         Assert.IsType<MasterUserOperationResult.Succeed>(edited);
-        Assert.Equal("anna@example.org", (await read.FindByNameAsync("j2anna"))!.Email);
+        Assert.Equal("anna@example.org", (await read.FindByNameAsync("j2-anna"))!.Email);
         Assert.Equal(["Admin", "Developer"], (await read.GetRolesAsync(ann.Id))!.Order());
 
         // five failed sign-ins lock the account for a while; the unblocker lifts it only once expired
         HandleFailedLoginAttemptResult attempt = null!;
         for (var i = 0; i < 5; i++)
             attempt = await lockOut.HandleFailedLoginAttemptAsync((await read.FindByIdAsync(bob.Id))!, SignInResult.Failed, false,
-                new AuthenticationContext("j2bob", "wrong", false, "127.0.0.1"));
+                new AuthenticationContext("j2-bob", "wrong", false, "127.0.0.1"));
         Assert.True(attempt.IsLockedOut);
         Assert.True(lockOut.IsLockedOut((await read.FindByIdAsync(bob.Id))!));
         var unblock = sp.GetRequiredService<IUserUnblockService>();
