@@ -17,6 +17,10 @@ using GalmeRo.Common.Exceptions;
 using GalmeRo.Common.Infrastructure;
 using GalmeRo.BusinessLogic.Abstractions.Models.Audit;
 using GalmeRo.Infrastructure;
+using GalmeRo.Common.ViewModels;
+using System.Text.Json;
+using GalmeRo.BusinessLogic.Abstractions.Models.Cleaner;
+using GalmeRo.BusinessLogic.Abstractions.UserAuth;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
@@ -226,6 +230,97 @@ public class UserAndSystemJobsTests(MasterFixture master)
         var history = await sp.GetRequiredService<IAdminHistoryListService>().ListAsync(new AdminHistoryListFilter { UserId = eve.Id }, [], 0, 10);
         Assert.Equal(["Blocked User blocked. Comment: holiday", "Active User unblocked. Comment: back"],
             history.Items.OrderBy(h => h.Id).Select(h => $"{h.Status} {h.Comment}"));
+    }
+
+    [Fact]
+    public async Task J25_a_stored_filter_set_applies_to_the_role_list_and_the_lookups_answer_from_the_database()
+    {
+        using var scope = master.Services.CreateScope();
+        var sp = scope.ServiceProvider;
+        foreach (var name in new[] { "j25 alpha", "j25 beta", "x25 gamma" })
+            await sp.GetRequiredService<IRoleWriteService>().CreateAsync(new MasterAppRole { Name = name });
+        var stored = sp.GetRequiredService<IStoredFiltersService>();
+        var user = sp.GetRequiredService<IMasterUser>();
+        var fields = new FilterSettingsViewModel([], [new FilterFieldDefinitionModel("Name", "Name", null)]);
+
+        // an item whose field the list no longer offers is dropped when the set is read
+        var id = await stored.Update(new StoredFilterSetModel { Title = "j25 roles", ListName = "Roles", CustomFilters =
+        [
+            new CustomFilterItem { FieldId = "Name", ConditionOperator = FilterConditions.StartsWith, Value = "j25" },
+            new CustomFilterItem { FieldId = "Gone", ConditionOperator = FilterConditions.Contains, Value = "x" },
+        ] }, fields, user);
+        await stored.Update(new StoredFilterSetModel { Title = "a spare", ListName = "Roles" }, fields, user);
+        await stored.ToggleFavoriteStatus(id, true);
+        var sets = await stored.List("Roles", fields, user);
+        Assert.Equal(["j25 roles", "a spare"], sets.Select(s => s.Title));
+        Assert.Equal("Name", Assert.Single(sets[0].CustomFilters).FieldId);
+
+        var roles = await sp.GetRequiredService<IRoleListService>().ListAsync(new RolesListFilter { CustomFilters = sets[0].CustomFilters }, null, 0, 10);
+        Assert.Equal(["j25 alpha", "j25 beta"], roles.Items.Select(r => r.Name).Order());
+        Assert.Equal(["j25 alpha", "j25 beta"], (await sp.GetRequiredService<IFiltersService>().ListUserRolesAsync("j25", null)).Select(p => p.Title));
+
+        // dictionary names are matched without case, so a name given twice is stored once
+        var dictionary = sp.GetRequiredService<IDictionaryService>();
+        await dictionary.EnsureItemsExistAsync<DependencyTag>(["j25ocr", " j25pdf "]);
+        var tags = await dictionary.EnsureItemsExistAsync<DependencyTag>(["J25OCR", "j25pdf", "j25xml"]);
+        Assert.Contains(tags, t => t.Name == "j25xml");
+        Assert.Equal(3, await sp.GetRequiredService<IMasterDatabaseFactory>().CountAsync<DependencyTag>(t => t.Name.StartsWith("j25")));
+    }
+
+    [Fact]
+    public async Task J26_caches_follow_role_changes_and_the_log_cleaner_removes_the_oldest_logs()
+    {
+        using var scope = master.Services.CreateScope();
+        var sp = scope.ServiceProvider;
+
+        var cache = sp.GetRequiredService<IMemoryCacheService<string>>();
+        var calls = 0;
+        Task<string> Build() => Task.FromResult($"built {++calls}");
+        Assert.Equal("built 1", await cache.GetCacheOrAddNewAsync("j26", Build));
+        Assert.Equal("built 1", await cache.GetCacheOrAddNewAsync("j26", Build));
+        cache.Remove("j26");
+        Assert.False(cache.Exists("j26"));
+
+        // a cached user keeps its permissions until the cache is updated; an uncached one is not built by an update
+        var role = new MasterAppRole { Name = "j26 reader" };
+        await sp.GetRequiredService<IRoleWriteService>().CreateAsync(role);
+        var users = sp.GetRequiredService<IUserListService>();
+        var fay = ((MasterUserOperationResult.Succeed)await users.CreateMasterUser(NewUser("j26fay", role.Name))).User;
+        var gil = ((MasterUserOperationResult.Succeed)await users.CreateMasterUser(NewUser("j26gil", role.Name))).User;
+        var userCache = sp.GetRequiredService<IMasterUserCacheService>();
+        Assert.Empty((await userCache.GetOrCreateAsync(fay.Id)).UserRolesPermissionList);
+        await sp.GetRequiredService<IRoleWriteService>().AddClaimAsync(role.Id, new Claim(UserRoles.ROLE_PERMISSION_CLAIM_TYPE, "HostRead"));
+        Assert.Empty((await userCache.GetOrCreateAsync(fay.Id)).UserRolesPermissionList);
+        await userCache.UpdateAsync([Guid.Parse(fay.Id), Guid.Parse(gil.Id)]);
+        Assert.Equal([PermissionEnum.HostRead], (await userCache.GetOrCreateAsync(fay.Id)).UserRolesPermissionList);
+        Assert.False(sp.GetRequiredService<IMemoryCacheService<MasterUserCache>>().Exists(gil.Id));
+
+        // ten logs from a day long past: the statistic counts those before a date, the cleaner removes the oldest three
+        var day = new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        var factory = sp.GetRequiredService<IMasterDatabaseFactory>();
+        await factory.RunInTransactionAsync(async db =>
+        {
+            var queue = new WorkQueue { Name = "j26 queue" };
+            db.Insert(new WorkItem
+            {
+                WorkQueue = queue, CreationTime = day,
+                WorkDefinition = new WorkDefinition { Name = "j26 work", WorkQueue = queue, Project = new RpaProject { Name = "j26 project" } },
+                Logs = [.. Enumerable.Range(0, 10).Select(i => new WorkItemLog { Time = day.AddMinutes(i), Message = $"j26 log {i}" })],
+            });
+            await db.CommitAsync();
+        });
+        var cleaner = sp.GetRequiredService<IWorkItemLogCleanerService>();
+        Assert.Equal(new LogsStatistic(4, day.AddMinutes(3)), await cleaner.GetLogsStatisticAsync(new CleanerSettings { DateTo = day.AddMinutes(4) }));
+        await cleaner.CleanAsync(3);
+        Assert.Equal(new LogsStatistic(7, day.AddMinutes(9)), await cleaner.GetLogsStatisticAsync(new CleanerSettings { DateTo = day.AddDays(1) }));
+
+        // the cleaning reached the date of the last completed clean-up
+        var processes = sp.GetRequiredService<IBackgroundProcessService>();
+        foreach (var dateTo in new[] { day.AddMinutes(2), day.AddMinutes(5) })
+            await processes.AddProcessAsync(BackgroundAction.TaskHistoryClean, JsonSerializer.Serialize(new CleanerSettings { DateTo = dateTo }), "admin", BackgroundProcessState.Completed);
+        Assert.Equal(day.AddMinutes(5), await cleaner.GetLogsDeletionTimeAsync());
+        Assert.True(await processes.CheckStatesAsync(BackgroundAction.TaskHistoryClean, BackgroundProcessState.Completed));
+        Assert.False(await processes.CheckStatesAsync(BackgroundAction.TaskHistoryClean, BackgroundProcessState.InProgress));
     }
 
     /// <summary>
