@@ -25,6 +25,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.FeatureManagement;
 
 namespace GalmeRo.Tests;
 
@@ -321,6 +322,34 @@ public class UserAndSystemJobsTests(MasterFixture master)
         Assert.Equal(day.AddMinutes(5), await cleaner.GetLogsDeletionTimeAsync());
         Assert.True(await processes.CheckStatesAsync(BackgroundAction.TaskHistoryClean, BackgroundProcessState.Completed));
         Assert.False(await processes.CheckStatesAsync(BackgroundAction.TaskHistoryClean, BackgroundProcessState.InProgress));
+    }
+
+    [Fact]
+    public async Task J38_feature_flags_are_read_from_appsettings_and_a_missing_flag_is_off()
+    {
+        var features = master.Services.GetRequiredService<IFeatureManager>();
+        var file = new ConfigurationBuilder().AddJsonFile("appsettings.json").Build().GetSection("FeatureManagement")
+            .GetChildren().ToDictionary(f => f.Key, f => bool.Parse(f.Value!));
+        foreach (var (name, on) in file)
+            Assert.Equal(on, await features.IsEnabledAsync(name));
+        Assert.Equal(file["IsDetailedAuditEnabled"], MasterFeatureManager.IsDetailedAuditEnabled());
+        Assert.Equal(file["UserGroupToAccessGroupPermissions"], MasterFeatureManager.IsUserGroupToAccessGroupPermissions());
+        Assert.False(await features.IsEnabledAsync("Idp"));
+        Assert.False(MasterFeatureManager.IsIdp());
+
+        // a flag switched on in the settings is listed as enabled, and off again once the settings say so
+        MasterFeatureManager.InitializedFeatureManagement(new ConfigurationBuilder().AddJsonFile("appsettings.json")
+            .AddInMemoryCollection([new("FeatureManagement:UserGroupToAccessGroupPermissions", "true")]).Build());
+        try
+        {
+            Assert.True(MasterFeatureManager.IsUserGroupToAccessGroupPermissions());
+            Assert.Contains("UserGroupToAccessGroupPermissions", MasterFeatureManager.ListEnabledFeatures());
+        }
+        finally
+        {
+            MasterFeatureManager.InitializedFeatureManagement(master.Services.GetRequiredService<IConfiguration>());
+        }
+        Assert.DoesNotContain("UserGroupToAccessGroupPermissions", MasterFeatureManager.ListEnabledFeatures());
     }
 
     /// <summary>
