@@ -260,12 +260,28 @@ public class UserAndSystemJobsTests(MasterFixture master)
         Assert.Equal(["j25 alpha", "j25 beta"], roles.Items.Select(r => r.Name).Order());
         Assert.Equal(["j25 alpha", "j25 beta"], (await sp.GetRequiredService<IFiltersService>().ListUserRolesAsync("j25", null)).Select(p => p.Title));
 
+        // the data select list hides credentials; external data reads entities through a predicate, and a predicate
+        // naming what the entity lacks reads nothing
+        var factory = sp.GetRequiredService<IMasterDatabaseFactory>();
+        await factory.RunInTransactionAsync(async db =>
+        {
+            db.Insert(new RpaParameter { Key = "j25.url", Value = "http://x", Type = DataType.Text });
+            db.Insert(new RpaParameter { Key = "j25.login", Value = "secret", Type = DataType.StandardCredential });
+            await db.CommitAsync();
+        });
+        var data = (await sp.GetRequiredService<ISelectListService>().ListData(true)).Where(d => d.Key.StartsWith("j25.")).ToList();
+        Assert.Equal(["j25.login ******", "j25.url http://x"], data.Select(d => $"{d.Key} {d.Value}"));
+        var external = sp.GetRequiredService<IExternalDataAccessService>();
+        Assert.Equal(["j25.login", "j25.url"], (await external.ListEntriesAsync<RpaParameter, RpaParameter>(
+            p => p.Key.StartsWith("j25.") && p.Description == null, p => p, CancellationToken.None)).Select(p => p.Key).Order());
+        Assert.Empty(await external.ListEntriesAsync<RpaParameter, AccessGroup>(g => g.UserGroups != null, _ => new AccessGroup(), CancellationToken.None));
+
         // dictionary names are matched without case, so a name given twice is stored once
         var dictionary = sp.GetRequiredService<IDictionaryService>();
         await dictionary.EnsureItemsExistAsync<DependencyTag>(["j25ocr", " j25pdf "]);
         var tags = await dictionary.EnsureItemsExistAsync<DependencyTag>(["J25OCR", "j25pdf", "j25xml"]);
         Assert.Contains(tags, t => t.Name == "j25xml");
-        Assert.Equal(3, await sp.GetRequiredService<IMasterDatabaseFactory>().CountAsync<DependencyTag>(t => t.Name.StartsWith("j25")));
+        Assert.Equal(3, await factory.CountAsync<DependencyTag>(t => t.Name.StartsWith("j25")));
     }
 
     [Fact]
