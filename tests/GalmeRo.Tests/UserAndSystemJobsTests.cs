@@ -11,6 +11,7 @@ using GalmeRo.Common.ViewModels.Lists;
 using GalmeRo.Infrastructure.UserAuth;
 using System.Security.Claims;
 using GalmeRo.BusinessLogic.Abstractions.Cache;
+using GalmeRo.Common.Common;
 using GalmeRo.Common.Constants;
 using GalmeRo.Common.Identity;
 using GalmeRo.Common.Exceptions;
@@ -183,6 +184,16 @@ public class UserAndSystemJobsTests(MasterFixture master)
         Assert.Equal([sales.Id], await sp.GetRequiredService<IMasterUser>().GetAccessGroupIdsAsync());
         Assert.Equal("j4.sales", (await factory.GetByIdAsync<RpaParameter>(parameters[0].Id))!.Key);
         await Assert.ThrowsAsync<NotAuthorizedException>(() => factory.GetByIdAsync<RpaParameter>(parameters[1].Id));
+
+        // and may write only into its own access groups
+        Task Add(string key, long group) => factory.RunInTransactionAsync(async db =>
+        {
+            db.Insert(new RpaParameter { Key = key, Value = "v", AccessGroupId = group });
+            await db.CommitAsync();
+        });
+        await Add("j4.sales2", sales.Id);
+        await Assert.ThrowsAsync<NotAuthorizedException>(() => Add("j4.finance2", finance.Id));
+        Assert.Equal(1, await factory.CountAsync<RpaParameter>(p => p.Key.StartsWith("j4.") && p.Key.EndsWith("2"), SystemMasterUser.Create()));
     }
 
     [Fact]
