@@ -103,7 +103,15 @@ public static class MasterStartup
             };
         });
         services.AddAuthorization();
-        services.AddSingleton(configuration.GetSection(nameof(SecurityConfiguration)).Get<SecurityConfiguration>() ?? new SecurityConfiguration());
+        var security = configuration.GetSection(nameof(SecurityConfiguration)).Get<SecurityConfiguration>() ?? new SecurityConfiguration();
+        services.AddSingleton(security);
+        // The lockout rules of SecurityConfiguration are the Identity lockout options LockOutManager reads;
+        // the ones not set keep Identity's defaults.
+        services.Configure<IdentityOptions>(o =>
+        {
+            if (security.MaxFailedLoginAttempts > 0) o.Lockout.MaxFailedAccessAttempts = security.MaxFailedLoginAttempts;
+            if (security.UserLockoutMinutes > 0) o.Lockout.DefaultLockoutTimeSpan = TimeSpan.FromMinutes(security.UserLockoutMinutes);
+        });
 
         var sqlProvider = configuration.GetSqlProvider();
         var connectionString = configuration.GetDbConnectionString();

@@ -64,12 +64,16 @@ public class UserAndSystemJobsTests(MasterFixture master)
         Assert.Equal("anna@example.org", (await read.FindByNameAsync("j2-anna"))!.Email);
         Assert.Equal(["Admin", "Developer"], (await read.GetRolesAsync(ann.Id))!.Order());
 
-        // five failed sign-ins lock the account for a while; the unblocker lifts it only once expired
-        HandleFailedLoginAttemptResult attempt = null!;
-        for (var i = 0; i < 5; i++)
-            attempt = await lockOut.HandleFailedLoginAttemptAsync((await read.FindByIdAsync(bob.Id))!, SignInResult.Failed, false,
-                new AuthenticationContext("j2-bob", "wrong", false, "127.0.0.1"));
-        Assert.True(attempt.IsLockedOut);
+        // the configured number of failed sign-ins locks the account for the configured time
+        var security = sp.GetRequiredService<SecurityConfiguration>();
+        var attempts = new List<HandleFailedLoginAttemptResult>();
+        for (var i = 0; i < security.MaxFailedLoginAttempts; i++)
+            attempts.Add(await lockOut.HandleFailedLoginAttemptAsync((await read.FindByIdAsync(bob.Id))!, SignInResult.Failed, false,
+                new AuthenticationContext("j2-bob", "wrong", false, "127.0.0.1")));
+        Assert.Equal("Invalid login or password, 1 attempt(s) left", attempts[^2].Message);
+        Assert.True(attempts[^1].IsLockedOut && !attempts[^2].IsLockedOut);
+        var lockedUntil = (await read.FindByIdAsync(bob.Id))!.LockoutEnd!.Value;
+        Assert.InRange(lockedUntil - DateTimeOffset.UtcNow, TimeSpan.FromMinutes(security.UserLockoutMinutes - 1), TimeSpan.FromMinutes(security.UserLockoutMinutes));
         Assert.True(lockOut.IsLockedOut((await read.FindByIdAsync(bob.Id))!));
         var unblock = sp.GetRequiredService<IUserUnblockService>();
         await unblock.UnlockUser(bob.Id);
@@ -89,7 +93,6 @@ public class UserAndSystemJobsTests(MasterFixture master)
         var hashing = sp.GetRequiredService<IPasswordHashingService>();
         Assert.True(hashing.VerifyPassword(bob.Id, "secret", hashing.HashPassword(bob.Id, "secret")));
         Assert.NotEqual(hashing.HashPassword(bob.Id, "secret"), hashing.HashPassword(ann.Id, "secret"));
-        var security = sp.GetRequiredService<SecurityConfiguration>();
         security.PasswordHistoryLength = 3;
         try
         {
