@@ -181,6 +181,12 @@ public class UserAndSystemJobsTests(MasterFixture master)
             await db.CommitAsync();
         });
 
+        var eli = ((MasterUserOperationResult.Succeed)await sp.GetRequiredService<IUserListService>().CreateMasterUser(NewUser("j4eli"))).User;
+        var facade = sp.GetRequiredService<IUserGroupsFacadeListService>();
+        await facade.UpdateUserGroupParticipants(team.Id, [Guid.Parse(user.Id), Guid.Parse(eli.Id), Guid.Parse(eli.Id)], default);
+        var groups = await facade.ListAsync(new UserGroupsFacadeListFilter(), [], 0, 0, 100, default);
+        Assert.Equal(["j4dora", "j4eli"], groups.Items.Single(g => g.Name == "j4 team").Users.Order());
+
         SignIn(sp, user);
         var seen = await factory.QueryAsync<RpaParameter, List<string>>(q => q.Where(p => p.Key.StartsWith("j4.")).Select(p => p.Key).ToListAsync());
         Assert.Equal(["j4.open", "j4.sales"], seen.Order());
