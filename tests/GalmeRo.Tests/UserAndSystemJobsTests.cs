@@ -1,27 +1,27 @@
+using System.Security.Claims;
+using System.Text.Json;
 using GalmeRo.BusinessLogic.Abstractions.Auth;
+using GalmeRo.BusinessLogic.Abstractions.Cache;
+using GalmeRo.BusinessLogic.Abstractions.Models.Audit;
+using GalmeRo.BusinessLogic.Abstractions.Models.Cleaner;
 using GalmeRo.BusinessLogic.Abstractions.Models.MasterUser;
 using GalmeRo.BusinessLogic.Abstractions.Services;
+using GalmeRo.BusinessLogic.Abstractions.UserAuth;
+using GalmeRo.Common.Common;
+using GalmeRo.Common.Constants;
 using GalmeRo.Common.Enums;
+using GalmeRo.Common.Exceptions;
 using GalmeRo.Common.Filters.Models.Filters;
+using GalmeRo.Common.Identity;
+using GalmeRo.Common.Infrastructure;
 using GalmeRo.Common.Models.Entities;
 using GalmeRo.Common.Models.Enums;
 using GalmeRo.Common.Services.Abstractions;
 using GalmeRo.Common.UserAuth;
-using GalmeRo.Common.ViewModels.Lists;
-using GalmeRo.Infrastructure.UserAuth;
-using System.Security.Claims;
-using GalmeRo.BusinessLogic.Abstractions.Cache;
-using GalmeRo.Common.Common;
-using GalmeRo.Common.Constants;
-using GalmeRo.Common.Identity;
-using GalmeRo.Common.Exceptions;
-using GalmeRo.Common.Infrastructure;
-using GalmeRo.BusinessLogic.Abstractions.Models.Audit;
-using GalmeRo.Infrastructure;
 using GalmeRo.Common.ViewModels;
-using System.Text.Json;
-using GalmeRo.BusinessLogic.Abstractions.Models.Cleaner;
-using GalmeRo.BusinessLogic.Abstractions.UserAuth;
+using GalmeRo.Common.ViewModels.Lists;
+using GalmeRo.Infrastructure;
+using GalmeRo.Infrastructure.UserAuth;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
@@ -124,6 +124,7 @@ public class UserAndSystemJobsTests(MasterFixture master)
         Assert.Null(await settings.GetUserSettingsAsync(Guid.Parse(bob.Id)));
         Assert.IsType<MasterUserOperationResult.Failed>(await list.DeleteMasterUser(Guid.Parse(bob.Id)));
     }
+
     [Fact]
     public async Task J3_a_role_gives_its_permissions_to_its_users_and_the_seeded_roles_carry_their_sets()
     {
