@@ -46,6 +46,11 @@ using GalmeRo.BusinessLogic.Services.SignInState;
 using GalmeRo.BusinessLogic.Services.UserActivity;
 using Microsoft.AspNetCore.DataProtection;
 using Microsoft.Extensions.Logging;
+using GalmeRo.Infrastructure.UserAuth.Kerberos;
+using GalmeRo.UserAuthentication.Core;
+using GalmeRo.UserAuthentication;
+using GalmeRo.UserAuthentication.Strategies;
+using GalmeRo.UserAuthentication.Strategies.OpenId;
 
 namespace Master;
 
@@ -83,7 +88,8 @@ public static class MasterStartup
         services.AddHttpContextAccessor();
         // Agents, hosts, runners and studios sign in to the hubs with the tokens IIdentityService
         // issues (HMAC over GlobalVariables.SecurityKey); WebSocket clients send them as access_token.
-        services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme).AddJwtBearer(o =>
+        var authentication = services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme);
+        authentication.AddJwtBearer(o =>
         {
             o.TokenValidationParameters = new TokenValidationParameters
             {
@@ -101,9 +107,18 @@ public static class MasterStartup
                     return Task.CompletedTask;
                 },
             };
-        });
+        }).AddKerberosAuthentication();
+        // The sign-in pipeline issues the Identity cookies (application and external schemes).
+        authentication.AddIdentityCookies();
         services.AddAuthorization();
-        services.AddSingleton(configuration.GetSection(nameof(SecurityConfiguration)).Get<SecurityConfiguration>() ?? new SecurityConfiguration());
+        var security = configuration.GetSection(nameof(SecurityConfiguration)).Get<SecurityConfiguration>() ?? new SecurityConfiguration();
+        services.AddSingleton(security);
+        // LockOutManager reads the lockout limits from the Identity options; unset values keep Identity's defaults.
+        services.Configure<IdentityOptions>(o =>
+        {
+            if (security.MaxFailedLoginAttempts > 0) o.Lockout.MaxFailedAccessAttempts = security.MaxFailedLoginAttempts;
+            if (security.UserLockoutMinutes > 0) o.Lockout.DefaultLockoutTimeSpan = TimeSpan.FromMinutes(security.UserLockoutMinutes);
+        });
 
         var sqlProvider = configuration.GetSqlProvider();
         var connectionString = configuration.GetDbConnectionString();
@@ -135,6 +150,7 @@ public static class MasterStartup
         services.AddSingleton<IAgentHubService, AgentHubService>();
         services.AddSingleton<IHostHubService, HostHubService>();
         services.AddSingleton<IDataEventHubService, DataEventHubService>();
+        services.AddUserAuthentication();
         services.AddBusinessServices();
         services.AddQuartzJobs();
         services.AddHostedService<MasterBackgroundService>();
@@ -198,6 +214,25 @@ public static class MasterStartup
         {
             services.AddSingleton<IStreamRegistry>(sp => new AgentSingleStreamRegistry(rtspBaseUrl, sp.GetRequiredService<ILoggerFactory>()));
         }
+    }
+
+    /// <summary>
+    /// The sign-in pipeline (001/018): the strategies in the order the method manager offers them and the
+    /// observers of every attempt. The managers are found by the I&lt;ClassName&gt; scan.
+    /// </summary>
+    private static void AddUserAuthentication(this IServiceCollection services)
+    {
+        services.AddScoped<IAuthenticationStrategy, DefaultAuthenticationStrategy>();
+        services.AddScoped<IAuthenticationStrategy, LdapAuthenticationStrategy>();
+        services.AddScoped<IAuthenticationStrategy, LocalActiveDirectoryAuthenticationStrategy>();
+        services.AddScoped<IAuthenticationStrategy, KerberosAuthenticationStrategy>();
+        services.AddScoped<IAuthenticationStrategy, WindowsAutoLogonAuthenticationStrategy>();
+        services.AddScoped<IAuthenticationStrategy, OpenIdAuthenticationStrategy>();
+        services.AddScoped<IAuthenticationPipelineObserver, AuthenticationPipelineAuditObserver>();
+        services.AddScoped<IAuthenticationPipelineObserver, AuthenticationPipelineLoggerObserver>();
+        services.AddSingleton<IDesktopSsoService, DesktopSsoService>();
+        services.AddSingleton<OpenIdAuthenticationTicketHandler>();
+        services.AddSingleton<KerberosAuthTicketValidator>();
     }
 
     /// <summary>
