@@ -10,6 +10,12 @@ using GalmeRo.Infrastructure.EntityFramework;
 using GalmeRo.Infrastructure.UserAuth;
 using GalmeRo.UserAuthentication.Core;
 using GalmeRo.UserAuthentication.Core.Models.StepResults;
+using System.Net;
+using System.Security.Claims;
+using System.Text.Json;
+using GalmeRo.UserAuthentication.Strategies.OpenId;
+using Microsoft.AspNetCore.Authentication;
+using Microsoft.AspNetCore.Authentication.OAuth;
 using Microsoft.AspNetCore.DataProtection;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Identity;
@@ -67,6 +73,9 @@ public class SignInJobsTests(MasterFixture master)
         var lockedUntil = (await sp.GetRequiredService<IUserReadService>().FindByIdAsync(ben.Id))!.LockoutEnd!.Value;
         Assert.InRange(lockedUntil - DateTimeOffset.UtcNow, lockout.DefaultLockoutTimeSpan - TimeSpan.FromMinutes(1), lockout.DefaultLockoutTimeSpan);
         Assert.Equal(AuthenticationState.Success, (await SignIn(sp, local, "ann", "Ann-Pass1!")).State);
+        var signedIn = await sp.GetRequiredService<ISignInStateService>().GetAllLoginUsers();
+        Assert.Contains(ann.Id, signedIn);
+        Assert.DoesNotContain(ben.Id, signedIn);
 
         var audit = await AuditAsync(sp, "ann", "ben", "nobody");
         Assert.Equal(3, audit.Count(a => a.Comment == "User successfully logged in. [galmero-tests]" && a.ChangedObjectName == "ann"));
@@ -101,6 +110,31 @@ public class SignInJobsTests(MasterFixture master)
         Assert.Equal(userId, protector.Unprotect(sso.GenerateAuthCode(userId)));
         Assert.ThrowsAny<System.Security.Cryptography.CryptographicException>(() =>
             sp.GetRequiredService<IDataProtectionProvider>().CreateProtector("Other").ToTimeLimitedDataProtector().Unprotect(sso.GenerateAuthCode(userId)));
+
+        // OpenID: on the provider's callback the ticket handler takes the name and e-mail from the user info endpoint (a
+        // refusal fails the ticket) into the external cookie; the next request signs in the user linked to that name.
+        string cookie;
+        var linked = new MasterAppUser { UserName = "oid-user" };
+        using (var callbackScope = master.Services.CreateScope())
+        {
+            var callback = Request(callbackScope);
+            var handler = callback.GetRequiredService<OpenIdAuthenticationTicketHandler>();
+            Assert.NotNull((await CreatingTicketAsync(callback, handler, HttpStatusCode.Unauthorized, "{}")).Result?.Failure);
+            var ticket = await CreatingTicketAsync(callback, handler, HttpStatusCode.OK, "{\"preferred_username\":\"oid.ann\",\"email\":\"ann@oid.test\"}");
+            Assert.Equal(("oid.ann", "oid.ann", "ann@oid.test"),
+                (ticket.Identity!.FindFirst(ClaimTypes.NameIdentifier)?.Value, ticket.Identity.Name, ticket.Identity.FindFirst(ClaimTypes.Email)?.Value));
+            Assert.True((await callback.GetRequiredService<IUserWriteService>().CreateAsync(linked, "Oid-Pass1!", false)).Succeeded);
+            await callback.GetRequiredService<IAuthService>().AddOpenIdAuthentication(linked, "oid.ann");
+            var http = callback.GetRequiredService<IHttpContextAccessor>().HttpContext!;
+            await http.SignInAsync(IdentityConstants.ExternalScheme, ticket.Principal!);
+            cookie = http.Response.Headers.SetCookie.ToString().Split(';')[0];
+        }
+        using var nextScope = master.Services.CreateScope();
+        var next = Request(nextScope);
+        next.GetRequiredService<IHttpContextAccessor>().HttpContext!.Request.Headers.Cookie = cookie;
+        var openIdStrategy = next.GetRequiredService<IAuthenticationMethodManager>().Strategies.Single(s => s.Method == AuthenticationMethod.OAuth);
+        var external = await SignIn(next, openIdStrategy, "", "");
+        Assert.Equal((AuthenticationState.Success, linked.Id), (external.State, external.CurrentUser?.Id));
     }
 
     [Fact]
@@ -177,6 +211,29 @@ public class SignInJobsTests(MasterFixture master)
 
     private static Task<AuthenticationResult> SignIn(IServiceProvider sp, IAuthenticationStrategy strategy, string login, string password) =>
         sp.GetRequiredService<IAuthenticationManager>().TryAuthenticateAsync(strategy, Context(login, password));
+
+    private static async Task<OAuthCreatingTicketContext> CreatingTicketAsync(IServiceProvider sp, OpenIdAuthenticationTicketHandler handler, HttpStatusCode status, string userInfo)
+    {
+        var options = new OAuthOptions { UserInformationEndpoint = "http://127.0.0.1/userinfo" };
+        using var tokens = JsonDocument.Parse("{\"access_token\":\"token-1\"}");
+        var context = new OAuthCreatingTicketContext(new ClaimsPrincipal(new ClaimsIdentity("oauth")), new AuthenticationProperties(),
+            new DefaultHttpContext { RequestServices = sp }, new Microsoft.AspNetCore.Authentication.AuthenticationScheme("oauth", null, typeof(OAuthHandler<OAuthOptions>)), options,
+            new HttpClient(new UserInfoEndpoint(status, userInfo)), OAuthTokenResponse.Success(tokens), JsonDocument.Parse("{}").RootElement);
+        await handler.OnCreatingTicket(context);
+        return context;
+    }
+
+    /// <summary>
+    /// The provider's user info endpoint: answers the bearer token "token-1" only.
+    /// </summary>
+    private sealed class UserInfoEndpoint(HttpStatusCode status, string json) : HttpMessageHandler
+    {
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken) =>
+            Task.FromResult(new HttpResponseMessage(request.Headers.Authorization?.Parameter == "token-1" ? status : HttpStatusCode.Forbidden)
+            {
+                Content = new StringContent(json, System.Text.Encoding.UTF8, "application/json"),
+            });
+    }
 
     private static async Task<List<AuditLog>> AuditAsync(IServiceProvider sp, params string[] names)
     {
