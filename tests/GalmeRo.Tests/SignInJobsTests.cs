@@ -1,21 +1,21 @@
+using System.Net;
+using System.Security.Claims;
+using System.Text.Json;
 using GalmeRo.BusinessLogic.Abstractions.Auth;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.Common.Enums;
 using GalmeRo.Common.Models.Entities;
 using GalmeRo.Common.Models.Enums;
-using GalmeRo.Common.UserAuth;
 using GalmeRo.Common.Services.Abstractions;
+using GalmeRo.Common.UserAuth;
 using GalmeRo.Common.ViewModels;
 using GalmeRo.Infrastructure.EntityFramework;
 using GalmeRo.Infrastructure.UserAuth;
-using GalmeRo.UserAuthentication.Core;
 using GalmeRo.UserAuthentication.Core.Models.StepResults;
-using System.Net;
-using System.Security.Claims;
-using System.Text.Json;
+using GalmeRo.UserAuthentication.Core;
 using GalmeRo.UserAuthentication.Strategies.OpenId;
-using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authentication.OAuth;
+using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.DataProtection;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Identity;
@@ -140,16 +140,17 @@ public class SignInJobsTests(MasterFixture master)
     [Fact]
     public async Task J5_J6_directory_settings_are_saved_encrypted_then_LDAP_signs_in_linked_users_and_group_sync_follows_the_directory()
     {
+        var directory = new ActiveDirectorySettingsViewModel
+        {
+            LdapEnabled = true, LdapController = "127.0.0.1", LdapPort = "389", LdapDomain = "galmero.test",
+            LdapBindingId = "Administrator", LdapBindingSecret = "Adm1n-Pass!",
+        };
         using (var scope = master.Services.CreateScope())
         {
             // As the start does: another test of the collection may have emptied the database (and its key) since.
             await scope.ServiceProvider.GetRequiredService<ICredentialManager>().EnsureCredentialInfoExistAsync();
             var settings = scope.ServiceProvider.GetRequiredService<IActiveDirectorySettingsService>();
-            await settings.UpdateAsync(new ActiveDirectorySettingsViewModel
-            {
-                LdapEnabled = true, LdapController = "127.0.0.1", LdapPort = "389", LdapDomain = "galmero.test",
-                LdapBindingId = "Administrator", LdapBindingSecret = "Adm1n-Pass!",
-            });
+            await settings.UpdateAsync(directory);
             await using var db = await scope.ServiceProvider.GetRequiredService<IDbContextProvider>().GetContextAsync();
             var stored = await db.Set<Setting>().AsNoTracking().SingleAsync(s => s.SettingType == SettingType.LdapBindingSecret);
             Assert.NotEqual("Adm1n-Pass!", stored.Value);
@@ -184,6 +185,20 @@ public class SignInJobsTests(MasterFixture master)
         Assert.Equal(AuthenticationState.InvalidLoginPassword, (await SignIn(sp, strategy, "alice", "wrong")).State);
         Assert.Equal(AuthenticationState.InvalidLoginPassword, (await SignIn(sp, strategy, "carol", "Car0l-Pass!")).State);
         Assert.Single(await AuditAsync(sp, "alice"), a => a.Comment == "Invalid login attempt with username/email: 'alice'. Incorrect password.");
+
+        // With the lockout protection of directory accounts turned off, the account is looked up first and its password checked after.
+        using (var unprotectedScope = master.Services.CreateScope())
+        {
+            directory.TurnOffAdUserLockoutProtection = true;
+            await unprotectedScope.ServiceProvider.GetRequiredService<IActiveDirectorySettingsService>().UpdateAsync(directory);
+            var next = Request(unprotectedScope);
+            var unprotected = (await next.GetRequiredService<IAuthenticationMethodManager>().GetStrategyAsync(AuthenticationMethod.Ldap))!;
+            var again = await SignIn(next, unprotected, "alice", "Al1ce-Pass!");
+            Assert.Equal((AuthenticationState.Success, linked["alice"].Id), (again.State, again.CurrentUser?.Id));
+            Assert.Equal(AuthenticationState.InvalidLoginPassword, (await SignIn(next, unprotected, "alice", "wrong")).State);
+            Assert.Single(await AuditAsync(next, "ad-alice"), a => a.Comment == "Invalid login attempt with username/email: 'alice'. Incorrect password.");
+            Assert.Equal(AuthenticationState.NotFound, (await SignIn(next, unprotected, "nobody", "Al1ce-Pass!")).State);
+        }
 
         // J6: the directory group Operators holds alice and the disabled carol; the sync puts only alice in the linked group.
         Assert.Contains("galmero.test\\Operators", await ldap.GetAdGroupsAsync("Operat"));

@@ -1,6 +1,7 @@
 #!/bin/bash
 # The directory of the sign-in tests (SignInJobsTests): a Samba Active Directory domain controller for
-# galmero.test, LDAP only, on 127.0.0.1:389 only. The LDAP code of the project is an Active Directory
+# galmero.test, its LDAP service only, on the loopback only (389; with it LDAPS 636 and the global catalog
+# 3268/3269). The LDAP code of the project is an Active Directory
 # client (binds as user@domain, reads objectGUID, sAMAccountName, userPrincipalName, memberOf and the AD
 # userAccountControl matching rule), which Samba's AD DC serves as Windows does.
 # Seeds OU=GalmeRo with the users alice and bob, the disabled user carol, and the group Operators
@@ -14,8 +15,8 @@ admin_password='Adm1n-Pass!'
 if [ ! -f "$dir/seeded" ]; then
     rm -rf "$dir"
     samba-tool domain provision --targetdir="$dir" --realm=GALMERO.TEST --domain=GALMERO \
-        --server-role=dc --dns-backend=NONE --adminpass="$admin_password" \
-        --option="interfaces=lo" --option="bind interfaces only=yes" \
+        --server-role=dc --dns-backend=NONE --adminpass="$admin_password" --host-name=galmerodc \
+        --option="netbios name=GALMERODC" --option="interfaces=lo" --option="bind interfaces only=yes" \
         --option="server services=ldap" >"$dir.log" 2>&1
     # Simple binds over plain LDAP, as the project's LDAP settings use them (without SSL).
     sed -i 's/^\[global\]$/&\n\tldap server require strong auth = no/' "$conf"
