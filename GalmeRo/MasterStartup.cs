@@ -107,8 +107,10 @@ public static class MasterStartup
                     return Task.CompletedTask;
                 },
             };
-        }).AddKerberosAuthentication();
-        // The sign-in pipeline issues the Identity cookies (application and external schemes).
+        });
+        // The sign-in pipeline: the scheme the Kerberos strategy authenticates with, and the Identity cookies
+        // (application and external) it signs in with.
+        authentication.AddKerberosAuthentication();
         authentication.AddIdentityCookies();
         services.AddAuthorization();
         var security = configuration.GetSection(nameof(SecurityConfiguration)).Get<SecurityConfiguration>() ?? new SecurityConfiguration();
