@@ -11,6 +11,7 @@ using GalmeRo.IDP.Core.Models.Configuration;
 using GalmeRo.IDP.ImageProcessing;
 using GalmeRo.BusinessLogic.Services.SymmetricAlgorithm;
 using GalmeRo.IDP.Mappings;
+using GalmeRo.IDP.Processors;
 using GalmeRo.Infrastructure;
 using GalmeRo.Infrastructure.Bootstrap;
 using GalmeRo.Infrastructure.Data;
@@ -138,6 +139,10 @@ public static class MasterStartup
         services.AddBusinessServices();
         services.AddQuartzJobs();
         services.AddHostedService<MasterBackgroundService>();
+        // The IDP recogniser of queued documents runs when the Idp feature is on; it keeps its scoped
+        // services for the host's lifetime, so it gets a scope of its own.
+        if (MasterFeatureManager.IsIdp())
+            services.AddHostedService(sp => ActivatorUtilities.CreateInstance<IdpRecognitionProcessor>(sp.CreateScope().ServiceProvider));
         services.AddSignalR();
         services.AddDataProtection();
         return services;

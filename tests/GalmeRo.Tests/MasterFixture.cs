@@ -29,7 +29,8 @@ public sealed class MasterFixture : IAsyncLifetime
     public async Task InitializeAsync()
     {
         await ExecuteAdminAsync($"CREATE DATABASE \"{DatabaseName}\"");
-        App = MasterStartup.BuildMaster([$"--Database:ConnectionString={ConnectionString}", "--Urls=http://127.0.0.1:0"]);
+        App = MasterStartup.BuildMaster([$"--Database:ConnectionString={ConnectionString}", "--Urls=http://127.0.0.1:0",
+            "--FeatureManagement:Idp=true"]);
         await App.Services.InitializeMasterAsync();
         await App.StartAsync();
     }
