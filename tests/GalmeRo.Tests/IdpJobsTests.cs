@@ -230,16 +230,14 @@ public class IdpJobsTests(MasterFixture master)
     }
 
     [Fact]
-    public async Task J36_a_file_that_is_neither_an_image_nor_a_pdf_is_refused()
+    public void J36_a_file_that_is_neither_an_image_nor_a_pdf_is_refused()
     {
         using var scope = master.Services.CreateScope();
         var recogniser = scope.ServiceProvider.GetRequiredService<IIdpTemplatesService>();
-        var processId = await CreateInvoiceProcessAsync(scope.ServiceProvider);
-        var templateId = (await scope.ServiceProvider.GetRequiredService<IIdpProcessesService>().BuildProcessInputModel(processId)).TemplateId;
-        var text = Encoding.UTF8.GetBytes("INVOICE 4711");
 
-        await Assert.ThrowsAsync<IOException>(() => recogniser.ApplyTemplate(templateId, ".txt", text));
-        Assert.ThrowsAny<Exception>(() => recogniser.GetImageBytesFromPdf(text, 1));
+        // The recogniser reads images only: a PDF goes through the PDF reader first, which reads PDFs only.
+        Assert.Throws<IOException>(() => recogniser.GetWordPositions(MakePdf(400, 200, Invoice, 0), [LanguageOptions.English], null!));
+        Assert.Throws<Docnet.Core.Exceptions.DocnetLoadDocumentException>(() => recogniser.GetImageBytesFromPdf(Encoding.UTF8.GetBytes("INVOICE 4711"), 1));
     }
 
     /// <summary>
