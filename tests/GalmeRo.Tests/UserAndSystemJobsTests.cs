@@ -371,8 +371,8 @@ public class UserAndSystemJobsTests(MasterFixture master)
             Assert.Equal(on, await features.IsEnabledAsync(name));
         Assert.Equal(file["IsDetailedAuditEnabled"], MasterFeatureManager.IsDetailedAuditEnabled());
         Assert.Equal(file["UserGroupToAccessGroupPermissions"], MasterFeatureManager.IsUserGroupToAccessGroupPermissions());
-        Assert.False(await features.IsEnabledAsync("Idp"));
-        Assert.False(MasterFeatureManager.IsIdp());
+        Assert.False(await features.IsEnabledAsync("AgentMonitoring"));
+        Assert.False(MasterFeatureManager.IsAgentMonitoring());
 
         // a flag switched on in the settings is listed as enabled, and off again once the settings say so
         MasterFeatureManager.InitializedFeatureManagement(new ConfigurationBuilder().AddJsonFile("appsettings.json")
