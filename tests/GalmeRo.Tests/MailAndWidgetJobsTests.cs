@@ -7,6 +7,7 @@ using GalmeRo.Common.Enums;
 using GalmeRo.Common.Filters.Models.Filters;
 using GalmeRo.Common.Infrastructure;
 using GalmeRo.Common.Models.Entities;
+using LogLevel = GalmeRo.Common.Models.LogLevel;
 using GalmeRo.Common.Models.Enums;
 using GalmeRo.Common.SerializationTypes;
 using GalmeRo.Common.Services.Abstractions;
@@ -192,5 +193,157 @@ public class MailAndWidgetJobsTests(MasterFixture master)
                 await d.CommitAsync();
             });
         }
+    }
+
+    /// <summary>An account on the local servers: SMTP on 2525, IMAP on 1143 unless left out, both as the IMAP user "smtp".</summary>
+    private static MailAccountSettings Account(string name, string password, bool withImap = true) => new()
+    {
+        Name = name, Login = "smtp", Email = $"{name}@galmero.test", Password = password, AuthenticationType = MailAuthenticationTypes.Default,
+        Protocols = [
+            new() { Protocol = MailProtocols.Smtp, Host = "127.0.0.1", Port = 2525 },
+            .. withImap ? [new MailAccountSettingsProtocol { Protocol = MailProtocols.Imap, Host = "127.0.0.1", Port = 1143 }] : Array.Empty<MailAccountSettingsProtocol>()
+        ]
+    };
+
+    /// <summary>The delivered mails whose subject holds the text, read from the "smtp" mailbox (delivery takes a moment).</summary>
+    private static async Task<List<MimeMessage>> DeliveredAsync(string subjectPart, int count)
+    {
+        using var imap = new ImapClient();
+        await imap.ConnectAsync("127.0.0.1", 1143, false);
+        await imap.AuthenticateAsync("smtp", "events");
+        await imap.Inbox.OpenAsync(FolderAccess.ReadOnly);
+        var found = new List<MimeMessage>();
+        for (var i = 0; i < 50; i++, await Task.Delay(200))
+        {
+            await imap.Inbox.CheckAsync();
+            found = [];
+            foreach (var uid in await imap.Inbox.SearchAsync(SearchQuery.SubjectContains(subjectPart)))
+                found.Add(await imap.Inbox.GetMessageAsync(uid));
+            if (found.Count >= count)
+                break;
+        }
+        await imap.DisconnectAsync(true);
+        return found;
+    }
+
+    [Fact]
+    public async Task J23_Mail_accounts_are_stored_listed_and_checked_and_send_and_read_mail_on_the_local_servers()
+    {
+        using var scope = master.Services.CreateScope();
+        var provider = scope.ServiceProvider;
+        var tag = Tag();
+        var list = provider.GetRequiredService<IMailAccountListService>();
+        var accounts = provider.GetRequiredService<IMailAccountsService>();
+
+        var id = await list.CreateAsync(Account($"j23-{tag}", "events"));
+        var wrongId = await list.CreateAsync(Account($"j23-wrong-{tag}", "wrong", withImap: false));
+        Assert.NotEqual("events", (await list.GetByIdOrThrowAsync(id)).Password);
+        var listed = await list.ListAsync(new MailAccountListFilter { SearchTerm = tag }, [], 0, 10);
+        Assert.Equal([(id, "127.0.0.1:2525|127.0.0.1:1143"), (wrongId, "127.0.0.1:2525")],
+            listed.Items.Select(i => (i.Id, string.Join('|', i.MailServers))));
+
+        // An edit with a blank password keeps the stored one.
+        var edit = Account($"j23-{tag}", "");
+        edit.Id = id;
+        edit.Description = "edited";
+        await list.UpdateAsync(edit);
+        var saved = await accounts.GetByIdAsync(id);
+        Assert.Equal(("edited", "events", 2), (saved.Description, saved.Password, saved.Protocols!.Count));
+        await list.SetDefaultAsync(id);
+        Assert.Equal(id, (await accounts.GetDefaultAsync())!.Id);
+
+        // The check of an edited account fills its blank password from the stored one; a wrong password fails its SMTP check.
+        var connectivity = provider.GetRequiredService<IMailServerConnectivityService>();
+        var check = Account($"j23-{tag}", "");
+        check.Id = id;
+        Assert.Equal(new Dictionary<MailProtocols, string> { [MailProtocols.Smtp] = null!, [MailProtocols.Imap] = null! },
+            await connectivity.CheckConnectivityAsync(check));
+        Assert.Equal(new Dictionary<MailProtocols, string> { [MailProtocols.Smtp] = "GenericSmtpErrorMessage" },
+            await connectivity.CheckConnectivityAsync(await accounts.GetByIdAsync(wrongId)));
+
+        // A message without a sender goes from the default account (MailKit); System.Net.Mail sends with the same settings.
+        await provider.GetRequiredService<IMasterMailService>().SendMailAsync(new EmailMessage($"j23 {tag} kit", "<p>via MailKit</p>", $"to-{tag}@galmero.test"));
+        await provider.GetRequiredService<ISystemNetMailProviderService>().SendMailAsync(
+            new MailSettings(saved, MailProtocols.Smtp), $"j23 {tag} net", "<p>via System.Net.Mail</p>", $"net-{tag}@galmero.test");
+        Assert.Equal(2, (await DeliveredAsync($"j23 {tag}", 2)).Count);
+
+        // Monitoring reads the first unread match and marks it read, so the next read finds none.
+        var monitoring = provider.GetRequiredService<IEmailMonitoringService>();
+        List<EmailMonitoringFilterParameter> filters = [new() { FilterName = "SubjectContains", FilterValue = $"j23 {tag}" }, new() { FilterName = "ToContains", FilterValue = "net-" }];
+        var read = await monitoring.GetEmailMessageAsync(id, "", true, 10, filters);
+        Assert.Equal(($"j23 {tag} net", $"j23-{tag}@galmero.test", $"net-{tag}@galmero.test"), (read.Subject, read.Senders, read.Receivers));
+        Assert.Contains("via System.Net.Mail", read.MessageBody);
+        Assert.Null(await monitoring.GetEmailMessageAsync(id, "", true, 10, filters));
+        Assert.Contains("INBOX", await monitoring.GetMailFolderHierarchyAsync(id));
+        Assert.Empty(await monitoring.GetMailFolderHierarchyAsync(wrongId));
+    }
+
+    [Fact]
+    public async Task J24_Robot_error_and_user_lock_mails_reach_their_recipients_and_employee_cards_are_kept()
+    {
+        using var scope = master.Services.CreateScope();
+        var provider = scope.ServiceProvider;
+        var db = provider.GetRequiredService<IMasterDatabaseFactory>();
+        var tag = Tag();
+        var list = provider.GetRequiredService<IMailAccountListService>();
+        await list.SetDefaultAsync(await list.CreateAsync(Account($"j24-{tag}", "events")));
+
+        // The robot error mail takes the work item's latest error log, in the admin's language.
+        var now = DateTime.UtcNow;
+        var project = new RpaProject { Name = $"j24-project-{tag}" };
+        var agent = new Agent(Guid.NewGuid()) { Name = $"j24-robot-{tag}", Detailed = new() { NotificationEmail = $"robot-{tag}@galmero.test" } };
+        await db.RunInTransactionAsync(async d =>
+        {
+            d.InsertRange<object>([project, agent]);
+            await d.CommitAsync();
+        });
+        var version = new RpaProjectVersion { ProjectId = project.Id, Version = "1.2.0", SettingId = 1 };
+        var item = new WorkItem
+        {
+            WorkDefinition = new WorkDefinition { Name = $"j24-task-{tag}", Description = "", ProjectId = project.Id, WorkQueueId = 1 },
+            ProjectVersion = version, WorkQueueId = 1, WorkStatus = WorkStatus.Failed, CreationTime = now, ExecutionStartTime = now,
+            ExecutionEndTime = now, WorkflowSchemaParameters = "", ClientVersion = "", ExecutionResult = "", AgentId = agent.Id
+        };
+        await db.RunInTransactionAsync(async d =>
+        {
+            d.Insert(item);
+            await d.CommitAsync();
+            WorkItemLog Log(LogLevel level, string message, int minute) => new()
+            {
+                WorkItemId = item.Id, WorkDefinitionId = item.WorkDefinitionId, WorkDefinitionName = "", ProjectName = "", Level = level, Message = message, Time = now.AddMinutes(minute)
+            };
+            d.InsertRange([Log(LogLevel.Error, "first failure", 0), Log(LogLevel.Error, "selector not found", 1), Log(LogLevel.Information, "closing", 2)]);
+            await d.CommitAsync();
+        });
+        var robots = provider.GetRequiredService<IRobotNotificationService>();
+        await robots.SendRobotErrorNotificationAsync(item.Id, agent);
+        var robotMail = Assert.Single(await DeliveredAsync($"j24-task-{tag}", 1));
+        Assert.Equal($"robot-{tag}@galmero.test", robotMail.To.Mailboxes.Single().Address);
+        Assert.Contains(agent.Name, robotMail.Subject);
+        foreach (var part in new[] { "selector not found", agent.Name, project.Name, item.Id.ToString(), version.Id.ToString() })
+            Assert.Contains(part, robotMail.HtmlBody);
+        Assert.DoesNotContain("first failure", robotMail.HtmlBody);
+        Assert.Equal((true, false, false), (robots.IsNotificationNeeded(NotificationStatus.Failed | NotificationStatus.Stopped, WorkStatus.Failed),
+            robots.IsNotificationNeeded(NotificationStatus.Failed, WorkStatus.Stopped), robots.IsNotificationNeeded(NotificationStatus.Failed, WorkStatus.Succeed)));
+
+        // A lock mail goes to each recipient; one bad address or an unknown language sends none.
+        var users = provider.GetRequiredService<IUserNotificationService>();
+        await Assert.ThrowsAsync<ArgumentException>(() => users.SendUserLockNotificationAsync($"bob-{tag}", $"c-{tag}@galmero.test;not an address", "en"));
+        await Assert.ThrowsAsync<ArgumentException>(() => users.SendUserLockNotificationAsync($"bob-{tag}", $"c-{tag}@galmero.test", "de"));
+        await users.SendUserLockNotificationAsync($"ann-{tag}", $"a-{tag}@galmero.test; b-{tag}@galmero.test", "en");
+        var lockMails = await DeliveredAsync($"User ann-{tag} is locked", 2);
+        Assert.Equal([$"a-{tag}@galmero.test", $"b-{tag}@galmero.test"], lockMails.Select(m => m.To.Mailboxes.Single().Address).Order());
+        Assert.Contains($"<b>ann-{tag}</b>", lockMails[0].HtmlBody);
+        Assert.Empty(await DeliveredAsync($"bob-{tag}", 0));
+
+        var cards = provider.GetRequiredService<IEmployeeCardService>();
+        var (ann, bob) = ($"j24-ann-{tag}", $"j24-bob-{tag}");
+        await cards.CreateEmptyEmployeeCardAsync(ann);
+        await cards.CreateEmptyEmployeeCardAsync(bob);
+        await cards.UpdateEmployeeCardAsync(ann, new EmployeeCardModelEdit { EmployeeId = "E-7", EmployeeFullName = "Ann Lee", DepartmentId = "D-2", DepartmentName = "Audit" });
+        await cards.DeleteEmployeeCardAsync(bob);
+        var card = await cards.FindEmployeeCardByAssociatedUserIdAsync(ann);
+        Assert.Equal(("E-7", "Ann Lee", "D-2", "Audit"), (card.EmployeeId, card.EmployeeFullName, card.DepartmentId, card.DepartmentName));
+        Assert.Null(await cards.FindEmployeeCardByAssociatedUserIdAsync(bob));
     }
 }
