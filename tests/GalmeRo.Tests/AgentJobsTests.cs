@@ -97,6 +97,17 @@ public class AgentJobsTests(MasterFixture master)
             new AgentModelNew { Name = "j7-orphan", Key = Guid.NewGuid(), AgentGroupIds = [group.Id + 1000] }));
         Assert.Equal(agentIds.ToHashSet(), (await provider.GetRequiredService<IAgentGroupsService>().GetBindedAgentsAsync(group.Id)).Keys.ToHashSet());
 
+        // The users' live view listens on the data event hub.
+        var statuses = new System.Collections.Concurrent.ConcurrentQueue<(long Agent, bool Connected, string? Version)>();
+        var titles = new System.Collections.Concurrent.ConcurrentQueue<(long Agent, string Host, int Connected, int? Limit)>();
+        var identity = provider.GetRequiredService<IIdentityService>();
+        await using var watcher = await ConnectAsync("/dataevents",
+            identity.BuildTokenByClaims(identity.GetAgentIdentity(await provider.GetRequiredService<IAgentsService>().GetAgentByIdAsync(agentIds[1]))!), c =>
+            {
+                c.On<long, string, bool, string?>("AgentStatusUpdateAsync", (id, _, on, version) => statuses.Enqueue((id, on, version)));
+                c.On<long, string, int, int?>("UpdateHostAgentTitle", (id, host, count, limit) => titles.Enqueue((id, host, count, limit)));
+            });
+
         var disconnected = new TaskCompletionSource();
         await using var hub = await ConnectAgentAsync(provider, agentIds[0], c =>
         {
@@ -120,6 +131,9 @@ public class AgentJobsTests(MasterFixture master)
         await disconnected.Task.WaitAsync(TimeSpan.FromSeconds(10));
         await hub.StopAsync();
         await WaitForAgentAsync(provider, agentIds[0], a => a.State == AgentState.None);
+        for (var i = 0; i < 50 && statuses.Count < 2; i++) await Task.Delay(100);
+        Assert.Equal([(agentIds[0], true, "2.5.1"), (agentIds[0], false, null)], statuses);
+        Assert.Contains((agentIds[1], "j7-host", 1, (int?)2), titles);
 
         await agents.DeleteByIdAsync(agentIds[0]);
         var deleted = await provider.GetRequiredService<IAgentsService>().GetAgentByIdAsync(agentIds[0]);
@@ -128,7 +142,14 @@ public class AgentJobsTests(MasterFixture master)
         var listed = (await agents.ListAsync(new AgentListFilter(), [], 0, 1000)).Items.Select(a => a.Id).ToList();
         Assert.DoesNotContain(agentIds[0], listed);
         Assert.Contains(agentIds[1], listed);
-        Assert.Equal(801, (await agents.GetByIdAsync(agentIds[1], true))!.ScreenWidth);
+        var edit = (await agents.GetByIdAsync(agentIds[1], true))!;
+        Assert.Equal(801, edit.ScreenWidth);
+        Assert.Equal([group.Id], edit.AgentGroupIds);
+        edit.Name = "j7-renamed";
+        edit.AgentGroupIds = [];
+        await agents.UpdateAsync(edit);
+        Assert.Equal([agentIds[0]], (await provider.GetRequiredService<IAgentGroupsService>().GetBindedAgentsAsync(group.Id)).Keys);
+        Assert.Equal(("j7-renamed", 801), ((await agents.GetByIdAsync(agentIds[1], true))!.Name, (await agents.GetByIdAsync(agentIds[1], true))!.ScreenWidth));
     }
 
     [Fact]
@@ -159,6 +180,8 @@ public class AgentJobsTests(MasterFixture master)
             Assert.True(await hosts.IsHostConnectedAsync(emptyHostId));
             Assert.Equal("2.5.1", (await hosts.GetConnectedHost(await hosts.GetHostById(emptyHostId))).HostVersion);
             Assert.False(await hosts.IsHostConnectedAsync(hostId));
+            var listed = (await hostList.ListAsync(new HostListFilter(), [], 0, 1000)).Items.ToDictionary(h => h.Id, h => h.Host.IsConnect);
+            Assert.Equal((true, false), (listed[emptyHostId], listed[hostId]));
             await hub.StopAsync();
         }
         for (var i = 0; i < 50 && await hosts.IsHostConnectedAsync(emptyHostId); i++) await Task.Delay(100);
@@ -220,9 +243,36 @@ public class AgentJobsTests(MasterFixture master)
         // Behind the licence: an item the start would have put on agent 0.
         var stops = 0;
         var stopped = new TaskCompletionSource();
-        await using var hub = await ConnectAgentAsync(provider, agentIds[0], c => c.On("StopRobotAsync", () => { if (++stops == 2) stopped.TrySetResult(); }));
+        var run = new TaskCompletionSource<(byte[] File, string EntryPoint, string Parameters)>();
+        await using var hub = await ConnectAgentAsync(provider, agentIds[0], c =>
+        {
+            c.On("StopRobotAsync", () => { if (++stops == 2) stopped.TrySetResult(); });
+            c.On<byte[], string, string>("RunRobotAsync", (file, entryPoint, parameters) => run.TrySetResult((file, entryPoint, parameters)));
+        });
         await WaitForAgentAsync(provider, agentIds[0], a => a.State == AgentState.Connected);
         var itemId = await InsertWorkItemAsync(provider, definition.Id, WorkStatus.InProgress, agentIds[0]);
+        var factory = provider.GetRequiredService<IMasterDatabaseFactory>();
+        var version = await factory.RunInTransactionAsync(async db =>
+        {
+            var stored = await provider.GetRequiredService<IStoredEntityService>().CreateAsync(db,
+                new RpaProjectVersion { ProjectId = definition.ProjectId, Version = "1.0.0", EntryPoint = "Main.xaml" }, new MemoryStream([1, 2, 3]));
+            await db.CommitAsync();
+            return stored;
+        }, SystemUser);
+        var agents = provider.GetRequiredService<IAgentsService>();
+        WorkItemLaunchModel Launch(Agent agent, long id) => new()
+        {
+            Agent = agent, ProjectVersion = version, WorkDefinition = definition, WorkItem = new WorkItem { Id = id, WorkDefinitionId = definition.Id }
+        };
+        Assert.True(await work.SendStartToAgentAsync(Launch(await agents.GetAgentByIdAsync(agentIds[0]), itemId), "{\"run\":1}"));
+        var received = await run.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.Equal([1, 2, 3], received.File);
+        Assert.Equal(("Main.xaml", "{\"run\":1}"), (received.EntryPoint, received.Parameters));
+        var failedId = await InsertWorkItemAsync(provider, definition.Id, WorkStatus.InProgress, agentIds[1]);
+        var offline = Launch(await agents.GetAgentByIdAsync(agentIds[1]), failedId);
+        Assert.False(await work.SendStartToAgentAsync(offline, "{}"));
+        Assert.Equal(WorkItemStartStatus.AgentIsDisconnected, offline.StartStatus);
+        Assert.Equal(WorkStatus.Failed, (await factory.GetByIdAsync<WorkItem>(failedId, customUser: SystemUser))!.WorkStatus);
 
         await work.StopWorkItemAsync(itemId);
         Assert.Contains(definition.Id, await work.GetAllExecutingWorkDefinitionIds());
@@ -231,7 +281,6 @@ public class AgentJobsTests(MasterFixture master)
             new JobKey(StopWorkItemByTimeoutJob.Key.Name + itemId, StopWorkItemByTimeoutJob.Key.Group), new StopWorkItemByTimeoutJobModel { WorkItemId = itemId });
         await stopped.Task.WaitAsync(TimeSpan.FromSeconds(10));
 
-        var factory = provider.GetRequiredService<IMasterDatabaseFactory>();
         Assert.Equal(WorkStatus.TimedOut, (await factory.GetByIdAsync<WorkItem>(itemId, customUser: SystemUser))!.WorkStatus);
         Assert.Contains(await factory.QueryAsync<WorkItemLog, List<string>>(q => q.Where(l => l.WorkItemId == itemId).Select(l => l.Message).ToListAsync(), customUser: SystemUser),
             m => m.Contains("execution timeout"));
@@ -374,5 +423,42 @@ public class AgentJobsTests(MasterFixture master)
         {
             await scheduler.ResumeAll();
         }
+    }
+
+    [Fact]
+    public async Task J9_an_agent_reports_its_client_info_and_agents_are_locked_and_streamed_one_at_a_time()
+    {
+        using var scope = master.Services.CreateScope();
+        var provider = scope.ServiceProvider;
+        var (_, _, agentIds) = await CreateAgentsAsync(provider, "j9");
+        await using (var hub = await ConnectAgentAsync(provider, agentIds[0], _ => { }))
+            await hub.InvokeAsync("UpdateAgentInfoExtAsync", new ClientInfo { ComputerName = "j9-pc", OperationSystem = "Debian", MacAddress = "00:11" });
+        var infos = provider.GetRequiredService<GalmeRo.BusinessLogic.Abstractions.Services.ClientInfoService.IAgentInfoStorageService>();
+        Assert.Equal(("j9-pc", "Debian"), ((await infos.GetClientInfoAsync(agentIds[0]))!.ComputerName, (await infos.GetClientInfoAsync(agentIds[0]))!.OperationSystem));
+        Assert.Null(await infos.GetClientInfoAsync(agentIds[1]));
+
+        var locker = provider.GetRequiredService<IAgentLocker>();
+        var agents = provider.GetRequiredService<IAgentsService>();
+        var (first, second) = (await agents.GetAgentByIdAsync(agentIds[0]), await agents.GetAgentByIdAsync(agentIds[1]));
+        var tracker = Guid.NewGuid();
+        Assert.True(locker.Lock(first, tracker));
+        Assert.False(locker.Lock(first, Guid.NewGuid()));
+        Assert.True(locker.Lock(second, tracker));
+        Assert.Equal(tracker, locker.GetStatus()[agentIds[0]]);
+        Assert.True(locker.Release(first));
+        Assert.False(locker.CheckLock(first));
+        Assert.True(locker.CheckLock(second));
+        Assert.False(locker.ManualRelease(null!));
+        Assert.True(locker.ManualRelease(second));
+
+        var streams = provider.GetRequiredService<IStreamRegistry>();
+        var proxy = await streams.GetOrCreateAsync(first.ClientId);
+        Assert.Same(proxy, await streams.GetOrCreateAsync(first.ClientId));
+        await streams.GetOrCreateAsync(second.ClientId);
+        Assert.Equal((2, 0, true), (streams.GetActiveStreamsCount(), streams.GetTotalSubscribersCount(), streams.CanCreateStream()));
+        await streams.RemoveAsync(first.ClientId);
+        await streams.RemoveAsync("no such agent");
+        Assert.Equal([second.ClientId], await streams.GetActiveAgentsAsync());
+        await streams.RemoveAsync(second.ClientId);
     }
 }
