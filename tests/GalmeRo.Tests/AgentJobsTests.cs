@@ -96,6 +96,7 @@ public class AgentJobsTests(MasterFixture master)
         await Assert.ThrowsAsync<RelatedEntityNotExistsException>(() => agents.CreateAsync(
             new AgentModelNew { Name = "j7-orphan", Key = Guid.NewGuid(), AgentGroupIds = [group.Id + 1000] }));
         Assert.Equal(agentIds.ToHashSet(), (await provider.GetRequiredService<IAgentGroupsService>().GetBindedAgentsAsync(group.Id)).Keys.ToHashSet());
+        Assert.Superset(agentIds.ToHashSet(), (await provider.GetRequiredService<IAgentFacadeListService>().ListAsync(new AgentFacadeListFilter(), [], 0, 1000)).Items.Select(a => a.Id).ToHashSet());
 
         // The users' live view listens on the data event hub.
         var statuses = new System.Collections.Concurrent.ConcurrentQueue<(long Agent, bool Connected, string? Version)>();
@@ -115,7 +116,7 @@ public class AgentJobsTests(MasterFixture master)
             c.On("GetStateAsync", () => new StateModel(LifeState.Idle, null));
             c.On("DisconnectAsync", () => disconnected.TrySetResult());
         });
-        var connected = await WaitForAgentAsync(provider, agentIds[0], a => a.State == AgentState.Connected);
+        var connected = await WaitForAgentAsync(provider, agentIds[0], a => a.State == AgentState.Connected && a.Detailed.AgentInfo != null);
         Assert.Equal("2.5.1", connected.ClientVersion);
         Assert.StartsWith("IP: ", connected.Detailed.AgentInfo);
         Assert.Equal(AgentState.None, (await provider.GetRequiredService<IAgentsService>().GetAgentByIdAsync(agentIds[1])).State);
@@ -147,7 +148,11 @@ public class AgentJobsTests(MasterFixture master)
         Assert.Equal([group.Id], edit.AgentGroupIds);
         edit.Name = "j7-renamed";
         edit.AgentGroupIds = [];
+        await provider.GetRequiredService<ICredentialManager>().EnsureCredentialInfoExistAsync(); // as the initialiser does; another test may have wiped it
+        (edit.WithCredential, edit.Login, edit.Password) = (true, "robot", await provider.GetRequiredService<IEncryptionService>().EncryptValue("secret"));
         await agents.UpdateAsync(edit);
+        var logins = (await provider.GetRequiredService<IHostAgentsService>().GetDisconnectedAgentsInfoAsync(hostId)).Select(a => (a.Login, a.Password)).ToHashSet();
+        Assert.Equal([("", ""), ("robot", "secret")], logins);
         Assert.Equal([agentIds[0]], (await provider.GetRequiredService<IAgentGroupsService>().GetBindedAgentsAsync(group.Id)).Keys);
         Assert.Equal(("j7-renamed", 801), ((await agents.GetByIdAsync(agentIds[1], true))!.Name, (await agents.GetByIdAsync(agentIds[1], true))!.ScreenWidth));
     }
@@ -244,12 +249,9 @@ public class AgentJobsTests(MasterFixture master)
         var stops = 0;
         var stopped = new TaskCompletionSource();
         var run = new TaskCompletionSource<(byte[] File, string EntryPoint, string Parameters)>();
-        await using var hub = await ConnectAgentAsync(provider, agentIds[0], c =>
-        {
-            c.On("StopRobotAsync", () => { if (++stops == 2) stopped.TrySetResult(); });
-            c.On<byte[], string, string>("RunRobotAsync", (file, entryPoint, parameters) => run.TrySetResult((file, entryPoint, parameters)));
-        });
-        await WaitForAgentAsync(provider, agentIds[0], a => a.State == AgentState.Connected);
+        var hub = await ConnectAgentAsync(provider, agentIds[0], c =>
+            c.On<byte[], string, string>("RunRobotAsync", (file, entryPoint, parameters) => run.TrySetResult((file, entryPoint, parameters))));
+        await WaitForAgentAsync(provider, agentIds[0], a => a.State == AgentState.Connected && a.Detailed.AgentInfo != null);
         var itemId = await InsertWorkItemAsync(provider, definition.Id, WorkStatus.InProgress, agentIds[0]);
         var factory = provider.GetRequiredService<IMasterDatabaseFactory>();
         var version = await factory.RunInTransactionAsync(async db =>
@@ -274,6 +276,24 @@ public class AgentJobsTests(MasterFixture master)
         Assert.Equal(WorkItemStartStatus.AgentIsDisconnected, offline.StartStatus);
         Assert.Equal(WorkStatus.Failed, (await factory.GetByIdAsync<WorkItem>(failedId, customUser: SystemUser))!.WorkStatus);
 
+        // The working agent drops: it is kept waiting, and on its return it is sent its work again.
+        await factory.RunInTransactionAsync(async db =>
+        {
+            (await db.GetByIdAsync<Agent>(agentIds[0]))!.StartWork(itemId, DateTime.UtcNow);
+            (await db.GetByIdAsync<WorkDefinition>(definition.Id))!.UsedProjectVersionId = version.Id;
+            await db.CommitAsync();
+        }, SystemUser);
+        await hub.DisposeAsync();
+        await WaitForAgentAsync(provider, agentIds[0], a => a.Action == AgentAction.Reconnecting && a.State == AgentState.Working);
+        var resent = new TaskCompletionSource<byte[]>();
+        await using var back = await ConnectAgentAsync(provider, agentIds[0], c =>
+        {
+            c.On("StopRobotAsync", () => { if (++stops == 2) stopped.TrySetResult(); });
+            c.On<byte[], string, string>("RunRobotAsync", (file, _, _) => resent.TrySetResult(file));
+        });
+        Assert.Equal([1, 2, 3], await resent.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+        await WaitForAgentAsync(provider, agentIds[0], a => a.Action == AgentAction.None && a.CurrentWorkItemId == itemId);
+
         await work.StopWorkItemAsync(itemId);
         Assert.Contains(definition.Id, await work.GetAllExecutingWorkDefinitionIds());
         Assert.Null(await work.SetStatusInTimedOutAsync(itemId + 1000));
@@ -282,8 +302,9 @@ public class AgentJobsTests(MasterFixture master)
         await stopped.Task.WaitAsync(TimeSpan.FromSeconds(10));
 
         Assert.Equal(WorkStatus.TimedOut, (await factory.GetByIdAsync<WorkItem>(itemId, customUser: SystemUser))!.WorkStatus);
-        Assert.Contains(await factory.QueryAsync<WorkItemLog, List<string>>(q => q.Where(l => l.WorkItemId == itemId).Select(l => l.Message).ToListAsync(), customUser: SystemUser),
-            m => m.Contains("execution timeout"));
+        var logs = await factory.QueryAsync<WorkItemLog, List<string>>(q => q.Where(l => l.WorkItemId == itemId).Select(l => l.Message).ToListAsync(), customUser: SystemUser);
+        Assert.Contains("Retrying task send after reconnection", logs);
+        Assert.Contains(logs, m => m.Contains("execution timeout"));
         Assert.DoesNotContain(definition.Id, await work.GetAllExecutingWorkDefinitionIds());
     }
 
@@ -385,8 +406,8 @@ public class AgentJobsTests(MasterFixture master)
                 c.On<byte[], string, string>("RunRobotAsync", (_, _, _) => runs++);
             });
             await using var busy = await ConnectAgentAsync(provider, agentIds[1], c => c.On("GetStateAsync", () => new StateModel(LifeState.Working, 1)));
-            await WaitForAgentAsync(provider, agentIds[1], a => a.State == AgentState.Connected);
-            await WaitForAgentAsync(provider, agentIds[0], a => a.State == AgentState.Connected);
+            await WaitForAgentAsync(provider, agentIds[1], a => a.State == AgentState.Connected && a.Detailed.AgentInfo != null);
+            await WaitForAgentAsync(provider, agentIds[0], a => a.State == AgentState.Connected && a.Detailed.AgentInfo != null);
             await RunJobAsync<RunWorkItemsFromQueuesJob>(provider);
             var refused = (await factory.GetByIdAsync<WorkItem>(freshId, customUser: SystemUser))!;
             Assert.Equal((WorkStatus.New, (long?)null, 0), (refused.WorkStatus, refused.AgentId, runs));
