@@ -21,7 +21,9 @@ using GalmeRo.Common.Exceptions;
 using EVVIVIO.Utilities.QLicenseCore;
 using Microsoft.AspNetCore.SignalR.Client;
 using Quartz;
+using GalmeRo.BusinessLogic.Abstractions.Models.Logs;
 using Microsoft.EntityFrameworkCore;
+using LogLevel = GalmeRo.Common.Models.LogLevel;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace GalmeRo.Tests;
@@ -176,6 +178,11 @@ public class AgentJobsTests(MasterFixture master)
         Assert.Equal(("edited", (int?)null), (host.Description, host.ScreenWidth));
         Assert.Equal(agentIds.ToHashSet(), (await provider.GetRequiredService<IHostsService>().GetAgentsByHost(hostId)).Select(a => a.Id).ToHashSet());
 
+        Assert.Equal("edited", (await provider.GetRequiredService<IHostFacadesService>().GetByHostIdAsync(hostId)).Host.Description);
+        var facades = (await provider.GetRequiredService<IHostFacadeListService>().ListAsync(new HostFacadeListFilter(), [], 0, 1000)).Items;
+        Assert.Equal(agentIds.ToHashSet(), facades.Single(f => f.Id == hostId).Agents.Select(a => a.Id).ToHashSet());
+        Assert.Empty(facades.Single(f => f.Id == emptyHostId).Agents);
+
         await Assert.ThrowsAsync<GalmeRo.Common.Infrastructure.Exceptions.ItemNotFoundException>(() => hostList.GetTokenAsync(Guid.NewGuid()));
         var hosts = provider.GetRequiredService<IHostsService>();
         Assert.False(await hosts.IsHostConnectedAsync(emptyHostId));
@@ -294,6 +301,15 @@ public class AgentJobsTests(MasterFixture master)
         Assert.Equal([1, 2, 3], await resent.Task.WaitAsync(TimeSpan.FromSeconds(10)));
         await WaitForAgentAsync(provider, agentIds[0], a => a.Action == AgentAction.None && a.CurrentWorkItemId == itemId);
 
+        // The agent's log batches go to its current item; an agent without one is refused.
+        var logsService = provider.GetRequiredService<IWorkItemLogsService>();
+        await logsService.WriteLogsAsync(new LogsBatchModel
+        {
+            AgentId = agentIds[0],
+            LogMessages = [new() { Date = DateTime.UtcNow, Level = LogLevel.Information, Message = "step 1" }, new() { Date = DateTime.UtcNow, Level = LogLevel.Error, Message = "step 2" }]
+        });
+        await Assert.ThrowsAsync<Exception>(() => logsService.WriteLogsAsync(new LogsBatchModel { AgentId = agentIds[1], LogMessages = [] }));
+
         await work.StopWorkItemAsync(itemId);
         Assert.Contains(definition.Id, await work.GetAllExecutingWorkDefinitionIds());
         Assert.Null(await work.SetStatusInTimedOutAsync(itemId + 1000));
@@ -301,11 +317,17 @@ public class AgentJobsTests(MasterFixture master)
             new JobKey(StopWorkItemByTimeoutJob.Key.Name + itemId, StopWorkItemByTimeoutJob.Key.Group), new StopWorkItemByTimeoutJobModel { WorkItemId = itemId });
         await stopped.Task.WaitAsync(TimeSpan.FromSeconds(10));
 
-        Assert.Equal(WorkStatus.TimedOut, (await factory.GetByIdAsync<WorkItem>(itemId, customUser: SystemUser))!.WorkStatus);
+        Assert.Equal(WorkStatus.InTimedOut, (await factory.GetByIdAsync<WorkItem>(itemId, customUser: SystemUser))!.WorkStatus);
         var logs = await factory.QueryAsync<WorkItemLog, List<string>>(q => q.Where(l => l.WorkItemId == itemId).Select(l => l.Message).ToListAsync(), customUser: SystemUser);
-        Assert.Contains("Retrying task send after reconnection", logs);
+        Assert.Superset(new HashSet<string> { "Retrying task send after reconnection", "step 1", "step 2" }, logs.ToHashSet());
         Assert.Contains(logs, m => m.Contains("execution timeout"));
         Assert.DoesNotContain(definition.Id, await work.GetAllExecutingWorkDefinitionIds());
+
+        // The stopped agent's finish ends the timed-out item, once, and frees the agent.
+        Assert.Equal(WorkStatus.Stopped, (await work.FinishWorkAsync(new WorkItemFinishModel(itemId, WorkStatus.Stopped))).WorkItem.WorkStatus);
+        Assert.Null((await work.FinishWorkAsync(new WorkItemFinishModel(itemId, WorkStatus.Failed))).WorkItem);
+        var freed = await WaitForAgentAsync(provider, agentIds[0], a => a.CurrentWorkItemId == null);
+        Assert.Equal((AgentState.Connected, true), (freed.State, freed.UsedSession));
     }
 
     private static RobotLicenseModel RobotLicense(string name, bool rightHash)

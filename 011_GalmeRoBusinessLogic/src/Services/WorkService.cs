@@ -877,7 +877,7 @@ public partial class WorkService : IWorkService
                         result.WillBeRepeated = true;
 
                         // A timed-out or stopped item ends as Stopped, any other repeated case as
-                        // Faulted. For example, a TimedOut item finished as Faulted is recorded as
+                        // Faulted. For example, an InTimedOut item finished as Faulted is recorded as
                         // Stopped.
                         workItem.WorkStatus = IsCancelOrSoftStop(workItem.WorkStatus, model.FinalWorkStatus)
                             ? WorkStatus.Stopped
@@ -973,11 +973,11 @@ public partial class WorkService : IWorkService
                 var item = await db.GetByIdAsync<WorkItem>(id,
                     QueryInclude<WorkItem>.Define(i => i.Include(x => x.WorkDefinition)));
 
-                // Only Started items become TimedOut. The end time and resource release are left
-                // to a later FinishWorkAsync, which then turns the item into Stopped.
+                // Only Started items become InTimedOut, still working. The end time and resource
+                // release are left to a later FinishWorkAsync, which then turns the item into Stopped.
                 if (item is {WorkStatus: WorkStatus.InProgress})
                 {
-                    item.WorkStatus = WorkStatus.TimedOut;
+                    item.WorkStatus = WorkStatus.InTimedOut;
                     await _workItemLogsService.WriteLogsAsync(db, new LogModel
                     {
                         WorkItemId = item.Id,
@@ -1021,11 +1021,11 @@ public partial class WorkService : IWorkService
     }
 
     /// <summary>
-    /// An item already TimedOut counts as stopped whatever final status is requested.
+    /// An item already InTimedOut counts as stopped whatever final status is requested.
     /// </summary>
     internal static bool IsCancelOrSoftStop(WorkStatus currentStatus, WorkStatus finalStatus)
     {
-        return currentStatus == WorkStatus.TimedOut || finalStatus == WorkStatus.Stopped;
+        return currentStatus == WorkStatus.InTimedOut || finalStatus == WorkStatus.Stopped;
     }
 
     private void SetLogMode(ParamsForSend paramsForSend, WorkDefinition workDefinition)
