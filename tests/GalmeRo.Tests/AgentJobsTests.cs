@@ -247,10 +247,16 @@ public class AgentJobsTests(MasterFixture master)
         var orphan = await CreateWorkDefinitionAsync(provider, "j18-orphan", emptyGroup.Id);
         var work = provider.GetRequiredService<IWorkService>();
 
-        Assert.Equal(WorkItemStartStatus.AgentsForStartNotFound, (await work.HandleWorkStartAsync(
-            new WorkLaunchModel { WorkDefinitionId = orphan.Id, ValidateResources = true, User = SystemUser }, default)).WorkItemStartStatus);
-        Assert.Equal(WorkItemStartStatus.NoVacantLicense, (await work.HandleWorkStartAsync(
-            new WorkLaunchModel { WorkDefinitionId = definition.Id, ValidateResources = true, User = SystemUser }, default)).WorkItemStartStatus);
+        var userWorks = provider.GetRequiredService<IUserWorksService>();
+        var factory = provider.GetRequiredService<IMasterDatabaseFactory>();
+        Assert.Equal(WorkItemStartStatus.AgentsForStartNotFound, (await userWorks.StartWorkAsync(
+            new WorkLaunchModel { WorkDefinitionId = orphan.Id, ValidateResources = true }, default)).WorkItemStartStatus);
+        Assert.Equal(WorkItemStartStatus.NoVacantLicense, (await userWorks.StartWorkAsync(
+            new WorkLaunchModel { WorkDefinitionId = definition.Id, ValidateResources = true }, default)).WorkItemStartStatus);
+        var queued = await userWorks.StartWorkAsync(new WorkLaunchModel { WorkDefinitionId = definition.Id }, default);
+        Assert.Equal(WorkItemStartStatus.AddedToQueue, queued.WorkItemStartStatus);
+        await userWorks.CancelWorkItemAsync(queued.WorkItemId!.Value);
+        Assert.Equal(WorkStatus.Canceled, (await factory.GetByIdAsync<WorkItem>(queued.WorkItemId.Value, customUser: SystemUser))!.WorkStatus);
 
         // Behind the licence: an item the start would have put on agent 0.
         var stops = 0;
@@ -260,7 +266,6 @@ public class AgentJobsTests(MasterFixture master)
             c.On<byte[], string, string>("RunRobotAsync", (file, entryPoint, parameters) => run.TrySetResult((file, entryPoint, parameters))));
         await WaitForAgentAsync(provider, agentIds[0], a => a.State == AgentState.Connected && a.Detailed.AgentInfo != null);
         var itemId = await InsertWorkItemAsync(provider, definition.Id, WorkStatus.InProgress, agentIds[0]);
-        var factory = provider.GetRequiredService<IMasterDatabaseFactory>();
         var version = await factory.RunInTransactionAsync(async db =>
         {
             var stored = await provider.GetRequiredService<IStoredEntityService>().CreateAsync(db,
@@ -310,7 +315,8 @@ public class AgentJobsTests(MasterFixture master)
         });
         await Assert.ThrowsAsync<Exception>(() => logsService.WriteLogsAsync(new LogsBatchModel { AgentId = agentIds[1], LogMessages = [] }));
 
-        await work.StopWorkItemAsync(itemId);
+        await userWorks.CancelWorkItemAsync(itemId);
+        await userWorks.StopWorkItemAsync(itemId);
         Assert.Contains(definition.Id, await work.GetAllExecutingWorkDefinitionIds());
         Assert.Null(await work.SetStatusInTimedOutAsync(itemId + 1000));
         await provider.GetRequiredService<IQuartzService>().FireAndForgetWithDelayAsync<StopWorkItemByTimeoutJob>(TimeSpan.Zero,
@@ -453,6 +459,7 @@ public class AgentJobsTests(MasterFixture master)
             }
             await RunJobAsync<CheckWorkingAgentsJob>(provider);
             Assert.Equal(WorkStatus.Succeed, (await factory.GetByIdAsync<WorkItem>(held[0], customUser: SystemUser))!.WorkStatus);
+            Assert.Null((await factory.GetByIdAsync<Agent>(agentIds[0], customUser: SystemUser))!.CurrentWorkItemId);
             Assert.Equal(WorkStatus.InProgress, (await factory.GetByIdAsync<WorkItem>(held[1], customUser: SystemUser))!.WorkStatus);
 
             // Robot licences: each stored one is checked again and refused, a wrong file hash as a file error.
