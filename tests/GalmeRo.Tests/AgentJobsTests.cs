@@ -192,6 +192,9 @@ public class AgentJobsTests(MasterFixture master)
             Assert.True(await hosts.IsHostConnectedAsync(emptyHostId));
             Assert.Equal("2.5.1", (await hosts.GetConnectedHost(await hosts.GetHostById(emptyHostId))).HostVersion);
             Assert.False(await hosts.IsHostConnectedAsync(hostId));
+            await hub.InvokeAsync("UpdateHostInfoExtAsync", new ClientInfo { ComputerName = "j8-pc" });
+            var hostInfos = provider.GetRequiredService<GalmeRo.BusinessLogic.Abstractions.Services.ClientInfoService.IHostInfoStorageService>();
+            Assert.Equal("j8-pc", (await hostInfos.GetClientInfoAsync(emptyHostId))!.ComputerName);
             var listed = (await hostList.ListAsync(new HostListFilter(), [], 0, 1000)).Items.ToDictionary(h => h.Id, h => h.Host.IsConnect);
             Assert.Equal((true, false), (listed[emptyHostId], listed[hostId]));
             await hub.StopAsync();
@@ -381,6 +384,13 @@ public class AgentJobsTests(MasterFixture master)
         await Assert.ThrowsAsync<LicenseNotFoundException>(() => competitive.LockVacantLicenseAsync(new CompetitiveLicenseRequest("admin", LicenseRequester.Agent)));
         Assert.False(await provider.GetRequiredService<IWorkItemLicenseManager>().AnyLicensesExistAsync(1));
         Assert.Empty((await provider.GetRequiredService<ILicenseUtilizationListService>().ListAsync(new LicenseUtilizationListFilter(), [], 0, 0, 100)).Items);
+
+        var ids = await provider.GetRequiredService<IMasterDatabaseFactory>().QueryAsync<GalmeRo.Common.Models.Entities.RobotLicense, List<int>>(q =>
+            q.Where(l => l.Name!.StartsWith("J20")).Select(l => (int)l.Id).ToListAsync(), customUser: SystemUser);
+        var deleted = await robots.BulkDeleteAsync([.. ids, -1]);
+        Assert.Equal(ids.ToHashSet(), deleted.Keys.ToHashSet());
+        Assert.Equal(["J20_001", "J20_002"], deleted.Values.Select(v => v.name).Order());
+        Assert.False(await robots.CheckLicenseUidExistsAsync("j20_001"));
     }
 
     private static async Task RunJobAsync<TJob>(IServiceProvider provider) where TJob : IJob =>
