@@ -6,6 +6,7 @@ using GalmeRo.BusinessLogic.Abstractions.Models.Work;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.BusinessLogic.Exceptions;
 using GalmeRo.Common.Filters.Models.Filters;
+using GalmeRo.Common.Filters.Models.Paging;
 using GalmeRo.Common.Common;
 using GalmeRo.Common.Infrastructure;
 using GalmeRo.Common.Models.Entities;
@@ -142,9 +143,11 @@ public class AgentJobsTests(MasterFixture master)
         var deleted = await provider.GetRequiredService<IAgentsService>().GetAgentByIdAsync(agentIds[0]);
         Assert.Equal($"Deleted_j7-agent0_{agentIds[0]}", deleted.Name);
         Assert.Null(provider.GetRequiredService<IIdentityService>().GetAgentIdentity(deleted));
-        var listed = (await agents.ListAsync(new AgentListFilter(), [], 0, 1000)).Items.Select(a => a.Id).ToList();
-        Assert.DoesNotContain(agentIds[0], listed);
-        Assert.Contains(agentIds[1], listed);
+        var listed = await agents.ListAsync(new AgentListFilter
+        {
+            SearchTerm = "j7-", FastFilters = [new(FilterElements.Host, hostId.ToString()), new(FilterElements.AgentGroup, group.Id.ToString())]
+        }, [new() { Field = "agent", Dir = SortType.Desc }], 0, 10);
+        Assert.Equal([agentIds[1]], listed.Items.Select(a => a.Id));
         var edit = (await agents.GetByIdAsync(agentIds[1], true))!;
         Assert.Equal(801, edit.ScreenWidth);
         Assert.Equal([group.Id], edit.AgentGroupIds);
