@@ -406,24 +406,36 @@ public class AgentJobsTests(MasterFixture master)
         var provider = scope.ServiceProvider;
         var scheduler = await provider.GetRequiredService<ISchedulerFactory>().GetScheduler();
         await scheduler.PauseAll();
+        while ((await scheduler.GetCurrentlyExecutingJobs()).Count > 0) await Task.Delay(100);
         try
         {
             var factory = provider.GetRequiredService<IMasterDatabaseFactory>();
             var now = DateTime.UtcNow;
 
-            // Queue items: a New one past its deadline times out, one before it stays.
-            var (lateId, earlyId) = await factory.RunInTransactionAsync(async db =>
+            // Queue items: a New one past its deadline times out, and one processed longer than its
+            // queue's 5 minutes; the others stay.
+            var ids = await factory.RunInTransactionAsync(async db =>
             {
-                var queue = db.Insert(new DataQueue { Name = "j27-queue", UniqueStatuses = "" });
+                var queue = db.Insert(new DataQueue { Name = "j27-queue", UniqueStatuses = "", MaxExecutionTime = 5 });
                 await db.SaveChangesWithoutTransactionCommitAsync();
-                var late = db.Insert(new DataQueueItem { DataQueueId = queue.Id, Status = QueueItemStatus.New, CreationTime = now, DeadlineDate = now.AddMinutes(-1), Table = "" });
-                var early = db.Insert(new DataQueueItem { DataQueueId = queue.Id, Status = QueueItemStatus.New, CreationTime = now, DeadlineDate = now.AddHours(1), Table = "" });
+                DataQueueItem[] items =
+                [
+                    new() { Status = QueueItemStatus.New, DeadlineDate = now.AddMinutes(-1) },
+                    new() { Status = QueueItemStatus.New, DeadlineDate = now.AddHours(1) },
+                    new() { Status = QueueItemStatus.Processing, ProcessStartTime = now.AddMinutes(-10) },
+                    new() { Status = QueueItemStatus.Processing, ProcessStartTime = now.AddMinutes(-1) }
+                ];
+                foreach (var item in items)
+                {
+                    (item.DataQueueId, item.CreationTime, item.Table) = (queue.Id, now.AddMinutes(-20), "");
+                    db.Insert(item);
+                }
                 await db.CommitAsync();
-                return (late.Id, early.Id);
+                return items.Select(i => i.Id).ToArray();
             }, SystemUser);
             await RunJobAsync<CheckQueueItemsTimeOutJob>(provider);
-            Assert.Equal(QueueItemStatus.TimedOut, (await factory.GetByIdAsync<DataQueueItem>(lateId, customUser: SystemUser))!.Status);
-            Assert.Equal(QueueItemStatus.New, (await factory.GetByIdAsync<DataQueueItem>(earlyId, customUser: SystemUser))!.Status);
+            var queueStatuses = await factory.QueryAsync<DataQueueItem, List<QueueItemStatus>>(q => q.Where(i => ids.Contains(i.Id)).OrderBy(i => i.Id).Select(i => i.Status).ToListAsync(), customUser: SystemUser);
+            Assert.Equal([QueueItemStatus.TimedOut, QueueItemStatus.New, QueueItemStatus.TimedOut, QueueItemStatus.Processing], queueStatuses);
 
             // Work items: a New one older than its definition's start time-out is stopped.
             var (_, group, agentIds) = await CreateAgentsAsync(provider, "j27");
