@@ -96,6 +96,7 @@ public class StartupTests(MasterFixture master)
         Assert.Equal(GalmeRo.Infrastructure.EntityFramework.Constants.DefaultWarehouseSettings.Count, await factory.CountAsync<GalmeRo.Common.Models.Entities.WarehouseSetting>(w => true, system));
         Assert.NotNull(await scope.ServiceProvider.GetRequiredService<IUserReadService>().FindByNameAsync("admin"));
         await scope.ServiceProvider.GetRequiredService<ICredentialManager>().EnsureCredentialInfoExistAsync();
+        await scope.ServiceProvider.GetRequiredService<GalmeRo.BusinessLogic.Abstractions.Services.License.IMasterLicenseManager>().CreateMasterLicenseConfigAsync();
     }
 
     [Fact]
