@@ -92,8 +92,8 @@ public class DataQueueStatisticsService : IDataQueueStatisticsService
                 return new DataQueueSummaryStatistics(
                     pendingCount, inProcessCount, consumedTodayFailed, consumedTodayDurationTotalAvg,
                     consumedTodayDurationProcessAvg,
-                    totalConsumed, totalConsumedFailedWithBusinessException, totalConsumedFailedWithApplicationException, totalDeleted,
-                    totalRetried, totalSlaFailed, durationTotalAvg,
+                    totalConsumed, totalConsumedFailedWithBusinessException, totalConsumedFailedWithApplicationException, totalRetried,
+                    totalDeleted, totalSlaFailed, durationTotalAvg,
                     durationProcessAvg
                 );
             }

@@ -38,9 +38,8 @@ public class WorkQueuesService : IWorkQueuesService
 		    var listQuery = BuildQuery(filter, sorters, query);
 
 		    // The page and the count both run against the same filtered, sorted query, so the
-		    // count is the total that matches the filter, not the page size; skip and take are not
-		    // applied here.
-		    var workQueues = await listQuery.Select(workQueue => new WorkQueueListItem(workQueue)).ToListAsync();
+		    // count is the total that matches the filter, not the page size.
+		    var workQueues = await listQuery.Skip((int)skip).Take((int)take).Select(workQueue => new WorkQueueListItem(workQueue)).ToListAsync();
             var workQueuesCount = await listQuery.CountAsync();
 
 		    return new ListItemsResult<WorkQueueListItem>(workQueues, workQueuesCount);

@@ -1,0 +1,241 @@
+using System.Text;
+using System.Text.Json;
+using GalmeRo.BusinessLogic.Abstractions.Models.DataQueueItems;
+using GalmeRo.BusinessLogic.Abstractions.Models.DataQueues;
+using GalmeRo.BusinessLogic.Abstractions.Models.RpaParameters;
+using GalmeRo.BusinessLogic.Abstractions.Models.Schedulers;
+using GalmeRo.BusinessLogic.Abstractions.Models.ScheduleTypes;
+using GalmeRo.BusinessLogic.Abstractions.Models.WorkDefinitions;
+using GalmeRo.BusinessLogic.Abstractions.Models.WorkParameters;
+using GalmeRo.BusinessLogic.Abstractions.Models.WorkQueues;
+using GalmeRo.BusinessLogic.Abstractions.Services;
+using GalmeRo.BusinessLogic.Abstractions.Services.Bll;
+using GalmeRo.BusinessLogic.Exceptions;
+using GalmeRo.BusinessLogic.QuartzJobs.TasksJobs;
+using GalmeRo.Common.Common;
+using GalmeRo.Common.Exceptions;
+using GalmeRo.Common.Exceptions.DataExceptions;
+using GalmeRo.Common.Exceptions.QueueExceptions;
+using GalmeRo.Common.Filters.Models.Filters;
+using GalmeRo.Common.Infrastructure;
+using GalmeRo.Common.Infrastructure.Exceptions;
+using GalmeRo.Common.Models.Entities;
+using GalmeRo.Common.Models.Enums;
+using GalmeRo.Common.Models.QueueServiceModels;
+using GalmeRo.Common.Services.Abstractions;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace GalmeRo.Tests;
+
+/// <summary>Parameters, work definitions, data queues, work queues and schedulers (J14–J17, J19).</summary>
+[Collection(nameof(MasterCollection))]
+public class QueueJobsTests(MasterFixture master)
+{
+    private static string Unique(string prefix) => prefix + "-" + Guid.NewGuid().ToString("N")[..8];
+
+    private static async Task<long> NewProjectAsync(IServiceProvider services)
+    {
+        var project = new RpaProject { Name = Unique("project"), CreatedBy = "test" };
+        await services.GetRequiredService<IMasterDatabaseFactory>().RunInTransactionSkipPermissionAsync(async db =>
+        {
+            db.Insert(project);
+            await db.CommitAsync();
+        }, SystemMasterUser.Create());
+        return project.Id;
+    }
+
+    [Fact]
+    public async Task J14_secure_parameters_are_stored_encrypted_and_read_back_decrypted()
+    {
+        using var scope = master.Services.CreateScope();
+        var sp = scope.ServiceProvider;
+        // The start made the key (another test of the run may have wiped the tables since): ensuring
+        // it again keeps the existing key.
+        var credentials = sp.GetRequiredService<ICredentialManager>();
+        await credentials.EnsureCredentialInfoExistAsync();
+        var keyInfo = (await credentials.GetCredentialInfo())!;
+        await credentials.EnsureCredentialInfoExistAsync();
+        Assert.Equal(keyInfo.SecretKey, (await credentials.GetCredentialInfo())!.SecretKey);
+        Assert.True(await sp.GetRequiredService<IEncryptionService>().CredentialInfoIsUpToDate());
+
+        var list = sp.GetRequiredService<IRpaParameterListService>();
+        var key = Unique("j14");
+        var passwordId = await list.CreateAsync(new RpaParameterModelCreate { Key = key + "-pw", Type = DataType.StandardCredential, Value = "s3cret" });
+        var authId = await list.CreateAsync(new RpaParameterModelCreate { Key = key + "-auth", Type = DataType.AuthCredential, Login = "robot", Password = "p@ss" });
+        var textId = await list.CreateAsync(new RpaParameterModelCreate { Key = key + "-text", Type = DataType.Text, Value = "plain" });
+
+        var parameters = sp.GetRequiredService<IRpaParameterService>();
+        var stored = await parameters.ListByIdsArrAsync([passwordId, authId, textId]);
+        Assert.Equal(3, stored.Count);
+        Assert.DoesNotContain("s3cret", stored.Single(p => p.Id == passwordId).Value);
+        Assert.DoesNotContain("p@ss", stored.Single(p => p.Id == authId).Value);
+        Assert.Equal("plain", stored.Single(p => p.Id == textId).Value);
+        Assert.Equal("s3cret", await parameters.GetCredentialById(passwordId, null));
+        var auth = JsonSerializer.Deserialize<AuthCredentialModel>((await sp.GetRequiredService<IRpaParameterWorkflowService>().GetValueById(authId, null))!)!;
+        Assert.Equal(("robot", "p@ss"), (auth.Login, auth.Password));
+
+        // A robot (any agent: no access group) reads and changes values; the list blanks secrets.
+        var hub = sp.GetRequiredService<IRpaParameterHubService>();
+        Assert.Equal("plain", await hub.GetValueByKey(key + "-text", 4242));
+        await hub.UpdateByIdAsync(passwordId, 4242, "n3w");
+        Assert.Equal("n3w", await hub.GetCredentialByKey(key + "-pw", 4242));
+        var listed = await list.ListAsync(new RpaParameterListFilter(), null, 0, 1000);
+        Assert.Equal("", listed.Items.Single(i => i.Id == passwordId).Value);
+        Assert.Equal("plain", listed.Items.Single(i => i.Id == textId).Value);
+
+        // Mistakes the code checks: a secret asked for as a plain value, a non-number for an integer.
+        await Assert.ThrowsAsync<GetSecureDataException>(() => parameters.GetValueById(passwordId, null));
+        await Assert.ThrowsAsync<FormatException>(() => parameters.UpdateOrCreateByKeyAsync(key + "-int", "abc", type: DataType.Integer));
+        await parameters.UpdateOrCreateByKeyAsync(key + "-int", "42", type: DataType.Integer);
+        Assert.Equal("42", await parameters.GetValueByKey(key + "-int", null));
+    }
+
+    [Fact]
+    public async Task J15_work_definitions_keep_their_parameters_through_create_and_edit()
+    {
+        using var scope = master.Services.CreateScope();
+        var sp = scope.ServiceProvider;
+        var rpaParameterId = await sp.GetRequiredService<IRpaParameterListService>()
+            .CreateAsync(new RpaParameterModelCreate { Key = Unique("j15"), Type = DataType.Integer, Value = "7" });
+        var model = new WorkDefinitionModel
+        {
+            Name = Unique("work"), Description = "j15", ProjectId = await NewProjectAsync(sp), WorkQueueId = 1,
+            WorkDefinitionParams =
+            [
+                new WorkParamModel { Name = "count", Type = "data", RpaParameterId = rpaParameterId },
+                new WorkParamModel { Name = "greeting", Type = "text", ParameterValue = "hello" },
+            ]
+        };
+        var works = sp.GetRequiredService<IWorkDefinitionListService>();
+        var id = (await works.CreateAsync(model))!.Value;
+
+        var sent = (await sp.GetRequiredService<IWorkParameterListService>().ListByIdAsync(id)).Items;
+        Assert.Equal(2, sent.Count);
+        Assert.Equal(rpaParameterId, Assert.IsType<WorkItemDataParameter>(sent.Single(p => p.ParameterName == "count")).DataId);
+        Assert.Equal("hello", Assert.IsType<WorkItemUserInputParameter>(sent.Single(p => p.ParameterName == "greeting")).Value);
+        var forExecution = await sp.GetRequiredService<IWorkDefinitionsService>().GetForExecutionAsync(id);
+        Assert.Equal("7", forExecution.WorkDefinitionParams.Single(p => p.Name == "count").RpaParameter.Value);
+        Assert.Contains(await works.ListAllWorkDefinitionsAsync(), p => p.Id == id);
+
+        var edit = (await works.GetModelByIdAsync(id))!;
+        edit.Description = "edited";
+        edit.WorkDefinitionParams = edit.WorkDefinitionParams.Where(p => p.Name == "greeting").ToList();
+        await works.UpdateAsync(edit);
+        Assert.Equal("edited", (await works.GetByIdAsync(id, withoutIncludes: true))!.Description);
+        Assert.Equal(["greeting"], (await works.GetParametersAsync(id)).Select(p => p.Name));
+
+        // Mistake the code checks: an agent group that does not exist.
+        await Assert.ThrowsAsync<RelatedEntityNotExistsException>(() => works.CreateAsync(model with { AgentGroupIds = [987654] }));
+    }
+
+    [Fact]
+    public async Task J16_data_queue_items_go_from_draft_and_new_to_done_and_are_counted()
+    {
+        using var scope = master.Services.CreateScope();
+        var sp = scope.ServiceProvider;
+        var queues = sp.GetRequiredService<IDataQueueListService>();
+        var name = Unique("dq");
+        var queueId = await queues.AddAsync(new DataQueueModelCreate { Name = name, Description = "j16", UseUniqueStrategy = true });
+        await queues.UpdateAsync(new DataQueueModelEdit { Id = (int)queueId, Name = name, Description = "edited", UseUniqueStrategy = true });
+        Assert.Equal("edited", (await queues.GetByIdAsync(queueId)).Description);
+
+        var items = sp.GetRequiredService<IDataQueuesService>();
+        var low = await items.PushElementToQueue(name, new DataQueueItemModelNew("{\"n\":1}", priority: 0, reference: "r1"));
+        var high = await items.PushElementToQueue(name, new DataQueueItemModelNew("{\"n\":2}", priority: 2, reference: "r2"));
+        var other = await items.PushElementToQueue(name, new DataQueueItemModelNew("{\"n\":3}", priority: 1, reference: "r3"));
+        // Mistake the code checks: a reference already waiting in a unique queue.
+        await Assert.ThrowsAsync<QueueItemCreationException>(() => items.PushElementToQueue(name, new DataQueueItemModelNew("{\"n\":4}", reference: "r1")));
+
+        // The highest priority comes first; it is processed, another is cancelled and cloned.
+        var taken = await items.GetElementFromQueue(name, new DataQueueItemParameters());
+        Assert.Equal(high.Key, taken!.Value.Key);
+        await items.ConfirmQueueItemProcessFinish(new DataQueueItemConfirmModel((int)high.Key, true, OutputData: "done"));
+        var queueItems = sp.GetRequiredService<IDataQueueItemsService>();
+        await queueItems.CancelQueueItem(other.Key, "not needed");
+        await queueItems.CloneQueueItemAsync(other.Key);
+        var all = await queueItems.ListQueueItemsByQueueIdAsync(queueId);
+        Assert.Equal(4, all.Count);
+        Assert.Equal(2, all.Count(i => i.Status == QueueItemStatus.New && i.Reference is "r1" or "r3"));
+
+        // A draft gets an attachment, then becomes new with its input data.
+        var draft = await items.PushDraftElementToQueue(new PushDraftQueueItemModel { QueueName = name, Data = "{\"n\":5}", Priority = 1 });
+        var files = sp.GetRequiredService<IQueueItemAttachmentFileService>();
+        var fileId = await files.AddFileToQueueItemAsync(draft.Key, "scan.txt", new MemoryStream(Encoding.UTF8.GetBytes("page one")));
+        var (file, content) = await files.DownloadAttachmentFileAsync(draft.Key, fileId);
+        Assert.Equal("page one", await new StreamReader(content).ReadToEndAsync());
+        await items.ChangeElementStatusFromDraftToNewAsync((int)draft.Key, new Dictionary<string, object?> { ["amount"] = 12 });
+        Assert.Equal(QueueItemStatus.New, await queueItems.GetQueueItemStatus(draft.Key));
+        await Assert.ThrowsAsync<BusinessLogicException>(() => items.ChangeElementStatusFromDraftToNewAsync((int)draft.Key, []));
+
+        var statistics = (await sp.GetRequiredService<IDataQueueStatisticsService>().GetStatisticsByDataQueueAsync(queueId))!;
+        Assert.Equal((3, 0, 1, 1), (statistics.NewCountAllPeriod, statistics.ProcessingCountAllPeriod,
+            statistics.ProcessedCountForPeriod, statistics.CanceledCountForPeriod));
+        Assert.Equal(3, await sp.GetRequiredService<IDataQueuesWorkflowService>().GetQueueItemsCountAsync(queueId));
+        Assert.Equal(QueueItemStatus.Processed, await sp.GetRequiredService<IDataQueueHubService>().GetStatusAsync(high.Key, 4242));
+        var listed = (await queues.ListAsync(new DataQueueListFilter(), null, 0, 1000)).Items.Single(q => q.Id == queueId);
+        Assert.Equal(3, listed.State.NewElementsCount);
+        Assert.Equal("r1", (await sp.GetRequiredService<IDataQueueBaseService>().GetQueueItemApiDataAsync(low.Key))!.Reference);
+    }
+
+    [Fact]
+    public async Task J17_work_queues_are_paged_edited_and_kept_while_a_work_uses_them()
+    {
+        using var scope = master.Services.CreateScope();
+        var sp = scope.ServiceProvider;
+        var queues = sp.GetRequiredService<IWorkQueuesService>();
+        var ids = new List<long>();
+        foreach (var n in new[] { "a", "b", "c" })
+            ids.Add(await queues.CreateAsync(new WorkQueueModelNew { Name = Unique("wq-" + n), Description = n }));
+
+        var page = await queues.ListAsync(new WorkQueueListFilter(), null, 1, 2);
+        Assert.Equal(2, page.Items.Count);
+        Assert.True(page.Total >= 3 + 1);
+
+        await queues.UpdateAsync(new WorkQueueModelEdit { Id = ids[0], Name = "renamed-" + ids[0], Description = "x", Type = WorkQueueType.Strict });
+        var edited = (await queues.GetAsync(ids[0]))!;
+        Assert.Equal(("renamed-" + ids[0], WorkQueueType.Strict), (edited.Name, edited.Type));
+
+        // Mistake the code checks: deleting a queue a work definition still uses.
+        var works = sp.GetRequiredService<IWorkDefinitionListService>();
+        await works.CreateAsync(new WorkDefinitionModel { Name = Unique("work"), ProjectId = await NewProjectAsync(sp), WorkQueueId = ids[1] });
+        await Assert.ThrowsAsync<ReferencesFoundException>(() => queues.DeleteAsync(ids[1]));
+        await queues.DeleteAsync(ids[2]);
+        Assert.Null(await queues.GetAsync(ids[2]));
+        Assert.NotNull(await queues.GetAsync(ids[1]));
+    }
+
+    [Fact]
+    public async Task J19_a_cron_scheduler_is_described_and_fires_its_work_through_quartz()
+    {
+        using var scope = master.Services.CreateScope();
+        var sp = scope.ServiceProvider;
+        var types = sp.GetRequiredService<IScheduleTypeService>();
+        var everySecond = await types.AddAsync(new ScheduleDefinitionModelCreate { Name = Unique("each-second"), ScheduleMode = ScheduleMode.Cron, CronExpression = "0/1 * * * * ?" });
+        var daily = await types.AddAsync(new ScheduleDefinitionModelCreate { Name = Unique("daily"), ScheduleMode = ScheduleMode.Cron, CronExpression = "0 30 9 * * ?" });
+        var described = (await types.ListAsync(new ScheduleDefinitionListFilter(), null, 0, 1000, "en")).Items;
+        Assert.All(described.Where(t => t.Id == everySecond || t.Id == daily), t => Assert.False(string.IsNullOrEmpty(t.ExecutionTime)));
+        Assert.Contains("9:30", described.Single(t => t.Id == daily).ExecutionTime);
+        Assert.Contains(await types.FindByModeAsync(ScheduleTypeMode.Cron), p => p.Id == everySecond);
+
+        var workId = (await sp.GetRequiredService<IWorkDefinitionListService>()
+            .CreateAsync(new WorkDefinitionModel { Name = Unique("work"), ProjectId = await NewProjectAsync(sp), WorkQueueId = 1 }))!.Value;
+        var schedulers = sp.GetRequiredService<ISchedulerListService>();
+        var schedulerId = await schedulers.CreateAsync(new SchedulerModelCreate { ScheduleDefinitionId = (int)everySecond, WorkDefinitionId = workId, IsActive = true });
+        Assert.Equal(workId, (await schedulers.GetByIdAsync(schedulerId))!.WorkDefinitionId);
+        Assert.Contains(await sp.GetRequiredService<ISchedulerService>().GetByTypeAsync(everySecond), s => s.Id == schedulerId);
+
+        var quartz = await sp.GetRequiredService<Quartz.ISchedulerFactory>().GetScheduler();
+        var trigger = (await quartz.GetTriggersOfJob(SchedulerJob.GetJobKey(schedulerId))).Single();
+        for (var i = 0; i < 100 && (await quartz.GetTrigger(trigger.Key))?.GetPreviousFireTimeUtc() == null; i++)
+            await Task.Delay(100);
+        Assert.NotNull((await quartz.GetTrigger(trigger.Key))!.GetPreviousFireTimeUtc());
+
+        var edit = (await schedulers.GetByIdAsync(schedulerId))!;
+        edit.IsActive = false;
+        await schedulers.UpdateAsync(edit);
+        Assert.False(await quartz.CheckExists(SchedulerJob.GetJobKey(schedulerId)));
+
+        // Mistake the code checks: a schedule type that does not exist.
+        await Assert.ThrowsAsync<ItemNotFoundException>(() => schedulers.CreateAsync(new SchedulerModelCreate { ScheduleDefinitionId = 987654, WorkDefinitionId = workId }));
+    }
+}
