@@ -91,6 +91,27 @@ public class QueueJobsTests(MasterFixture master)
     }
 
     [Fact]
+    public async Task A_new_credential_key_re_encrypts_the_stored_secrets_so_they_still_read_back()
+    {
+        using var scope = master.Services.CreateScope();
+        var sp = scope.ServiceProvider;
+        var credentials = sp.GetRequiredService<ICredentialManager>();
+        await credentials.EnsureCredentialInfoExistAsync();
+        var oldKey = (await credentials.GetCredentialInfo())!.SecretKey;
+        var parameters = sp.GetRequiredService<IRpaParameterService>();
+        var id = await sp.GetRequiredService<IRpaParameterListService>()
+            .CreateAsync(new RpaParameterModelCreate { Key = Unique("rotate"), Type = DataType.StandardCredential, Value = "keep-me" });
+        var oldCipher = (await parameters.ListByIdsArrAsync([id])).Single().Value;
+
+        var report = await credentials.ChangeCredentialInfo(skipUnDecryptedSecrets: true);
+
+        Assert.DoesNotContain(report.FailedSecrets, s => s is RpaParameter p && p.Id == id);
+        Assert.NotEqual(oldKey, (await credentials.GetCredentialInfo())!.SecretKey);
+        Assert.NotEqual(oldCipher, (await parameters.ListByIdsArrAsync([id])).Single().Value);
+        Assert.Equal("keep-me", await parameters.GetCredentialById(id, null));
+    }
+
+    [Fact]
     public async Task J15_work_definitions_keep_their_parameters_through_create_and_edit()
     {
         using var scope = master.Services.CreateScope();
@@ -139,10 +160,12 @@ public class QueueJobsTests(MasterFixture master)
         await queues.UpdateAsync(new DataQueueModelEdit { Id = (int)queueId, Name = name, Description = "edited", UseUniqueStrategy = true });
         Assert.Equal("edited", (await queues.GetByIdAsync(queueId)).Description);
 
+        // Items come from the user's service, a robot (hub) and a workflow.
         var items = sp.GetRequiredService<IDataQueuesService>();
+        var hub = sp.GetRequiredService<IDataQueueHubService>();
         var low = await items.PushElementToQueue(name, new DataQueueItemModelNew("{\"n\":1}", priority: 0, reference: "r1"));
-        var high = await items.PushElementToQueue(name, new DataQueueItemModelNew("{\"n\":2}", priority: 2, reference: "r2"));
-        var other = await items.PushElementToQueue(name, new DataQueueItemModelNew("{\"n\":3}", priority: 1, reference: "r3"));
+        var high = await hub.EnqueueAsync(name, new DataQueueItemModelNew("{\"n\":2}", priority: 2, reference: "r2"), 4242);
+        var other = await sp.GetRequiredService<IDataQueuesWorkflowService>().PushElementToQueueAsync(queueId, new DataQueueItemModelNew("{\"n\":3}", priority: 1, reference: "r3"));
         // Mistake the code checks: a reference already waiting in a unique queue.
         await Assert.ThrowsAsync<QueueItemCreationException>(() => items.PushElementToQueue(name, new DataQueueItemModelNew("{\"n\":4}", reference: "r1")));
 
@@ -171,10 +194,14 @@ public class QueueJobsTests(MasterFixture master)
         Assert.Equal((3, 0, 1, 1), (statistics.NewCountAllPeriod, statistics.ProcessingCountAllPeriod,
             statistics.ProcessedCountForPeriod, statistics.CanceledCountForPeriod));
         Assert.Equal(3, await sp.GetRequiredService<IDataQueuesWorkflowService>().GetQueueItemsCountAsync(queueId));
-        Assert.Equal(QueueItemStatus.Processed, await sp.GetRequiredService<IDataQueueHubService>().GetStatusAsync(high.Key, 4242));
+        Assert.Equal(QueueItemStatus.Processed, await hub.GetStatusAsync(high.Key, 4242));
         var listed = (await queues.ListAsync(new DataQueueListFilter(), null, 0, 1000)).Items.Single(q => q.Id == queueId);
         Assert.Equal(3, listed.State.NewElementsCount);
         Assert.Equal("r1", (await sp.GetRequiredService<IDataQueueBaseService>().GetQueueItemApiDataAsync(low.Key))!.Reference);
+
+        await queues.DeleteAsync(queueId);
+        Assert.Null(await queues.GetByIdAsync(queueId));
+        Assert.Empty(await queueItems.ListQueueItemsByQueueIdAsync(queueId));
     }
 
     [Fact]
@@ -217,25 +244,47 @@ public class QueueJobsTests(MasterFixture master)
         Assert.Contains("9:30", described.Single(t => t.Id == daily).ExecutionTime);
         Assert.Contains(await types.FindByModeAsync(ScheduleTypeMode.Cron), p => p.Id == everySecond);
 
-        var workId = (await sp.GetRequiredService<IWorkDefinitionListService>()
-            .CreateAsync(new WorkDefinitionModel { Name = Unique("work"), ProjectId = await NewProjectAsync(sp), WorkQueueId = 1 }))!.Value;
+        var works = sp.GetRequiredService<IWorkDefinitionListService>();
+        var workId = (await works.CreateAsync(new WorkDefinitionModel { Name = Unique("work"), ProjectId = await NewProjectAsync(sp), WorkQueueId = 1 }))!.Value;
         var schedulers = sp.GetRequiredService<ISchedulerListService>();
         var schedulerId = await schedulers.CreateAsync(new SchedulerModelCreate { ScheduleDefinitionId = (int)everySecond, WorkDefinitionId = workId, IsActive = true });
         Assert.Equal(workId, (await schedulers.GetByIdAsync(schedulerId))!.WorkDefinitionId);
         Assert.Contains(await sp.GetRequiredService<ISchedulerService>().GetByTypeAsync(everySecond), s => s.Id == schedulerId);
 
+        // The cron trigger fires the scheduler's job, which asks to start the work and ends without error
+        // (no agent can take the work here, so the start is refused).
         var quartz = await sp.GetRequiredService<Quartz.ISchedulerFactory>().GetScheduler();
-        var trigger = (await quartz.GetTriggersOfJob(SchedulerJob.GetJobKey(schedulerId))).Single();
-        for (var i = 0; i < 100 && (await quartz.GetTrigger(trigger.Key))?.GetPreviousFireTimeUtc() == null; i++)
-            await Task.Delay(100);
-        Assert.NotNull((await quartz.GetTrigger(trigger.Key))!.GetPreviousFireTimeUtc());
+        var listener = new JobRunListener();
+        quartz.ListenerManager.AddJobListener(listener, Quartz.Impl.Matchers.KeyMatcher<Quartz.JobKey>.KeyEquals(SchedulerJob.GetJobKey(schedulerId)));
+        Assert.Null(await listener.Executed.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+        quartz.ListenerManager.RemoveJobListener(listener.Name);
 
         var edit = (await schedulers.GetByIdAsync(schedulerId))!;
         edit.IsActive = false;
         await schedulers.UpdateAsync(edit);
         Assert.False(await quartz.CheckExists(SchedulerJob.GetJobKey(schedulerId)));
 
+        // The work cannot be deleted while the scheduler uses it.
+        Assert.Contains(schedulerId, (await works.DeleteByIdAsync(workId)).Schedulers.Keys);
+        await schedulers.DeleteAsync(schedulerId);
+        Assert.False((await works.DeleteByIdAsync(workId)).HasAnyDependencies);
+        Assert.DoesNotContain(await works.ListAllWorkDefinitionsAsync(), p => p.Id == workId);
+
         // Mistake the code checks: a schedule type that does not exist.
         await Assert.ThrowsAsync<ItemNotFoundException>(() => schedulers.CreateAsync(new SchedulerModelCreate { ScheduleDefinitionId = 987654, WorkDefinitionId = workId }));
+    }
+
+    private sealed class JobRunListener : Quartz.IJobListener
+    {
+        public TaskCompletionSource<Quartz.JobExecutionException?> Executed { get; } = new(TaskCreationOptions.RunContinuationsAsynchronously);
+        public string Name { get; } = Guid.NewGuid().ToString();
+        public Task JobToBeExecuted(Quartz.IJobExecutionContext context, CancellationToken cancellationToken = default) => Task.CompletedTask;
+        public Task JobExecutionVetoed(Quartz.IJobExecutionContext context, CancellationToken cancellationToken = default) => Task.CompletedTask;
+
+        public Task JobWasExecuted(Quartz.IJobExecutionContext context, Quartz.JobExecutionException? jobException, CancellationToken cancellationToken = default)
+        {
+            Executed.TrySetResult(jobException);
+            return Task.CompletedTask;
+        }
     }
 }
