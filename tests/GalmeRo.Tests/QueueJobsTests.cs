@@ -79,6 +79,8 @@ public class QueueJobsTests(MasterFixture master)
         Assert.Equal("plain", await hub.GetValueByKey(key + "-text", 4242));
         await hub.UpdateByIdAsync(passwordId, 4242, "n3w");
         Assert.Equal("n3w", await hub.GetCredentialByKey(key + "-pw", 4242));
+        await hub.UpdateOrCreateByKeyAsync(key + "-robot", 4242, "from robot");
+        Assert.Equal("from robot", await hub.GetValueByKey(key + "-robot", 4242));
         var listed = await list.ListAsync(new RpaParameterListFilter(), null, 0, 1000);
         Assert.Equal("", listed.Items.Single(i => i.Id == passwordId).Value);
         Assert.Equal("plain", listed.Items.Single(i => i.Id == textId).Value);
@@ -179,6 +181,8 @@ public class QueueJobsTests(MasterFixture master)
         var all = await queueItems.ListQueueItemsByQueueIdAsync(queueId);
         Assert.Equal(4, all.Count);
         Assert.Equal(2, all.Count(i => i.Status == QueueItemStatus.New && i.Reference is "r1" or "r3"));
+        var page = await queueItems.ListAsync(new DataQueueDetailsListFilter { DataQueueId = (int)queueId }, null, 0, 3);
+        Assert.Equal((3, 4L), (page.Items.Count, page.Total));
 
         // A draft gets an attachment, then becomes new with its input data.
         var draft = await items.PushDraftElementToQueue(new PushDraftQueueItemModel { QueueName = name, Data = "{\"n\":5}", Priority = 1 });

@@ -85,17 +85,17 @@ namespace GalmeRo.BusinessLogic.Services
             {
                 var parameter = await db.FindAsync<RpaParameter>(p => p.Key == key);
 
-                // A new key is created with an empty value, and the supplied value is not written.
-                // No access check applies because the parameter has no access group yet.
+                // A new key is created with the supplied value, checked and stored as its type
+                // requires. No access check applies because the parameter has no access group yet.
                 if (parameter is null)
                 {
-                    db.Insert(new RpaParameter
+                    db.Insert(await _baseService.SetValueToDataAsync(new RpaParameter
                     {
                         Description = description ?? "",
                         Key = key,
                         Value = "",
                         Type = type ?? DataType.Text
-                    });
+                    }, value));
                 }
                 else
                 {
