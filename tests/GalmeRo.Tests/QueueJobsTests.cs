@@ -139,6 +139,8 @@ public class QueueJobsTests(MasterFixture master)
         var forExecution = await sp.GetRequiredService<IWorkDefinitionsService>().GetForExecutionAsync(id);
         Assert.Equal("7", forExecution.WorkDefinitionParams.Single(p => p.Name == "count").RpaParameter.Value);
         Assert.Contains(await works.ListAllWorkDefinitionsAsync(), p => p.Id == id);
+        Assert.Contains((await works.ListAsync(new WorkDefinitionListFilter(), [], 0, 1000)).Items, w => w.Id == id);
+        Assert.Contains((await works.UiListAsync(new WorkDefinitionUiListFilter(), [], 0, 1000)).Items, w => w.Id == id);
 
         var edit = (await works.GetModelByIdAsync(id))!;
         edit.Description = "edited";
@@ -228,7 +230,15 @@ public class QueueJobsTests(MasterFixture master)
 
         // Mistake the code checks: deleting a queue a work definition still uses.
         var works = sp.GetRequiredService<IWorkDefinitionListService>();
-        await works.CreateAsync(new WorkDefinitionModel { Name = Unique("work"), ProjectId = await NewProjectAsync(sp), WorkQueueId = ids[1] });
+        var workId = (await works.CreateAsync(new WorkDefinitionModel { Name = Unique("work"), ProjectId = await NewProjectAsync(sp), WorkQueueId = ids[1] }))!.Value;
+        await sp.GetRequiredService<IMasterDatabaseFactory>().RunInTransactionSkipPermissionAsync(async db =>
+        {
+            db.Insert(new WorkItem { WorkQueueId = ids[1], WorkDefinitionId = workId, WorkStatus = WorkStatus.New, CreationTime = DateTime.UtcNow });
+            await db.CommitAsync();
+        }, SystemMasterUser.Create());
+        var waiting = (await queues.ListTaskQueueItemsByStatusesAsync((int)ids[1], [TaskQueueItemStatus.New, TaskQueueItemStatus.Processing])).ToList();
+        Assert.Equal([(int?)workId], waiting.Select(w => w.TaskId));
+        Assert.Empty(await queues.ListTaskQueueItemsByStatusesAsync((int)ids[1], [TaskQueueItemStatus.Succeed]));
         await Assert.ThrowsAsync<ReferencesFoundException>(() => queues.DeleteAsync(ids[1]));
         await queues.DeleteAsync(ids[2]);
         Assert.Null(await queues.GetAsync(ids[2]));

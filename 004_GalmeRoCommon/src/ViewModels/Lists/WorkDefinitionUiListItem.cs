@@ -24,8 +24,8 @@ namespace GalmeRo.Common.ViewModels.Lists
 			Id = workDefinitionData.Id;
 			Name = workDefinitionData.Name;
 			Description = workDefinitionData.Description;
-			// RelatedAgentGroupIds must not be null; an empty array yields zero.
-			RelatedAgentGroupCount = workDefinitionData.RelatedAgentGroupIds.Length;
+			// A work definition stored without agent groups (null) yields zero, as an empty array does.
+			RelatedAgentGroupCount = workDefinitionData.RelatedAgentGroupIds?.Length ?? 0;
 
 			Project = new WorkDefinitionUiListProjectItem
 			{
