@@ -142,6 +142,9 @@ public class QueueJobsTests(MasterFixture master)
         Assert.Contains((await works.ListAsync(new WorkDefinitionListFilter(), [], 0, 1000)).Items, w => w.Id == id);
         Assert.Contains((await works.UiListAsync(new WorkDefinitionUiListFilter(), [], 0, 1000)).Items, w => w.Id == id);
 
+        // A parameter that a work uses is not deleted.
+        await Assert.ThrowsAsync<ReferencesFoundException>(() => sp.GetRequiredService<IRpaParameterListService>().DeleteAsync(rpaParameterId));
+
         var edit = (await works.GetModelByIdAsync(id))!;
         edit.Description = "edited";
         edit.WorkDefinitionParams = edit.WorkDefinitionParams.Where(p => p.Name == "greeting").ToList();
@@ -211,6 +214,28 @@ public class QueueJobsTests(MasterFixture master)
     }
 
     [Fact]
+    public async Task A_failed_item_of_a_queue_with_retries_comes_back_as_new_until_its_retries_are_spent()
+    {
+        using var scope = master.Services.CreateScope();
+        var sp = scope.ServiceProvider;
+        var name = Unique("dq-retry");
+        var queueId = await sp.GetRequiredService<IDataQueueListService>().AddAsync(new DataQueueModelCreate { Name = name, UseRetries = true, MaxRetries = 1 });
+        var items = sp.GetRequiredService<IDataQueuesService>();
+        var item = await items.PushElementToQueue(name, new DataQueueItemModelNew("{}"));
+
+        for (var attempt = 1; attempt <= 2; attempt++)
+        {
+            Assert.Equal(item.Key, (await items.GetElementFromQueue(name, new DataQueueItemParameters()))!.Value.Key);
+            await items.ConfirmQueueItemProcessFinish(new DataQueueItemConfirmModel((int)item.Key, false, "bad input", QueueItemErrorType.Business));
+        }
+
+        var failed = await items.GetQueueItemAsync((int)item.Key);
+        Assert.Equal((QueueItemStatus.Failed, 1, "bad input"), (failed.Status, failed.CurrentRetryNumber, failed.ErrorComment));
+        Assert.Null(await items.GetElementFromQueue(name, new DataQueueItemParameters()));
+        Assert.Equal(1, (await sp.GetRequiredService<IDataQueueStatisticsService>().GetStatisticsByDataQueueAsync(queueId))!.BusinessErrorCountForPeriod);
+    }
+
+    [Fact]
     public async Task J17_work_queues_are_paged_edited_and_kept_while_a_work_uses_them()
     {
         using var scope = master.Services.CreateScope();
@@ -264,6 +289,9 @@ public class QueueJobsTests(MasterFixture master)
         var schedulerId = await schedulers.CreateAsync(new SchedulerModelCreate { ScheduleDefinitionId = (int)everySecond, WorkDefinitionId = workId, IsActive = true });
         Assert.Equal(workId, (await schedulers.GetByIdAsync(schedulerId))!.WorkDefinitionId);
         Assert.Contains(await sp.GetRequiredService<ISchedulerService>().GetByTypeAsync(everySecond), s => s.Id == schedulerId);
+        var listed = (await schedulers.ListAsync(new SchedulerListFilter(), null, 0, 1000)).Items.Single(s => s.Id == schedulerId);
+        Assert.Equal(workId, listed.WorkDefinition!.Id);
+        Assert.NotNull(listed.NextExecutionTime);
 
         // The cron trigger fires the scheduler's job, which asks to start the work and ends without error
         // (no agent can take the work here, so the start is refused).
