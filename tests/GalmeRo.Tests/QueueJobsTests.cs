@@ -176,10 +176,10 @@ public class QueueJobsTests(MasterFixture master)
         // Mistake the code checks: a reference already waiting in a unique queue.
         await Assert.ThrowsAsync<QueueItemCreationException>(() => items.PushElementToQueue(name, new DataQueueItemModelNew("{\"n\":4}", reference: "r1")));
 
-        // The highest priority comes first; it is processed, another is cancelled and cloned.
-        var taken = await items.GetElementFromQueue(name, new DataQueueItemParameters());
+        // A robot takes the highest priority first and processes it; another is cancelled and cloned.
+        var taken = await hub.DequeueAsync(name, new DataQueueItemParameters(), 4242);
         Assert.Equal(high.Key, taken!.Value.Key);
-        await items.ConfirmQueueItemProcessFinish(new DataQueueItemConfirmModel((int)high.Key, true, OutputData: "done"));
+        await hub.ConfirmProcessFinishAsync(new DataQueueItemConfirmModel((int)high.Key, true, OutputData: "done"), 4242);
         var queueItems = sp.GetRequiredService<IDataQueueItemsService>();
         await queueItems.CancelQueueItem(other.Key, "not needed");
         await queueItems.CloneQueueItemAsync(other.Key);
@@ -204,6 +204,7 @@ public class QueueJobsTests(MasterFixture master)
             statistics.ProcessedCountForPeriod, statistics.CanceledCountForPeriod));
         Assert.Equal(3, await sp.GetRequiredService<IDataQueuesWorkflowService>().GetQueueItemsCountAsync(queueId));
         Assert.Equal(QueueItemStatus.Processed, await hub.GetStatusAsync(high.Key, 4242));
+        Assert.Equal("done", (await queueItems.GetQueueItemAsync(high.Key)).OutputData);
         var listed = (await queues.ListAsync(new DataQueueListFilter(), null, 0, 1000)).Items.Single(q => q.Id == queueId);
         Assert.Equal(3, listed.State.NewElementsCount);
         Assert.Equal("r1", (await sp.GetRequiredService<IDataQueueBaseService>().GetQueueItemApiDataAsync(low.Key))!.Reference);
