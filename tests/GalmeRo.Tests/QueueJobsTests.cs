@@ -71,8 +71,11 @@ public class QueueJobsTests(MasterFixture master)
         Assert.DoesNotContain("p@ss", stored.Single(p => p.Id == authId).Value);
         Assert.Equal("plain", stored.Single(p => p.Id == textId).Value);
         Assert.Equal("s3cret", await parameters.GetCredentialById(passwordId, null));
+        // An edit that sends only the login keeps the stored password.
+        var authEdit = (await list.GetByIdAsync(authId))!;
+        await list.UpdateAsync(authEdit with { Login = "robot2", Password = null });
         var auth = JsonSerializer.Deserialize<AuthCredentialModel>((await sp.GetRequiredService<IRpaParameterWorkflowService>().GetValueById(authId, null))!)!;
-        Assert.Equal(("robot", "p@ss"), (auth.Login, auth.Password));
+        Assert.Equal(("robot2", "p@ss"), (auth.Login, auth.Password));
 
         // A robot (any agent: no access group) reads and changes values; the list blanks secrets.
         var hub = sp.GetRequiredService<IRpaParameterHubService>();
@@ -186,7 +189,7 @@ public class QueueJobsTests(MasterFixture master)
         var all = await queueItems.ListQueueItemsByQueueIdAsync(queueId);
         Assert.Equal(4, all.Count);
         Assert.Equal(2, all.Count(i => i.Status == QueueItemStatus.New && i.Reference is "r1" or "r3"));
-        var page = await queueItems.ListAsync(new DataQueueDetailsListFilter { DataQueueId = (int)queueId }, null, 0, 3);
+        var page = await queueItems.ListAsync(new DataQueueDetailsListFilter { DataQueueId = (int)queueId }, [], 0, 3);
         Assert.Equal((3, 4L), (page.Items.Count, page.Total));
 
         // A draft gets an attachment, then becomes new with its input data.
@@ -195,7 +198,7 @@ public class QueueJobsTests(MasterFixture master)
         var fileId = await files.AddFileToQueueItemAsync(draft.Key, "scan.txt", new MemoryStream(Encoding.UTF8.GetBytes("page one")));
         var (file, content) = await files.DownloadAttachmentFileAsync(draft.Key, fileId);
         Assert.Equal("page one", await new StreamReader(content).ReadToEndAsync());
-        await items.ChangeElementStatusFromDraftToNewAsync((int)draft.Key, new Dictionary<string, object?> { ["amount"] = 12 });
+        await items.ChangeElementStatusFromDraftToNewAsync((int)draft.Key, new Dictionary<string, object> { ["amount"] = 12 });
         Assert.Equal(QueueItemStatus.New, await queueItems.GetQueueItemStatus(draft.Key));
         await Assert.ThrowsAsync<BusinessLogicException>(() => items.ChangeElementStatusFromDraftToNewAsync((int)draft.Key, []));
 
@@ -205,7 +208,7 @@ public class QueueJobsTests(MasterFixture master)
         Assert.Equal(3, await sp.GetRequiredService<IDataQueuesWorkflowService>().GetQueueItemsCountAsync(queueId));
         Assert.Equal(QueueItemStatus.Processed, await hub.GetStatusAsync(high.Key, 4242));
         Assert.Equal("done", (await queueItems.GetQueueItemAsync(high.Key)).OutputData);
-        var listed = (await queues.ListAsync(new DataQueueListFilter(), null, 0, 1000)).Items.Single(q => q.Id == queueId);
+        var listed = (await queues.ListAsync(new DataQueueListFilter(), [], 0, 1000)).Items.Single(q => q.Id == queueId);
         Assert.Equal(3, listed.State.NewElementsCount);
         Assert.Equal("r1", (await sp.GetRequiredService<IDataQueueBaseService>().GetQueueItemApiDataAsync(low.Key))!.Reference);
 
@@ -246,7 +249,7 @@ public class QueueJobsTests(MasterFixture master)
         foreach (var n in new[] { "a", "b", "c" })
             ids.Add(await queues.CreateAsync(new WorkQueueModelNew { Name = Unique("wq-" + n), Description = n }));
 
-        var page = await queues.ListAsync(new WorkQueueListFilter(), null, 1, 2);
+        var page = await queues.ListAsync(new WorkQueueListFilter(), [], 1, 2);
         Assert.Equal(2, page.Items.Count);
         Assert.True(page.Total >= 3 + 1);
 
