@@ -320,6 +320,29 @@ public class QueueJobsTests(MasterFixture master)
         await Assert.ThrowsAsync<ItemNotFoundException>(() => schedulers.CreateAsync(new SchedulerModelCreate { ScheduleDefinitionId = 987654, WorkDefinitionId = workId }));
     }
 
+    [Fact]
+    public async Task A_calendar_scheduler_is_planned_for_its_next_listed_day_at_the_start_time_of_its_author()
+    {
+        using var scope = master.Services.CreateScope();
+        var sp = scope.ServiceProvider;
+        var day = DateOnly.FromDateTime(DateTime.UtcNow).AddDays(2);
+        var typeId = await sp.GetRequiredService<IScheduleTypeService>().AddAsync(new ScheduleDefinitionModelCreate
+        {
+            Name = Unique("calendar"), ScheduleMode = ScheduleMode.Calendar, CalendarStartTimes = "10:00",
+            CalendarData = $"{day.AddDays(-4):yyyy-MM-dd};{day.AddDays(3):yyyy-MM-dd};{day:yyyy-MM-dd}"
+        });
+        var workId = (await sp.GetRequiredService<IWorkDefinitionListService>()
+            .CreateAsync(new WorkDefinitionModel { Name = Unique("work"), ProjectId = await NewProjectAsync(sp), WorkQueueId = 1 }))!.Value;
+
+        var schedulerId = await sp.GetRequiredService<ISchedulerListService>().CreateAsync(
+            new SchedulerModelCreate { ScheduleDefinitionId = (int)typeId, WorkDefinitionId = workId, AuthorTimeZoneOffset = 3, IsActive = true });
+
+        var quartz = await sp.GetRequiredService<Quartz.ISchedulerFactory>().GetScheduler();
+        var trigger = (await quartz.GetTriggersOfJob(SchedulerJob.GetJobKey(schedulerId))).Single();
+        Assert.Equal(new DateTimeOffset(day.ToDateTime(new TimeOnly(7, 0)), TimeSpan.Zero), trigger.GetNextFireTimeUtc());
+        await sp.GetRequiredService<ISchedulerService>().RemoveJobAsync(schedulerId);
+    }
+
     private sealed class JobRunListener : Quartz.IJobListener
     {
         public TaskCompletionSource<Quartz.JobExecutionException?> Executed { get; } = new(TaskCreationOptions.RunContinuationsAsynchronously);
