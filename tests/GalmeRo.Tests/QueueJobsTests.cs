@@ -240,6 +240,30 @@ public class QueueJobsTests(MasterFixture master)
     }
 
     [Fact]
+    public async Task A_new_item_past_its_deadline_times_out_is_counted_and_can_be_retried()
+    {
+        using var scope = master.Services.CreateScope();
+        var sp = scope.ServiceProvider;
+        var name = Unique("dq-timeout");
+        var queueId = await sp.GetRequiredService<IDataQueueListService>().AddAsync(new DataQueueModelCreate { Name = name });
+        var items = sp.GetRequiredService<IDataQueuesService>();
+        var item = await items.PushElementToQueue(name, new DataQueueItemModelNew("{}", deadlineDate: DateTime.UtcNow.AddSeconds(1)));
+        await Task.Delay(1500);
+
+        var quartz = await sp.GetRequiredService<Quartz.ISchedulerFactory>().GetScheduler();
+        await quartz.TriggerJob(GalmeRo.BusinessLogic.QuartzJobs.BackgroundJobs.CheckQueueItemsTimeOutJob.Key);
+        for (var i = 0; i < 100 && (await items.GetQueueItemAsync((int)item.Key)).Status != QueueItemStatus.TimedOut; i++)
+            await Task.Delay(100);
+        var statistics = sp.GetRequiredService<IDataQueueStatisticsService>();
+        Assert.Equal(1, (await statistics.GetStatisticsByDataQueueAsync(queueId))!.TimeoutCountForPeriod);
+
+        // Mistake the code checks: a retry whose deadline has already passed.
+        await Assert.ThrowsAsync<BusinessLogicException>(() => items.RetryTimedOutItem((int)item.Key, null, DateTime.UtcNow.AddHours(-1)));
+        await items.RetryTimedOutItem((int)item.Key, null, DateTime.UtcNow.AddHours(1));
+        Assert.Equal(1, (await statistics.GetStatisticsByDataQueueAsync(queueId))!.NewCountAllPeriod);
+    }
+
+    [Fact]
     public async Task J17_work_queues_are_paged_edited_and_kept_while_a_work_uses_them()
     {
         using var scope = master.Services.CreateScope();

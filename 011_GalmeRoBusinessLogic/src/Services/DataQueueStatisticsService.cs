@@ -74,7 +74,7 @@ public class DataQueueStatisticsService : IDataQueueStatisticsService
                 var totalConsumedFailedWithBusinessException = await query.CountAsync(i => i.ErrorType == QueueItemErrorType.Business);
                 var totalConsumedFailedWithApplicationException = await query.CountAsync(i => i.ErrorType == QueueItemErrorType.Technical);
                 var totalDeleted = await query.CountAsync(i => i.Status == QueueItemStatus.Canceled);
-                var totalRetried = await query.CountAsync(i => i.Status == QueueItemStatus.Retried);
+                var totalRetried = await query.CountAsync(i => i.Status == QueueItemStatus.TimedOut || i.Status == QueueItemStatus.Retried);
                 var totalSlaFailed = await query.CountAsync(i => i.Status == QueueItemStatus.Processed && i.SlaTotalFailed);
 
                 var totalWithDuration = query.Where(i => i.Status == QueueItemStatus.Processed && i.DurationTotal != null);
