@@ -277,14 +277,21 @@ public class QueueJobsTests(MasterFixture master)
         Assert.Equal(2, page.Items.Count);
         Assert.True(page.Total >= 3 + 1);
 
-        await queues.UpdateAsync(new WorkQueueModelEdit { Id = ids[0], Name = "renamed-" + ids[0], Description = "x", Type = WorkQueueType.Strict });
+        var group = new AccessGroup { Name = Unique("group"), CreatedBy = "test" };
+        var factory = sp.GetRequiredService<IMasterDatabaseFactory>();
+        await factory.RunInTransactionSkipPermissionAsync(async db =>
+        {
+            db.Insert(group);
+            await db.CommitAsync();
+        }, SystemMasterUser.Create());
+        await queues.UpdateAsync(new WorkQueueModelEdit { Id = ids[0], Name = "renamed-" + ids[0], Description = "x", Type = WorkQueueType.Strict, AccessGroupId = group.Id });
         var edited = (await queues.GetAsync(ids[0]))!;
-        Assert.Equal(("renamed-" + ids[0], WorkQueueType.Strict), (edited.Name, edited.Type));
+        Assert.Equal(("renamed-" + ids[0], WorkQueueType.Strict, group.Id), (edited.Name, edited.Type, edited.AccessGroupId));
 
         // Mistake the code checks: deleting a queue a work definition still uses.
         var works = sp.GetRequiredService<IWorkDefinitionListService>();
         var workId = (await works.CreateAsync(new WorkDefinitionModel { Name = Unique("work"), ProjectId = await NewProjectAsync(sp), WorkQueueId = ids[1] }))!.Value;
-        await sp.GetRequiredService<IMasterDatabaseFactory>().RunInTransactionSkipPermissionAsync(async db =>
+        await factory.RunInTransactionSkipPermissionAsync(async db =>
         {
             db.Insert(new WorkItem { WorkQueueId = ids[1], WorkDefinitionId = workId, WorkStatus = WorkStatus.New, CreationTime = DateTime.UtcNow });
             await db.CommitAsync();

@@ -138,6 +138,7 @@ public class WorkQueuesService : IWorkQueuesService
 			savedWorkQueue.Name = model.Name;
 			savedWorkQueue.Description = model.Description;
 			savedWorkQueue.Type = model.Type;
+			savedWorkQueue.AccessGroupId = model.AccessGroupId;
 
 			if (model.RobotLicensesIds != null)
 			{
