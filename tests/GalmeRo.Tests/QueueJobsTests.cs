@@ -197,7 +197,7 @@ public class QueueJobsTests(MasterFixture master)
         var files = sp.GetRequiredService<IQueueItemAttachmentFileService>();
         var fileId = await files.AddFileToQueueItemAsync(draft.Key, "scan.txt", new MemoryStream(Encoding.UTF8.GetBytes("page one")));
         var (file, content) = await files.DownloadAttachmentFileAsync(draft.Key, fileId);
-        Assert.Equal("page one", await new StreamReader(content).ReadToEndAsync());
+        Assert.Equal(("scan", "page one"), (file.Name, await new StreamReader(content).ReadToEndAsync()));
         await items.ChangeElementStatusFromDraftToNewAsync((int)draft.Key, new Dictionary<string, object> { ["amount"] = 12 });
         Assert.Equal(QueueItemStatus.New, await queueItems.GetQueueItemStatus(draft.Key));
         await Assert.ThrowsAsync<BusinessLogicException>(() => items.ChangeElementStatusFromDraftToNewAsync((int)draft.Key, []));
@@ -288,7 +288,7 @@ public class QueueJobsTests(MasterFixture master)
         var edited = (await queues.GetAsync(ids[0]))!;
         Assert.Equal(("renamed-" + ids[0], WorkQueueType.Strict, group.Id), (edited.Name, edited.Type, edited.AccessGroupId));
 
-        // Mistake the code checks: deleting a queue a work definition still uses.
+        // A work of the second queue waits in it.
         var works = sp.GetRequiredService<IWorkDefinitionListService>();
         var workId = (await works.CreateAsync(new WorkDefinitionModel { Name = Unique("work"), ProjectId = await NewProjectAsync(sp), WorkQueueId = ids[1] }))!.Value;
         await factory.RunInTransactionSkipPermissionAsync(async db =>
@@ -299,6 +299,8 @@ public class QueueJobsTests(MasterFixture master)
         var waiting = (await queues.ListTaskQueueItemsByStatusesAsync((int)ids[1], [TaskQueueItemStatus.New, TaskQueueItemStatus.Processing])).ToList();
         Assert.Equal([(int?)workId], waiting.Select(w => w.TaskId));
         Assert.Empty(await queues.ListTaskQueueItemsByStatusesAsync((int)ids[1], [TaskQueueItemStatus.Succeed]));
+
+        // Mistake the code checks: deleting a queue a work definition still uses.
         await Assert.ThrowsAsync<ReferencesFoundException>(() => queues.DeleteAsync(ids[1]));
         await queues.DeleteAsync(ids[2]);
         Assert.Null(await queues.GetAsync(ids[2]));
