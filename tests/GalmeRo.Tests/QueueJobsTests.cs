@@ -218,6 +218,26 @@ public class QueueJobsTests(MasterFixture master)
     }
 
     [Fact]
+    public async Task A_robot_outside_the_access_group_of_a_data_queue_is_refused()
+    {
+        using var scope = master.Services.CreateScope();
+        var sp = scope.ServiceProvider;
+        var group = new AccessGroup { Name = Unique("group"), CreatedBy = "test" };
+        await sp.GetRequiredService<IMasterDatabaseFactory>().RunInTransactionSkipPermissionAsync(async db =>
+        {
+            db.Insert(group);
+            await db.CommitAsync();
+        }, SystemMasterUser.Create());
+        var name = Unique("dq-group");
+        await sp.GetRequiredService<IDataQueueListService>().AddAsync(new DataQueueModelCreate { Name = name, AccessGroupId = group.Id });
+        var hub = sp.GetRequiredService<IDataQueueHubService>();
+
+        await Assert.ThrowsAsync<UnauthorizedAccessException>(() => hub.EnqueueAsync(name, new DataQueueItemModelNew("{}"), 4242));
+        await sp.GetRequiredService<IDataQueuesService>().PushElementToQueue(name, new DataQueueItemModelNew("{}"));
+        await Assert.ThrowsAsync<UnauthorizedAccessException>(() => hub.DequeueAsync(name, new DataQueueItemParameters(), 4242));
+    }
+
+    [Fact]
     public async Task A_failed_item_of_a_queue_with_retries_comes_back_as_new_until_its_retries_are_spent()
     {
         using var scope = master.Services.CreateScope();
