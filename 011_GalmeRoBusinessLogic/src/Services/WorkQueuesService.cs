@@ -38,9 +38,8 @@ public class WorkQueuesService : IWorkQueuesService
 		    var listQuery = BuildQuery(filter, sorters, query);
 
 		    // The page and the count both run against the same filtered, sorted query, so the
-		    // count is the total that matches the filter, not the page size; skip and take are not
-		    // applied here.
-		    var workQueues = await listQuery.Select(workQueue => new WorkQueueListItem(workQueue)).ToListAsync();
+		    // count is the total that matches the filter, not the page size.
+		    var workQueues = await listQuery.Skip((int)skip).Take((int)take).Select(workQueue => new WorkQueueListItem(workQueue)).ToListAsync();
             var workQueuesCount = await listQuery.CountAsync();
 
 		    return new ListItemsResult<WorkQueueListItem>(workQueues, workQueuesCount);
@@ -139,6 +138,7 @@ public class WorkQueuesService : IWorkQueuesService
 			savedWorkQueue.Name = model.Name;
 			savedWorkQueue.Description = model.Description;
 			savedWorkQueue.Type = model.Type;
+			savedWorkQueue.AccessGroupId = model.AccessGroupId;
 
 			if (model.RobotLicensesIds != null)
 			{
