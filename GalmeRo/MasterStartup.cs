@@ -202,7 +202,6 @@ public static class MasterStartup
             (typeof(IAgentLocker), typeof(LocalAgentLocker), typeof(RedisAgentLocker)),
             (typeof(ISignInStateService), typeof(SignInStateDictionaryService), typeof(SignInStateRedisService)),
             (typeof(IUserActivityService), typeof(UserActivitySingleNodeService), typeof(UserActivityRedisService)),
-            (typeof(IGenericClientInfoStorageService<>), typeof(GenericClientInfoStorageService<>), typeof(GenericClientInfoClusterStorageService<>)),
             (typeof(IAgentInfoStorageService), typeof(AgentInfoStorageService), typeof(AgentInfoClusterStorageService)),
             (typeof(IHostInfoStorageService), typeof(HostInfoStorageService), typeof(HostInfoClusterStorageService)),
             (typeof(IRunnerInfoStorageService), typeof(RunnerInfoStorageService), typeof(RunnerInfoClusterStorageService)),
