@@ -3,6 +3,7 @@ using GalmeRo.BusinessLogic.Mappings;
 using GalmeRo.BusinessLogic.QuartzJobs.BackgroundJobs;
 using GalmeRo.BusinessLogic.QuartzJobs.TasksJobs;
 using GalmeRo.Common.Common;
+using GalmeRo.Common.Constants;
 using GalmeRo.Common.Extensions;
 using GalmeRo.Common.Services.Abstractions;
 using GalmeRo.Common.UserAuth;
@@ -113,6 +114,21 @@ public static class MasterStartup
         // (application and external) it signs in with.
         authentication.AddKerberosAuthentication();
         authentication.AddIdentityCookies();
+        // The OpenID strategy challenges the "oauth" scheme; it exists when the OAuth settings are given.
+        var oauth = OpenIdAuthenticationDefaults.GetConfigurationOptions(configuration);
+        if (oauth.Values.All(value => !string.IsNullOrEmpty(value)))
+            authentication.AddOAuth("oauth", o =>
+            {
+                o.AuthorizationEndpoint = oauth["OAuth:AuthorizationEndpoint"];
+                o.TokenEndpoint = oauth["OAuth:TokenEndpoint"];
+                o.UserInformationEndpoint = oauth["OAuth:UserInfoEndpoint"];
+                o.ClientId = oauth["OAuth:ClientId"];
+                o.ClientSecret = oauth["OAuth:ClientSecret"];
+                o.CallbackPath = "/signin-oauth";
+                o.SignInScheme = IdentityConstants.ExternalScheme;
+                o.Events.OnCreatingTicket = context => context.HttpContext.RequestServices
+                    .GetRequiredService<OpenIdAuthenticationTicketHandler>().OnCreatingTicket(context);
+            });
         services.AddAuthorization();
         var security = configuration.GetSection(nameof(SecurityConfiguration)).Get<SecurityConfiguration>() ?? new SecurityConfiguration();
         services.AddSingleton(security);
