@@ -88,48 +88,7 @@ public static class MasterStartup
         services.AddFeatureManagement();
         services.AddMemoryCache();
         services.AddHttpContextAccessor();
-        // Agents, hosts, runners and studios sign in to the hubs with the tokens IIdentityService
-        // issues (HMAC over GlobalVariables.SecurityKey); WebSocket clients send them as access_token.
-        var authentication = services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme);
-        authentication.AddJwtBearer(o =>
-        {
-            o.TokenValidationParameters = new TokenValidationParameters
-            {
-                IssuerSigningKey = GlobalVariables.SecurityKey,
-                ValidateIssuer = false,
-                ValidateAudience = false,
-                NameClaimType = ClaimTypes.Name,
-            };
-            o.Events = new JwtBearerEvents
-            {
-                OnMessageReceived = context =>
-                {
-                    if (context.Request.Query.TryGetValue("access_token", out var token))
-                        context.Token = token;
-                    return Task.CompletedTask;
-                },
-            };
-        });
-        // The sign-in pipeline: the scheme the Kerberos strategy authenticates with, and the Identity cookies
-        // (application and external) it signs in with.
-        authentication.AddKerberosAuthentication();
-        authentication.AddIdentityCookies();
-        // The OpenID strategy challenges the "oauth" scheme; it exists when the OAuth settings are given.
-        var oauth = OpenIdAuthenticationDefaults.GetConfigurationOptions(configuration);
-        if (oauth.Values.All(value => !string.IsNullOrEmpty(value)))
-            authentication.AddOAuth("oauth", o =>
-            {
-                o.AuthorizationEndpoint = oauth["OAuth:AuthorizationEndpoint"];
-                o.TokenEndpoint = oauth["OAuth:TokenEndpoint"];
-                o.UserInformationEndpoint = oauth["OAuth:UserInfoEndpoint"];
-                o.ClientId = oauth["OAuth:ClientId"];
-                o.ClientSecret = oauth["OAuth:ClientSecret"];
-                o.CallbackPath = "/signin-oauth";
-                o.SignInScheme = IdentityConstants.ExternalScheme;
-                o.Events.OnCreatingTicket = context => context.HttpContext.RequestServices
-                    .GetRequiredService<OpenIdAuthenticationTicketHandler>().OnCreatingTicket(context);
-            });
-        services.AddAuthorization();
+        services.AddMasterAuthentication(configuration);
         var security = configuration.GetSection(nameof(SecurityConfiguration)).Get<SecurityConfiguration>() ?? new SecurityConfiguration();
         services.AddSingleton(security);
         // The lockout rules of SecurityConfiguration are the Identity lockout options LockOutManager reads;
@@ -179,8 +138,65 @@ public static class MasterStartup
         if (MasterFeatureManager.IsIdp())
             services.AddHostedService(sp => ActivatorUtilities.CreateInstance<IdpRecognitionProcessor>(sp.CreateScope().ServiceProvider));
         services.AddSignalR();
-        services.AddDataProtection();
+        // A cluster keeps the data-protection keys in the database, so every node reads what another protected.
+        var dataProtection = services.AddDataProtection();
+        if (configuration.IsCluster())
+        {
+            if (sqlProvider == SqlProvider.PostgreSQL)
+                dataProtection.PersistKeysToDbContext<DataProtectionKeysDbContextPostgreSql>();
+            else
+                dataProtection.PersistKeysToDbContext<DataProtectionKeysDbContextMsSql>();
+        }
         return services;
+    }
+
+    /// <summary>
+    /// The schemes of the hubs (tokens), the sign-in pipeline (Kerberos, Identity cookies) and the OpenID sign-in.
+    /// </summary>
+    private static void AddMasterAuthentication(this IServiceCollection services, IConfiguration configuration)
+    {
+        // Agents, hosts, runners and studios sign in to the hubs with the tokens IIdentityService
+        // issues (HMAC over GlobalVariables.SecurityKey); WebSocket clients send them as access_token.
+        var authentication = services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme);
+        authentication.AddJwtBearer(o =>
+        {
+            o.TokenValidationParameters = new TokenValidationParameters
+            {
+                IssuerSigningKey = GlobalVariables.SecurityKey,
+                ValidateIssuer = false,
+                ValidateAudience = false,
+                NameClaimType = ClaimTypes.Name,
+            };
+            o.Events = new JwtBearerEvents
+            {
+                OnMessageReceived = context =>
+                {
+                    if (context.Request.Query.TryGetValue("access_token", out var token))
+                        context.Token = token;
+                    return Task.CompletedTask;
+                },
+            };
+        });
+        // The sign-in pipeline: the scheme the Kerberos strategy authenticates with, and the Identity cookies
+        // (application and external) it signs in with.
+        authentication.AddKerberosAuthentication();
+        authentication.AddIdentityCookies();
+        // The OpenID strategy challenges the "oauth" scheme; it exists when the OAuth settings are given.
+        var oauth = OpenIdAuthenticationDefaults.GetConfigurationOptions(configuration);
+        if (oauth.Values.All(value => !string.IsNullOrEmpty(value)))
+            authentication.AddOAuth("oauth", o =>
+            {
+                o.AuthorizationEndpoint = oauth["OAuth:AuthorizationEndpoint"];
+                o.TokenEndpoint = oauth["OAuth:TokenEndpoint"];
+                o.UserInformationEndpoint = oauth["OAuth:UserInfoEndpoint"];
+                o.ClientId = oauth["OAuth:ClientId"];
+                o.ClientSecret = oauth["OAuth:ClientSecret"];
+                o.CallbackPath = "/signin-oauth";
+                o.SignInScheme = IdentityConstants.ExternalScheme;
+                o.Events.OnCreatingTicket = context => context.HttpContext.RequestServices
+                    .GetRequiredService<OpenIdAuthenticationTicketHandler>().OnCreatingTicket(context);
+            });
+        services.AddAuthorization();
     }
 
     /// <summary>
