@@ -8,32 +8,31 @@ using Microsoft.Extensions.DependencyInjection;
 namespace GalmeRo.Tests;
 
 /// <summary>
+/// The start in cluster mode (IsCluster: true, Redis on 127.0.0.1:6379) on a fresh database, built and initialised as
+/// Master's Program does; not run, as Quartz keeps the first host's logging for the whole process.
+/// </summary>
+public sealed class ClusterFixture() : MasterFixture(false, "--IsCluster=true", "--RedisConnection=127.0.0.1:6379");
+
+/// <summary>
 /// AddMaster sets the process-wide feature flags, so these run alone, after the other collections.
 /// </summary>
 [CollectionDefinition(nameof(ClusterCollection), DisableParallelization = true)]
-public sealed class ClusterCollection;
+public sealed class ClusterCollection : ICollectionFixture<ClusterFixture>;
 
 /// <summary>
-/// The cluster variants (IsCluster: true) over the Redis server on 127.0.0.1:6379; two containers built as the
-/// start builds them stand for two nodes.
+/// Two cluster nodes: the fixture's and a second start on the same database.
 /// </summary>
 [Collection(nameof(ClusterCollection))]
-public class ClusterTests
+public class ClusterTests(ClusterFixture fixture)
 {
-    private static ServiceProvider Node()
-    {
-        var configuration = new ConfigurationBuilder().AddJsonFile("appsettings.json")
-            .AddInMemoryCollection([new("IsCluster", "true"), new("RedisConnection", "127.0.0.1:6379")]).Build();
-        var services = new ServiceCollection().AddSingleton<IConfiguration>(configuration).AddLogging();
-        services.AddMaster(configuration);
-        return services.BuildServiceProvider();
-    }
-
     [Fact]
-    public async Task J37_J9_cluster_locks_and_agent_info_are_shared_between_nodes_through_Redis()
+    public async Task J1_J37_J9_a_second_node_starts_and_shares_locks_and_agent_info_through_Redis()
     {
-        await using var node1 = Node();
-        await using var node2 = Node();
+        // J1: a second start on the database the first one migrated and seeded
+        await using var secondStart = MasterStartup.BuildMaster(fixture.Args);
+        await secondStart.Services.InitializeMasterAsync();
+        var node1 = fixture.Services;
+        var node2 = secondStart.Services;
         var run = Guid.NewGuid().ToString("N");
 
         // J37: a lock held on one node keeps the other node's taker of that name waiting until it is released

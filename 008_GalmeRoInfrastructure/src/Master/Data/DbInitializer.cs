@@ -110,10 +110,6 @@ public class DbInitializer : IDbInitializer
         // DataProtectionKeys migration
         if (_configuration.IsCluster())
             await ApplyDataProtectionMigrationAsync();
-        // In cluster mode the data protection context is migrated twice; the first call disposes
-        // the lazily created instance, and this second call reuses that same instance.
-        if (_configuration.IsCluster())
-            await _dataProtectionKeysDbContext.Value.Database.MigrateAsync();
 
         await _credentialManager.EnsureCredentialInfoExistAsync();
 
@@ -144,8 +140,6 @@ public class DbInitializer : IDbInitializer
 
     private async Task ApplyDataProtectionMigrationAsync()
     {
-        // This disposes the shared lazy instance, so later use of the same value refers to a
-        // disposed context.
         await using DataProtectionKeysDbContextBase dataProtectionKeysDbContext = _dataProtectionKeysDbContext.Value;
         try
         {
