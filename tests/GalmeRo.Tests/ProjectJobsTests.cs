@@ -364,6 +364,24 @@ public class ProjectJobsTests(MasterFixture master)
             Assert.Equal(1, (await templates.FindVersionAsync(templateId, "1.1.0"))!.SettingId);
             Assert.Equal(Package(name, "1.1.0"), await ReadAllAsync(await templates.GetFileAsync(templateId, "1.1.0")));
             Assert.Empty(Directory.EnumerateFiles(folder.FullName, "*", SearchOption.AllDirectories));
+
+            // A migration started in one request is stopped from another while it runs: some files have moved, not all.
+            for (var minor = 0; minor < 30; minor++)
+                await templateList.UploadVersionAsync(new ProjectTemplateVersionModel
+                {
+                    TemplateId = templateId, Version = $"2.{minor}.0", FileType = FileType.Zip, FileStream = new MemoryStream(Package(name, $"2.{minor}.0"))
+                });
+            await mapping.UpdateAsync(WarehouseStatic.WarehouseEntities.ProjectTemplateVersions, (int)disk.Id);
+            var running = Task.Run(() => migration.TryStartMigrationAsync(new StorableEntitiesMigratorSettings
+            {
+                WarehouseEntity = WarehouseStatic.WarehouseEntities.ProjectTemplateVersions
+            }));
+            while (!running.IsCompleted && !Directory.EnumerateFiles(folder.FullName, "*", SearchOption.AllDirectories).Any())
+                await Task.Delay(10);
+            using (var stopping = master.Services.CreateScope())
+                await stopping.ServiceProvider.GetRequiredService<IStorableEntitiesMigrationService>().StopMigrationAsync();
+            Assert.False(await running);
+            Assert.InRange(Directory.EnumerateFiles(folder.FullName, "*", SearchOption.AllDirectories).Count(), 1, 31);
         }
         finally
         {
