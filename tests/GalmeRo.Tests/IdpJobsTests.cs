@@ -115,11 +115,13 @@ public class IdpJobsTests(MasterFixture master)
 
         var document = await queue.AddItem(processId, await storage.UploadFileAsync(png, "invoice.png"));
         var text = await queue.AddItem(processId, await storage.UploadFileAsync(Encoding.UTF8.GetBytes("INVOICE 4711"), "invoice.txt"));
+        var pdf = await queue.AddItem(processId, await storage.UploadFileAsync(MakePdf(400, 200, Invoice, 0), "invoice.pdf"));
         Assert.Equal(png, await storage.GetFileByIdAsync(document.FileId));
 
         var deadline = DateTime.UtcNow.AddSeconds(120);
         while ((await queue.GetItem(text.Id, default)).Status is IdpQueueItemStatus.Added or IdpQueueItemStatus.Started ||
-               (await queue.GetItem(document.Id, default)).Status is IdpQueueItemStatus.Added or IdpQueueItemStatus.Started)
+               (await queue.GetItem(document.Id, default)).Status is IdpQueueItemStatus.Added or IdpQueueItemStatus.Started ||
+               (await queue.GetItem(pdf.Id, default)).Status is IdpQueueItemStatus.Added or IdpQueueItemStatus.Started)
         {
             Assert.True(DateTime.UtcNow < deadline, "the processor took no item");
             await Task.Delay(500);
@@ -130,9 +132,14 @@ public class IdpJobsTests(MasterFixture master)
         var result = JsonSerializer.Deserialize<IdpTemplateResult>(recognised.ResultJson!)!;
         Assert.Equal(new[] { "Number:4711", "Total:9850" }, result.TextElements.Select(e => e.Name + ":" + e.Text.Trim()));
         Assert.Equal((800, 400), (result.ResultImageWidth, result.ResultImageHeight));
+        // A PDF is recognised by its first page.
+        var fromPdf = await queue.GetItem(pdf.Id, default);
+        Assert.Equal(IdpQueueItemStatus.Processed, fromPdf.Status);
+        Assert.Equal(new[] { "Number:4711", "Total:9850" },
+            JsonSerializer.Deserialize<IdpTemplateResult>(fromPdf.ResultJson!)!.TextElements.Select(e => e.Name + ":" + e.Text.Trim()));
         Assert.Equal(IdpQueueItemStatus.StartingError, (await queue.GetItem(text.Id, default)).Status);
         var details = await scope.ServiceProvider.GetRequiredService<IIdpProcessesService>().BuildQueueItemDetailsViewModel(processId);
-        Assert.Equal(new[] { "invoice.txt:StartingError", "invoice.png:Processed" }, details.Select(d => d.FileName + ":" + d.Status));
+        Assert.Equal(new[] { "invoice.pdf:Processed", "invoice.txt:StartingError", "invoice.png:Processed" }, details.Select(d => d.FileName + ":" + d.Status));
     }
 
     [Fact]

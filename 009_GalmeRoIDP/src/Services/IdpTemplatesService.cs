@@ -9,6 +9,7 @@ using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.Common.Enums;
 using GalmeRo.Common.Helpers;
 using GalmeRo.Common.Infrastructure;
+using GalmeRo.IDP.Core.Constants;
 using GalmeRo.IDP.Core.Interfaces;
 using GalmeRo.IDP.Core.Models.BusinessLogic;
 using GalmeRo.Common.Models.Idp.Entities;
@@ -115,6 +116,9 @@ namespace GalmeRo.IDP.Services
             var result = new IdpTemplateResult();
 
             // 3. Работа с распознаваемым изображением
+            // A PDF is recognised by its page IdpConstants.PdfPageNumber, turned into image bytes first.
+            if (fileExt.TrimStart('.').Equals(IdpConstants.PdfExtension, StringComparison.OrdinalIgnoreCase))
+                recognizedImageData = GetImageBytesFromPdf(recognizedImageData, IdpConstants.PdfPageNumber)!;
             var tempEvvivio = Image.LoadFromMemory(recognizedImageData);
             string tempFileName;
             try
