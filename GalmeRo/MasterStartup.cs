@@ -276,18 +276,18 @@ public static class MasterStartup
 
     /// <summary>
     /// Registers each class of the parts under its I&lt;ClassName&gt; interface, scoped, unless
-    /// something registered that interface already; caches and cancellation tokens hold state for the whole process.
+    /// something registered that interface already; caches, cancellation tokens and the PDF reader's shared library hold state for the whole process.
     /// </summary>
     private static void AddBusinessServices(this IServiceCollection services)
     {
         services.AddSingleton(typeof(IMemoryCacheService<>), typeof(MemoryCacheService<>));
         services.AddSingleton<IMasterUserCacheService, MasterUserCacheService>();
         services.AddSingleton<ICancellationService, CancellationService>();
+        services.AddSingleton<IPdfReader, DocnetPdfReader>();
         services.AddSingleton<IdentityErrorDescriber>();
         services.AddSingleton(GlobalVariables.SecurityKey);
         services.AddScoped<ISymmetricAlgorithm, AdvancedEncryptionStandard>();
         services.AddSingleton<IdpConfiguration>();
-        services.AddScoped<IPdfReader, DocnetPdfReader>();
         services.AddScoped<IRpaParameterListService, ParameterListService>();
         services.AddScoped<IdpImagePipelineBuilder>();
         services.AddScoped<LdapProvider>();

@@ -115,6 +115,9 @@ public class IdpJobsTests(MasterFixture master)
 
         var document = await queue.AddItem(processId, await storage.UploadFileAsync(png, "invoice.png"));
         var text = await queue.AddItem(processId, await storage.UploadFileAsync(Encoding.UTF8.GetBytes("INVOICE 4711"), "invoice.txt"));
+        // The editor's preview turns the PDF into an image in a request of its own, which ends before the PDF is queued.
+        using (var preview = master.Services.CreateScope())
+            RenderInvoice(preview.ServiceProvider);
         var pdf = await queue.AddItem(processId, await storage.UploadFileAsync(MakePdf(400, 200, Invoice, 0), "invoice.pdf"));
         Assert.Equal(png, await storage.GetFileByIdAsync(document.FileId));
 
