@@ -20,6 +20,7 @@ using GalmeRo.Common.Models.Enums;
 using GalmeRo.NuGetServer.Core.Entities;
 using GalmeRo.NuGetServer.Core.Services.Content;
 using Microsoft.Extensions.DependencyInjection;
+using Npgsql;
 using NuGet.Packaging;
 
 namespace GalmeRo.Tests;
@@ -372,14 +373,23 @@ public class ProjectJobsTests(MasterFixture master)
                     TemplateId = templateId, Version = $"2.{minor}.0", FileType = FileType.Zip, FileStream = new MemoryStream(Package(name, $"2.{minor}.0"))
                 });
             await mapping.UpdateAsync(WarehouseStatic.WarehouseEntities.ProjectTemplateVersions, (int)disk.Id);
-            var running = Task.Run(() => migration.TryStartMigrationAsync(new StorableEntitiesMigratorSettings
+            Task<bool> running;
+            // The versions' table is locked against writes, so the first move, its file written, waits to record
+            // its new storage until the stop has written Cancelled; the migrator then stops before the next move.
+            await using (var versionsLock = new NpgsqlConnection(master.ConnectionString))
             {
-                WarehouseEntity = WarehouseStatic.WarehouseEntities.ProjectTemplateVersions
-            }));
-            while (!running.IsCompleted && !Directory.EnumerateFiles(folder.FullName, "*", SearchOption.AllDirectories).Any())
-                await Task.Delay(10);
-            using (var stopping = master.Services.CreateScope())
-                await stopping.ServiceProvider.GetRequiredService<IStorableEntitiesMigrationService>().StopMigrationAsync();
+                await versionsLock.OpenAsync();
+                await using var transaction = await versionsLock.BeginTransactionAsync();
+                await new NpgsqlCommand("LOCK TABLE \"RpaProjectTemplateVersion\" IN SHARE MODE", versionsLock, transaction).ExecuteNonQueryAsync();
+                running = Task.Run(() => migration.TryStartMigrationAsync(new StorableEntitiesMigratorSettings
+                {
+                    WarehouseEntity = WarehouseStatic.WarehouseEntities.ProjectTemplateVersions
+                }));
+                while (!running.IsCompleted && !Directory.EnumerateFiles(folder.FullName, "*", SearchOption.AllDirectories).Any())
+                    await Task.Delay(10);
+                using (var stopping = master.Services.CreateScope())
+                    await stopping.ServiceProvider.GetRequiredService<IStorableEntitiesMigrationService>().StopMigrationAsync();
+            }
             Assert.False(await running);
             Assert.InRange(Directory.EnumerateFiles(folder.FullName, "*", SearchOption.AllDirectories).Count(), 1, 31);
         }
