@@ -21,6 +21,9 @@ public class EmailListenerService : BackgroundService
 
     private readonly IServiceProvider _serviceProvider;
 
+    private readonly HashSet<uint> _publishedUids = new();
+    private uint _uidValidity;
+
     public EmailListenerService(
         IServiceProvider serviceProvider,
         IOptions<EmailConfiguration> config,
@@ -96,6 +99,15 @@ public class EmailListenerService : BackgroundService
             // Search for unseen (new) messages
             var uids = await folder.SearchAsync(SearchQuery.NotSeen, cancellationToken);
 
+            // Unseen messages already published are tracked so they are not published again.
+            if (folder.UidValidity != _uidValidity)
+            {
+                _uidValidity = folder.UidValidity;
+                _publishedUids.Clear();
+            }
+            _publishedUids.IntersectWith(uids.Select(u => u.Id));
+            uids = uids.Where(u => !_publishedUids.Contains(u.Id)).ToList();
+
             if (uids.Count == 0)
             {
                 _logger.LogTrace("No new emails found in {Mailbox}", _config.Username);
@@ -149,6 +161,8 @@ public class EmailListenerService : BackgroundService
                         JsonSerializer.Serialize(emailData),
                         metadata,
                         cancellationToken);
+
+                    _publishedUids.Add(uid.Id);
 
                     _logger.LogInformation(
                         "Email event published: '{Subject}' from {From}",
