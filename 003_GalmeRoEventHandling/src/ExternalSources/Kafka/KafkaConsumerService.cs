@@ -95,7 +95,15 @@ public class KafkaConsumerService : BackgroundService
 
                     // The offset is committed only after the event is published, so a publish
                     // failure leaves it uncommitted for redelivery.
-                    await ProcessKafkaMessageAsync(consumeResult, stoppingToken);
+                    try
+                    {
+                        await ProcessKafkaMessageAsync(consumeResult, stoppingToken);
+                    }
+                    catch (Exception) when (!_config.EnableAutoCommit && !stoppingToken.IsCancellationRequested)
+                    {
+                        consumer.Seek(consumeResult.TopicPartitionOffset);
+                        throw;
+                    }
 
                     if (!_config.EnableAutoCommit) consumer.Commit(consumeResult);
                 }
