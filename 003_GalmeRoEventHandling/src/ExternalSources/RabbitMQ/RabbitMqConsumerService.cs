@@ -95,7 +95,12 @@ public class RabbitMqConsumerService : BackgroundService
             NetworkRecoveryInterval = TimeSpan.FromSeconds(10)
         };
 
-        // A retry opens a new connection and channel without closing the previous ones first.
+        // A retry closes the previous connection and channel before opening new ones.
+        Disconnect();
+        _channel?.Dispose();
+        _connection?.Dispose();
+        _channel = null;
+        _connection = null;
         _connection = factory.CreateConnection();
         _channel = _connection.CreateModel();
 
