@@ -58,7 +58,7 @@ public class TelegramWebhookService : IHostedService
             await _botClient.SetWebhook(
                 url: _config.WebhookUrl,
                 allowedUpdates: _config.AllowedUpdates
-                    .Select(u => Enum.Parse<global::Telegram.Bot.Types.Enums.UpdateType>(u, ignoreCase: true))
+                    .Select(u => Enum.Parse<global::Telegram.Bot.Types.Enums.UpdateType>(u.Replace("_", string.Empty), ignoreCase: true))
                     .ToArray(),
                 maxConnections: _config.MaxConnections,
                 secretToken: _config.SecretToken,
