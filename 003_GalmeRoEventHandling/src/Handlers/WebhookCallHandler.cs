@@ -77,8 +77,8 @@ public class WebhookCallHandler : EventHandlerBase
             // Добавляем custom headers из конфигурации
             if (subscription.HandlerConfiguration.TryGetValue("headers", out var headersObj))
             {
-                // Headers are applied only when the configured value is exactly a
-                // Dictionary<string, object>; any other shape is silently ignored. A null value is
+                // Headers are applied when the configured value is a Dictionary<string, object> or
+                // a JSON object; any other shape is silently ignored. A null value is
                 // passed on as a null header value.
                 if (headersObj is Dictionary<string, object> headers)
                 {
@@ -87,6 +87,17 @@ public class WebhookCallHandler : EventHandlerBase
                         httpClient.DefaultRequestHeaders.TryAddWithoutValidation(
                             header.Key,
                             header.Value?.ToString());
+                    }
+                }
+                else if (headersObj is JsonElement headersElement && headersElement.ValueKind == JsonValueKind.Object)
+                {
+                    foreach (var header in headersElement.EnumerateObject())
+                    {
+                        httpClient.DefaultRequestHeaders.TryAddWithoutValidation(
+                            header.Name,
+                            header.Value.ValueKind is JsonValueKind.String or JsonValueKind.Null
+                                ? header.Value.GetString()
+                                : header.Value.ToString());
                     }
                 }
             }
