@@ -230,6 +230,10 @@ public class AgentStreamProxy : IAgentStreamProxy
     private void StartFFmpeg()
     {
         // A new token source per start, so cancelling an old read loop never affects the new one.
+        // An earlier read loop is cancelled first so that it cannot replace the new process.
+        _cancellationTokenSource?.Cancel();
+        _cancellationTokenSource?.Dispose();
+        _ffmpegProcess?.Dispose();
         _cancellationTokenSource = new CancellationTokenSource();
         _ffmpegProcess = StartFFmpegProcess();
         // The lambda reads the field when it runs, and StopFFmpeg can null it first; the token is
