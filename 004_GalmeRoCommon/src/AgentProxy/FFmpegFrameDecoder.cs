@@ -121,7 +121,7 @@ public class FFmpegFrameDecoder : IDisposable
                     // (IDR).
                     var nalType = encodedData[offset] & 0x1F;
                     // NAL Type 5 = IDR (I-frame), 7 = SPS, 8 = PPS
-                    if (nalType == 5)
+                    if (nalType == 5 || ContainsIdrNal(encodedData))
                     {
                         _waitingForIFrame = false;
                         _logger?.LogInformation("I-frame received, resuming decoding after error recovery");
@@ -179,10 +179,11 @@ public class FFmpegFrameDecoder : IDisposable
 
                     _consecutiveErrors = 0;
 
-                    // Scaler, RGB buffer and JPEG encoder are sized from the first decoded frame
-                    // and never rebuilt, so a later resolution change is not picked up.
-                    if (!_initialized)
+                    // Scaler, RGB buffer and JPEG encoder are sized from the decoded frame and
+                    // rebuilt whenever its resolution changes.
+                    if (!_initialized || _frame->width != _width || _frame->height != _height)
                     {
+                        ReleaseScalingResources();
                         _width = _frame->width;
                         _height = _frame->height;
 
@@ -345,8 +346,8 @@ public class FFmpegFrameDecoder : IDisposable
     }
 
     /// <summary>
-    /// Called once, after the first decoded frame fixes the size; the YUV frame, buffer and scaler
-    /// built here last until Dispose.
+    /// Called whenever a decoded frame sets or changes the size; the YUV frame, buffer and scaler
+    /// built here last until the size changes or Dispose.
     /// </summary>
     private unsafe void InitializeJpegEncoder(int width, int height)
     {
@@ -406,6 +407,66 @@ public class FFmpegFrameDecoder : IDisposable
             throw new InvalidOperationException("Failed to create JPEG SWS context");
 
         _jpegPacket = ffmpeg.av_packet_alloc();
+    }
+
+    private static bool ContainsIdrNal(byte[] data)
+    {
+        for (var i = 0; i + 3 < data.Length; i++)
+        {
+            if (data[i] == 0x00 && data[i + 1] == 0x00 && data[i + 2] == 0x01 && (data[i + 3] & 0x1F) == 5)
+                return true;
+        }
+        return false;
+    }
+
+    private unsafe void ReleaseScalingResources()
+    {
+        if (_swsContext != null)
+        {
+            ffmpeg.sws_freeContext(_swsContext);
+            _swsContext = null;
+        }
+
+        if (_frameRGB != null && _frameRGB->data[0] != null)
+        {
+            ffmpeg.av_free(_frameRGB->data[0]);
+            _frameRGB->data[0] = null;
+        }
+
+        if (_jpegPacket != null)
+        {
+            var jpegPacket = _jpegPacket;
+            ffmpeg.av_packet_free(&jpegPacket);
+            _jpegPacket = null;
+        }
+
+        if (_yuvBuffer != null)
+        {
+            ffmpeg.av_free(_yuvBuffer);
+            _yuvBuffer = null;
+        }
+
+        if (_frameYUV != null)
+        {
+            var frameYUV = _frameYUV;
+            ffmpeg.av_frame_free(&frameYUV);
+            _frameYUV = null;
+        }
+
+        if (_swsContextJpeg != null)
+        {
+            ffmpeg.sws_freeContext(_swsContextJpeg);
+            _swsContextJpeg = null;
+        }
+
+        if (_jpegContext != null)
+        {
+            var jpegContext = _jpegContext;
+            ffmpeg.avcodec_free_context(&jpegContext);
+            _jpegContext = null;
+        }
+
+        _initialized = false;
     }
 
     private unsafe byte[] EncodeToJpeg(byte* rgbData, int width, int height)
