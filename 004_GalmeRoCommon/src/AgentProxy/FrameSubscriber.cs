@@ -16,6 +16,7 @@ public class FrameSubscriber : IDisposable
     /// </summary>
     private readonly ConcurrentQueue<byte[]> _frameQueue = new();
     private readonly SemaphoreSlim _frameSemaphore = new(0);
+    private readonly CancellationTokenSource _disposeCts = new();
     private readonly int _initialMaxQueueSize;
     private readonly Func<int>? _adaptiveQueueSizeFunc;
     /// <summary>
@@ -52,12 +53,16 @@ public class FrameSubscriber : IDisposable
         // Если очередь переполнена адаптивно - удаляем старые кадры
         while (_currentQueueSize >= currentMaxSize)
         {
-            if (!_frameQueue.TryDequeue(out _))
-                break;
-            Interlocked.Decrement(ref _currentQueueSize);
-            // Wait(0) takes the permit of the dropped frame without blocking, so the reader never
+            // Wait(0) takes the permit of the frame to drop without blocking, so the reader never
             // wakes to an empty queue.
-            _frameSemaphore.Wait(0); // Consume the corresponding semaphore count
+            if (!_frameSemaphore.Wait(0))
+                break;
+            if (!_frameQueue.TryDequeue(out _))
+            {
+                _frameSemaphore.Release();
+                break;
+            }
+            Interlocked.Decrement(ref _currentQueueSize);
         }
         
         _frameQueue.Enqueue(frame);
@@ -78,7 +83,8 @@ public class FrameSubscriber : IDisposable
         
         try
         {
-            await _frameSemaphore.WaitAsync(ct);
+            using var linkedCts = CancellationTokenSource.CreateLinkedTokenSource(ct, _disposeCts.Token);
+            await _frameSemaphore.WaitAsync(linkedCts.Token);
             // A wake-up from Complete or a drained queue finds nothing here and gives null, which
             // means end of stream.
             if (_frameQueue.TryDequeue(out var frame))
@@ -90,6 +96,10 @@ public class FrameSubscriber : IDisposable
         catch (ObjectDisposedException)
         {
             // Dispose can run during the wait; the reader then sees null instead of an exception.
+            return null;
+        }
+        catch (OperationCanceledException) when (!ct.IsCancellationRequested)
+        {
             return null;
         }
         
@@ -131,6 +141,7 @@ public class FrameSubscriber : IDisposable
             Interlocked.Decrement(ref _currentQueueSize);
         }
         
+        _disposeCts.Cancel();
         _frameSemaphore?.Dispose();
     }
 }
