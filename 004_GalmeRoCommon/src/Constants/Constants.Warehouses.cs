@@ -13,6 +13,6 @@ namespace GalmeRo.Common.Constants
         /// Accepts a drive-letter path, a UNC or rooted path, or a relative path, without control
         /// characters and without &lt;&gt;:|?*.
         /// </summary>
-        public const string PATH_REGEX = @"^([a-zA-Z]{1}:\\|\\|/|)(([^\\\p{C}<>:|?*\\/]+)([^\s][\\/]{1}[^\s]|)(?<![\s]+))*$";
+        public const string PATH_REGEX = @"^([a-zA-Z]{1}:\\|[\\/]{1,2}|)([^\\/\p{C}<>:|?*]*[^\\/\p{C}<>:|?*\s]([\\/][^\\/\p{C}<>:|?*]*[^\\/\p{C}<>:|?*\s])*)?$";
     }
 }
