@@ -14,9 +14,8 @@ public static class ZipStringExtensions
             // flushed into the output.
             using (var zipper = new GZipStream(streamOutput, CompressionLevel.SmallestSize))
             {
-                // ASCII encoding turns non-ASCII characters into '?', so the text does not
-                // round-trip exactly.
-                var bytes = Encoding.ASCII.GetBytes(inputString);
+                // UTF-8 encoding keeps non-ASCII characters and matches ASCII for plain ASCII text.
+                var bytes = Encoding.UTF8.GetBytes(inputString);
                 zipper.Write(bytes, 0, bytes.Length);
             }
 
