@@ -1,4 +1,6 @@
 using GalmeRo.Common.Models.Entities;
+using System.Buffers;
+using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 
@@ -70,6 +72,9 @@ public class FilterSetItemConverter : JsonConverter<FilterSetItem>
                     // becomes "5", and null becomes "null".
                     result.Value = GetValueToString(reader);
                     break;
+                default:
+                    reader.Skip();
+                    break;
             }
         }
 
@@ -92,7 +97,9 @@ public class FilterSetItemConverter : JsonConverter<FilterSetItem>
         {
             // Handle different Value types
             JsonTokenType.String => reader.GetString(),
-            JsonTokenType.Number => reader.GetInt32().ToString(),
+            JsonTokenType.Number => reader.HasValueSequence
+                ? Encoding.UTF8.GetString(reader.ValueSequence.ToArray())
+                : Encoding.UTF8.GetString(reader.ValueSpan),
             JsonTokenType.True => "true",
             JsonTokenType.False => "false",
             JsonTokenType.Null => "null",
