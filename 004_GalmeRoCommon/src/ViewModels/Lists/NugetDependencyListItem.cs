@@ -11,7 +11,7 @@ public sealed class NugetDependencyListItem
     public long Id { get; set; }
 
     [ColumnDefinition(Frozen = true)]
-    [ColumnSettings(searchDisabled: true, sortingDisabled: false)]
+    [ColumnSettings(searchDisabled: false, sortingDisabled: false)]
     public string Name { get; set; }
 
     [ColumnDefinition]
