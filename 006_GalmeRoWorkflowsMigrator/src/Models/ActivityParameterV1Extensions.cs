@@ -18,14 +18,14 @@ public static class ActivityParameterV1Extensions
     public static TParameter? GetRequiredValue<TParameter>(this List<ActivityParameter_v1> parameters, string name)
         where TParameter : IConvertible
     {
-        var value = GetValue<TParameter>(parameters, name);
+        var strValue = parameters.Find(p => p.Name.Equals(name, StringComparison.CurrentCultureIgnoreCase))?.Value;
 
-        if (value == null)
+        if (string.IsNullOrEmpty(strValue))
         {
             throw new ActivityExecutionException(name);
         }
 
-        return value;
+        return ConvertValue<TParameter>(strValue);
     }
 
     public static Guid GetRequiredGuid(this List<ActivityParameter_v1> parameters, string name)
