@@ -111,6 +111,7 @@ public record TaskModel
         // the copy keeps the same list instances, so adding to one model's list also changes the
         // other's.
         AgentIds = [];
+        AgentGroupIds = [];
         GroupIds = [];
         // An empty TaskParams means the task sends no parameter values, and a model built this way
         // has no parameters until they are added.
