@@ -67,9 +67,9 @@ public static class DataAccessConfigurationExtensions
                 services.AddPooledDbContextFactory<MasterDbContextPostgreSql>(
                     (serviceProvider, options) =>
                     {
-                        // Unlike SQL Server, neither the command timeout nor the history schema is
-                        // applied here.
-                        options.UseNpgsql(connectionString);
+                        // As with SQL Server, the command timeout is applied here; the history
+                        // table stays where the search path puts it.
+                        options.UseNpgsql(connectionString, opt => opt.CommandTimeout(commandTimeout));
                         options.UseInternalServiceProvider(serviceProvider);
 
                         options.ConfigureMasterInterceptors(featureManager, MasterFeatureManager.IsDetailedAuditEnabled());
