@@ -14,7 +14,7 @@ public class PostgreSqlQueries
             $"SELECT \"G\".\"Id\", \"G\".\"GId\"\n" +
             $"FROM (SELECT \"Id\", unnest(string_to_array(\"AccessGroupId\", ','))::int AS \"GId\"\n" +
             $"    FROM \"{name}{(entityName == "Data" ? "" : "s")}\") AS \"G\"\n" +
-            $"JOIN \"AccessGroupId\" ON \"AccessGroupId\".\"Id\" = \"G\".\"GId\"";
+            $"JOIN \"AccessGroups\" ON \"AccessGroups\".\"Id\" = \"G\".\"GId\"";
     }
 
     public static string BuildEntityGroupTableToEntityColumnQuery(string entityName)
