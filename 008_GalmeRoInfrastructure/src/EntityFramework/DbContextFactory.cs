@@ -140,10 +140,17 @@ namespace GalmeRo.Infrastructure.EntityFramework
                 try
                 {
                     var entitySet = GetEntitySet(_featureManager, context, include, SystemMasterUser.Create());
-                    // This second call is not wrapped in the InvalidOperationException catch, so a
-                    // Single-style predicate that finds nothing throws here instead of reaching
-                    // ItemNotFoundException.
-                    var systemResult = await predicate(entitySet);
+                    // This second call is wrapped in the same InvalidOperationException catch, so a
+                    // Single-style predicate that finds nothing reaches ItemNotFoundException.
+                    TEntity? systemResult;
+                    try
+                    {
+                        systemResult = await predicate(entitySet);
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        systemResult = null;
+                    }
                     if (systemResult != null)
                     {
                         throw new NotAuthorizedException(context.User.Id, typeof(TEntity).Name, "read");
@@ -391,32 +398,31 @@ namespace GalmeRo.Infrastructure.EntityFramework
         }
 
         /// <summary>
-        /// Maintenance calls return the task while the using declaration disposes the context when
-        /// this method returns, which can be before the returned task finishes. Keep this in mind
-        /// before adding more awaited work.
+        /// Maintenance calls await the context's work, so the using declaration disposes the
+        /// context only after that work finishes.
         /// </summary>
-        Task IMasterDbManager.CleanUp()
+        async Task IMasterDbManager.CleanUp()
         {
             using var dbContext = GetContext();
-            return dbContext.CleanUp();
+            await dbContext.CleanUp();
         }
 
-        Task IMasterDbManager.Wipe()
+        async Task IMasterDbManager.Wipe()
         {
             using var dbContext = GetContext();
-            return dbContext.Wipe();
+            await dbContext.Wipe();
         }
 
-        Task IMasterDbManager.CleanUpAndRestoreSeedData()
+        async Task IMasterDbManager.CleanUpAndRestoreSeedData()
         {
             using var dbContext = GetContext();
-            return dbContext.CleanUpAndRestoreSeedData();
+            await dbContext.CleanUpAndRestoreSeedData();
         }
 
-        Task IMasterDbManager.EnsureSeedData()
+        async Task IMasterDbManager.EnsureSeedData()
         {
             using var dbContext = GetContext();
-            return dbContext.EnsureSeedData();
+            await dbContext.EnsureSeedData();
         }
 
         void IMasterDbManager.Migrate()
