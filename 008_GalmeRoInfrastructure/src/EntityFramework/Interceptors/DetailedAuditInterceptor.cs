@@ -81,6 +81,17 @@ public sealed class DetailedAuditInterceptor : SaveChangesInterceptor
     /// <summary>
     ///     Logs changes of saved entities
     /// </summary>
+    public override InterceptionResult<int> SavingChanges(DbContextEventData eventData,
+        InterceptionResult<int> result)
+    {
+        WriteAuditAsync(eventData).GetAwaiter().GetResult();
+
+        return base.SavingChanges(eventData, result);
+    }
+
+    /// <summary>
+    ///     Logs changes of saved entities
+    /// </summary>
     public override async ValueTask<InterceptionResult<int>> SavingChangesAsync(DbContextEventData eventData,
         InterceptionResult<int> result, CancellationToken cancellationToken = default)
     {
