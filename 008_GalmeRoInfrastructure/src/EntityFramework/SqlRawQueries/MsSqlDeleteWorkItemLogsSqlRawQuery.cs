@@ -7,7 +7,7 @@ namespace GalmeRo.Infrastructure.EntityFramework.SqlRawQueries;
 
 /// <summary>
 /// Copies the rows to keep into a real table, truncates, and reinserts with the old Ids kept. If
-/// the batch stops partway, Logs_to_keep can be left holding the only copy of the rows.
+/// the batch stops partway, the transaction is rolled back and Logs_to_keep is not left behind.
 /// </summary>
 [SqlProvider(SqlProvider.MSSQL)]
 public class MsSqlDeleteWorkItemLogsSqlRawQuery : IRawSqlQuery<DeleteWorkItemLogsSqlParameters>
@@ -15,8 +15,11 @@ public class MsSqlDeleteWorkItemLogsSqlRawQuery : IRawSqlQuery<DeleteWorkItemLog
     public FormattableString GetQueryString(DeleteWorkItemLogsSqlParameters parameters)
     {
         return 
-    $@"SELECT * INTO [Logs_to_keep]
-FROM [WorkItemLog]
+    $@"SET XACT_ABORT ON;
+BEGIN TRANSACTION;
+
+SELECT * INTO [Logs_to_keep]
+FROM [WorkItemLog] WITH (TABLOCKX, HOLDLOCK)
 WHERE
     Id NOT IN (SELECT TOP({parameters.DeletedLogsCount}) Id FROM [WorkItemLog] ORDER BY [Time] ASC);
 
@@ -49,6 +52,8 @@ SELECT [Id]
 SET IDENTITY_INSERT [WorkItemLog] OFF;
 
 IF  EXISTS (SELECT * FROM sys.objects WHERE object_id = OBJECT_ID(N'[Logs_to_keep]') AND type in (N'U'))
-    DROP TABLE [Logs_to_keep];";
+    DROP TABLE [Logs_to_keep];
+
+COMMIT TRANSACTION;";
     }
 }
