@@ -15,7 +15,9 @@ public class PostgresDeleteWorkItemLogsSqlRawQuery : IRawSqlQuery<DeleteWorkItem
     public FormattableString GetQueryString(DeleteWorkItemLogsSqlParameters parameters)
     {
         return
-$@"CREATE TEMP TABLE ""Logs_to_keep"" AS
+$@"LOCK TABLE ""WorkItemLog"" IN ACCESS EXCLUSIVE MODE;
+
+CREATE TEMP TABLE ""Logs_to_keep"" AS
     SELECT * 
     FROM ""WorkItemLog""
 	WHERE ""Id"" NOT IN (
