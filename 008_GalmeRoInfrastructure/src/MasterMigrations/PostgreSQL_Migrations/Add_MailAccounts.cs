@@ -222,7 +222,7 @@ BEGIN
                 'Settings', json_build_array(
                     json_build_object('Name', 'TenantId', 'Value', COALESCE(v_tenant_id, '')),
                     json_build_object('Name', 'ClientId', 'Value', COALESCE(v_client_id, '')),
-                    json_build_object('Name', 'ClientSecret', 'Value', ''),
+                    json_build_object('Name', 'ClientSecret', 'Value', COALESCE(v_client_secret, '')),
                     json_build_object('Name', 'UserObjectId', 'Value', COALESCE(v_user_object_id, ''))
                 )
             )::TEXT;
