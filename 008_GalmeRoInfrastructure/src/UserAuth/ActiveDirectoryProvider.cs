@@ -144,6 +144,8 @@ public class ActiveDirectoryProvider : IAdProvider
                 return new List<string>();
 
             return groupPrincipal.GetMembers().Select((p) => p.UserPrincipalName)
+                .OfType<string>()
+                .Where(s => s.Contains('@'))
                 .ToList()
                 .Select(s => string.Concat(s.AsSpan(s.IndexOf('@') + 1), "\\".AsSpan(), s.AsSpan(0, s.IndexOf('@'))))
                 .ToList();
@@ -163,15 +165,15 @@ public class ActiveDirectoryProvider : IAdProvider
         }
 
         var allUsersInActiveDirectory = await GetActiveDirectoryUsersAsync(userName);
-        // Returns the SID of the first wildcard match, which may be a different account whose name
-        // merely contains the given text.
-        return allUsersInActiveDirectory?.FirstOrDefault().Key;
+        // Returns the SID of the wildcard match whose account name equals the given text exactly.
+        return allUsersInActiveDirectory?.FirstOrDefault(u => u.Value.Split('\\').Last().Equals(userName, StringComparison.OrdinalIgnoreCase)).Key;
     }
 
     public async Task<string?> CheckIfAdUserExistsAsync(string? userName)
     {
         var allUsersInActiveDirectory = await GetActiveDirectoryUsersAsync(userName);
-        return allUsersInActiveDirectory?.FirstOrDefault().Key;
+        return allUsersInActiveDirectory?.FirstOrDefault(u => u.Value.Equals(userName, StringComparison.OrdinalIgnoreCase)
+            || u.Value.Split('\\').Last().Equals(userName, StringComparison.OrdinalIgnoreCase)).Key;
     }
 
     public async Task<LdapAuth> ValidAsync(string userName, string password)
