@@ -137,11 +137,12 @@ public static class ClaimsPrincipalExtension
         }
 
         perms = perms.Distinct().ToList();
-        // The object name matches by prefix, ignoring case, so "Order" also matches
+        // The object name must match in full, ignoring case, so "Order" does not match
         // "OrderLineCreate". The action suffix must match case exactly.
         var access = perms.Where(w =>
             w.Type == "RolePermission" &&
             w.Value.StartsWith(objectName, StringComparison.OrdinalIgnoreCase) &&
+            w.Value.Length == objectName.Length + "Create".Length &&
             (w.Value.EndsWith("Create", StringComparison.Ordinal) ||
              w.Value.EndsWith("Update", StringComparison.Ordinal) ||
              w.Value.EndsWith("Delete", StringComparison.Ordinal)));
