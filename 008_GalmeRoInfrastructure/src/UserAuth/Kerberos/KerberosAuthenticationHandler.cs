@@ -45,12 +45,12 @@ namespace GalmeRo.Infrastructure.UserAuth.Kerberos
             string authorization = Request.Headers[HeaderNames.Authorization];
             if (string.IsNullOrEmpty(authorization))
                 return AuthenticateResult.Fail("Authorization header is empty");
-            // Strips the first 9 characters ("Negotiate".Length), so "Negotiate abc" yields " abc"
-            // with the leading space kept. A header shorter than 9 characters throws.
-            var token = authorization.Substring("Negotiate".Length);
             ClaimsIdentity claimsIdentity;
             try
             {
+                // Strips the first 9 characters ("Negotiate".Length), so "Negotiate abc" yields
+                // " abc" with the leading space kept. A shorter header fails authentication below.
+                var token = authorization.Substring("Negotiate".Length);
                 claimsIdentity = await _kerberosAuthTicketValidator.Validate(token, keytabPath);
             }
             catch (NotSupportedException)
@@ -58,6 +58,10 @@ namespace GalmeRo.Infrastructure.UserAuth.Kerberos
                 // The validator raises NotSupportedException for tokens it cannot handle; this
                 // message treats them as NTLM.
                 return AuthenticateResult.Fail("NTLM is not supported");
+            }
+            catch (Exception ex)
+            {
+                return AuthenticateResult.Fail(ex);
             }
             // An identity without a Name is rejected because later sign-in needs a user name.
             if (claimsIdentity == null || string.IsNullOrEmpty(claimsIdentity.Name))
