@@ -103,10 +103,9 @@ namespace GalmeRo.Infrastructure.UserAuth
             {
                 var domainDN = GetDomainDN(settings.Domain);
                 var attributesToReturn = new[] { "objectGuid" };
-                // "_" and "." are turned into wildcards after escaping, so "john.doe" matches
-                // sAMAccountName "john*doe". The first match wins, so several similar accounts can
-                // resolve to whichever the server returns first.
-                var fixedUsername = EscapeLdapFilterValue(userName).Replace("_", "*").Replace(".", "*");
+                // The name is only escaped, so just the account whose sAMAccountName equals it
+                // can match.
+                var fixedUsername = EscapeLdapFilterValue(userName);
 
                 var searchEntry = $"sAMAccountName={fixedUsername}";
 
@@ -254,9 +253,8 @@ namespace GalmeRo.Infrastructure.UserAuth
                     var loginSplitted = userName.Split(@"\");
                     var domainName = loginSplitted.First();
                     var adUserName = loginSplitted.Last() + "@" + domainName;
-                    // Only this UPN branch turns "_" and "." into wildcards. The sAMAccountName
-                    // branch below matches the name exactly.
-                    var fixedUserName = EscapeLdapFilterValue(adUserName).Replace("_", "*").Replace(".", "*");
+                    // Like the sAMAccountName branch below, the UPN is matched exactly.
+                    var fixedUserName = EscapeLdapFilterValue(adUserName);
                     searchEntry = $"userPrincipalName={fixedUserName}";
                 }
                 else
@@ -374,7 +372,7 @@ namespace GalmeRo.Infrastructure.UserAuth
                             Novell.Directory.Ldap.LdapEntry nextEntry = lsc.Next();
                             var value = nextEntry.GetAttribute("objectGuid").StringValue;
                             var samAccountName = nextEntry.GetAttribute("sAMAccountName").StringValue;
-                            var userPrincipalName = nextEntry.GetAttribute("userPrincipalName").StringValue;
+                            var userPrincipalName = nextEntry.GetAttribute("userPrincipalName")?.StringValue;
                             // The domain is whatever follows the last "@" in the UPN. When the UPN
                             // is missing, the value is just the sAMAccountName.
                             var domainName = userPrincipalName != null && userPrincipalName.Contains("@") ? userPrincipalName.Split("@").Last() : null;
@@ -462,7 +460,7 @@ namespace GalmeRo.Infrastructure.UserAuth
                 {
                     return new List<string>();
                 }
-                var userGuids = FindAll(settings, string.Format("(&(objectClass={0})(memberOf={1})(!(useraccountcontrol:1.2.840.113556.1.4.803:=2)))", ADUsersObjectClass, EscapeLdapFilterValue(groupDN)), "userPrincipalName").Select(s => s[(s.IndexOf('@') + 1)..] + @"\" + s[0..s.IndexOf('@')]).ToList();
+                var userGuids = FindAll(settings, string.Format("(&(objectClass={0})(memberOf={1})(!(useraccountcontrol:1.2.840.113556.1.4.803:=2)))", ADUsersObjectClass, EscapeLdapFilterValue(groupDN)), "userPrincipalName").Where(s => s.Contains('@')).Select(s => s[(s.IndexOf('@') + 1)..] + @"\" + s[0..s.IndexOf('@')]).ToList();
                 return userGuids;
             });
         }
