@@ -350,22 +350,31 @@ namespace GalmeRo.IDP.Helpers
                         confidenceRecords.Add(enumeratorBase.Confidence);
                     }
                     else
+                    {
+                        (string text, float confidence) child;
                         switch (block)
                         {
-                            // Descending returns the result of the first child collection only, so
-                            // text from later blocks, paragraphs, lines or words at this level is
-                            // not appended.
+                            // Descending appends the text of the child collection and continues
+                            // with later blocks, paragraphs, lines or words at this level.
                             case TesseractOCR.Layout.Block tBlock:
-                                return GetTextFromBlocks(tBlock.Paragraphs);
+                                child = GetTextFromBlocks(tBlock.Paragraphs);
+                                break;
                             case TesseractOCR.Layout.Paragraph paragraph:
-                                return GetTextFromBlocks(paragraph.TextLines);
+                                child = GetTextFromBlocks(paragraph.TextLines);
+                                break;
                             case TesseractOCR.Layout.TextLine textLine:
-                                return GetTextFromBlocks(textLine.Words);
+                                child = GetTextFromBlocks(textLine.Words);
+                                break;
                             case TesseractOCR.Layout.Word word:
-                                return GetTextFromBlocks(word.Symbols);
+                                child = GetTextFromBlocks(word.Symbols);
+                                break;
                             default:
                                 throw new ArgumentException($"{block.GetType().Name} is not expected");
                         }
+                        cellTextBuilder.Append(child.text);
+                        if (!string.IsNullOrEmpty(child.text))
+                            confidenceRecords.Add(child.confidence);
+                    }
             }
 
             // The cell confidence is the lowest confidence among the appended parts, and 0 when
@@ -377,15 +386,15 @@ namespace GalmeRo.IDP.Helpers
         {
             // 1. Using EmguCV to recognize rows and columns borders
             cvImage.ROI = new System.Drawing.Rectangle(tableElement.X, tableElement.Y, tableElement.Width, tableElement.Height);
-            var binaryImg = GetBinaryImage(cvImage);
+            using var binaryImg = GetBinaryImage(cvImage);
 
             // Kernel length is one hundredth of the region width, at least 1. Example: 800 px wide
             // gives 8 px, so only strokes at least that long survive as lines.
             var kernelLen = Math.Max(1, binaryImg.Width / 100);
-            var vertical = GetLines(binaryImg, new System.Drawing.Size(1, kernelLen));
-            var horizontal = GetLines(binaryImg, new System.Drawing.Size(kernelLen, 1));
+            using var vertical = GetLines(binaryImg, new System.Drawing.Size(1, kernelLen));
+            using var horizontal = GetLines(binaryImg, new System.Drawing.Size(kernelLen, 1));
 
-            var grid = GetGridMask(vertical, horizontal);
+            using var grid = GetGridMask(vertical, horizontal);
             var contours = FindContours(grid);
 
             if (!contours.Any())
@@ -544,7 +553,6 @@ namespace GalmeRo.IDP.Helpers
             // so cells become white areas bounded by grid lines.
             CvInvoke.AddWeighted(vertical, 0.5, horizontal, 0.5, 0.0, grid);
             CvInvoke.Threshold(grid, grid, 80, 255, ThresholdType.BinaryInv);
-            CvInvoke.CvtColor(grid, grid, ColorConversion.Bgr2Gray);
             return grid;
         }
         private static List<System.Drawing.Rectangle> FindContours(Image<Bgr, byte> mask)
@@ -553,7 +561,9 @@ namespace GalmeRo.IDP.Helpers
             using var hierarchy = new Mat();
             // Ccomp retrieves outer and inner contours, so both table outlines and the cells
             // inside them are returned as bounding rectangles.
-            CvInvoke.FindContours(mask, contoursVec, hierarchy, RetrType.Ccomp, ChainApproxMethod.ChainApproxSimple, default);
+            using var grayMask = new Mat();
+            CvInvoke.CvtColor(mask, grayMask, ColorConversion.Bgr2Gray);
+            CvInvoke.FindContours(grayMask, contoursVec, hierarchy, RetrType.Ccomp, ChainApproxMethod.ChainApproxSimple, default);
             return Enumerable.Range(0, contoursVec.Size)
                 .Select(i => CvInvoke.BoundingRectangle(contoursVec[i]))
                 .ToList();
