@@ -63,6 +63,16 @@ public sealed class IdpImagePipelineBuilder
                 transformOptionsGatheredResult.Insert(0, ImageTransformOptions.Grayscale);
             }
         }
+        else
+        {
+            var binarizeIndex = transformOptionsGatheredResult.IndexOf(ImageTransformOptions.Binarize);
+            var grayscaleIndex = transformOptionsGatheredResult.IndexOf(ImageTransformOptions.Grayscale);
+            if (binarizeIndex >= 0 && grayscaleIndex > binarizeIndex)
+            {
+                transformOptionsGatheredResult.RemoveAt(grayscaleIndex);
+                transformOptionsGatheredResult.Insert(binarizeIndex, ImageTransformOptions.Grayscale);
+            }
+        }
 
         return transformOptionsGatheredResult;
     }
