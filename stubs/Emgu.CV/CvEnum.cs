@@ -6,7 +6,8 @@ namespace Emgu.CV.CvEnum;
 public enum ThresholdType
 {
     Binary = 0,
-    BinaryInv = 1
+    BinaryInv = 1,
+    Otsu = 8
 }
 
 public enum ElementShape

@@ -15,7 +15,7 @@ public sealed class IdpImgCorrectionService : IIdpImgCorrectionService
         {
             // Loads as greyscale at a quarter of the size in each dimension, so the output is
             // smaller than the input.
-            var mat = new Mat(filePath, ImreadModes.ReducedGrayscale4);
+            using var mat = new Mat(filePath, ImreadModes.ReducedGrayscale4);
             var p = parameters ?? new EqualizeHistParam();
             var output = new Mat();
 
@@ -36,8 +36,8 @@ public sealed class IdpImgCorrectionService : IIdpImgCorrectionService
                     { 0f, -1f, 0f }
                 });
                 CvInvoke.Filter2D(output, output, kernel, new System.Drawing.Point(0, 0), 0d, BorderType.Reflect101);
-                // With threshold 0, every pixel above 0 becomes 255 and only pure black stays 0.
-                CvInvoke.Threshold(output, output, 0d, 255d, ThresholdType.Binary);
+                // Otsu picks the threshold from the histogram; the 0 passed here is ignored.
+                CvInvoke.Threshold(output, output, 0d, 255d, ThresholdType.Binary | ThresholdType.Otsu);
             }
             else
             {
