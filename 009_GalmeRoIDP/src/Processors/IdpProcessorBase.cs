@@ -49,7 +49,17 @@ namespace GalmeRo.IDP.Processors
                 {
                     // Fetches by Added and Started directly; InputProcessorStatus and
                     // CurrentProcessorStatus are not used here.
-                    IdpQueueItem? queueItem = await _idpQueueService.GetItem(IdpQueueItemStatus.Added, IdpQueueItemStatus.Started, cancellationToken);
+                    IdpQueueItem? queueItem;
+                    try
+                    {
+                        queueItem = await _idpQueueService.GetItem(IdpQueueItemStatus.Added, IdpQueueItemStatus.Started, cancellationToken);
+                    }
+                    catch (Exception) when (!cancellationToken.IsCancellationRequested)
+                    {
+                        Trace.WriteLine($"{DateTime.Now}  {ProcessorName} processor queue read Error");
+                        await Task.Delay(Delay, cancellationToken);
+                        continue;
+                    }
                     if (queueItem == null)
                     {
  
@@ -71,7 +81,14 @@ namespace GalmeRo.IDP.Processors
                     catch
                     {
                         Trace.WriteLine($"{DateTime.Now}  {ProcessorName} processor {queueItem.Id} Error");
-                        await _idpQueueService.SetStatus(queueItem.Id, IdpQueueItemStatus.StartingError);
+                        try
+                        {
+                            await _idpQueueService.SetStatus(queueItem.Id, IdpQueueItemStatus.StartingError);
+                        }
+                        catch
+                        {
+                            Trace.WriteLine($"{DateTime.Now}  {ProcessorName} processor {queueItem.Id} status Error");
+                        }
                     }
                 }
 
