@@ -52,21 +52,21 @@ namespace GalmeRo.IDP.Services
 
         public IdpTableLayout RecognizeTableLayout(byte[] imageData, IdpTablePropsElement tableProps)
         {
-            var cvImage = GetCvImage(imageData);
+            using var cvImage = GetCvImage(imageData);
             return idpElementsRecognizer.GetTableLayout(cvImage, tableProps);
         }
 
         public IdpTemplateResult TestTemplate(IdpTemplateStructure templateStructure, List<LanguageOptions> languages,
             ImageProcessingOptions imageProcessingOptions, byte[] testedImage)
         {
-            var image = MasterFeatureManager.IsIdpImageProcessing() && imageProcessingOptions is not null  && imageProcessingOptions.TransformOptions.Any() ?
+            using var image = MasterFeatureManager.IsIdpImageProcessing() && imageProcessingOptions is not null  && imageProcessingOptions.TransformOptions.Any() ?
                 Image.LoadFromMemory(
                     imagePipelineBuilder.BuildPipeline(imageProcessingOptions).ExecutePipeline(testedImage))
                 : Image.LoadFromMemory(testedImage);
 
             // Text recognition gets a clone so that the table pass below still reads the untouched
             // image.
-            var clonedImage = image.Clone();
+            using var clonedImage = image.Clone();
             var result = new IdpTemplateResult
             {
                 TextElements = idpElementsRecognizer.GetTextElementsByTemplate(clonedImage, templateStructure, languages)
@@ -154,7 +154,7 @@ namespace GalmeRo.IDP.Services
 
                 // The ratios below use the size of this processed image, so a transform that
                 // changes the size is already accounted for.
-                var recognizedImageEvvivio = MasterFeatureManager.IsIdpImageProcessing() && transformOptions is not null && transformOptions.TransformOptions.Any() ?
+                using var recognizedImageEvvivio = MasterFeatureManager.IsIdpImageProcessing() && transformOptions is not null && transformOptions.TransformOptions.Any() ?
                     Image.LoadFromMemory(
                     imagePipelineBuilder.BuildPipeline(transformOptions).ExecutePipeline(recognizedImageData))
                     : Image.LoadFromMemory(recognizedImageData);
@@ -169,14 +169,16 @@ namespace GalmeRo.IDP.Services
                     RatioX = recognizedImageEvvivio.Width / idpTemplateStructure.DocumentWidth
                 });
 
-                result.TextElements = idpElementsRecognizer.GetTextElementsByTemplate(recognizedImageEvvivio.Clone(),
+                using var textImage = recognizedImageEvvivio.Clone();
+                result.TextElements = idpElementsRecognizer.GetTextElementsByTemplate(textImage,
                     resizedTemplate, languages);
 
 
                 if (resizedTemplate.TableElements.Any())
                 {
+                    using var tableImage = recognizedImageEvvivio.Clone();
                     result.TableElements =
-                        idpElementsRecognizer.GetTableElements(recognizedImageEvvivio.Clone(), resizedTemplate,
+                        idpElementsRecognizer.GetTableElements(tableImage, resizedTemplate,
                             languages);
                 }
 
