@@ -5,6 +5,7 @@ using GalmeRo.Workflows.Core.Activities;
 using GalmeRo.Workflows.Contracts.Models;
 using GalmeRo.Workflows.Contracts.Models.Parameters;
 using GalmeRo.Workflows.Core.Data.Serializers;
+using GalmeRo.Workflows.Elsa.Extensions;
 namespace GalmeRo.Workflows.Elsa.Activities;
 /// <summary>
 /// Branches on the outcome the step returns. The value must name one of this activity's ports.
@@ -38,9 +39,13 @@ internal sealed class ConditionActivity : ActivityBase
         }
         catch (Exception ex)
         {
-            // On failure only an error result is set, and the activity is not completed with an
-            // outcome.
+            // On failure an error result is set. As for a regular step, the activity completes
+            // with the Failed outcome when it has an error path; otherwise the error fails the run.
             context.SetResult(ElsaActivityResult.Error(Id, ex.ToString()));
+            if (ActivityWrapper.Implementation.BlockInterface.HasErrorPath && context.ShouldAffectProcessStatus(PortOutcomes.Failed))
+                await context.CompleteActivityWithOutcomesAsync(PortOutcomes.Failed.ToValidString());
+            else
+                throw;
         }
     }
 }
