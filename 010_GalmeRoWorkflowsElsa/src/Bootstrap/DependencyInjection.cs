@@ -36,7 +36,7 @@ public static class DependencyInjection
 
         services.AddScoped<IWorkflowTranslator<global::Elsa.Workflows.Activities.Workflow>, ElsaWorkflowTranslator>();
         services.AddScoped<ElsaWorkflowStateManager>();
-        services.AddSingleton<IMasterWorkflowRunner, ElsaWorkflowRunner>();
+        services.AddScoped<IMasterWorkflowRunner, ElsaWorkflowRunner>();
 
         // Replace the Elsa purger with its exception-safe decorator.
         services.RemoveAll<IBookmarkQueuePurger>();
