@@ -129,13 +129,13 @@ public class MasterUserCacheService : IMasterUserCacheService
 
     public async Task AddWorkflowCancellationTokenAsync(long workflowId, CancellationTokenSource cts)
     {
-        // Creates the shared dictionary once; repeat is true, so on expiry the eviction callback
-        // sets a fresh empty dictionary and drops all registered handles.
+        // Creates the shared dictionary once; no lifetime is passed, so it never expires and
+        // registered handles stay until they are removed.
         await _workflowMemoryCacheService.GetCacheOrAddNewAsync(
             WorkflowCancellationCacheKey,
             () => Task.FromResult(new WorkflowCancellationCache { CancellationTokens = new Dictionary<long, CancellationTokenSource>() }),
-            TimeSpan.FromMinutes(_securityConfiguration.ExpirationTimeMinutes),
-            true
+            null,
+            false
         );
 
         var workflowCache = _workflowMemoryCacheService.Get(WorkflowCancellationCacheKey);
@@ -143,7 +143,10 @@ public class MasterUserCacheService : IMasterUserCacheService
         if (workflowCache != null)
         {
             // An existing handle for the same workflow id is overwritten, not disposed.
-            workflowCache.CancellationTokens[workflowId] = cts;
+            lock (workflowCache.CancellationTokens)
+            {
+                workflowCache.CancellationTokens[workflowId] = cts;
+            }
         }
     }
 
@@ -151,9 +154,15 @@ public class MasterUserCacheService : IMasterUserCacheService
     {
         var workflowCache = _workflowMemoryCacheService.Get(WorkflowCancellationCacheKey);
 
-        if (workflowCache != null && workflowCache.CancellationTokens.TryGetValue(workflowId, out var cancellationToken))
+        if (workflowCache != null)
         {
-            return Task.FromResult<CancellationTokenSource?>(cancellationToken);
+            lock (workflowCache.CancellationTokens)
+            {
+                if (workflowCache.CancellationTokens.TryGetValue(workflowId, out var cancellationToken))
+                {
+                    return Task.FromResult<CancellationTokenSource?>(cancellationToken);
+                }
+            }
         }
 
         return Task.FromResult<CancellationTokenSource?>(null);
@@ -184,9 +193,12 @@ public class MasterUserCacheService : IMasterUserCacheService
 
         // Only forgets the handle; the caller still owns the CancellationTokenSource and its
         // disposal.
-        if (workflowCache != null && workflowCache.CancellationTokens.ContainsKey(workflowId))
+        if (workflowCache != null)
         {
-            workflowCache.CancellationTokens.Remove(workflowId);
+            lock (workflowCache.CancellationTokens)
+            {
+                workflowCache.CancellationTokens.Remove(workflowId);
+            }
         }
     }
 
@@ -194,8 +206,16 @@ public class MasterUserCacheService : IMasterUserCacheService
     {
         var workflowCache = _workflowMemoryCacheService.Get(WorkflowCancellationCacheKey);
 
-        if (workflowCache != null &&
-            workflowCache.CancellationTokens.TryGetValue(workflowId, out var cancellationToken))
+        CancellationTokenSource? cancellationToken = null;
+        if (workflowCache != null)
+        {
+            lock (workflowCache.CancellationTokens)
+            {
+                workflowCache.CancellationTokens.TryGetValue(workflowId, out cancellationToken);
+            }
+        }
+
+        if (cancellationToken != null)
         {
             // Does nothing when no handle is registered, for example after the shared dictionary
             // has expired and been rebuilt.
