@@ -162,15 +162,14 @@ public class ActiveDirectorySettingsService(IMasterDatabaseFactory masterDatabas
 
         return GetUpdateAuditMessage(
             storedAdSettings.ToDictionary(k => k.Key, v => v.Value.DecryptionException != null ? "Unable to decipher previous data" : v.Value.Setting.Value),
-            adSettings.ToDictionary());
+            adSettings.ToDictionary().Where(w => w.Value != null).ToDictionary(k => k.Key, v => v.Value));
     }
 
     private string GetUpdateAuditMessage(Dictionary<SettingType, string> storedAdSettings, Dictionary<SettingType, string> newAdSettings)
     {
         var messageBuilder = new StringBuilder();
         messageBuilder.AppendLine("Active directory settings have been successfully updated");
-        // Null submitted values were not saved but still pass through here; their records come out
-        // empty unless an old value exists.
+        // Only submitted values that were saved reach here; null ones are filtered out by the caller.
         foreach (var adSetting in newAdSettings)
         {
             messageBuilder.AppendLine(BuildAuditRecord(storedAdSettings.GetValueOrDefault(adSetting.Key), adSetting));
