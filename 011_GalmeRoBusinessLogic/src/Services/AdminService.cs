@@ -92,7 +92,7 @@ public sealed class AdminService : IAdminService
                     break;
                 case FilterConditions.NotEqual:
                     finalQuery = finalQuery
-                        .Where(x => x.Groups.Any(a => a.Id == Convert.ToInt32(filterByGroup.Value)));
+                        .Where(x => !x.Groups.Any(a => a.Id == Convert.ToInt32(filterByGroup.Value)));
                     break;
                 case FilterConditions.NotApplicable:
                     finalQuery = finalQuery.Where(x => x.Groups.All(a => a.Groups != filterByGroup.Value));
@@ -148,8 +148,8 @@ public sealed class AdminService : IAdminService
         var qqq = finalQuery.Where(filter.ToExpression());
 
 
-        // This is the number of all accounts before any filter is applied.
-        var count = query.Count;
+        // This is the number of accounts after all filters are applied, before paging.
+        var count = qqq.Count();
 
         return new ListItemsResult<AdminListItem>(qqq.Skip(skip).Take(take).ToList(), count);
     }
