@@ -253,8 +253,9 @@ public class AgentNativeRedisStreamRegistry : IStreamRegistry
                     {
                         _logger.LogWarning("Lost PRIMARY status for agent {AgentId}, current primary: {Primary}",
                             agentId, currentPrimary.ToString());
-                        // Losing ownership only stops the heartbeat. The cached primary proxy is
-                        // not removed here.
+                        // Losing ownership stops the heartbeat and drops the cached primary proxy.
+                        if (PrimaryStreamProxyCache.TryRemove(agentId, out var lostProxy))
+                            lostProxy.Dispose();
                         break; // Stop heartbeat, primary status lost
                     }
                 }
@@ -342,11 +343,8 @@ public class AgentNativeRedisStreamRegistry : IStreamRegistry
             broadcaster.Dispose();
         }
 
-        // Dispose lock
-        if (AgentLocks.TryRemove(agentId, out var agentLock))
-        {
-            agentLock.Dispose();
-        }
+        // The per-agent lock is kept: callers may still hold or wait on it, and later
+        // creations for this agent must share the same instance.
 
         _logger.LogInformation("Native stream proxy removed for agent {AgentId}", agentId);
     }
