@@ -217,6 +217,10 @@ public class AgentRedisStreamRegistry : IStreamRegistry
                     {
                         _logger.LogWarning("Lost PRIMARY status for agent {AgentId}, current primary: {Primary}",
                             agentId, currentPrimary.ToString());
+                        if (PrimaryStreamProxyCache.TryRemove(agentId, out var lostProxy))
+                        {
+                            lostProxy.Dispose();
+                        }
                         break;
                     }
                 }
@@ -297,12 +301,8 @@ public class AgentRedisStreamRegistry : IStreamRegistry
             broadcaster.Dispose();
         }
 
-        // A caller still waiting on this semaphore may hit a disposed object; a later call makes a
-        // fresh one.
-        if (AgentLocks.TryRemove(agentId, out var lockSemaphore))
-        {
-            lockSemaphore.Dispose();
-        }
+        // The per-agent lock is kept: callers may still hold or wait on it, and later
+        // creations for this agent must share the same instance.
 
         _logger.LogInformation("Stream proxy removed for agent {AgentId}", agentId);
     }
