@@ -193,6 +193,7 @@ public class AppAuthenticationService : IAppAuthenticationService
         if (user is null) return SignInResult.Failed;
 
         await SignInAsync(user, isPersistent, loginProvider: loginProvider);
+        await _httpContextAccessor.HttpContext!.SignOutAsync(IdentityConstants.ExternalScheme);
         return SignInResult.Success;
     }
 
