@@ -383,14 +383,25 @@ namespace GalmeRo.BusinessLogic.Services
                 // ignored. This lets values protected under revoked keys still be read.
                 if (_provider is IPersistedDataProtector persister)
                 {
-                    // UTF-8 bytes of the stored string are passed as the protected payload.
-                    var unprotectBytes = persister.DangerousUnprotect(System.Text.Encoding.UTF8.GetBytes(keyInfo), true,
+                    // The stored string is base64url-decoded into the protected payload bytes.
+                    var unprotectBytes = persister.DangerousUnprotect(DecodeBase64Url(keyInfo), true,
                      out _, out _);
                     return System.Text.Encoding.UTF8.GetString(unprotectBytes);
                 }
                 // If the protector is not persisted, the original exception propagates.
                 throw;
             }
+        }
+
+        private static byte[] DecodeBase64Url(string input)
+        {
+            var base64 = input.Replace('-', '+').Replace('_', '/');
+            switch (base64.Length % 4)
+            {
+                case 2: base64 += "=="; break;
+                case 3: base64 += "="; break;
+            }
+            return Convert.FromBase64String(base64);
         }
     }
 }
