@@ -677,7 +677,7 @@ public class DataQueueBaseService : IDataQueueBaseService
         {
             queueItem.SlaTotal = null;
         }
-        else if (queue.SlaTotal is { } bu && bu > 0)
+        else if (queueItem.SlaTotal is null && queue.SlaTotal is { } bu && bu > 0)
         {
             queueItem.SlaTotal = queue.SlaTotal;
         }
