@@ -228,6 +228,11 @@ namespace GalmeRo.BusinessLogic.Services
                     QueryInclude<DataQueue>.Define(b => b.Include(i => i.AccessGroup)),
                     SystemMasterUser.Create());
 
+            if (dataQueue == null)
+            {
+                return null;
+            }
+
             await CheckDataQueueAccessAsync(dataQueue, agentId);
 
             return dataQueue;
