@@ -76,8 +76,9 @@ public class DictionaryService : IDictionaryService
                 return items;
             }
 
-            // The entity that gets inserted is the caller's own instance, and its Name is left
-            // untrimmed. Only the lookup uses the trimmed value.
+            // The entity that gets inserted is the caller's own instance, with its Name set to the
+            // trimmed value used for the lookup.
+            entity.Name = valueToAdd;
             items = database.Insert(entity);
 
             await database.CommitAsync();
@@ -115,9 +116,9 @@ public class DictionaryService : IDictionaryService
                 await database.CommitAsync();
             }
 
-            // The final read uses exact-case Contains. For example, asking for "Foo" when the
-            // stored row is "foo" leaves that row out of the result.
-            return await database.FindAll<T>(p => valuesToAdd.Contains(p.Name)).ToListAsync();
+            // The final read is case-insensitive too. For example, asking for "Foo" when the
+            // stored row is "foo" includes that row in the result.
+            return await database.FindAll<T>(p => valuesToAddInLowerCase.Contains(p.Name.ToLower())).ToListAsync();
         });
     }
 }
