@@ -91,6 +91,7 @@ public sealed class DocnetPdfReader : IPdfReader, IDisposable
         var numPages = reader.GetPageCount();
 
         var images = new List<byte[]>();
+        var pageSizes = new List<(int Width, int Height)>();
 
         var width = 0;
         var height = 0;
@@ -99,17 +100,28 @@ public sealed class DocnetPdfReader : IPdfReader, IDisposable
         {
             using var pageReader = reader.GetPageReader(offset);
 
-            // The raw page buffers are simply concatenated. This only lines up when every page has
-            // the same width. For example, pages 100 and 80 wide give a 100-wide canvas, but the
-            // second page's rows are 80 pixels, so the layout shifts.
+            // Each page's rows are copied into the canvas and padded out to the canvas width, so
+            // pages of differing widths keep their layout.
             width = Math.Max(width, pageReader.GetPageWidth());
             height += pageReader.GetPageHeight();
+            pageSizes.Add((pageReader.GetPageWidth(), pageReader.GetPageHeight()));
 
             images.Add(pageReader.GetImage());
         }
 
         // A zero-page document reaches ConvertToPng with width 0, height 0 and an empty buffer.
-        var rawImages = images.SelectMany(p => p).ToArray();
+        // Page buffers are BGRA, four bytes per pixel.
+        var rawImages = new byte[width * height * 4];
+        var position = 0;
+        for (var i = 0; i < images.Count; i++)
+        {
+            var rowBytes = pageSizes[i].Width * 4;
+            for (var row = 0; row < pageSizes[i].Height; row++)
+            {
+                Buffer.BlockCopy(images[i], row * rowBytes, rawImages, position, rowBytes);
+                position += width * 4;
+            }
+        }
 
         return _imageCreator.ConvertToPng(rawImages, width, height);
     }
