@@ -54,8 +54,10 @@ public sealed class FiltersService : IFiltersService
     
     public async Task<List<IdTitlePair>> ListAgentsAsync(string? searchTerm, long? id)
     {
-        // Specifications start from an empty filter, and each And adds a condition. A null id or
-        // term is passed straight to its specification, which receives it as given.
+        // Specifications start from an empty filter, and each And adds a condition. A null id is
+        // passed straight to its specification, which receives it as given. The term is matched
+        // against the related Agent's name in the query as the search specification does, and a
+        // null or empty term leaves that condition out.
         var filterSpecification = new EmptyFilterSpecification<AgentFacade>()
             .And(new IdLookupSpecification<AgentFacade>(id))
             .ToExpression();
@@ -65,6 +67,7 @@ public sealed class FiltersService : IFiltersService
         return await _databaseFactory.QueryAsync<AgentFacade, List<IdTitlePair>>(
             async items => await items
                 .Where(filterSpecification)
+                .Where(x => string.IsNullOrEmpty(searchTerm) || EF.Functions.Like(x.Agent.Name, "%" + searchTerm + "%"))
                 .OrderBy(x => x.Agent.Name)
                 .Select(x => new IdTitlePair(
                     x.Id, x.Agent.Name))
