@@ -25,9 +25,9 @@ public class ImageCreator : IImageCreator
 
         SixLabors.ImageSharp.Image image = bytesPerPixel switch
         {
-            1 => SixLabors.ImageSharp.Image.LoadPixelData<SixLabors.ImageSharp.PixelFormats.A8>(bytes, width, height),
+            1 => SixLabors.ImageSharp.Image.LoadPixelData<SixLabors.ImageSharp.PixelFormats.A8>(ExpandBits(bytes, width * height), width, height),
             8 => SixLabors.ImageSharp.Image.LoadPixelData<SixLabors.ImageSharp.PixelFormats.L8>(bytes, width, height),
-            16 => SixLabors.ImageSharp.Image.LoadPixelData<SixLabors.ImageSharp.PixelFormats.Abgr32>(bytes, width, height),
+            16 => SixLabors.ImageSharp.Image.LoadPixelData<SixLabors.ImageSharp.PixelFormats.Bgr565>(bytes, width, height),
             24 => SixLabors.ImageSharp.Image.LoadPixelData<SixLabors.ImageSharp.PixelFormats.Rgb24>(bytes, width, height),
             32 => SixLabors.ImageSharp.Image.LoadPixelData<SixLabors.ImageSharp.PixelFormats.Bgra32>(bytes, width, height),
             64 => SixLabors.ImageSharp.Image.LoadPixelData<SixLabors.ImageSharp.PixelFormats.Rgba64>(bytes, width, height),
@@ -55,6 +55,14 @@ public class ImageCreator : IImageCreator
         });
 
         return image;
+    }
+
+    private static byte[] ExpandBits(ReadOnlySpan<byte> bytes, int count)
+    {
+        var result = new byte[count];
+        for (var i = 0; i < count; i++)
+            result[i] = (byte)(((bytes[i >> 3] >> (7 - (i & 7))) & 1) * 255);
+        return result;
     }
 
     public string ConcatenateImages(IReadOnlyList<Base64Image> imageBase64List)
