@@ -22,12 +22,11 @@ public class LocalAgentLocker : IAgentLocker
 
     public bool Lock([DisallowNull] Agent agent, in Guid workTracker)
     {
-        // Check and add are separate steps; TryAdd still keeps only one holder per agent, but
-        // under a race its result is discarded and both callers can get true.
+        // Check and add are separate steps; TryAdd keeps only one holder per agent, and
+        // its result decides which caller gets true under a race.
         if (CheckLock(agent)) return false;
 
-        _ = Agents.TryAdd(agent.Id, workTracker);
-        return true;
+        return Agents.TryAdd(agent.Id, workTracker);
     }
 
     public bool Release([DisallowNull] Agent agent)
