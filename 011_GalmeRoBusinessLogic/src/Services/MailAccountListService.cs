@@ -265,6 +265,8 @@ public class MailAccountListService : IMailAccountListService
             if (settings == null)
                 return;
 
+            await CheckAndThrowIfUsedByWorkflowAsync(db, id);
+
             db.Remove(settings);
             await db.CommitAsync();
         });
