@@ -261,7 +261,15 @@ namespace GalmeRo.BusinessLogic.Services
 
                         if (currentConfirmationEmail is not null)
                         {
-                            var jsonText = JsonNode.Parse(currentConfirmationEmail.Subject);
+                            JsonNode? jsonText = null;
+                            try
+                            {
+                                jsonText = JsonNode.Parse(currentConfirmationEmail.Subject);
+                            }
+                            catch (System.Text.Json.JsonException ex)
+                            {
+                                _logger.LogWarning(ex, "Confirmation e-mail subject is not valid JSON for activity {ActivityKey}", activityKey);
+                            }
                             var senderEmail = currentConfirmationEmail.From.Mailboxes.First().Address;
                             var path = jsonText?["path"]?.GetValue<string>();
 
