@@ -385,7 +385,7 @@ namespace GalmeRo.BusinessLogic.Services.Presentation
         }
 
         /// <summary>
-        /// This builds the same filter and ordering as ListAsync, but does not call
+        /// This builds the same filter and ordering as ListAsync, including the call to
         /// UpdateAccessGroupFastFilterFromGlobalFilter.
         /// </summary>
         private IQueryable<AgentCustomQueryResultItem> BuildQuery(AgentListFilter filter, ListSortingModel[] sorters,
@@ -398,6 +398,7 @@ namespace GalmeRo.BusinessLogic.Services.Presentation
                 query = query.Where(customFilterString);
             }
 
+            filter.UpdateAccessGroupFastFilterFromGlobalFilter();
             query = query.Where(filter.ToExpression());
 
             if (sorters == null || sorters.Length == 0)
