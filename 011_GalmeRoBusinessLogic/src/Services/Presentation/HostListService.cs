@@ -94,16 +94,35 @@ namespace GalmeRo.BusinessLogic.Services.Presentation
             HostListFilter filter,
             ListSortingModel[] sorters)
         {
-            // Streaming applies the same filter and ordering as ListAsync but does not hide agents
-            // by access group.
+            // Streaming applies the same filter and ordering as ListAsync and hides agents
+            // by access group in the same way.
             return _databaseFactory.StreamCustomQueryAsync<HostCustomQueryResultItem, HostListItem>(queryProvider =>
             {
                 var query = BuildQuery(filter, sorters, queryProvider);
 
-                return query
-                    .Select(x => new HostListItem(x))
-                    .AsAsyncEnumerable();
+                return ToVisibleItemsAsync(query.AsAsyncEnumerable());
             });
+        }
+
+        private async IAsyncEnumerable<HostListItem> ToVisibleItemsAsync(IAsyncEnumerable<HostCustomQueryResultItem> records)
+        {
+            if (_masterUser.IsAdmin)
+            {
+                await foreach (var q in records)
+                {
+                    yield return new HostListItem(q);
+                }
+
+                yield break;
+            }
+
+            var currentUserAccessGroups = await _masterUser.GetAccessGroupIdsAsync(GalmeRo.Common.Enums.PermissionEnum.HostRead);
+
+            await foreach (var q in records)
+            {
+                q.Agents = q.Agents.Where(w => !w.AccessGroupId.HasValue || currentUserAccessGroups.Contains(w.AccessGroupId.Value)).ToList();
+                yield return new HostListItem(q);
+            }
         }
 
         /// <inheritdoc/>
