@@ -72,7 +72,7 @@ public class NugetDependencyListService : INugetDependencyListService
 
 	public async Task<NugetDependencyInfoModel?> GetNugetDependencyInfoModel(string name)
 	{
-		// Versions are ordered by their normalized string, which is a text ordering and not NuGet
+		// Versions are first ordered by their normalized string, then reordered below by NuGet
 		// version precedence.
 		var result = await _databaseFactory.QueryAsync<NugetPackage, List<NugetPackage>?>(async packages =>
 			await packages
@@ -87,7 +87,9 @@ public class NugetDependencyListService : INugetDependencyListService
 			return null;
 		}
 
-		// The first row is the highest version string, so description, authors and tags come from
+		result = result.OrderByDescending(p => NuGetVersion.Parse(p.NormalizedVersionString)).ToList();
+
+		// The first row is the highest version, so description, authors and tags come from
 		// that version.
 		return new NugetDependencyInfoModel
 		{
