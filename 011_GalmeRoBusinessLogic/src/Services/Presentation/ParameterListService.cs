@@ -349,6 +349,8 @@ public class ParameterListService : IRpaParameterListService
             .Include(x => x.WorkDefinition)
             .ThenInclude(x => x.Project)));
 
+        paramsList = paramsList.DistinctBy(x => x.WorkDefinitionId).ToList();
+
         // Statuses are fetched for all dependent work definitions at the same time.
         var workItemStatusList = await Task.WhenAll(paramsList.Select(async p =>
         {
@@ -384,8 +386,9 @@ public class ParameterListService : IRpaParameterListService
                     .ToListAsync(), QueryInclude<WorkflowParameterSourceReference>.Define(d => d
                 .Include(x => x.WorkflowSchema)));
 
-        // This also throws if one schema references the parameter more than once.
-        return paramsList.ToDictionary(k => k.WorkflowSchemaId, v => v.WorkflowSchema.Name);
+        // A schema that references the parameter more than once is listed once.
+        return paramsList.DistinctBy(k => k.WorkflowSchemaId)
+            .ToDictionary(k => k.WorkflowSchemaId, v => v.WorkflowSchema.Name);
     }
 
     private async Task<string> PrepareParameterValueAsync(
