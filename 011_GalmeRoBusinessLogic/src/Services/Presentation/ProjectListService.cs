@@ -153,13 +153,18 @@ namespace GalmeRo.BusinessLogic.Services.Presentation
             {
                 RpaProject project = await database.GetByIdOrThrowAsync<RpaProject>(projectId);
 
+                List<RpaProjectVersion> projectVersions = project.ProjectVersions.ToList();
+
+                database.Remove(project);
+                await database.CommitAsync();
+
                 // Delete stored files in external storage
-                foreach (RpaProjectVersion projectVersion in project.ProjectVersions)
+                foreach (RpaProjectVersion projectVersion in projectVersions)
                 {
                     await _storedEntityService.DeleteFileAsync(projectVersion);
                 }
 
-                database.Remove(project);
+                // Files kept in the database are cleared only when the versions are saved again.
                 await database.CommitAsync();
 
                 // The audit record is written after the commit, so a failure here cannot undo the
