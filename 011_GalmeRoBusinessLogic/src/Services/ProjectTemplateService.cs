@@ -11,6 +11,7 @@ using GalmeRo.Common.Infrastructure;
 using GalmeRo.Common.Infrastructure.Exceptions;
 using GalmeRo.Common.Models.Entities;
 using GalmeRo.Common.Models.Enums;
+using NuGet.Versioning;
 
 namespace GalmeRo.BusinessLogic.Services;
 
@@ -43,15 +44,19 @@ public class ProjectTemplateService : VersionedStoredEntityService<RpaProjectTem
         {
             var templateToDelete = await database.GetByIdOrThrowAsync<RpaProjectTemplate>(templateId);
 
-            // Stored files for every version are deleted before the template row is removed.
-            // Whether a file deletion is rolled back if the later commit fails depends on
-            // IStoredEntityService, not on this transaction.
-            foreach (var file in templateToDelete.TemplateVersions)
+            var templateVersions = templateToDelete.TemplateVersions.ToList();
+
+            database.Remove(templateToDelete);
+            await database.CommitAsync();
+
+            // Stored files for every version are deleted only after the template removal is
+            // committed, so a failed commit leaves no rows whose files are gone.
+            foreach (var file in templateVersions)
             {
                 await _storedEntityService.DeleteFileAsync(file);
             }
 
-            database.Remove(templateToDelete);
+            // Files kept in the database are cleared only when the versions are saved again.
             await database.CommitAsync();
             // The audit record and log entry are written only after the commit succeeds, so a
             // failed delete is never audited as successful.
@@ -244,8 +249,8 @@ public class ProjectTemplateService : VersionedStoredEntityService<RpaProjectTem
     /// <summary>Finds the template version with highest version value.</summary>
     private static RpaProjectTemplateVersion? GetHighestVersion(RpaProjectTemplate template)
     {
-        // Compares Version as a string, so the highest is by ordinal order, not numeric: "10"
-        // sorts before "9". Returns null when the template has no versions.
-        return template.TemplateVersions.MaxBy(v => v.Version);
+        // Compares Version as a NuGet version, as the template list does, so "10" sorts after
+        // "9". Returns null when the template has no versions.
+        return template.TemplateVersions.MaxBy(v => NuGetVersion.Parse(v.Version));
     }
 }
