@@ -46,9 +46,8 @@ public class ProjectTemplateVersionService : IProjectTemplateVersionService
             template.ActiveVersion = version;
         }
 
-        // Only the template's active version is checked, so a non-active version is still accepted
-        // when the template already has an active one; with no active version at all this throws.
-        ValidateModel(template.ActiveVersion);
+        // The new version itself is checked, whether or not it becomes the active one.
+        ValidateModel(version);
 
         return await _storedEntityService.CreateAsync(context, version, templateVersionModel.FileStream);
     }
