@@ -33,6 +33,7 @@ public class TableSettingsService : ITableSettingsService
             var savedTableSettings = await db.FindAsync<TableSettings>(p => p.ControllerName == newTableSettings.ControllerName && p.UserId == _user.Id);
             if (savedTableSettings is null)
             {
+                newTableSettings.UserId = _user.Id;
                 db.Insert(newTableSettings);
             }
             else
@@ -62,7 +63,7 @@ public class TableSettingsService : ITableSettingsService
         await _databaseFactory.RunInTransactionAsync(async db =>
         {
             // Попытка поиска настроки списка
-            var savedTableSettings = await db.FindAsync<TableSettings>(p => p.ControllerName == listName && p.UserId == _user.Id);
+            var savedTableSettings = await db.FindAsync<TableSettings>(p => p.ControllerName == listName && p.UserId == user.Id);
             if (savedTableSettings == null)
             {
                 savedTableSettings = new()
