@@ -77,6 +77,7 @@ public partial class WorkDefinitionListService : IWorkDefinitionListService
 				// means no extra condition.
 				query = DynamicQueryableExtensions.Where(query, customFilterString);
 			}
+			filter.UpdateAccessGroupFastFilterFromGlobalFilter();
 			query = query.Where(filter.ToExpression());
 			if (sorters == null || sorters.Length == 0)
 			{
@@ -98,7 +99,8 @@ public partial class WorkDefinitionListService : IWorkDefinitionListService
 
 	/// <summary>
 	/// Runs the total count and the page as two separate custom queries; totalCount is taken from
-	/// the first and returned with the page from the second.
+	/// the first, or from the filtered page query when showDefault is set, and returned with the page
+	/// from the second.
 	/// </summary>
 	public async Task<ListItemsResult<WorkDefinitionListItem>> ListAsync(WorkDefinitionListFilter filter, ListSortingModel[] sorters, int skip, int take, bool showDefault = false)
 	{
@@ -146,7 +148,8 @@ public partial class WorkDefinitionListService : IWorkDefinitionListService
 				query = DynamicQueryableExtensions.OrderBy(query, sorters.ToOrdering(MapSortingField));
 			}
 			List<WorkDefinitionQueryResultItem> items = await EntityFrameworkQueryableExtensions.ToListAsync(query.Skip(skip).Take(take));
-			return new ListItemsResult<WorkDefinitionListItem>(items.Select((WorkDefinitionQueryResultItem x) => new WorkDefinitionListItem(x)).ToList(), totalCount);
+			int filteredTotalCount = showDefault ? await EntityFrameworkQueryableExtensions.CountAsync(query) : totalCount;
+			return new ListItemsResult<WorkDefinitionListItem>(items.Select((WorkDefinitionQueryResultItem x) => new WorkDefinitionListItem(x)).ToList(), filteredTotalCount);
 		});
 	}
 
@@ -168,6 +171,7 @@ public partial class WorkDefinitionListService : IWorkDefinitionListService
 			{
 				query = DynamicQueryableExtensions.Where(query, customFilterString);
 			}
+			filter.UpdateAccessGroupFastFilterFromGlobalFilter();
 			query = query.Where(filter.ToExpression());
 			if (sorters == null || sorters.Length == 0)
 			{
@@ -257,9 +261,9 @@ public partial class WorkDefinitionListService : IWorkDefinitionListService
 
 	public async Task<WorkDefinitionUpdateResult> UpdateAsync(WorkDefinitionModel model)
 	{
-		_databaseFactory.RunCustomQueryAsync(async delegate(ICustomDataQueryProvider<WorkDefinitionQueryResultItem> queryProvider)
+		await _databaseFactory.RunCustomQueryAsync(async delegate(ICustomDataQueryProvider<WorkDefinitionQueryResultItem> queryProvider)
 		{
-			WorkDefinitionQueryResultItem workDefinitionQueryResultItem = await queryProvider.Query().FirstAsync();
+			WorkDefinitionQueryResultItem workDefinitionQueryResultItem = await queryProvider.Query().FirstAsync((WorkDefinitionQueryResultItem x) => x.Id == model.Id);
 			if (!workDefinitionQueryResultItem.QueueId.HasValue && workDefinitionQueryResultItem.Status == WorkStatus.InProgress)
 			{
 				throw new RunningTaskEditException();
