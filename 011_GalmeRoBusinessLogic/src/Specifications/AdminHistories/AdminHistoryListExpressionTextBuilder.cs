@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Master.Common;
 using GalmeRo.BusinessLogic.Specifications.AdminHistories;
 using GalmeRo.BusinessLogic.Specifications;
@@ -16,7 +17,8 @@ public static class AdminHistoryListExpressionTextBuilder {
 
         for (var i = 0; i < filter.CustomFilters.Count; i++) {
             var item = filter.CustomFilters[i];
-            switch (item.ValueType) {
+            var lengthBefore = filterStringBuilder.Length;
+            switch (IsSimpleToken(item.FieldId) ? item.ValueType : FilterValueTypes.Undefined) {
                 case FilterValueTypes.DateTime:
                     if (DateTime.TryParse(item.Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var dateTime)) {
                         var utcDateTime = DateTime.SpecifyKind(dateTime.AddHours(-clientTimeZoneOffset), DateTimeKind.Utc);
@@ -49,7 +51,7 @@ public static class AdminHistoryListExpressionTextBuilder {
                     if (item.FieldId.Equals("Status") && !string.IsNullOrEmpty(item.Value))
                         filterStringBuilder.Append(item.FieldId + " = " + (item.Value.Equals(UserStatus.Active.ToString()) ? "true" : "false"));
                     else
-                        filterStringBuilder.Append(item.FieldId + ".Any(it == " + item.Value + ")");
+                        filterStringBuilder.Append(item.FieldId + ".Any(it == " + (IsSimpleToken(item.Value?.TrimStart('-')) ? item.Value : "\"" + ExpressionTextBuilder.EscapeStringForExpression(item.Value ?? string.Empty) + "\"") + ")");
                     break;
                 case FilterValueTypes.String:
                     if (item.FieldId.Equals("Name"))
@@ -76,11 +78,18 @@ public static class AdminHistoryListExpressionTextBuilder {
                     filterStringBuilder.Append("(true = true)");
                     break;
             }
+            if (filterStringBuilder.Length == lengthBefore) {
+                filterStringBuilder.Append("(true = true)");
+            }
             if (i < filter.CustomFilters.Count - 1) {
                 filterStringBuilder.Append(" AND ");
             }
         }
 
         return filterStringBuilder.ToString().Replace("(.", "(").Replace("Name.Id.", "Id").Replace(" .", " ");
+    }
+
+    private static bool IsSimpleToken(string value) {
+        return value != null && Regex.IsMatch(value, @"^[A-Za-z0-9_.]+$");
     }
 }
