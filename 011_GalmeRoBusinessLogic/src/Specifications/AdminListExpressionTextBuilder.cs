@@ -116,6 +116,10 @@ namespace GalmeRo.BusinessLogic.Specifications
                                 sql.Append($"({dataBaseName}Name != null && {dataBaseName}Name.{item.ConditionOperator}(\"{escapedItemValue}\"))");
                             }
                         }
+                        else
+                        {
+                            sql.Append("(true = true)");
+                        }
                         break;
 
                     case FilterValueTypes.String:
@@ -144,18 +148,23 @@ namespace GalmeRo.BusinessLogic.Specifications
                                 sql.Append($"({fieldId} != null && {fieldId}.{item.ConditionOperator}(\"{escapedItemValue}\"))");
                             }
                         }
+                        else
+                        {
+                            sql.Append("(true = true)");
+                        }
                         break;
 
                     case FilterValueTypes.DateTime:
                     case FilterValueTypes.Number:
+                    default:
                         // Date and integer filters are not applied; the placeholder still takes a
                         // slot so the joining " AND " stays valid.
                         sql.Append("(true = true)");
                         break;
                 }
 
-                // Filters with a null Value append nothing but still add " AND ", which can leave
-                // an empty term in the text.
+                // Filters with a null Value or another type append a true placeholder, so every
+                // " AND " joins two terms.
                 if (i < eombFilters.Count - 1)
                 {
                     sql.Append(" AND ");
