@@ -17,6 +17,10 @@ public static class AuditListExpressionTextBuilder {
 
             switch (item.ValueType) {
                 case FilterValueTypes.String:
+                    if (!IsValidFieldId(item.FieldId)) {
+                        throw new ArgumentException($"Invalid filter field identifier '{item.FieldId}'.", nameof(filter));
+                    }
+
                     string escapedValue = null;
 
                     if (!string.IsNullOrEmpty(item.Value)) {
@@ -40,6 +44,7 @@ public static class AuditListExpressionTextBuilder {
                 case FilterValueTypes.Number:
                 case FilterValueTypes.Boolean:
                 case FilterValueTypes.SelectOneOf:
+                default:
                     filterStringBuilder.Append("(true = true)");
 
                     break;
@@ -51,5 +56,11 @@ public static class AuditListExpressionTextBuilder {
         }
 
         return filterStringBuilder.ToString();
+    }
+
+    private static bool IsValidFieldId(string fieldId) {
+        return !string.IsNullOrEmpty(fieldId)
+               && (char.IsLetter(fieldId[0]) || fieldId[0] == '_')
+               && fieldId.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
     }
 }
