@@ -20,6 +20,7 @@ public static class DataQueueExpressionTextBuilder
         for (var i = 0; i < filters.Count; i++)
         {
             var item = filters[i];
+            var lengthBefore = expressions.Length;
             switch (item.ValueType)
             {
                 // A link filter targets a related entity. Its id and name properties are written
@@ -85,10 +86,9 @@ public static class DataQueueExpressionTextBuilder
                     break;
             }
 
-            // The separator is appended even after a filter that wrote nothing, such as a link or
-            // text filter with a null value, so the output can contain empty parts between
-            // separators.
-            if (i < filters.Count - 1) expressions.Append(" AND ");
+            // The separator is placed only before a filter that wrote something and follows an
+            // earlier written part, so a link or text filter with a null value adds nothing.
+            if (expressions.Length > lengthBefore && lengthBefore > 0) expressions.Insert(lengthBefore, " AND ");
         }
 
         return expressions.ToString();
