@@ -12,7 +12,7 @@ public static class EventLogListExpressionTextBuilder
 {
     public static string GetCustomFilterString(EventLogListFilter filter)
     {
-        List<CustomFilterItem> filterItems = filter.CustomFilters.ToList();
+        List<CustomFilterItem> filterItems = filter.CustomFilters.Where(w => IsMemberPath(w.FieldId)).ToList();
         StringBuilder sb = new();
         List<string> enumTypes = typeof(EventStatus)
             .Assembly
@@ -24,6 +24,7 @@ public static class EventLogListExpressionTextBuilder
         for (int i = 0; i < filterItems.Count; i++)
         {
             CustomFilterItem filterItem = filterItems[i];
+            int clauseStart = sb.Length;
             switch (filterItem.ValueType)
             {
                 case FilterValueTypes.String:
@@ -56,23 +57,33 @@ public static class EventLogListExpressionTextBuilder
                             }
                             else
                             {
-                                sb.Append($"{filterItem.FieldId} = \"{filterItem.Value}\"");
+                                string enumValue = ExpressionTextBuilder.EscapeStringForExpression(filterItem.Value ?? string.Empty);
+                                sb.Append($"{filterItem.FieldId} = \"{enumValue}\"");
                             }
 
                             break;
                         }
                     }
 
-                    sb.Append($"{filterItem.FieldId}.Id != null && {filterItem.FieldId}.Id = {filterItem.Value}");
+                    if (long.TryParse(filterItem.Value, out long refId))
+                    {
+                        sb.Append($"{filterItem.FieldId}.Id != null && {filterItem.FieldId}.Id = {refId}");
+                    }
                     break;
             }
 
-            if (i < filterItems.Count - 1)
+            if (sb.Length > clauseStart && clauseStart > 0)
             {
-                sb.Append(" AND ");
+                sb.Insert(clauseStart, " AND ");
             }
         }
 
         return sb.ToString();
+    }
+
+    private static bool IsMemberPath(string? fieldId)
+    {
+        return !string.IsNullOrEmpty(fieldId) &&
+               fieldId.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
     }
 }
