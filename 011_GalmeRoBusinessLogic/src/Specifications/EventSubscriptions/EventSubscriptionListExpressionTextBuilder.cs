@@ -27,6 +27,8 @@ public static class EventSubscriptionListExpressionTextBuilder
         for (int i = 0; i < filterItems.Count; i++)
         {
             CustomFilterItem filterItem = filterItems[i];
+            EnsureValidFieldId(filterItem.FieldId);
+            int clauseStart = sb.Length;
             switch (filterItem.ValueType)
             {
                 case FilterValueTypes.Select:
@@ -57,11 +59,11 @@ public static class EventSubscriptionListExpressionTextBuilder
                     }
                     else if (filterItem.FieldId == "AccessGroup")
                     {
-                        sb.Append($"AccessGroupId != null && AccessGroupId = {filterItem.Value}");
+                        sb.Append($"AccessGroupId != null && AccessGroupId = {RequireIdValue(filterItem.Value)}");
                     }
                     else
                     {
-                        sb.Append($"{filterItem.FieldId}.Id != null && {filterItem.FieldId}.Id = {filterItem.Value}");
+                        sb.Append($"{filterItem.FieldId}.Id != null && {filterItem.FieldId}.Id = {RequireIdValue(filterItem.Value)}");
                     }
 
                     break;
@@ -92,13 +94,13 @@ public static class EventSubscriptionListExpressionTextBuilder
 
                         if (filterItem.ConditionOperator == FilterConditions.Equals && filterItem.FieldId == "Name")
                         {
-                            sb.Append($"({fieldId}Id != null && {fieldId}Id = {filterItem.Value})");
+                            sb.Append($"({fieldId}Id != null && {fieldId}Id = {RequireIdValue(filterItem.Value)})");
                         }
                         else if (filterItem.ConditionOperator == FilterConditions.Equals)
                         {
                             sb.Append(fieldId == "Author"
                                 ? $"({fieldId}Id != null && {fieldId}Id = \"{value}\")"
-                                : $"({fieldId}Id != null && {fieldId}Id = {filterItem.Value})");
+                                : $"({fieldId}Id != null && {fieldId}Id = {RequireIdValue(filterItem.Value)})");
                         }
                         else if (filterItem.ConditionOperator == FilterConditions.NotEqual)
                         {
@@ -117,12 +119,30 @@ public static class EventSubscriptionListExpressionTextBuilder
                     break;
             }
 
-            if (i < filterItems.Count - 1)
+            if (clauseStart > 0 && sb.Length > clauseStart)
             {
-                sb.Append(" AND ");
+                sb.Insert(clauseStart, " AND ");
             }
         }
 
         return sb.ToString();
+    }
+
+    private static void EnsureValidFieldId(string fieldId)
+    {
+        if (!string.IsNullOrEmpty(fieldId) && !fieldId.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.'))
+        {
+            throw new ArgumentException("Filter field id is not a valid member name.", nameof(fieldId));
+        }
+    }
+
+    private static string RequireIdValue(string value)
+    {
+        if (string.IsNullOrEmpty(value) || !value.All(c => char.IsLetterOrDigit(c) || c == '-'))
+        {
+            throw new ArgumentException("Filter value is not a valid identifier.", nameof(value));
+        }
+
+        return value;
     }
 }
