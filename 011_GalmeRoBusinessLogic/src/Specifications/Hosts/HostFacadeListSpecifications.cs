@@ -27,10 +27,13 @@ namespace GalmeRo.BusinessLogic.Specifications.Hosts
 
         public static string GetCustomFilterString(HostFacadeListFilter filter)
         {
-            // LockoutEnabled is always dropped, and so is any field id that fails the path check.
+            // LockoutEnabled is always dropped, and so is any field id that fails the path check,
+            // any SelectOrString or String filter whose value is null, and any other value type.
             // Because these are removed before the loop, the AND separators only go between
             // clauses that remain.
-            var filterItems = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled" && IsMemberPath(w.FieldId)).ToList();
+            var filterItems = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled" && IsMemberPath(w.FieldId)
+                && (w.ValueType is FilterValueTypes.Number or FilterValueTypes.SelectOneOf
+                    || (w.ValueType is FilterValueTypes.SelectOrString or FilterValueTypes.String && w.Value != null))).ToList();
             var filterBuilder = new StringBuilder();
 
             for (var i = 0; i < filterItems.Count; i++)
@@ -76,8 +79,8 @@ namespace GalmeRo.BusinessLogic.Specifications.Hosts
 
                         break;
                     case FilterValueTypes.String:
-                        // A null value writes nothing, but the AND separator is still added after
-                        // it. That can leave " AND " with nothing beside it.
+                        // A null value writes nothing; such items are removed before the loop, so
+                        // no AND separator is added for them.
                         if (filterItem.Value != null)
                         {
                             var value = ExpressionTextBuilder.EscapeStringForExpression(filterItem.Value);
