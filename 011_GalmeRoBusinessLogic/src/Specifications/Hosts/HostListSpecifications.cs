@@ -26,9 +26,12 @@ namespace GalmeRo.BusinessLogic.Specifications.Hosts
 
         public static string GetCustomFilterString(HostListFilter filter)
         {
-            // LockoutEnabled and malformed field ids are removed before the loop, so the
-            // separators only go between clauses that remain.
-            var filterItems = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled" && IsMemberPath(w.FieldId)).ToList();
+            // LockoutEnabled, malformed field ids, name or string items without a value and other
+            // value types are removed before the loop, so the separators only go between clauses
+            // that remain.
+            var filterItems = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled" && IsMemberPath(w.FieldId)
+                && (w.ValueType is FilterValueTypes.Number or FilterValueTypes.SelectOneOf
+                    || (w.ValueType is FilterValueTypes.SelectOrString or FilterValueTypes.String && w.Value != null))).ToList();
             var filterBuilder = new StringBuilder();
 
             for (var i = 0; i < filterItems.Count; i++)
@@ -72,8 +75,7 @@ namespace GalmeRo.BusinessLogic.Specifications.Hosts
 
                         break;
                     case FilterValueTypes.String:
-                        // A null value writes no clause, but the separator that follows is still
-                        // added.
+                        // A null value writes no clause; such items are removed before the loop.
                         if (filterItem.Value != null)
                         {
                             var value = ExpressionTextBuilder.EscapeStringForExpression(filterItem.Value);
