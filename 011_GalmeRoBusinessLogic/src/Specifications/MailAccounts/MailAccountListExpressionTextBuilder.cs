@@ -17,14 +17,15 @@ public static class MailAccountListExpressionTextBuilder
         {
             var customFilter = customFilterGroups[i];
 
-            // Only number filters add text. Other types add nothing, but are still followed by "
-            // AND " unless they come last.
+            // Only number filters add text. Other types add nothing, and the terms that are added
+            // are joined by " AND ".
             if (customFilter.ValueType == FilterValueTypes.Number)
+            {
+                if (builder.Length > 0) builder.Append(" AND ");
                 builder.Append(
                     customFilter.FieldId + "Id != null && " + customFilter.FieldId + "Id = " +
                     FormatIdValue(customFilter.Value));
-
-            if (i < customFilterGroups.Count - 1) builder.Append(" AND ");
+            }
         }
 
         // These replacements tidy up the text built from dotted field ids, e.g. "Name.Id." becomes
