@@ -24,6 +24,7 @@ public static class ProjectTemplateListExpressionTextBuilder
         for (int i = 0; i < filters.Count; i++)
         {
             var currentFilter = filters[i];
+            int startLength = sb.Length;
             if (currentFilter.ValueType == FilterValueTypes.SelectOrString)
             {
                 if (currentFilter.Value != null)
@@ -105,11 +106,11 @@ public static class ProjectTemplateListExpressionTextBuilder
                 sb.Append($"{currentFilter.FieldId} == \"{(currentFilter.Value ?? string.Empty).EscapeStringForExpression()}\"");
             }
 
-            // Separator is added after every row but the last, whether or not the row produced
-            // text.
-            if (i < filters.Count - 1)
+            // Separator is placed before a row's text only when the row produced text and earlier
+            // text exists.
+            if (sb.Length > startLength && startLength > 0)
             {
-                sb.Append(" AND ");
+                sb.Insert(startLength, " AND ");
             }
         }
         return sb.ToString();
