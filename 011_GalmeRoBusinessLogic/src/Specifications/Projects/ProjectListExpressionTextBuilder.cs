@@ -23,6 +23,7 @@ public static class ProjectListExpressionTextBuilder
         for (var i = 0; i < customFilterGroups.Count; i++)
         {
             var customFilter = customFilterGroups[i];
+            var termStart = builder.Length;
 
             switch (customFilter.ValueType)
             {
@@ -129,11 +130,11 @@ public static class ProjectListExpressionTextBuilder
                     break;
             }
 
-            // The separator is added after every kept filter except the last. A filter whose case
-            // appends nothing still gets a separator.
-            if (i < customFilterGroups.Count - 1)
+            // The separator is added before each term that follows an earlier term. A filter whose
+            // case appends nothing gets no separator.
+            if (termStart > 0 && builder.Length > termStart)
             {
-                builder.Append(" AND ");
+                builder.Insert(termStart, " AND ");
             }
         }
 
