@@ -28,6 +28,7 @@ public static class RobotListExpressionTextBuilder
         for (int i = 0; i < filters.Count; i++)
         {
             var currentFilter = filters[i];
+            int lengthBefore = sb.Length;
             switch (currentFilter.ValueType)
             {
                 case FilterValueTypes.DateTime:
@@ -127,12 +128,12 @@ public static class RobotListExpressionTextBuilder
                             // compared as text through the operator's method name.
                             if (int.TryParse(currentFilter.Value, out int validId))
                             {
-                                sb.Append("(" + currentFilter.FieldId + @" != null && " + currentFilter.FieldId + @".Id=" + currentFilter.Value + ")");
+                                expression = "(" + currentFilter.FieldId + @" != null && " + currentFilter.FieldId + @".Id=" + currentFilter.Value + ")";
                             }
                             else
                             {
-                                sb.Append("(" + currentFilter.FieldId + @" != null && " +
-                                    currentFilter.FieldId + @".Id." + currentFilter.ConditionOperator.ToString() + @"(""" + safeValue + @"""))");
+                                expression = "(" + currentFilter.FieldId + @" != null && " +
+                                    currentFilter.FieldId + @".Id." + currentFilter.ConditionOperator.ToString() + @"(""" + safeValue + @"""))";
                             }
                         }
                         else
@@ -144,8 +145,7 @@ public static class RobotListExpressionTextBuilder
                         }
 
                         // Collapses paths whose field id already ends in Name, e.g.
-                        // "GroupName.Name" becomes "GroupName". The Equal branch appends directly
-                        // and leaves expression empty.
+                        // "GroupName.Name" becomes "GroupName".
                         sb.Append(expression
                             .Replace("Name.Id", "Id")
                             .Replace("Name.Name", "Name"));
@@ -175,11 +175,11 @@ public static class RobotListExpressionTextBuilder
                     break;
             }
 
-            // The separator follows each row except the last, even when the row itself wrote
-            // nothing.
-            if (i < filters.Count - 1)
+            // The separator is placed before a row's condition when an earlier row wrote one;
+            // rows that write nothing add no separator.
+            if (sb.Length > lengthBefore && lengthBefore > 0)
             {
-                sb.Append(" AND ");
+                sb.Insert(lengthBefore, " AND ");
             }
         }
         return sb.ToString();
