@@ -31,6 +31,7 @@ namespace GalmeRo.BusinessLogic.Specifications
             for (int i = 0; i < customFilters.Count; i++)
             {
                 var customFilter = customFilters[i];
+                var rowStart = sb.Length;
                 // Field ids go straight into the query text, so each one must be a dotted
                 // identifier path; any other form throws.
                 EnsureMemberPath(customFilter.FieldId);
@@ -42,8 +43,7 @@ namespace GalmeRo.BusinessLogic.Specifications
                     // The value is moved back by the runtime time zone offset before being
                     // compared, and is written out as round-trip ("o") text.
                     case FilterValueTypes.DateTime:
-                        // Text that does not parse adds nothing for this row, yet the row still
-                        // adds its AND joiner.
+                        // Text that does not parse adds nothing for this row, and no AND joiner.
                         if (DateTime.TryParse(customFilter.Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime entryUtc))
                         {
                             DateTime timeZoneNeutralDateTime = DateTime.SpecifyKind(entryUtc.AddHours(-RuntimeContext.TimeZoneOffset), DateTimeKind.Utc);
@@ -53,10 +53,10 @@ namespace GalmeRo.BusinessLogic.Specifications
                             if (customFilter.ConditionOperator == FilterConditions.Equals)
                             {
                                 DateTime entryNext = timeZoneNeutralDateTime.AddDays(1);
-                                // The hour is taken from the time before the shift, while minutes
-                                // and seconds come from the shifted value.
-                                if ((timeZoneNeutralDateTime.Second != 0 || 
-                                     timeZoneNeutralDateTime.Minute != 0) ||
+                                // Hour, minutes and seconds are taken from the time before the
+                                // shift.
+                                if ((entryUtc.Second != 0 || 
+                                     entryUtc.Minute != 0) ||
                                      entryUtc.Hour != 0)
                                 {
                                     entryNext = timeZoneNeutralDateTime.AddSeconds(1);
@@ -213,16 +213,16 @@ namespace GalmeRo.BusinessLogic.Specifications
                         // A null value is treated as 0; text that is not numeric still throws.
                         sb.Append(customFilter.FieldId + " = " + ToNumberLiteral(customFilter.Value ?? "0"));
                         break;
-                    // Unknown value types add no text but still add the AND joiner that follows.
+                    // Unknown value types add no text and no AND joiner.
                     default:
                         break;
                 }
 
-                // A joiner comes after every row but the last, so rows that wrote nothing leave
-                // empty gaps between ANDs.
-                if (i != customFilters.Count - 1)
+                // A joiner goes before each row that wrote text, when earlier text exists, so rows
+                // that wrote nothing leave no gaps between ANDs.
+                if (sb.Length > rowStart && rowStart > 0)
                 {
-                    sb.Append(" AND ");
+                    sb.Insert(rowStart, " AND ");
                 }
             }
 
