@@ -12,7 +12,7 @@ public static class DependencyVersionListExpressionTextBuilder
 {
     public static string GetCustomFilterString(DependencyVersionListFilter filter, int clientTimeZoneOffset)
     {
-        List<CustomFilterItem> filterItems = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled").ToList();
+        List<CustomFilterItem> filterItems = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled" && IsMemberPath(w.FieldId)).ToList();
         StringBuilder sb = new();
         List<string> enumTypes = typeof(AgentAction)
                                      .Assembly
@@ -44,24 +44,32 @@ public static class DependencyVersionListExpressionTextBuilder
                                         sb.Append($"{filterItem.FieldId}== null");
                                         break;
                                     default:
-                                        sb.Append($"{filterItem.FieldId} = \"{filterItem.Value}\"");
+                                        sb.Append($"{filterItem.FieldId} = \"{EscapeStringLiteral(filterItem.Value)}\"");
                                         break;
                                 }
                             }
                             else
                             {
-                                sb.Append($"{filterItem.FieldId} = \"{filterItem.Value}\"");
+                                sb.Append($"{filterItem.FieldId} = \"{EscapeStringLiteral(filterItem.Value)}\"");
                             }
 
                             break;
                         }
                     }
 
-                    sb.Append($"{filterItem.FieldId}.Id != null && {filterItem.FieldId}.Id = {filterItem.Value}");
+                    if (long.TryParse(filterItem.Value, out long refId))
+                    {
+                        sb.Append($"{filterItem.FieldId}.Id != null && {filterItem.FieldId}.Id = {refId}");
+                    }
+                    else
+                    {
+                        sb.Append("(true = false)");
+                    }
                     break;
                 case FilterValueTypes.String:
                 case FilterValueTypes.SelectOrString:
                 case FilterValueTypes.SelectOneOf:
+                default:
                     sb.Append("(true = true)"); // Dependency does not have filters for these types, ignore filter
                     break;
             }
@@ -73,5 +81,16 @@ public static class DependencyVersionListExpressionTextBuilder
         }
 
         return sb.ToString();
+    }
+
+    private static bool IsMemberPath(string? fieldId)
+    {
+        return !string.IsNullOrEmpty(fieldId) &&
+               fieldId.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
+    }
+
+    private static string EscapeStringLiteral(string value)
+    {
+        return value?.Replace("\\", "\\\\").Replace("\"", "\\\"");
     }
 }
