@@ -25,6 +25,7 @@ public static class LogListExpressionTextBuilder
         for (var i = 0; i < filter.CustomFilters.Count; i++)
         {
             var customFilter = filter.CustomFilters[i];
+            var rowStart = sb.Length;
             // A Period row is swapped for a Date row "greater than the period start", so it goes
             // through the same date handling below. An unparsable period value leaves the row as
             // it is.
@@ -55,8 +56,8 @@ public static class LogListExpressionTextBuilder
             switch (customFilter.ValueType)
             {
                 case FilterValueTypes.DateTime:
-                    // A date that does not parse adds nothing for this row, yet the AND below is
-                    // still appended.
+                    // A date that does not parse adds nothing for this row, and no AND is added
+                    // for it below.
                     if (DateTime.TryParse(customFilter.Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var date))
                     {
                         // Shifts the client value into UTC by subtracting the offset in hours.
@@ -208,11 +209,11 @@ public static class LogListExpressionTextBuilder
                     break;
             }
 
-            // Joins rows with AND. A row that appended nothing still gets one, so the text would
-            // hold "AND AND" or end with "AND".
-            if (i < filter.CustomFilters.Count - 1)
+            // Joins rows with AND. A row that appended nothing gets none, so the text never
+            // holds "AND AND" or ends with "AND".
+            if (rowStart > 0 && sb.Length > rowStart)
             {
-                sb.Append(" AND ");
+                sb.Insert(rowStart, " AND ");
             }
         }
 
