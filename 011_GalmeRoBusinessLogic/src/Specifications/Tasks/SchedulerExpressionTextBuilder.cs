@@ -25,6 +25,10 @@ public static class SchedulerExpressionTextBuilder
         for (int i = 0; i < filterItems.Count; i++)
         {
             CustomFilterItem filterItem = filterItems[i];
+            if (!IsPlainIdentifier(filterItem.FieldId))
+                continue;
+
+            int startLength = sb.Length;
             switch (filterItem.ValueType)
             {
                 case FilterValueTypes.DateTime:
@@ -77,7 +81,8 @@ public static class SchedulerExpressionTextBuilder
 
                         if (filterItem.ConditionOperator == FilterConditions.Equals)
                         {
-                            sb.Append($"({prefixFieldId}Id != null && {prefixFieldId}Id = {filterItem.Value})");
+                            if (IsNumber(filterItem.Value))
+                                sb.Append($"({prefixFieldId}Id != null && {prefixFieldId}Id = {filterItem.Value})");
                         }
                         else if (filterItem.ConditionOperator == FilterConditions.NotEqual)
                         {
@@ -116,35 +121,45 @@ public static class SchedulerExpressionTextBuilder
                 case FilterValueTypes.SelectOneOf:
                     if (filterItem.FieldId == "Agents")
                     {
-                        sb.Append($"{filterItem.FieldId}.Any(Id == {filterItem.Value})");
+                        if (IsNumber(filterItem.Value))
+                            sb.Append($"{filterItem.FieldId}.Any(Id == {filterItem.Value})");
                     }
-                    else
+                    else if (filterItem.Value != null)
                     {
-                        sb.Append($"{filterItem.FieldId}.Any(it == {filterItem.Value})");
+                        string tagValue = IsNumber(filterItem.Value) ? filterItem.Value : $"\"{ExpressionTextBuilder.EscapeStringForExpression(filterItem.Value)}\"";
+                        sb.Append($"{filterItem.FieldId}.Any(it == {tagValue})");
                     }
 
                     break;
                 case FilterValueTypes.Select:
-                    if (filterItem.FieldId == "AccessGroup")
+                    if (filterItem.FieldId == "AccessGroup" && IsNumber(filterItem.Value))
                     {
                         sb.Append($"{filterItem.FieldId}Id = {filterItem.Value}");
                     }
 
                     break;
                 case FilterValueTypes.Boolean:
-                    sb.Append($"{filterItem.FieldId} = {filterItem.Value}");
+                    if (bool.TryParse(filterItem.Value, out bool boolValue))
+                        sb.Append($"{filterItem.FieldId} = {(boolValue ? "true" : "false")}");
                     break;
                 case FilterValueTypes.Number:
-                    sb.Append($"{filterItem.FieldId} = {filterItem.Value ?? "0"}");
+                    if (filterItem.Value == null || IsNumber(filterItem.Value))
+                        sb.Append($"{filterItem.FieldId} = {filterItem.Value ?? "0"}");
                     break;
             }
 
-            if (i < filterItems.Count - 1)
+            if (startLength > 0 && sb.Length > startLength)
             {
-                sb.Append(" AND ");
+                sb.Insert(startLength, " AND ");
             }
         }
 
         return sb.ToString();
     }
+
+    private static bool IsNumber(string value) =>
+        long.TryParse(value, System.Globalization.NumberStyles.AllowLeadingSign, System.Globalization.CultureInfo.InvariantCulture, out _);
+
+    private static bool IsPlainIdentifier(string value) =>
+        !string.IsNullOrEmpty(value) && (char.IsLetter(value[0]) || value[0] == '_') && value.All(c => char.IsLetterOrDigit(c) || c == '_');
 }
