@@ -26,6 +26,7 @@ public static class TaskListExpressionTextBuilder
         for (var i = 0; i < filters.Count; i++)
         {
             var customFilter = filters[i];
+            var rowStart = sb.Length;
             EnsureMemberPath(customFilter.FieldId);
             switch (customFilter.ValueType)
             {
@@ -145,10 +146,10 @@ public static class TaskListExpressionTextBuilder
                     break;
             }
 
-            // Rows that appended nothing still get an AND.
-            if (i < filters.Count - 1)
+            // Rows that appended nothing get no AND.
+            if (rowStart > 0 && sb.Length > rowStart)
             {
-                sb.Append(" AND ");
+                sb.Insert(rowStart, " AND ");
             }
         }
 
