@@ -51,6 +51,8 @@ public static class WorkflowHistoryListExpressionTextBuilder
             if (!IsMemberPath(item.FieldId))
                 continue;
 
+            var lengthBefore = filterString.Length;
+
             switch (item.ValueType)
             {
                 case FilterValueTypes.DateTime:
@@ -203,10 +205,10 @@ public static class WorkflowHistoryListExpressionTextBuilder
                     break;
             }
 
-            // The separator is added even when this filter produced no clause, so a skipped or
-            // unparsable filter can leave a bare " AND " in the text.
-            if (index < customFilters.Count - 1)
-                filterString.Append(" AND ");
+            // The separator is added only when this filter produced a clause and an earlier one
+            // exists.
+            if (filterString.Length > lengthBefore && lengthBefore > 0)
+                filterString.Insert(lengthBefore, " AND ");
         }
 
         return filterString.ToString();
