@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Text;
+using System.Text.RegularExpressions;
 using GalmeRo.Common.Constants;
 using GalmeRo.Common.Filters.Models.Filters;
 using GalmeRo.Common.Filters.Models.Filters.Workflows;
@@ -21,6 +22,12 @@ public static class WorkflowListExpressionTextBuilder
         for (var i = 0; i < clientFilters.Count; i++)
         {
             var item = clientFilters[i];
+            var clauseStart = filterString.Length;
+            if (item.ValueType != FilterValueTypes.SelectOrString && item.ValueType != FilterValueTypes.SelectOneOf && !IsValidFieldId(item.FieldId))
+            {
+                continue;
+            }
+
             switch (item.ValueType)
             {
                 case FilterValueTypes.Select:
@@ -44,7 +51,8 @@ public static class WorkflowListExpressionTextBuilder
                         var itemFieldId = string.Empty;
                         if (item.ConditionOperator == FilterConditions.Equals)
                         {
-                            filterString.Append($"({itemFieldId}Id != null" + " && " + $"{itemFieldId}Id = {item.Value})");
+                            var idValue = long.TryParse(item.Value, out _) ? item.Value : "\"" + escapedValue + "\"";
+                            filterString.Append($"({itemFieldId}Id != null" + " && " + $"{itemFieldId}Id = {idValue})");
                         }
                         else if (item.ConditionOperator == FilterConditions.NotEqual)
                         {
@@ -114,12 +122,17 @@ public static class WorkflowListExpressionTextBuilder
                     break;
             }
 
-            if (i < clientFilters.Count - 1)
+            if (filterString.Length > clauseStart && clauseStart > 0)
             {
-                filterString.Append(" AND ");
+                filterString.Insert(clauseStart, " AND ");
             }
         }
 
         return filterString.ToString();
+    }
+
+    private static bool IsValidFieldId(string fieldId)
+    {
+        return fieldId != null && Regex.IsMatch(fieldId, @"^[A-Za-z_][A-Za-z0-9_]*(\.[A-Za-z_][A-Za-z0-9_]*)*$");
     }
 }
