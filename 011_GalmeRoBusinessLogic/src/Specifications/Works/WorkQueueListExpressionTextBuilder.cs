@@ -11,8 +11,8 @@ using Common.ViewModels.Lists;
 using System.Text;
 
 /// <summary>
-/// Builds dynamic LINQ text from the custom filters of a work queue list; the clauses are appended
-/// one after another with no separator between them.
+/// Builds dynamic LINQ text from the custom filters of a work queue list; the clauses are joined
+/// with " &amp;&amp; " between them.
 /// </summary>
 public static class WorkQueueListExpressionTextBuilder
 {
@@ -33,8 +33,13 @@ public static class WorkQueueListExpressionTextBuilder
                 || x.Namespace == typeof(LogLevel).Namespace))
             .Select(x => x.Name).ToList();
 
+        var clauseStart = 0;
         for (var i = 0; i < customFilters.Count; i++)
         {
+            if (clauseStart > 0 && filterString.Length > clauseStart)
+                filterString.Insert(clauseStart, " && ");
+            clauseStart = filterString.Length;
+
             var item = customFilters[i];
 
             // Field ids go straight into the expression text, so only letters, digits, underscores
@@ -176,6 +181,9 @@ public static class WorkQueueListExpressionTextBuilder
                     continue;
             }
         }
+
+        if (clauseStart > 0 && filterString.Length > clauseStart)
+            filterString.Insert(clauseStart, " && ");
 
         return filterString.ToString();
     }
