@@ -138,12 +138,14 @@ namespace GalmeRo.BusinessLogic.Warehouse.Providers
             }
 
             var fullPathTemp = GetFileFullPathTemp(fullPath);
+            var movedAside = false;
 
             try
             {
-                // If the move itself fails, the catch tries to move a temp file that does not
-                // exist and that exception replaces the original.
+                // Only a backup this call made is moved back; if the move itself fails, the file
+                // is left as it is.
                 File.Move(fullPath,fullPathTemp);
+                movedAside = true;
                 using (var file = File.Create(fullPath))
                 {
                     stream.CopyTo(file);
@@ -151,7 +153,10 @@ namespace GalmeRo.BusinessLogic.Warehouse.Providers
             }
             catch (Exception e)
             {
-                File.Move(fullPathTemp, fullPath);
+                if (movedAside)
+                {
+                    File.Move(fullPathTemp, fullPath, true);
+                }
                 throw new FileLoadException("Failed to update", fullPath, e);
             }
             finally
