@@ -34,7 +34,7 @@ public sealed class InternalEventObservable<TMessage> where TMessage : class, II
         }
         // The returned disposer removes from the same set, so disposing it has the same effect as
         // Unsubscribe.
-        return new Unsubscriber<TMessage>(_subscribers, subscriber);
+        return new Unsubscriber<TMessage>(_subscribers, subscriber, _lock);
     }
 
     public void Unsubscribe(InternalEventObserver<TMessage> subscriber)
@@ -59,18 +59,29 @@ public sealed class Unsubscriber<TMessage> : IDisposable
 {
     private readonly ISet<InternalEventObserver<TMessage>> _observers;
     private readonly InternalEventObserver<TMessage> _observer;
+    private readonly object _sync;
 
     public Unsubscriber(ISet<InternalEventObserver<TMessage>> observers, InternalEventObserver<TMessage> observer)
     {
         _observers = observers;
         _observer = observer;
+        _sync = observers;
+    }
+
+    public Unsubscriber(ISet<InternalEventObserver<TMessage>> observers, InternalEventObserver<TMessage> observer, object sync)
+        : this(observers, observer)
+    {
+        _sync = sync;
     }
 
     /// <summary>
-    /// Removes without taking the observable's lock.
+    /// Removes while holding the observable's lock.
     /// </summary>
     public void Dispose()
     {
-        _observers.Remove(_observer);
+        lock (_sync)
+        {
+            _observers.Remove(_observer);
+        }
     }
 }
