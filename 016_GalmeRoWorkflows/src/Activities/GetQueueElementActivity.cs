@@ -122,6 +122,9 @@ public sealed class GetQueueElementActivity
             if (t.IsFaulted)
                 throw t.Exception;
 
+            if (t.IsCanceled)
+                return null;
+
             return t.Result;
         }).ConfigureAwait(false);
     }
