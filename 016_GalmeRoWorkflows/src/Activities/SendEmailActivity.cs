@@ -22,7 +22,8 @@ public sealed class SendEmailActivity : ActivityImplementation, IActivityImpleme
 
     private readonly Regex EmailPattern =
         new(
-            @"^\s*(;*\s*(?:[a-zA-Z0-9._%+-]+@[a-zA-Z0-9.-]+\.[a-zA-Z]{2,})?)*\s*$");
+            @"^\s*(;*\s*(?:[a-zA-Z0-9._%+-]+@[a-zA-Z0-9.-]+\.[a-zA-Z]{2,})?)*\s*$",
+            RegexOptions.NonBacktracking);
 
     public SendEmailActivity(
         IUserNotificationService userNotificationService,
