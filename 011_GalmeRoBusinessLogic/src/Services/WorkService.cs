@@ -846,6 +846,7 @@ public partial class WorkService : IWorkService
         // One UTC timestamp is used for the end time and the log entry.
         var date = DateTime.SpecifyKind(_dateTimeProvider.Now, DateTimeKind.Utc);
         var masterLock = _lockProvider.CreateLock(string.Format(MasterLockNames.WorkItemLock, model.WorkItemId));
+        WorkItem? repeatCopy = null;
         using (masterLock.Lock())
         {
             result.WorkItem = await _databaseFactory.RunInTransactionAsync(async db =>
@@ -873,7 +874,7 @@ public partial class WorkService : IWorkService
                     if (IsCancelOrSoftStop(workItem.WorkStatus, model.FinalWorkStatus) ||
                         model.FinalWorkStatus == WorkStatus.Failed)
                     {
-                        db.Insert(GetCopy(workItem));
+                        repeatCopy = db.Insert(GetCopy(workItem));
                         result.WillBeRepeated = true;
 
                         // A timed-out or stopped item ends as Stopped, any other repeated case as
@@ -939,7 +940,8 @@ public partial class WorkService : IWorkService
                     result.WorkItem.WorkStatus,
                     result.WorkItem.WorkflowSchemaBlockId,
                     model.Message,
-                    result.WillBeRepeated));
+                    result.WillBeRepeated,
+                    repeatCopy?.Id));
 
                 await _dataEventHubService.WorkItemUpdateAsync(result.WorkItem.WorkDefinitionId);
                 await _dataEventHubService.WorkDefinitionStatusUpdateAsync(result.WorkItem.Id,

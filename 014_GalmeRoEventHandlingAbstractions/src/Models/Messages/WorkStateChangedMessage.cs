@@ -9,7 +9,8 @@ public record WorkStateChangedMessage(
     WorkStatus Status,
     Guid? ActivityId = null,
     string? Result = null,
-    bool WillBeRepeated = false) : IInternalEventMessage
+    bool WillBeRepeated = false,
+    long? RepeatWorkItemId = null) : IInternalEventMessage
 {
     /// <summary>
     /// The entity reported is the work definition, not the work item.

@@ -36,28 +36,30 @@ internal class WorkActivityService : IWorkActivityService
         // Keyed by work item id and activity id, so the same activity run twice as two work items
         // waits on both.
         var runningWorks = new ConcurrentDictionary<string, TaskCompletionSource<WorkResultModel>>();
+        var trackedWorks = new List<Task<WorkResultModel>>();
         var observer = new InternalEventObserver<WorkStateChangedMessage>(async message =>
         {
             if (message.ActivityId is not null && _workStopStatuses.Contains(message.Status))
             {
                 var key = BuildUniqKey(message.WorkItemId, message.ActivityId.Value);
-                // TryRemove makes each key complete once only. Later events for the same key find
-                // nothing and are ignored.
-                if (runningWorks.TryRemove(key, out var tcs))
+                // GetOrAdd keeps a finish that arrives before its start call returns. TrySetResult
+                // makes each key complete once only; later events for the same key are ignored.
+                var tcs = runningWorks.GetOrAdd(key, _ => new TaskCompletionSource<WorkResultModel>());
+                if (!message.WillBeRepeated)
                 {
-                    // A repeated job's entry is still removed here, so its later finish event
-                    // matches nothing and its task is never completed.
-                    if (!message.WillBeRepeated)
-                    {
-                        var result = _workResultsParser.ParseResults(message.WorkDefinitionId, message.Result, message.Status);
-                        tcs.TrySetResult(result);
-                    }
+                    tcs.TrySetResult(_workResultsParser.ParseResults(message.WorkDefinitionId, message.Result, message.Status));
+                }
+                else if (message.RepeatWorkItemId is long repeatWorkItemId)
+                {
+                    // The repeat is a new work item; its final finish completes this wait.
+                    _ = runningWorks.GetOrAdd(BuildUniqKey(repeatWorkItemId, message.ActivityId.Value), _ => new TaskCompletionSource<WorkResultModel>())
+                        .Task.ContinueWith(t => tcs.TrySetResult(t.Result), TaskContinuationOptions.OnlyOnRanToCompletion);
                 }
             }
         });
 
         // The subscription is made before any job starts, so a job that finishes before its key is
-        // stored goes unmatched and its task never completes.
+        // stored is still matched once the key is looked up.
         observer.Subscribe(_workStateEventObservable, false);
 
         try
@@ -84,14 +86,14 @@ internal class WorkActivityService : IWorkActivityService
                     if (startResult.WorkItemId is not null)
                     {
                         var key = BuildUniqKey(startResult.WorkItemId.Value, runWorkCommand.ActivityId);
-                        runningWorks[key] = new TaskCompletionSource<WorkResultModel>();
+                        trackedWorks.Add(runningWorks.GetOrAdd(key, _ => new TaskCompletionSource<WorkResultModel>()).Task);
                     }
                 }
             }
 
             // Waits for every tracked job with no timeout of its own. Results come back in
-            // dictionary order, not command order.
-            return (await Task.WhenAll(runningWorks.Select(s => s.Value.Task))).ToList();
+            // the order the jobs were started.
+            return (await Task.WhenAll(trackedWorks)).ToList();
         }
         finally
         {
