@@ -460,6 +460,22 @@ internal sealed class WorkflowSchemaService(
             }
         }
         
+        // Secure parameters of stored activities that have no stored counterpart with the same
+        // name have no previous value to compare against, so they are encrypted as plain text.
+        var storedSecureKeys = existingWorkflow.ActivitySequence.Activities
+            .SelectMany(x => x.Parameters.Where(p => p is ActivityParameter.SecureTextParameter).Select(y => (x.Id, y.Name)))
+            .ToHashSet();
+
+        var justAddedSecureParameters = existingActivities
+            .SelectMany(x => x.Parameters.OfType<ActivityParameter.SecureTextParameter>()
+                .Where(p => !storedSecureKeys.Contains((x.Id, p.Name))))
+            .ToList();
+
+        foreach (var justAddedSecureParameter in justAddedSecureParameters)
+        {
+            justAddedSecureParameter.Value = await encryptionService.EncryptValue(justAddedSecureParameter.Value);
+        }
+
         // Activities whose ids are not in the stored schema have no previous values to compare
         // against, so all of their secure parameters are encrypted.
         await EncryptSecureDataAsync(justAddedActivities);
