@@ -109,7 +109,7 @@ public class MailAndWidgetJobsTests(MasterFixture master)
             WorkItem Item(WorkDefinition d, long queueId, WorkStatus status, StartType start, int hoursAgo = 0) => new()
             {
                 WorkDefinition = d, WorkQueueId = queueId, WorkStatus = status, StartType = start, CreationTime = now.AddHours(-hoursAgo),
-                ExecutionStartTime = now.AddHours(-hoursAgo), ExecutionEndTime = status is WorkStatus.New or WorkStatus.InProgress ? null : now.AddHours(-hoursAgo).AddSeconds(30),
+                ExecutionStartTime = now.AddHours(-hoursAgo), ExecutionEndTime = status is WorkStatus.New or WorkStatus.InProgress ? null : now.AddHours(-hoursAgo).AddSeconds(90),
                 WorkflowSchemaParameters = "", ClientVersion = "", ExecutionResult = "", CreatedBy = "j22", ModifiedBy = "j22"
             };
             DataQueueItem QueueItem(QueueItemStatus status, int hoursAgo = 0) => new()
@@ -178,8 +178,8 @@ public class MailAndWidgetJobsTests(MasterFixture master)
             Assert.DoesNotContain(deleted.Name, listed);
 
             var top = Assert.Single(await provider.GetRequiredService<ITopTasksWidgetService>().GetTopTasksDataAsync(day, 1000), t => t.Id == definition.Id);
-            // The last twelve hours only.
-            Assert.Equal((9, 1, 2, 2, 4, 30), (top.StartsCount, top.RunningCount, top.SuccessCount, top.FailedCount, top.OtherStatusCount, top.AvgTimeSec));
+            // The last twelve hours only; the average counts whole minutes too.
+            Assert.Equal((9, 1, 2, 2, 4, 90), (top.StartsCount, top.RunningCount, top.SuccessCount, top.FailedCount, top.OtherStatusCount, top.AvgTimeSec));
         }
         finally
         {

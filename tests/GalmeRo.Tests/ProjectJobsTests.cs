@@ -218,6 +218,12 @@ public class ProjectJobsTests(MasterFixture master)
 
         // Download: the highest version when none is named, or the named one; the active version cannot be deleted.
         Assert.Equal("2.1.0", NugetReader.ReadNuspec(await templateService.GetFileAsync(templateId, null!)).Version);
+        foreach (var version in new[] { "2.9.0", "2.10.0" })
+            await templates.UploadVersionAsync(new ProjectTemplateVersionModel
+            {
+                TemplateId = templateId, Version = version, FileType = FileType.Zip, FileStream = new MemoryStream(Package(name, version))
+            });
+        Assert.Equal("2.10.0", NugetReader.ReadNuspec(await templateService.GetFileAsync(templateId, null!)).Version);
         Assert.Equal(Package(name, "2.0.0"), await versionService.GetFileAsync(templateId, "2.0.0"));
         await Assert.ThrowsAsync<ActiveTemplateVersionDeleteException>(() => templateService.DeleteVersionByIdAsync(second.Id));
         // Deleting keeps the row, flagged deleted; a deleted version cannot be made active.

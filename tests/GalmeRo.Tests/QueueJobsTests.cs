@@ -87,6 +87,16 @@ public class QueueJobsTests(MasterFixture master)
         var listed = await list.ListAsync(new RpaParameterListFilter(), null, 0, 1000);
         Assert.Equal("", listed.Items.Single(i => i.Id == passwordId).Value);
         Assert.Equal("plain", listed.Items.Single(i => i.Id == textId).Value);
+        // A filter row still without a value is left out of the filter instead of breaking it.
+        var filtered = await list.ListAsync(new RpaParameterListFilter
+        {
+            CustomFilters =
+            [
+                new CustomFilterItem { FieldId = "Key", ValueType = FilterValueTypes.String, ConditionOperator = FilterConditions.Contains },
+                new CustomFilterItem { FieldId = "Key", ValueType = FilterValueTypes.String, ConditionOperator = FilterConditions.StartsWith, Value = key + "-text" }
+            ]
+        }, null, 0, 1000);
+        Assert.Equal([textId], filtered.Items.Select(i => i.Id));
 
         // Mistakes the code checks: a secret asked for as a plain value, a non-number for an integer.
         await Assert.ThrowsAsync<GetSecureDataException>(() => parameters.GetValueById(passwordId, null));

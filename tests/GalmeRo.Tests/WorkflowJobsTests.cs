@@ -1,6 +1,7 @@
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.Common.Common;
 using GalmeRo.Common.Infrastructure;
+using GalmeRo.Common.Infrastructure.Exceptions;
 using GalmeRo.Common.Models.Entities;
 using GalmeRo.Common.Filters.Models.Filters.Workflows;
 using GalmeRo.Common.Models.Enums;
@@ -111,6 +112,7 @@ public class WorkflowJobsTests(MasterFixture master)
 
         await lists.DeleteByIdAsync(id);
         Assert.False(await schemas.CheckIfExistsAsync(id));
+        await Assert.ThrowsAsync<ItemNotFoundException>(() => schemas.GetBaseInfoByIdAsync(id));
         Assert.Empty(await ReferencesAsync(id));
         Assert.True(await schemas.CheckIfExistsAsync(emptyId));
     }
@@ -176,6 +178,23 @@ public class WorkflowJobsTests(MasterFixture master)
         (history, logs) = await ReadRunAsync(scope.ServiceProvider, strict);
         Assert.Equal(ProcessStatus.Failed, Assert.Single(history).Status);
         Assert.DoesNotContain(logs, l => l.ActivityName is "Parsed" or "Recover");
+
+        // A condition that cannot compare its values fails the run and takes neither branch.
+        var unclear = Activity<ConditionActivity>("If",
+            new ConditionParameter("c", true, new ActivityResultParameter { ActivityId = counter.Id, ResultName = "Count" })
+            { Id = Guid.NewGuid(), Operator = ComparisonOperators.MoreThan, ComparisonValue = "many" });
+        var unclearId = await scope.ServiceProvider.GetRequiredService<IWorkflowSchemaService>().CreateAsync(new WorkflowSchemaModelCreate
+        {
+            Name = "unclear-" + tag, Description = "", ActivitySequence = new ActivitySequenceModel
+            {
+                Activities = [start, counter, unclear, then, otherwise],
+                Connections = [Connect(start, counter), Connect(counter, unclear), Connect(unclear, then, PortOutcomes.Then), Connect(unclear, otherwise, PortOutcomes.Else)]
+            }
+        });
+        await workflows.RunWorkflowAsync(unclearId, WorkflowStartTypes.Api, [], CancellationToken.None);
+        (history, logs) = await ReadRunAsync(scope.ServiceProvider, unclearId);
+        Assert.Equal(ProcessStatus.Failed, Assert.Single(history).Status);
+        Assert.DoesNotContain(logs, l => l.ActivityName is "Then" or "Else");
     }
 
     [Fact]
