@@ -22,6 +22,7 @@ public static class WorkflowLogListExpressionTextBuilder
         for (var i = 0; i < clientFilters.Count; i++)
         {
             var item = clientFilters[i];
+            var clauseStart = filterString.Length;
 
             if (FilterElementsGroup.Periods.Any(p => p == item.FilterElement) && Enum.TryParse<Period>(item.Value, out var period))
             {
@@ -33,6 +34,11 @@ public static class WorkflowLogListExpressionTextBuilder
                     ValueType = FilterValueTypes.DateTime,
                     FieldId = "StartTime",
                 };
+            }
+
+            if (!IsMemberPath(item.FieldId))
+            {
+                continue;
             }
 
             switch (item.ValueType)
@@ -79,7 +85,10 @@ public static class WorkflowLogListExpressionTextBuilder
                     }
                     else if (item.FieldId == "AccessGroup")
                     {
-                        filterString.Append("AccessGroupId != null && AccessGroupId = " + item.Value);
+                        if (long.TryParse(item.Value, out var accessGroupId))
+                        {
+                            filterString.Append("AccessGroupId != null && AccessGroupId = " + accessGroupId);
+                        }
                     }
                     else
                     {
@@ -99,7 +108,8 @@ public static class WorkflowLogListExpressionTextBuilder
                             }
                             else
                             {
-                                filterString.Append($"({itemFieldId}Id != null" + " && " + $"{itemFieldId}Id = {item.Value})");
+                                var idValue = long.TryParse(item.Value, out _) ? item.Value : "\"" + escapedValue + "\"";
+                                filterString.Append($"({itemFieldId}Id != null" + " && " + $"{itemFieldId}Id = {idValue})");
                             }
                         }
                         else if (item.ConditionOperator == FilterConditions.NotEqual)
@@ -136,16 +146,25 @@ public static class WorkflowLogListExpressionTextBuilder
                     break;
 
                 case FilterValueTypes.SelectOneOf:
-                    filterString.Append($"{item.FieldId}.Any(it.Id == {item.Value})");
+                    if (long.TryParse(item.Value, out var oneOfId))
+                    {
+                        filterString.Append($"{item.FieldId}.Any(it.Id == {oneOfId})");
+                    }
                     break;
             }
 
-            if (i < clientFilters.Count - 1)
+            if (filterString.Length > clauseStart && clauseStart > 0)
             {
-                filterString.Append(" AND ");
+                filterString.Insert(clauseStart, " AND ");
             }
         }
 
         return filterString.ToString();
+    }
+
+    private static bool IsMemberPath(string? fieldId)
+    {
+        return !string.IsNullOrEmpty(fieldId) &&
+               fieldId.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
     }
 }
