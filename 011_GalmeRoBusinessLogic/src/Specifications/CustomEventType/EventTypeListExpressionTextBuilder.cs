@@ -10,7 +10,7 @@ namespace GalmeRo.BusinessLogic.Specifications.CustomEventTypes;
 
 public static class EventTypeListExpressionTextBuilder {
     public static string GetCustomFilterString(EventTypeListFilter filter) {
-        var customFilterItems = filter.CustomFilters.ToList();
+        var customFilterItems = filter.CustomFilters.Where(w => IsMemberPath(w.FieldId)).ToList();
         var filterStringBuilder = new StringBuilder();
 
         var categoryEnumNames = typeof(EventCategory).Assembly
@@ -21,6 +21,7 @@ public static class EventTypeListExpressionTextBuilder {
 
         for (var i = 0; i < customFilterItems.Count; i++) {
             var item = customFilterItems[i];
+            var clauseStart = filterStringBuilder.Length;
 
             switch (item.ValueType) {
                 case FilterValueTypes.String:
@@ -45,24 +46,31 @@ public static class EventTypeListExpressionTextBuilder {
                             filterStringBuilder.Append($"{item.FieldId} = {item.Value}");
                         }
                         else {
-                            filterStringBuilder.Append($"{item.FieldId} = \"{item.Value}\"");
+                            filterStringBuilder.Append($"{item.FieldId} = \"{ExpressionTextBuilder.EscapeStringForExpression(item.Value ?? string.Empty)}\"");
                         }
                     }
                     else if (item.FieldId == "AccessGroup") {
-                        filterStringBuilder.Append($"AccessGroupId != null && AccessGroupId = {item.Value}");
+                        if (long.TryParse(item.Value, out var accessGroupId)) {
+                            filterStringBuilder.Append($"AccessGroupId != null && AccessGroupId = {accessGroupId}");
+                        }
                     }
-                    else {
-                        filterStringBuilder.Append($"{item.FieldId}.Id != null && {item.FieldId}.Id = {item.Value}");
+                    else if (long.TryParse(item.Value, out var refId)) {
+                        filterStringBuilder.Append($"{item.FieldId}.Id != null && {item.FieldId}.Id = {refId}");
                     }
 
                     break;
             }
 
-            if (i < customFilterItems.Count - 1) {
-                filterStringBuilder.Append(" AND ");
+            if (filterStringBuilder.Length > clauseStart && clauseStart > 0) {
+                filterStringBuilder.Insert(clauseStart, " AND ");
             }
         }
 
         return filterStringBuilder.ToString();
+    }
+
+    private static bool IsMemberPath(string? fieldId) {
+        return !string.IsNullOrEmpty(fieldId) &&
+               fieldId.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
     }
 }
