@@ -11,11 +11,12 @@ namespace GalmeRo.BusinessLogic.Specifications.Agents;
 
 public static class AgentListExpressionTextBuilder {
     public static string GetCustomFilterString(AgentListFilter filter) {
-        var customFilterItems = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled").ToList();
+        var customFilterItems = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled" && IsMemberPath(w.FieldId)).ToList();
         var filterStringBuilder = new StringBuilder();
 
         for (var i = 0; i < customFilterItems.Count; i++) {
             var item = customFilterItems[i];
+            var clauseStart = filterStringBuilder.Length;
 
             switch (item.ValueType) {
                 case FilterValueTypes.SelectOrString:
@@ -31,7 +32,9 @@ public static class AgentListExpressionTextBuilder {
                             : item.FieldId + "Name";
 
                         if (item.ConditionOperator is FilterConditions.Equals) {
-                            filterStringBuilder.Append($"({idFieldName} != null && {idFieldName} = {item.Value})");
+                            if (long.TryParse(item.Value, out var id)) {
+                                filterStringBuilder.Append($"({idFieldName} != null && {idFieldName} = {id})");
+                            }
                         }
                         else if (item.ConditionOperator is FilterConditions.NotEqual) {
                             filterStringBuilder.Append($"({nameFieldName} == null || {nameFieldName}.ToLower() != \"{escapedValue}\".ToLower())");
@@ -66,18 +69,24 @@ public static class AgentListExpressionTextBuilder {
                 case FilterValueTypes.SelectOneOf:
                     switch (item.FieldId) {
                         case nameof(AgentCustomQueryResultItem.AgentGroups):
-                            filterStringBuilder.Append($"{item.FieldId}.Any(Id == {item.Value})");
+                            if (long.TryParse(item.Value, out var agentGroupId)) {
+                                filterStringBuilder.Append($"{item.FieldId}.Any(Id == {agentGroupId})");
+                            }
 
                             break;
 
                         case "Host":
                             var fieldName = $"{item.FieldId}Id";
-                            filterStringBuilder.Append($"({fieldName} != null && {fieldName} = {item.Value})");
+                            if (long.TryParse(item.Value, out var hostId)) {
+                                filterStringBuilder.Append($"({fieldName} != null && {fieldName} = {hostId})");
+                            }
 
                             break;
 
                         default:
-                            filterStringBuilder.Append($"{item.FieldId}.Any(it == {item.Value})");
+                            if (long.TryParse(item.Value, out var oneOfId)) {
+                                filterStringBuilder.Append($"{item.FieldId}.Any(it == {oneOfId})");
+                            }
 
                             break;
                     }
@@ -85,11 +94,16 @@ public static class AgentListExpressionTextBuilder {
                     break;
             }
 
-            if (i < customFilterItems.Count - 1) {
-                filterStringBuilder.Append(" AND ");
+            if (filterStringBuilder.Length > clauseStart && clauseStart > 0) {
+                filterStringBuilder.Insert(clauseStart, " AND ");
             }
         }
 
         return filterStringBuilder.ToString();
+    }
+
+    private static bool IsMemberPath(string? fieldId) {
+        return !string.IsNullOrEmpty(fieldId) &&
+               fieldId.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
     }
 }
