@@ -12,11 +12,12 @@ public static class AgentFacadeListExpressionTextBuilder {
             return string.Empty;
         }
 
-        var customFilterItems = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled").ToList();
+        var customFilterItems = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled" && IsMemberPath(w.FieldId)).ToList();
         var filterStringBuilder = new StringBuilder();
 
         for (var i = 0; i < customFilterItems.Count; i++) {
             var item = customFilterItems[i];
+            var clauseStart = filterStringBuilder.Length;
 
             switch (item.ValueType) {
                 case FilterValueTypes.String:
@@ -39,16 +40,22 @@ public static class AgentFacadeListExpressionTextBuilder {
                 case FilterValueTypes.SelectOneOf:
                     switch (item.FieldId) {
                         case "AgentGroups":
-                            filterStringBuilder.Append($"{item.FieldId}.Any(Id == {item.Value})");
+                            if (long.TryParse(item.Value, out var agentGroupId)) {
+                                filterStringBuilder.Append($"{item.FieldId}.Any(Id == {agentGroupId})");
+                            }
 
                             break;
                         case "Host":
                             var fieldName = $"{item.FieldId}.Id";
-                            filterStringBuilder.Append($"({fieldName} != null && {fieldName} = {item.Value})");
+                            if (long.TryParse(item.Value, out var hostId)) {
+                                filterStringBuilder.Append($"({fieldName} != null && {fieldName} = {hostId})");
+                            }
 
                             break;
                         default:
-                            filterStringBuilder.Append($"{item.FieldId}.Any(it == {item.Value})");
+                            if (long.TryParse(item.Value, out var oneOfId)) {
+                                filterStringBuilder.Append($"{item.FieldId}.Any(it == {oneOfId})");
+                            }
                             break;
                     }
 
@@ -59,17 +66,22 @@ public static class AgentFacadeListExpressionTextBuilder {
                         filterStringBuilder.Append($"{item.FieldId} = {item.Value}");
                     }
                     else {
-                        filterStringBuilder.Append($"{item.FieldId} = \"{item.Value}\"");
+                        filterStringBuilder.Append($"{item.FieldId} = \"{GalmeRo.BusinessLogic.Specifications.ExpressionTextBuilder.EscapeStringForExpression(item.Value ?? string.Empty)}\"");
                     }
 
                     break;
             }
 
-            if (i < customFilterItems.Count - 1) {
-                filterStringBuilder.Append(" AND ");
+            if (filterStringBuilder.Length > clauseStart && clauseStart > 0) {
+                filterStringBuilder.Insert(clauseStart, " AND ");
             }
         }
 
         return filterStringBuilder.ToString();
+    }
+
+    private static bool IsMemberPath(string? fieldId) {
+        return !string.IsNullOrEmpty(fieldId) &&
+               fieldId.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
     }
 }
