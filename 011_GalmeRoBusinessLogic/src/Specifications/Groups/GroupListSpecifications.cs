@@ -64,6 +64,7 @@ namespace GalmeRo.BusinessLogic.Specifications.Groups
                     case FilterValueTypes.DateTime:
                     case FilterValueTypes.SelectOneOf:
                     case FilterValueTypes.Boolean:
+                    default:
                         // These types add a no-op clause so that the surrounding AND joins stay
                         // valid.
                         filterBuilder.Append("(true = true)");
