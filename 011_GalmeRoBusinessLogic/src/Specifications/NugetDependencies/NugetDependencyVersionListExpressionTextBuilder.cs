@@ -68,6 +68,7 @@ public static class NugetDependencyVersionListExpressionTextBuilder
                 case FilterValueTypes.SelectOrString:
                 case FilterValueTypes.String:
                 case FilterValueTypes.Boolean:
+                default:
                     builder.Append(
                         "(true = true)");
                     break;
