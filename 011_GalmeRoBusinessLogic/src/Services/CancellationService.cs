@@ -14,8 +14,7 @@ public class CancellationService : ICancellationService
 {
 
     /// <summary>
-    /// A plain Dictionary with no locking, so the service must not be used from several threads at
-    /// once.
+    /// A plain Dictionary shared by the whole process, so every access takes a lock on it.
     /// </summary>
     private readonly Dictionary<string, CancellationTokenSource> _tokensSources;
     private readonly ILogger<ICancellationService> _logger;
@@ -27,31 +26,37 @@ public class CancellationService : ICancellationService
 
     public CancellationToken AddToken(string key)
     {
-        // Duplicate keys throw rather than replace, so an existing token can never be orphaned
-        // without being cancelled.
-        if (_tokensSources.ContainsKey(key))
-            throw new BusinessLogicException("Cancellation key already exists");
+        lock (_tokensSources)
+        {
+            // Duplicate keys throw rather than replace, so an existing token can never be orphaned
+            // without being cancelled.
+            if (_tokensSources.ContainsKey(key))
+                throw new BusinessLogicException("Cancellation key already exists");
 
-        var tokenSource = new CancellationTokenSource();
-        var token = tokenSource.Token;
+            var tokenSource = new CancellationTokenSource();
+            var token = tokenSource.Token;
 
-        _tokensSources.Add(key, tokenSource);
+            _tokensSources.Add(key, tokenSource);
 
-        return token;
+            return token;
+        }
     }
 
     public void CancelToken(string key)
     {
-        // An unknown or already cancelled key is only logged, never thrown.
-        if (!_tokensSources.TryGetValue(key, out CancellationTokenSource? tokenSource))
+        lock (_tokensSources)
         {
-            _logger.LogError("Cancellation key doesn't exists");
-            return;
-        }
+            // An unknown or already cancelled key is only logged, never thrown.
+            if (!_tokensSources.TryGetValue(key, out CancellationTokenSource? tokenSource))
+            {
+                _logger.LogError("Cancellation key doesn't exists");
+                return;
+            }
 
-        tokenSource.Cancel();
-        // Disposing after Cancel keeps already-issued tokens in the cancelled state.
-        tokenSource.Dispose();
-        _tokensSources.Remove(key);
+            tokenSource.Cancel();
+            // Disposing after Cancel keeps already-issued tokens in the cancelled state.
+            tokenSource.Dispose();
+            _tokensSources.Remove(key);
+        }
     }
 }
