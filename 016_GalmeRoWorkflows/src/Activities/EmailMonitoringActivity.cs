@@ -99,9 +99,12 @@ namespace GalmeRo.Workflows.Activities
             }).ContinueWith(t =>
             {
                 // Rethrows the AggregateException from the polling task. A cancelled delay leaves
-                // the task cancelled rather than faulted, so reading t.Result then throws as well.
+                // the task cancelled rather than faulted, so null is returned as for a cancel seen
+                // at the loop top.
                 if (t.IsFaulted)
                     throw t.Exception!;
+                if (t.IsCanceled)
+                    return null!;
                 return t.Result!;
             }).ConfigureAwait(false);
         }
