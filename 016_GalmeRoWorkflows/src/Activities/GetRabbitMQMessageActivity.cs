@@ -129,6 +129,9 @@ public sealed class GetRabbitMQMessageActivity(
             if (task.IsFaulted)
                 throw task.Exception!;
 
+            if (task.IsCanceled)
+                return null;
+
             return task.Result;
         }).ConfigureAwait(false);
     }
