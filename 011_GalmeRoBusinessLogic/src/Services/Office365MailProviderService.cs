@@ -141,7 +141,16 @@ public class Office365MailProviderService : IOffice365MailProviderService
                 if (confirmationEmail is null)
                     continue;
 
-                var path = JsonNode.Parse(confirmationEmail.Subject)?["path"]?.GetValue<string>();
+                JsonNode? jsonText = null;
+                try
+                {
+                    jsonText = JsonNode.Parse(confirmationEmail.Subject);
+                }
+                catch (System.Text.Json.JsonException)
+                {
+                    // A subject that is not JSON gives no path; the mail is still marked read.
+                }
+                var path = jsonText?["path"]?.GetValue<string>();
                 if (!string.IsNullOrEmpty(path))
                 {
                     confirmationPaths.Add(new ConfirmationPathModel
