@@ -65,15 +65,19 @@ namespace GalmeRo.BusinessLogic.Services.Presentation
         }
 
         /// <summary>
-        /// Streaming applies no agent trimming by access group, unlike ListAsync.
+        /// Streaming trims agents by access group in the same way as ListAsync.
         /// </summary>
-        public IAsyncEnumerable<HostFacadeListItem> StreamAsync(HostFacadeListFilter filter, ListSortingModel[] sorters)
+        public async IAsyncEnumerable<HostFacadeListItem> StreamAsync(HostFacadeListFilter filter, ListSortingModel[] sorters)
         {
-            return _databaseFactory.StreamCustomQueryAsync<HostFacadeCustomQueryResultItem, HostFacadeListItem>(
-                queryProvider =>
-                    BuildQuery(filter, sorters, queryProvider)
-                        .Select(x => new HostFacadeListItem(x))
-                        .AsAsyncEnumerable());
+            var currentUserAccessGroups = _masterUser.IsAdmin ? null : await _masterUser.GetAccessGroupIdsAsync(PermissionEnum.HostRead);
+
+            await foreach (var q in _databaseFactory.StreamCustomQueryAsync<HostFacadeCustomQueryResultItem, HostFacadeCustomQueryResultItem>(
+                               queryProvider => BuildQuery(filter, sorters, queryProvider).AsAsyncEnumerable()))
+            {
+                if (currentUserAccessGroups != null)
+                    q.Agents = q.Agents.Where(w => w.AccessGroupId == null || currentUserAccessGroups.Contains((long)w.AccessGroupId)).ToList();
+                yield return new HostFacadeListItem(q);
+            }
         }
 
         public async Task<HostModelEdit> GetByIdAsync(long hostId)
