@@ -260,15 +260,20 @@ public class DependenciesService : VersionedStoredEntityService<Dependency, Depe
         {
             var dependency = await database.GetByIdOrThrowAsync<Dependency>(id);
 
-            // Stored files are deleted before the row is removed and before the commit, so a
-            // failing commit leaves rows whose files are already gone.
-            foreach (var dependencyVersion in dependency.Versions)
+            var dependencyVersions = dependency.Versions.ToList();
+
+            database.Remove<Dependency>(dependency);
+
+            await database.CommitAsync();
+
+            // Stored files are deleted only after the removal is committed, so a failing commit
+            // leaves no rows whose files are already gone.
+            foreach (var dependencyVersion in dependencyVersions)
             {
                 await _storedEntityService.DeleteFileAsync(dependencyVersion);
             }
 
-            database.Remove<Dependency>(dependency);
-
+            // Files kept in the database are cleared only when the versions are saved again.
             await database.CommitAsync();
 
             // The audit record and log entry are written only after the commit succeeds, still
