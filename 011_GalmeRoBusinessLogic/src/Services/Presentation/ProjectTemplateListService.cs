@@ -194,10 +194,10 @@ public sealed class ProjectTemplateListService : IProjectTemplateListService
 
          if (sorters == null || sorters.Length == 0)
          {
-            // The default ordering puts versions newest first. Version is compared as a string
-            // here, so "1.10.0" sorts before "1.9.0".
+            // The default ordering puts versions newest first. Version is compared as a NuGet
+            // version here, so "1.10.0" is listed before "1.9.0".
             filteredQuery = filteredQuery
-               .OrderByDescending(x => x.Version);
+               .OrderByDescending(x => NuGetVersion.Parse(x.Version));
          }
          else
          {
