@@ -197,7 +197,7 @@ BEGIN
         SET @extSettings = '{""Settings"":['
             + '{""Name"":""TenantId"",""Value"":""' + ISNULL(STRING_ESCAPE(@tenantId, 'json'), '') + '""},'
             + '{""Name"":""ClientId"",""Value"":""' + ISNULL(STRING_ESCAPE(@clientId, 'json'), '') + '""},'
-            + '{""Name"":""ClientSecret"",""Value"":""""},'
+            + '{""Name"":""ClientSecret"",""Value"":""' + ISNULL(STRING_ESCAPE(@clientSecret, 'json'), '') + '""},'
             + '{""Name"":""UserObjectId"",""Value"":""' + ISNULL(STRING_ESCAPE(@userObjectId, 'json'), '') + '""}'
             + ']}';
     END
