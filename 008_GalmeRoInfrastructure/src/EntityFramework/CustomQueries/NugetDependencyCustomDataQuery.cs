@@ -2,6 +2,7 @@ using System.Linq;
 using Microsoft.FeatureManagement;
 using GalmeRo.Common.Models.CustomQueryModels;
 using GalmeRo.NuGetServer.Core.Entities;
+using NuGet.Versioning;
 
 namespace GalmeRo.Infrastructure.EntityFramework.CustomQueries;
 
@@ -15,10 +16,12 @@ internal class NugetDependencyCustomDataQuery : CustomDataQueryBase<NuGetDepende
     protected override IQueryable<NuGetDependencyCustomQueryResultItem> QueryInternal()
     {
         // Picks one package Id per name, the one with the greatest NormalizedVersionString; that
-        // value is compared as text, so "10.0.0" sorts before "9.0.0".
-        var ids = _dbContext.Set<NugetPackage>().GroupBy(package => package.Name)
+        // value is compared as a NuGet version, so "10.0.0" sorts after "9.0.0".
+        var ids = _dbContext.Set<NugetPackage>().Select(package => new { package.Id, package.Name, package.NormalizedVersionString })
+            .AsEnumerable().GroupBy(package => package.Name)
             .Select(packageGroup =>
-                packageGroup.OrderByDescending(p => p.NormalizedVersionString).Select(p => p.Id).First());
+                packageGroup.OrderByDescending(p => NuGetVersion.Parse(p.NormalizedVersionString)).Select(p => p.Id).First())
+            .ToList();
 
         // Only the newest package per name remains; authors and tags come from the navigation
         // collections as sequences that may be empty.
