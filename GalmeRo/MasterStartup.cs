@@ -256,7 +256,7 @@ public static class MasterStartup
     }
 
     /// <summary>
-    /// The sign-in pipeline (001/018): the strategies in the order the method manager offers them and the
+    /// The sign-in pipeline (GalmeRo.UserAuthentication and its Core): the strategies in the order the method manager offers them and the
     /// observers of every attempt. The managers are found by the I&lt;ClassName&gt; scan.
     /// </summary>
     private static void AddUserAuthentication(this IServiceCollection services)

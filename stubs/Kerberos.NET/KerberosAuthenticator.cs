@@ -1,5 +1,5 @@
 // Stand-in for the Kerberos.NET package (Kerberos ticket validation), which no registry here serves.
-// Only the members 008 UserAuth/Kerberos calls. It validates nothing: every ticket is refused with a
+// Only the members GalmeRo.Infrastructure UserAuth/Kerberos calls. It validates nothing: every ticket is refused with a
 // NotSupportedException, which KerberosAuthenticationHandler turns into a failed authentication.
 
 using System.Security.Claims;

@@ -1,5 +1,5 @@
 // Replacement for the NETCore.Encrypt package's EncryptProvider (not served by any registry here),
-// over System.Security.Cryptography. Only the member 004 Services/SecurityService.cs calls:
+// over System.Security.Cryptography. Only the member GalmeRo.Common Services/SecurityService.cs calls:
 // RSADecrypt with a private key given as JSON of the RSA parameters (base64 Modulus, Exponent, P, Q,
 // DP, DQ, InverseQ, D) or, with isPemKey, as PEM; the cipher text is a hex string, the plain text UTF-8.
 

@@ -1,5 +1,5 @@
 // Stand-in for the Novell.Directory.Ldap.NETStandard package (LDAP client), which no registry here serves.
-// Only the members 008 UserAuth/LdapProvider calls. They do the real LDAP work by handing on to
+// Only the members GalmeRo.Infrastructure UserAuth/LdapProvider calls. They do the real LDAP work by handing on to
 // System.DirectoryServices.Protocols (libldap on Linux): connect, simple bind, subtree search.
 
 using System.DirectoryServices.Protocols;

@@ -1,5 +1,5 @@
 // Stand-in for the Novell.Directory.Ldap.NETStandard package (LDAP client), which no registry here serves.
-// Only the member 008 UserAuth/LdapProvider calls: the server-certificate check for SSL connections.
+// Only the member GalmeRo.Infrastructure UserAuth/LdapProvider calls: the server-certificate check for SSL connections.
 
 using System.Net.Security;
 

@@ -1,5 +1,5 @@
 // Stand-in for the Novell.Directory.Ldap.NETStandard package (LDAP client), which no registry here serves.
-// Only the member 008 UserAuth/LdapProvider sets: whether referrals are followed.
+// Only the member GalmeRo.Infrastructure UserAuth/LdapProvider sets: whether referrals are followed.
 
 namespace Novell.Directory.Ldap;
 

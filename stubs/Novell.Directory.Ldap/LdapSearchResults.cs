@@ -1,5 +1,5 @@
 // Stand-in for the Novell.Directory.Ldap.NETStandard package (LDAP client), which no registry here serves.
-// Only the members 008 UserAuth/LdapProvider reads: the entries of a search and their attribute values,
+// Only the members GalmeRo.Infrastructure UserAuth/LdapProvider reads: the entries of a search and their attribute values,
 // taken from a System.DirectoryServices.Protocols search response.
 
 using System.DirectoryServices.Protocols;

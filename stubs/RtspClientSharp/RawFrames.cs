@@ -1,5 +1,5 @@
 // Stand-in for the RtspClientSharp package's frame types (RtspClientSharp.RawFrames[.Video]).
-// Only the members 004 AgentProxy reads; the stand-in client never creates a frame.
+// Only the members GalmeRo.Common AgentProxy reads; the stand-in client never creates a frame.
 
 namespace RtspClientSharp.RawFrames
 {

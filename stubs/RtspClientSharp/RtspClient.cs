@@ -1,5 +1,5 @@
 // Stand-in for the RtspClientSharp package (RTSP camera-stream client), which no registry here serves.
-// Only the members 004 AgentProxy calls. It opens no connection and delivers no frames: ConnectAsync
+// Only the members GalmeRo.Common AgentProxy calls. It opens no connection and delivers no frames: ConnectAsync
 // completes, ReceiveAsync waits until its token is cancelled, FrameReceived never fires.
 
 using RtspClientSharp.RawFrames;

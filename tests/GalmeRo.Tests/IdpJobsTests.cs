@@ -20,7 +20,7 @@ using SixLabors.ImageSharp.Formats.Png;
 namespace GalmeRo.Tests;
 
 /// <summary>
-/// Document recognition (IDP, parts 009/015): templates and processes, the recognition queue with its
+/// Document recognition (IDP: GalmeRo.IDP and GalmeRo.IDP.Core): templates and processes, the recognition queue with its
 /// background processor, and recognition by template with Debian's Tesseract, OpenCV and pdfium.
 /// </summary>
 [Collection(nameof(MasterCollection))]

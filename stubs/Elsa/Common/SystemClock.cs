@@ -1,4 +1,4 @@
-// Stands in for Elsa 3 (Elsa.Common): the clock the engine and 010 read.
+// Stands in for Elsa 3 (Elsa.Common): the clock the engine and GalmeRo.Workflows.Elsa read.
 
 namespace Elsa.Common;
 

@@ -1,5 +1,5 @@
 // Stands in for Elsa 3 (Elsa, Elsa.Workflows.Management, Elsa.Workflows.Runtime): registration of the
-// stand-in engine and its in-memory stores, and the module configuration 010 calls.
+// stand-in engine and its in-memory stores, and the module configuration GalmeRo.Workflows.Elsa calls.
 
 using Elsa.Common;
 using Elsa.Features.Services;

@@ -1,5 +1,5 @@
 // Stands in for Elsa 3 (Elsa.Workflows.Core), which no registry here serves: the activity model that
-// 010 builds its flowchart nodes on. Only the members 010 calls, plus the hook the stand-in engine runs.
+// GalmeRo.Workflows.Elsa builds its flowchart nodes on. Only the members it calls, plus the hook the stand-in engine runs.
 
 namespace Elsa.Workflows;
 

@@ -1,4 +1,4 @@
-// Stands in for Elsa 3 (Elsa.Workflows.Core): the status enums and the join mode 010 names.
+// Stands in for Elsa 3 (Elsa.Workflows.Core): the status enums and the join mode GalmeRo.Workflows.Elsa names.
 
 namespace Elsa.Workflows;
 

@@ -1,4 +1,4 @@
-// Stands in for Elsa 3 (Elsa.Workflows.Core): the runner interface 010 calls.
+// Stands in for Elsa 3 (Elsa.Workflows.Core): the runner interface GalmeRo.Workflows.Elsa calls.
 
 using Elsa.Workflows.Activities;
 using Elsa.Workflows.Models;
