@@ -1,9 +1,0 @@
-using Microsoft.EntityFrameworkCore.Migrations;
-
-#nullable disable
-
-namespace GalmeRo.Infrastructure.MasterMigrations.PostgreSQL_Migrations;
-
-public partial class ViewsForWorkDefinitions : Migration
-{
-}
