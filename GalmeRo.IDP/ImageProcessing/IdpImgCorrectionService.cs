@@ -8,7 +8,7 @@ namespace GalmeRo.IDP.ImageProcessing;
 
 public sealed class IdpImgCorrectionService : IIdpImgCorrectionService
 {
-    // HISTEQ-4: Equalize Histogram
+    // Equalize Histogram
     public byte[] EqualizeHistogram(byte[] img, EqualizeHistParam? parameters = null)
     {
         return RunWithTmpFile(img, (string filePath) => 
