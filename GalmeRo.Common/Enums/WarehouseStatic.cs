@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using GalmeRo.Common.Constants;
 
 namespace GalmeRo.Common.Enums;
 
@@ -47,6 +48,6 @@ public static class WarehouseStatic
     /// </summary>
     public static readonly long[] DefaultWarehouses =
     {
-        1L, 2L
+        Warehouses.DEFAULT_WAREHOUSE_SETTINGS_ID, Warehouses.DEFAULT_LOCAL_WAREHOUSE_SETTINGS_ID
     };
 }

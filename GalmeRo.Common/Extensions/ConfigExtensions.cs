@@ -2,6 +2,7 @@ using System;
 using Microsoft.Extensions.Configuration;
 using GalmeRo.Common.Common;
 using GalmeRo.Common.Services;
+using GalmeRo.Common.Constants;
 
 namespace GalmeRo.Common.Extensions;
 
@@ -73,7 +74,7 @@ public static class ConfigExtensions
             return timeout;
         }
 
-        return 180;
+        return Database.DEFAULT_COMMAND_TIMEOUT;
     }
 
     /// <summary>

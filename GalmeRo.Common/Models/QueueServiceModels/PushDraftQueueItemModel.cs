@@ -1,4 +1,5 @@
 using GalmeRo.Common.Exceptions;
+using GalmeRo.Common.Constants;
 
 namespace GalmeRo.Common.Models.QueueServiceModels;
 
@@ -34,9 +35,9 @@ public class PushDraftQueueItemModel
             throw new Exception("Priority should not be less than 0 and more than 2");
         }
 
-        if (!string.IsNullOrEmpty(Reference) && Reference.Length > 500)
+        if (!string.IsNullOrEmpty(Reference) && Reference.Length > QueueItems.MAX_REFERENCE_LENGTH)
         {
-            throw new Exception($"Reference should not be longer than {500}");
+            throw new Exception($"Reference should not be longer than {QueueItems.MAX_REFERENCE_LENGTH}");
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using GalmeRo.Common.Filters.Models.Filters;
 using GalmeRo.Common.Models.Enums;
+using GalmeRo.Common.Constants;
 
 namespace GalmeRo.Common.ViewModels.Lists;
 
@@ -21,7 +22,7 @@ public sealed class WorkQueueListItem
     {
         Id = workQueueViewModel.Id;
         // The queue with Id 1 is flagged as the default one.
-        IsDefault = 1L == workQueueViewModel.Id;
+        IsDefault = WorkQueues.DefaultWorkQueueId == workQueueViewModel.Id;
         WorkQueueName = workQueueViewModel.Name;
         WorkQueueDescription = workQueueViewModel.WorkQueueDescription;
         WorkQueueType = workQueueViewModel.WorkQueueType;
