@@ -20,7 +20,7 @@ public static class ConfigExtensions
     {
         // Throws when Database:Provider is missing or is not a SqlProvider name; the match ignores
         // case.
-        return Enum.Parse<SqlProvider>(configuration["Database:Provider"], ignoreCase: true);
+        return Enum.Parse<SqlProvider>(configuration[Database.Provider], ignoreCase: true);
     }
 
     /// <summary>
@@ -33,7 +33,7 @@ public static class ConfigExtensions
         // connection string is used instead.
         try
         {
-            var secureConnection = configuration.GetValueSafe<string>("Database:SecureConnection");
+            var secureConnection = configuration.GetValueSafe<string>(Database.SecureConnection);
 
             if (!string.IsNullOrEmpty(secureConnection))
             {
@@ -44,7 +44,7 @@ public static class ConfigExtensions
         {
         }
 
-        return configuration.GetValueSafe<string>("Database:ConnectionString");
+        return configuration.GetValueSafe<string>(Database.ConnectionString);
     }
 
 
@@ -53,7 +53,7 @@ public static class ConfigExtensions
     /// </summary>
     public static string GetSchemaName(this IConfiguration configuration)
     {
-        var schemaName = configuration.GetValueSafe<string>("Database:SchemaName");
+        var schemaName = configuration.GetValueSafe<string>(Database.Schema);
         if (!string.IsNullOrEmpty(schemaName))
         {
             return schemaName;
@@ -68,7 +68,7 @@ public static class ConfigExtensions
     /// </summary>
     public static int GetCommandTimeout(this IConfiguration configuration)
     {
-        var timeout = configuration.GetValueSafe<int>("Database:CommandTimeout");
+        var timeout = configuration.GetValueSafe<int>(Database.CommandTimeout);
         if (timeout != 0)
         {
             return timeout;
