@@ -1,5 +1,6 @@
 using System.Security.Claims;
 using Microsoft.AspNetCore.Http;
+using GalmeRo.Common.Constants;
 
 namespace GalmeRo.Common.Extensions;
 
@@ -34,37 +35,37 @@ public static class HttpContextExtensions
 
         // StartsWithSegments matches whole segments without regard to case, so "/agentHubX" does
         // not match but "/agenthub/negotiate" does.
-        if (context.Request.Path.StartsWithSegments("/dataevents"))
+        if (context.Request.Path.StartsWithSegments(Paths.DATA_EVENTS_PATH))
         {
             return true;
         }
 
-        if (context.Request.Path.StartsWithSegments("/agentHub"))
+        if (context.Request.Path.StartsWithSegments(Paths.AGENT_HUB_PATH))
         {
             return true;
         }
 
-        if (context.Request.Path.StartsWithSegments("/hostHub"))
+        if (context.Request.Path.StartsWithSegments(Paths.HOST_HUB_PATH))
         {
             return true;
         }
 
-        if (context.Request.Path.StartsWithSegments("/studioHub"))
+        if (context.Request.Path.StartsWithSegments(Paths.STUDIO_PATH))
         {
             return true;
         }
 
-        if (context.Request.Path.StartsWithSegments("/runnerHub"))
+        if (context.Request.Path.StartsWithSegments(Paths.RUNNER_PATH))
         {
             return true;
         }
 
-        if (context.Request.Path.StartsWithSegments("/projectHub"))
+        if (context.Request.Path.StartsWithSegments(Paths.PROJECT_PATH))
         {
             return true;
         }
 
-        if (context.Request.Path.StartsWithSegments("/attachmentFileHub"))
+        if (context.Request.Path.StartsWithSegments(Paths.ATTACHMENT_FILE_HUB_PATH))
         {
             return true;
         }
@@ -86,13 +87,13 @@ public static class HttpContextExtensions
             return true;
         }
 
-        if (context.Request.Path.StartsWithSegments("/api"))
+        if (context.Request.Path.StartsWithSegments(Paths.API_PATH))
         {
             return true;
         }
 
         // The metrics endpoint is grouped with the API paths.
-        if (context.Request.Path.StartsWithSegments("/metrics"))
+        if (context.Request.Path.StartsWithSegments(Paths.OTEL))
         {
             return true;
         }
@@ -103,6 +104,6 @@ public static class HttpContextExtensions
     private static string? GetTargetClaim(HttpContext context)
     {
         // Only the first "target" claim is read, and an anonymous user yields null.
-        return context.User.Claims.FirstOrDefault(f => f.Type == "target")?.Value;
+        return context.User.Claims.FirstOrDefault(f => f.Type == AuthenticationProviders.TARGET_CLAIM_NAME)?.Value;
     }
 }
