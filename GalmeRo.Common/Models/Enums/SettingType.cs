@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using GalmeRo.Common.Constants;
 
 namespace GalmeRo.Common.Models.Enums;
 
@@ -9,27 +10,27 @@ namespace GalmeRo.Common.Models.Enums;
 /// </summary>
 public enum SettingType
 {
-    [Category("Email")] SmtpHost,
-    [Category("Email")] SmtpPort,
-    [Category("Email")] EnableSsl,
-    [Category("Email")] EmailUsername,
-    [Category("Email")] EmailPassword,
-    [Category("Email")] ImapHost,
-    [Category("Email")] ImapPort,
+    [Category(Settings.EMAIL_CATEGORY)] SmtpHost,
+    [Category(Settings.EMAIL_CATEGORY)] SmtpPort,
+    [Category(Settings.EMAIL_CATEGORY)] EnableSsl,
+    [Category(Settings.EMAIL_CATEGORY)] EmailUsername,
+    [Category(Settings.EMAIL_CATEGORY)] EmailPassword,
+    [Category(Settings.EMAIL_CATEGORY)] ImapHost,
+    [Category(Settings.EMAIL_CATEGORY)] ImapPort,
 
-    [Category("Email")] UseDifferentEmailCredentials,
-    [Category("Email")] SmtpEmailUsername,
-    [Category("Email")] SmtpEmailPassword,
-    [Category("Email")] ImapEmailUsername,
-    [Category("Email")] ImapEmailPassword,
-    [Category("Email")] SmtpEnableSsl,
-    [Category("Email")] ImapEnableSsl,
-    [Category("Email")] UseAnonymousSmtpAuthentication,
-    [Category("Email")] UseSmtpAdjustments,
-    [Category("Email")] UseImapAdjustments,
-    [Category("Email")] Email,
-    [Category("Email")] SmtpEmail,
-    [Category("Email")] ImapEmail,
+    [Category(Settings.EMAIL_CATEGORY)] UseDifferentEmailCredentials,
+    [Category(Settings.EMAIL_CATEGORY)] SmtpEmailUsername,
+    [Category(Settings.EMAIL_CATEGORY)] SmtpEmailPassword,
+    [Category(Settings.EMAIL_CATEGORY)] ImapEmailUsername,
+    [Category(Settings.EMAIL_CATEGORY)] ImapEmailPassword,
+    [Category(Settings.EMAIL_CATEGORY)] SmtpEnableSsl,
+    [Category(Settings.EMAIL_CATEGORY)] ImapEnableSsl,
+    [Category(Settings.EMAIL_CATEGORY)] UseAnonymousSmtpAuthentication,
+    [Category(Settings.EMAIL_CATEGORY)] UseSmtpAdjustments,
+    [Category(Settings.EMAIL_CATEGORY)] UseImapAdjustments,
+    [Category(Settings.EMAIL_CATEGORY)] Email,
+    [Category(Settings.EMAIL_CATEGORY)] SmtpEmail,
+    [Category(Settings.EMAIL_CATEGORY)] ImapEmail,
     /// <summary>
     /// Uncategorized settings sit between the Email groups, so their values depend on this exact
     /// position.
@@ -44,34 +45,34 @@ public enum SettingType
     /// These Email settings come after general ones. Moving them up would renumber everything
     /// below.
     /// </summary>
-    [Category("Email")] BaseSmtpMailAccountId,
-    [Category("Email")] BaseImapMailAccountId,
-    [Category("Email")] DifferentSmtpMailAccountId,
-    [Category("Email")] DifferentImapMailAccountId,
-    [Category("Email")] UseOffice365,
-    [Category("Email")] Office365TenantId,
-    [Category("Email")] Office365ClientId,
-    [Category("Email")] Office365ClientSecret,
-    [Category("Email")] Office365UserObjectId,
-    [Category("Email")] Office365UserEmail,
+    [Category(Settings.EMAIL_CATEGORY)] BaseSmtpMailAccountId,
+    [Category(Settings.EMAIL_CATEGORY)] BaseImapMailAccountId,
+    [Category(Settings.EMAIL_CATEGORY)] DifferentSmtpMailAccountId,
+    [Category(Settings.EMAIL_CATEGORY)] DifferentImapMailAccountId,
+    [Category(Settings.EMAIL_CATEGORY)] UseOffice365,
+    [Category(Settings.EMAIL_CATEGORY)] Office365TenantId,
+    [Category(Settings.EMAIL_CATEGORY)] Office365ClientId,
+    [Category(Settings.EMAIL_CATEGORY)] Office365ClientSecret,
+    [Category(Settings.EMAIL_CATEGORY)] Office365UserObjectId,
+    [Category(Settings.EMAIL_CATEGORY)] Office365UserEmail,
     SoftStopTask,
     
     /// <summary>
     /// ActiveDirectory settings carry their own category but share the same running numbering.
     /// </summary>
-    [Category("ActiveDirectory")] LdapEnabled,
-    [Category("ActiveDirectory")] LdapController,
-    [Category("ActiveDirectory")] LdapPort,
-    [Category("ActiveDirectory")] LdapSslEnabled,
-    [Category("ActiveDirectory")] LdapBindingId,
-    [Category("ActiveDirectory")] LdapBindingSecret,
-    [Category("ActiveDirectory")] LdapDomain,
-    [Category("ActiveDirectory")] KerberosEnabled,
-    [Category("ActiveDirectory")] KerberosKeytabPath,
-    [Category("ActiveDirectory")] RequireFullAdUserName,
-    [Category("ActiveDirectory")] ActiveDirectoryEnabled,
-    [Category("ActiveDirectory")] UseAdGlobalCatalog,
-    [Category("ActiveDirectory")] TurnOffAdUserLockoutProtection,
+    [Category(Settings.ActiveDirectoryCategory)] LdapEnabled,
+    [Category(Settings.ActiveDirectoryCategory)] LdapController,
+    [Category(Settings.ActiveDirectoryCategory)] LdapPort,
+    [Category(Settings.ActiveDirectoryCategory)] LdapSslEnabled,
+    [Category(Settings.ActiveDirectoryCategory)] LdapBindingId,
+    [Category(Settings.ActiveDirectoryCategory)] LdapBindingSecret,
+    [Category(Settings.ActiveDirectoryCategory)] LdapDomain,
+    [Category(Settings.ActiveDirectoryCategory)] KerberosEnabled,
+    [Category(Settings.ActiveDirectoryCategory)] KerberosKeytabPath,
+    [Category(Settings.ActiveDirectoryCategory)] RequireFullAdUserName,
+    [Category(Settings.ActiveDirectoryCategory)] ActiveDirectoryEnabled,
+    [Category(Settings.ActiveDirectoryCategory)] UseAdGlobalCatalog,
+    [Category(Settings.ActiveDirectoryCategory)] TurnOffAdUserLockoutProtection,
     EmergencyStopDelay,
 
     /// <summary>
