@@ -252,7 +252,7 @@ public class AgentStreamProxy : IAgentStreamProxy
         var arguments = new[]
         {
             "-fflags", "nobuffer", "-flags", "low_delay",
-            "-rtsp_transport", "tcp",
+            "-rtsp_transport", DefaultRtspTransport,
             "-i", _rtspUrl,
             "-f", "mjpeg",
             "-q:v", $"{_options.JpegQuality}",

@@ -32,7 +32,7 @@ public class DraftQueueItem
     /// </summary>
     public string ToStringValue()
     {
-        if (ValueType == "System.DateTime")
+        if (ValueType == FormTypes.DateType)
         {
             return DateTime.TryParse(Value.ToString(), System.Globalization.CultureInfo.CurrentUICulture.DateTimeFormat,
                 out var parsedDateValue) switch
@@ -50,7 +50,7 @@ public class DraftQueueItem
     /// </summary>
     public bool ToBooleanValue()
     {
-        if (ValueType == "System.Boolean")
+        if (ValueType == FormTypes.BooleanType)
         {
             return bool.TryParse(Value.ToString(), out var parsedValue) && parsedValue;
         }

@@ -1,5 +1,6 @@
 using GalmeRo.Common.Filters.Models.Filters;
 using GalmeRo.Common.Models.Enums;
+using GalmeRo.Common.Constants;
 
 namespace GalmeRo.Common.ViewModels.Lists;
 
@@ -23,7 +24,7 @@ public sealed class RolesListItem
     /// every row.
     /// </summary>
     [ColumnDefinition(Visible = false)]
-    public bool IsAdmin => Name == "Admin";
+    public bool IsAdmin => Name == UserRoles.ADMIN_ROLE;
 
     [ColumnDefinition(Width = 95, MinWidth = 95, HeaderSort = false, Frozen = true)]
     [ColumnSettings(isFilterable: true, sortable: true)]
