@@ -533,7 +533,7 @@ public class AgentStreamProxy : IAgentStreamProxy
 
             if (started)
             {
-                buffer.Add((byte)curr);
+                buffer.Add(curr);
             }
 
             // JPEG заканчивается FF D9
