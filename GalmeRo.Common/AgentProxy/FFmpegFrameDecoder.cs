@@ -136,11 +136,8 @@ public class FFmpegFrameDecoder : IDisposable
 
             fixed (byte* encodedPtr = encodedData)
             {
-                var dataPtr = encodedPtr;
-                var dataSize = encodedData.Length;
-
-                _packet->data = dataPtr;
-                _packet->size = dataSize;
+                _packet->data = encodedPtr;
+                _packet->size = encodedData.Length;
 
                 // The send result is ignored; failures show up through the receive loop and its
                 // error count.
