@@ -284,7 +284,7 @@ public class AgentStreamProxy : IAgentStreamProxy
         {
             try
             {
-                var firstErrorLogged = false;
+                var streamInfoLogged = false;
                 // A line that ReadLineAsync returns as null at end of stream loops again until
                 // HasExited becomes true.
                 while (!process.HasExited)
@@ -301,10 +301,10 @@ public class AgentStreamProxy : IAgentStreamProxy
                             _logger?.LogWarning("FFmpeg [{AgentId}]: {Error}", _agentId, line);
                         }
                         // Используем Information для первой строки с информацией о потоке
-                        else if (!firstErrorLogged && line.Contains("Stream #0:0"))
+                        else if (!streamInfoLogged && line.Contains("Stream #0:0"))
                         {
                             _logger?.LogInformation("FFmpeg [{AgentId}]: Connected to stream - {StreamInfo}", _agentId, line.Trim());
-                            firstErrorLogged = true; // Чтобы не логировать много раз
+                            streamInfoLogged = true; // Чтобы не логировать много раз
                         }
                     }
                 }
