@@ -36,9 +36,9 @@ public static class DateTimeHelper
             return t;
         // The order matters: en is tried before ru, es and pt, so a string valid in several of
         // them takes the en reading.
-        CultureInfo[] re = [new CultureInfo("en"), new CultureInfo("ru"), new CultureInfo("es"), new CultureInfo("pt")];
-        foreach (CultureInfo e in re)
-            if (DateTime.TryParse(s, e, out t))
+        CultureInfo[] cultures = [new CultureInfo("en"), new CultureInfo("ru"), new CultureInfo("es"), new CultureInfo("pt")];
+        foreach (CultureInfo culture in cultures)
+            if (DateTime.TryParse(s, culture, out t))
                 return t;
         throw new FormatException("String '" + s + "' was not recognized as a valid DateTime.");
     }
