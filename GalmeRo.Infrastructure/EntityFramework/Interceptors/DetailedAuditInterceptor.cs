@@ -5,6 +5,7 @@ using Microsoft.EntityFrameworkCore.Diagnostics;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using GalmeRo.BusinessLogic.Abstractions.Models.Audit;
 using GalmeRo.BusinessLogic.Abstractions.Services;
+using GalmeRo.Common.Common;
 using GalmeRo.Common.Enums;
 using GalmeRo.Common.Models.Entities;
 using GalmeRo.Common.Models.Idp.Entities;
@@ -193,9 +194,9 @@ public sealed class DetailedAuditInterceptor : SaveChangesInterceptor
         string? newValue =
             GetValueAsString(propertyEntry?.CurrentValue, entityName, propertyEntry);
 
-        // A null user id or this fixed id is recorded as "system".
+        // A null user id or the system user's id is recorded as "system".
         return new AuditRecord(
-            userId == "9f0660b0-7b65-4000-a603-07e43b8384dd" || userId == null ? "system" : userId,
+            userId == SystemMasterUser.USER_ID || userId == null ? "system" : userId,
             MapAction(entry.State),
             MapSection(entityName),
             BuildComment(entry, entityName),
@@ -215,7 +216,7 @@ public sealed class DetailedAuditInterceptor : SaveChangesInterceptor
     {
         var (entityId, entityName2) = GetIdNameValues(entry, entityName);
 
-        var finalUserId = userId == "9f0660b0-7b65-4000-a603-07e43b8384dd" || userId == null ? "system" : userId;
+        var finalUserId = userId == SystemMasterUser.USER_ID || userId == null ? "system" : userId;
         // First throws if the entity has no SettingType or Value property, so any entity matched
         // as Setting must map both.
         var propertyName = entry.Properties.First(p => p.Metadata.Name == "SettingType");
