@@ -1,5 +1,6 @@
 using GalmeRo.Common.Models.CustomQueryModels;
 using GalmeRo.Common.Models.Entities;
+using GalmeRo.Common.Models.Enums;
 
 namespace GalmeRo.Infrastructure.EntityFramework.CustomQueries;
 
@@ -23,7 +24,7 @@ internal partial class AgentCustomDataQuery
             Action = facade.Agent.Action,
             ConnectedInfo = facade.Agent.Detailed.AgentInfo,
             ConnectedVersion = facade.Agent.ClientVersion,
-            ConnectedIsAwaiting = (int)facade.Agent.Action == 3,
+            ConnectedIsAwaiting = facade.Agent.Action == AgentAction.Reconnecting,
             State = facade.Agent.State,
             CreatedOn = facade.Agent.CreatedOn,
             ModifiedOn = facade.Agent.ModifiedOn,

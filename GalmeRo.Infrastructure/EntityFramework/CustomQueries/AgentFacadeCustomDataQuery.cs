@@ -1,4 +1,5 @@
 using GalmeRo.Common.Models.CustomQueryModels;
+using GalmeRo.Common.Models.Enums;
 using System.Linq;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.FeatureManagement;
@@ -28,7 +29,7 @@ internal class AgentFacadeCustomDataQuery : CustomDataQueryBase<AgentFacadeCusto
             Host = agentFacade.Agent.Host,
             ConnectedInfo = agentFacade.Agent.Detailed.AgentInfo,
             ConnectedVersion = agentFacade.Agent.ClientVersion,
-            ConnectedIsAwaiting = (int)agentFacade.Agent.Action == 3,
+            ConnectedIsAwaiting = agentFacade.Agent.Action == AgentAction.Reconnecting,
             State = agentFacade.Agent.State,
 
             AccessGroup = agentFacade.AccessGroup,
