@@ -187,7 +187,7 @@ public sealed class DetailedAuditInterceptor : SaveChangesInterceptor
     private AuditRecord BuildAuditRecord(EntityEntry entry, string entityName, string? userId, string domainName,
         string domainUserName, PropertyEntry? propertyEntry = null)
     {
-        var (entityId, entityName2) = GetIdNameValues(entry, entityName);
+        var (entityId, changedObjectName) = GetIdNameValues(entry, entityName);
 
         string? oldValue = GetValueAsString(propertyEntry?.OriginalValue, entityName,
             propertyEntry);
@@ -202,7 +202,7 @@ public sealed class DetailedAuditInterceptor : SaveChangesInterceptor
             BuildComment(entry, entityName),
             string.Empty,
             entityId,
-            entityName2,
+            changedObjectName,
             domainUserName,
             domainName,
             entityName,
@@ -214,7 +214,7 @@ public sealed class DetailedAuditInterceptor : SaveChangesInterceptor
     private AuditRecord BuildSettingAuditRecord(EntityEntry entry, string entityName, string? userId, string domainName,
         string domainUserName)
     {
-        var (entityId, entityName2) = GetIdNameValues(entry, entityName);
+        var (entityId, changedObjectName) = GetIdNameValues(entry, entityName);
 
         var finalUserId = userId == SystemMasterUser.USER_ID || userId == null ? "system" : userId;
         // First throws if the entity has no SettingType or Value property, so any entity matched
@@ -229,7 +229,7 @@ public sealed class DetailedAuditInterceptor : SaveChangesInterceptor
             BuildComment(entry, entityName),
             string.Empty,
             entityId,
-            entityName2,
+            changedObjectName,
             domainUserName,
             domainName,
             entityName,
