@@ -286,20 +286,20 @@ public sealed class DetailedAuditInterceptor : SaveChangesInterceptor
     {
         // Null values and values excluded by ShouldLogValue both become an empty string, never
         // null.
-        if (value is not { } dateTime || !ShouldLogValue(entityName, propertyEntry)) return string.Empty;
+        if (value is not { } nonNullValue || !ShouldLogValue(entityName, propertyEntry)) return string.Empty;
 
-        if (dateTime.GetType().IsArray)
+        if (nonNullValue.GetType().IsArray)
         {
-            if (dateTime is not IEnumerable enumerable) return string.Empty;
+            if (nonNullValue is not IEnumerable enumerable) return string.Empty;
 
             // Arrays are flattened, e.g. [1, 2, 3] becomes "1, 2, 3".
             return string.Join(", ", enumerable.Cast<object>().Select(x => x.ToString()));
         }
 
         // Fixed format so the text does not depend on the server culture.
-        if (dateTime is DateTime) return ((DateTime)dateTime).ToString("dd.MM.yyyy HH:mm:ss");
+        if (nonNullValue is DateTime) return ((DateTime)nonNullValue).ToString("dd.MM.yyyy HH:mm:ss");
 
-        return dateTime.ToString();
+        return nonNullValue.ToString();
     }
 
 
