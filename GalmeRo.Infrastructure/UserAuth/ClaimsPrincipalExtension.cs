@@ -85,7 +85,7 @@ public static class ClaimsPrincipalExtension
         IRoleReadService roleReadService = context.RequestServices.GetRequiredService<IRoleReadService>();
 
         if (context.User.Identity?.Name == null) return false;
-        MasterAppUser user1 = null;
+        MasterAppUser appUser = null;
         string userIdString = string.Empty;
         try
         {
@@ -98,11 +98,11 @@ public static class ClaimsPrincipalExtension
 
         if (!string.IsNullOrEmpty(userIdString))
         {
-            user1 = userReadService.FindByIdAsync(userIdString).ConfigureAwait(false).GetAwaiter().GetResult();
+            appUser = userReadService.FindByIdAsync(userIdString).ConfigureAwait(false).GetAwaiter().GetResult();
         }
 
         // Falls back to a lookup by name when the id claim is missing or matches no user.
-        if (user1 == null)
+        if (appUser == null)
         {
             string username = string.Empty;
             try
@@ -116,12 +116,12 @@ public static class ClaimsPrincipalExtension
 
             if (!string.IsNullOrEmpty(username))
             {
-                user1 = userReadService.FindByNameAsync(username).ConfigureAwait(false).GetAwaiter().GetResult();
+                appUser = userReadService.FindByNameAsync(username).ConfigureAwait(false).GetAwaiter().GetResult();
             }
         }
 
-        if (user1 == null) return false;
-        var roleStrings = userReadService.GetRolesAsync(user1.Id).ConfigureAwait(false).GetAwaiter().GetResult();
+        if (appUser == null) return false;
+        var roleStrings = userReadService.GetRolesAsync(appUser.Id).ConfigureAwait(false).GetAwaiter().GetResult();
 
         // Only roles that exist in the role store are kept; a user role name with no match is
         // dropped.
