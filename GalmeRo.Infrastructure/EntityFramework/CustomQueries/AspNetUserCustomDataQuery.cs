@@ -22,16 +22,16 @@ internal class AspNetUserCustomDataQuery : CustomDataQueryBase<AspNetUserCustomQ
             (userViewModel, joinGroup) => new { userViewModel, joinGroup })
         .SelectMany(
             h => h.joinGroup.DefaultIfEmpty(),
-            (h, uvm) => new AspNetUserCustomQueryResultItem
+            (h, employeeCard) => new AspNetUserCustomQueryResultItem
             {
                 AspNetUserId = h.userViewModel.UserId,
                 AspNetUserEmail = h.userViewModel.Email,
                 AspNetUserLockoutEnabled = h.userViewModel.LockoutEnabled ? "Active" : "Blocked",
                 AspNetUserName = h.userViewModel.UserName,
-                DepartmentId = uvm.DepartmentId,
-                DepartmentName = uvm.DepartmentName,
-                EmployeeFullName = uvm.EmployeeFullName,
-                EmployeeId = uvm.EmployeeId,
+                DepartmentId = employeeCard.DepartmentId,
+                DepartmentName = employeeCard.DepartmentName,
+                EmployeeFullName = employeeCard.EmployeeFullName,
+                EmployeeId = employeeCard.EmployeeId,
                 LockoutEnd = h.userViewModel.LockoutEnd
             });
 }
