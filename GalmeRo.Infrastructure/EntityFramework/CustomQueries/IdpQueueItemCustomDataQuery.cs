@@ -21,8 +21,8 @@ internal sealed class IdpQueueItemCustomDataQuery : CustomDataQueryBase<IdpQueue
         // item whose file row is missing is left out of the result.
         var res = queueItems.SelectMany(
                 queueItem => _dbContext.Set<IdpFile>(),
-                (queueItem, files) => new { queueItem, files })
-            .Where(q => q.queueItem.FileId == q.files.Id)
+                (queueItem, file) => new { queueItem, file })
+            .Where(q => q.queueItem.FileId == q.file.Id)
             .OrderByDescending(q => q.queueItem.CreateDate)
             .Select(q => new IdpQueueCustomQueryResultItem()
             {
@@ -32,7 +32,7 @@ internal sealed class IdpQueueItemCustomDataQuery : CustomDataQueryBase<IdpQueue
                 IdpFileId = q.queueItem.FileId,
                 IdpQueueItemId = q.queueItem.Id,
                 ProcessId = q.queueItem.ProcessId,
-                FileName = q.files.FileName,
+                FileName = q.file.FileName,
                 Guid = q.queueItem.Guid
             });
 
