@@ -123,8 +123,8 @@ public class ActiveDirectoryProvider : IAdProvider
         {
             using GroupPrincipal group = new GroupPrincipal(_principalContext, filter);
             using PrincipalSearcher search = new(group);
-            PrincipalSearchResult<Principal> users = search.FindAll();
-            return users.Select(group =>
+            PrincipalSearchResult<Principal> groups = search.FindAll();
+            return groups.Select(group =>
             {
                 return group.DistinguishedName != null
                     ? GetFullAdName(group.DistinguishedName)
