@@ -512,17 +512,17 @@ namespace GalmeRo.Infrastructure.UserAuth
         /// </summary>
         private List<string> FindAll(LdapSettings settings, string filter, string attribute, int searchSizeLimit = 0, string customSearchBase = null)
         {
-            var converter = new LdapConnection(new LdapDirectoryIdentifier(settings.Server, settings.Port))
+            var ldapConnection = new LdapConnection(new LdapDirectoryIdentifier(settings.Server, settings.Port))
             {
                 AuthType = AuthType.Basic,
                 Timeout = TimeSpan.FromSeconds(60),
             };
-            converter.SessionOptions.SecureSocketLayer = settings.SslEnabled;
-            converter.SessionOptions.ProtocolVersion = 3; // Set the LDAP version to 3 so as to allow paginated searches...
+            ldapConnection.SessionOptions.SecureSocketLayer = settings.SslEnabled;
+            ldapConnection.SessionOptions.ProtocolVersion = 3; // Set the LDAP version to 3 so as to allow paginated searches...
             // Referrals are not chased, and DomainScope keeps the search within the bound domain.
-            converter.SessionOptions.ReferralChasing = ReferralChasingOptions.None;
+            ldapConnection.SessionOptions.ReferralChasing = ReferralChasingOptions.None;
 
-            using var connection = converter;
+            using var connection = ldapConnection;
 
             var credential = new NetworkCredential(settings.User + "@" + settings.Domain, settings.Password);
             _logger.LogInformation($"LDAP Binding: Search");
