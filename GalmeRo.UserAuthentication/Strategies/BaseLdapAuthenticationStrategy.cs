@@ -23,7 +23,7 @@ public abstract class BaseLdapAuthenticationStrategy(
             return true;
 
         return !((await ActiveDirectorySettingsService.GetByTypeAsync(SettingType.RequireFullAdUserName)) is { } setting
-            && bool.TryParse(setting.Value, out var isNegatingDomainRequired)
-            && isNegatingDomainRequired);
+            && bool.TryParse(setting.Value, out var isFullUserNameRequired)
+            && isFullUserNameRequired);
     }
 }
