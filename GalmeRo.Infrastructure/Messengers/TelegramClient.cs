@@ -14,9 +14,7 @@ namespace GalmeRo.Infrastructure.Messengers
         {
             var messages = await connection.ReadMessagesAsync(1, false);
 
-            var messageText = messages.FirstOrDefault();
-
-            return messageText;
+            return messages.FirstOrDefault();
 
         }
         /// <summary>
@@ -26,9 +24,7 @@ namespace GalmeRo.Infrastructure.Messengers
         {
             var messages = await connection.ReadMessagesAsync(1, true);
 
-            var messageText = messages.FirstOrDefault();
-
-            return messageText;
+            return messages.FirstOrDefault();
         }
 
     }
