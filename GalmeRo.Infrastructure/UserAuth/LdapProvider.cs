@@ -434,11 +434,7 @@ namespace GalmeRo.Infrastructure.UserAuth
                 return os.ToString();
             }
 
-            var retVal = string.Empty;
-
-            retVal = BuildOctString(value);
-
-            return retVal;
+            return BuildOctString(value);
         }
 
         public async Task<List<string>> GetActiveDirectoryUsersByGroupAsync(string group)
@@ -460,8 +456,7 @@ namespace GalmeRo.Infrastructure.UserAuth
                 {
                     return new List<string>();
                 }
-                var userGuids = FindAll(settings, string.Format("(&(objectClass={0})(memberOf={1})(!(useraccountcontrol:1.2.840.113556.1.4.803:=2)))", ADUsersObjectClass, EscapeLdapFilterValue(groupDN)), "userPrincipalName").Where(s => s.Contains('@')).Select(s => s[(s.IndexOf('@') + 1)..] + @"\" + s[0..s.IndexOf('@')]).ToList();
-                return userGuids;
+                return FindAll(settings, string.Format("(&(objectClass={0})(memberOf={1})(!(useraccountcontrol:1.2.840.113556.1.4.803:=2)))", ADUsersObjectClass, EscapeLdapFilterValue(groupDN)), "userPrincipalName").Where(s => s.Contains('@')).Select(s => s[(s.IndexOf('@') + 1)..] + @"\" + s[0..s.IndexOf('@')]).ToList();
             });
         }
 
