@@ -19,7 +19,7 @@ internal sealed class IdpQueueItemCustomDataQuery : CustomDataQueryBase<IdpQueue
 
         // The SelectMany over every file and the Where on FileId act as an inner join, so a queue
         // item whose file row is missing is left out of the result.
-        var res = queueItems.SelectMany(
+        return queueItems.SelectMany(
                 queueItem => _dbContext.Set<IdpFile>(),
                 (queueItem, file) => new { queueItem, file })
             .Where(q => q.queueItem.FileId == q.file.Id)
@@ -35,7 +35,5 @@ internal sealed class IdpQueueItemCustomDataQuery : CustomDataQueryBase<IdpQueue
                 FileName = q.file.FileName,
                 Guid = q.queueItem.Guid
             });
-
-        return res;
     }
 }

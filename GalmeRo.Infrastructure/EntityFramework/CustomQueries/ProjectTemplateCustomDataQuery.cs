@@ -29,7 +29,7 @@ internal class ProjectTemplateCustomDataQuery : CustomDataQueryBase<ProjectTempl
 
         // Left join on the active version's creator, so a template whose author has no user row
         // still appears, with a null author name.
-        var projectQuery = project
+        return project
             .GroupJoin(userView,
                 projectEntityKey => projectEntityKey.ActiveVersion.CreatedBy,
                 aspUserEntityKey => aspUserEntityKey.UserId,
@@ -53,7 +53,5 @@ internal class ProjectTemplateCustomDataQuery : CustomDataQueryBase<ProjectTempl
                 CreatedOn = _.project.CreatedOn,
                 ModifiedOn = _.project.ModifiedOn,
             });
-
-        return projectQuery;
     }
 }

@@ -30,7 +30,7 @@ internal class SchedulerCustomDataQuery : CustomDataQueryBase<SchedulerCustomQue
 
         // Left join on the workflow schema, so a scheduler whose schema id matches no schema row
         // is still listed.
-        var schedulerQuery =
+        return
             scheduler
                 .GroupJoin(schedWorkflow,
                             scheduler => scheduler.WorkflowSchemaId,
@@ -53,6 +53,5 @@ internal class SchedulerCustomDataQuery : CustomDataQueryBase<SchedulerCustomQue
                                 CreatedOn = _.scheduler.CreatedOn,
                                 ModifiedOn = _.scheduler.ModifiedOn
                             });
-        return schedulerQuery;
     }
 }
