@@ -24,8 +24,7 @@ internal sealed class AccessGroupEntitySelector : IEntitySelector<AccessGroup>
         {
             return query;
         }
-        var newQuery = Include(query);
-        return newQuery;
+        return Include(query);
     }
 
     /// <summary>

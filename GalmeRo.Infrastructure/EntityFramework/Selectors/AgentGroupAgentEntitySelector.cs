@@ -17,8 +17,7 @@ internal sealed class AgentGroupAgentEntitySelector : IEntitySelector<AgentGroup
         {
             return query;
         }
-        var newQuery = Include(query);
-        return newQuery;
+        return Include(query);
     }
 
     public async Task<AgentGroupAgent?> GetById(long id, IQueryable<AgentGroupAgent> query, CancellationToken cancellationToken = default)

@@ -17,8 +17,7 @@ internal sealed class AgentGroupEntitySelector : IEntitySelector<AgentGroup>
         {
             return query;
         }
-        var newQuery = Include(query);
-        return newQuery;
+        return Include(query);
     }
 
     /// <summary>

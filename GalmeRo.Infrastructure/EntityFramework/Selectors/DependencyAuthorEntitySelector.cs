@@ -14,8 +14,7 @@ internal sealed class DependencyAuthorEntitySelector : IEntitySelector<Dependenc
             return query;
         }
 
-        IQueryable<DependencyAuthor> source = Include(query);
-        return source;
+        return Include(query);
     }
 
     /// <summary>

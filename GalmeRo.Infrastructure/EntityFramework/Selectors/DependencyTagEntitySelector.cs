@@ -14,8 +14,7 @@ internal sealed class DependencyTagEntitySelector : IEntitySelector<DependencyTa
             return query;
         }
 
-        IQueryable<DependencyTag> source = Include(query);
-        return source;
+        return Include(query);
     }
 
     /// <summary>

@@ -13,8 +13,7 @@ internal sealed class DependencyVersionsEntitySelector : IEntitySelector<Depende
             return query;
         }
 
-        IQueryable<DependencyVersion> source = Include(query);
-        return source;
+        return Include(query);
     }
 
     public async Task<DependencyVersion?> GetById(long id, IQueryable<DependencyVersion> query, CancellationToken cancellationToken = default)

@@ -14,8 +14,7 @@ internal sealed class EmployeeCardEntitySelector : IEntitySelector<EmployeeCard>
             return query;
         }
 
-        IQueryable<EmployeeCard> source = Include(query);
-        return source;
+        return Include(query);
     }
 
     /// <summary>

@@ -22,8 +22,7 @@ internal sealed class EventHandlerLogEntitySelector : IEntitySelector<EventHandl
             return query;
         }
 
-        IQueryable<EventHandlerLog> source = Include(query);
-        return source;
+        return Include(query);
     }
 
     /// <summary>

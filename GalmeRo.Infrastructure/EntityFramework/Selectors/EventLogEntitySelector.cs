@@ -20,8 +20,7 @@ internal sealed class EventLogEntitySelector : IEntitySelector<EventLog>
             return query;
         }
 
-        IQueryable<EventLog> source = Include(query);
-        return source;
+        return Include(query);
     }
 
     /// <summary>

@@ -19,8 +19,7 @@ internal sealed class EventSubscriptionEntitySelector : IEntitySelector<EventSub
             return query;
         }
 
-        IQueryable<EventSubscription> source = Include(query);
-        return source;
+        return Include(query);
     }
 
     /// <summary>

@@ -15,8 +15,7 @@ internal sealed class FilterSetEntitySelector : IEntitySelector<FilterSet>
             return query;
         }
 
-        IQueryable<FilterSet> source = Include(query);
-        return source;
+        return Include(query);
     }
 
     /// <summary>

@@ -14,8 +14,7 @@ public class FilterSetFastItemSelector : IEntitySelector<FilterSetFastItem>
             return query;
         }
 
-        IQueryable<FilterSetFastItem> source = Include(query);
-        return source;
+        return Include(query);
     }
 
     /// <summary>

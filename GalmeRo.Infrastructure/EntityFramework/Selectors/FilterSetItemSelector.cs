@@ -14,8 +14,7 @@ public class FilterSetItemSelector : IEntitySelector<FilterSetItem>
             return query;
         }
 
-        IQueryable<FilterSetItem> source = Include(query);
-        return source;
+        return Include(query);
     }
 
     /// <summary>

@@ -14,8 +14,7 @@ internal sealed class GroupAgentGroupEntitySelector : IEntitySelector<AccessGrou
             return query;
         }
 
-        IQueryable<AccessGroupToAgentGroup> source = Include(query);
-        return source;
+        return Include(query);
     }
 
     /// <summary>

@@ -14,8 +14,7 @@ internal sealed class GroupUserGroupEntitySelector : IEntitySelector<AccessGroup
             return query;
         }
 
-        IQueryable<AccessGroupToUserGroup> source = Include(query);
-        return source;
+        return Include(query);
     }
 
     /// <summary>

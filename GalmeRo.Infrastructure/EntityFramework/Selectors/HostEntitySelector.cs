@@ -21,8 +21,7 @@ internal sealed class HostEntitySelector
             return query;
         }
 
-        var includedQuery = Include(query);
-        return includedQuery;
+        return Include(query);
     }
 
     /// <summary>

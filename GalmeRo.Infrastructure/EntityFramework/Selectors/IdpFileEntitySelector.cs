@@ -22,8 +22,7 @@ public class IdpFileEntitySelector
             return query;
         }
 
-        var includedQuery = Include(query);
-        return includedQuery;
+        return Include(query);
     }
 
     /// <summary>

@@ -24,8 +24,7 @@ public class IdpProcessEntitySelector
             return query;
         }
 
-        var includedQuery = Include(query);
-        return includedQuery;
+        return Include(query);
     }
 
     /// <summary>

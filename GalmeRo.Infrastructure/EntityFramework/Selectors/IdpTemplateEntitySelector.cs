@@ -24,8 +24,7 @@ internal sealed class IdpTemplateEntitySelector
             return query;
         }
 
-        var includedQuery = Include(query);
-        return includedQuery;
+        return Include(query);
     }
 
     /// <summary>

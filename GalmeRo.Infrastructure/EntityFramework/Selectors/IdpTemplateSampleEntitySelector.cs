@@ -26,8 +26,7 @@ internal sealed class IdpTemplateSampleEntitySelector
             return query;
         }
 
-        var includedQuery = Include(query);
-        return includedQuery;
+        return Include(query);
     }
 
     /// <summary>

@@ -22,7 +22,6 @@ internal sealed class LastWorkItemsByWorkDefinitionViewModelEntitySelector
             return query;
         }
 
-        var includedQuery = Include(query);
-        return includedQuery;
+        return Include(query);
     }
 }

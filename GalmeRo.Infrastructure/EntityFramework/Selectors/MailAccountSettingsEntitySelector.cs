@@ -27,8 +27,7 @@ internal sealed class MailAccountSettingsEntitySelector
             return query;
         }
 
-        var includedQuery = Include(query);
-        return includedQuery;
+        return Include(query);
     }
 
     /// <summary>

@@ -21,8 +21,7 @@ internal sealed class MailAccountSettingsProtocolEntitySelector
             return query;
         }
 
-        var includedQuery = Include(query);
-        return includedQuery;
+        return Include(query);
     }
 
     /// <summary>

@@ -33,7 +33,6 @@ internal sealed class QueueItemAttachmentFileEntitySelector : IEntitySelector<Da
             return query;
         }
 
-        var queueItemAttachmentFile = Include(query);
-        return queueItemAttachmentFile;
+        return Include(query);
     }
 }

@@ -22,8 +22,7 @@ internal sealed class RpaParameterEntitySelector : IEntitySelector<RpaParameter>
             return query;
         }
 
-        var configurations = Include(query);
-        return configurations;
+        return Include(query);
     }
 
     /// <summary>

@@ -30,7 +30,6 @@ internal sealed class ScheduleTypeEntitySelector : IEntitySelector<ScheduleDefin
             return query;
         }
 
-        var schedulerType = Include(query);
-        return schedulerType;
+        return Include(query);
     }
 }

@@ -32,7 +32,6 @@ internal sealed class SchedulerEntitySelector : IEntitySelector<Scheduler>
             return query;
         }
 
-        var scheduler = Include(query);
-        return scheduler;
+        return Include(query);
     }
 }

@@ -23,8 +23,7 @@ internal sealed class SettingEntitySelector : IEntitySelector<Setting>
             return query;
         }
 
-        var settings = Include(query);
-        return settings;
+        return Include(query);
     }
 
     /// <summary>

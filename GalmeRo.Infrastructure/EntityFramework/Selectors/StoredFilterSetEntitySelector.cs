@@ -22,8 +22,7 @@ internal sealed class StoredFilterSetEntitySelector : IEntitySelector<StoredFilt
             return query;
         }
 
-        var storedFilterSets = Include(query);
-        return storedFilterSets;
+        return Include(query);
     }
 
     /// <summary>

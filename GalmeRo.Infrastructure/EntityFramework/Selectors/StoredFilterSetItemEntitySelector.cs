@@ -23,8 +23,7 @@ public class StoredFilterSetItemEntitySelector : IEntitySelector<StoredFilterSet
             return query;
         }
 
-        var storedFilterSets = Include(query);
-        return storedFilterSets;
+        return Include(query);
     }
 
     /// <summary>

@@ -23,8 +23,7 @@ public class TableColumnSettingEntitySelector : IEntitySelector<TableColumnSetti
             return query;
         }
 
-        var tableSettings = Include(query);
-        return tableSettings;
+        return Include(query);
     }
 
     /// <summary>

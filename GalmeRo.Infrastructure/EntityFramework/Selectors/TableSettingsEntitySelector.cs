@@ -22,8 +22,7 @@ internal sealed class TableSettingsEntitySelector : IEntitySelector<TableSetting
             return query;
         }
 
-        var tableConfigurations = Include(query);
-        return tableConfigurations;
+        return Include(query);
     }
 
     /// <summary>

@@ -23,8 +23,7 @@ internal sealed class TopTasksWidgetModelEntitySelector : IEntitySelector<TopTas
             return query;
         }
 
-        var widgetParameters = Include(query);
-        return widgetParameters;
+        return Include(query);
     }
 
     /// <summary>

@@ -23,8 +23,7 @@ public class UserActivityEntitySelector : IEntitySelector<UserActivity>
             return query;
         }
 
-        var userActivities = Include(query);
-        return userActivities;
+        return Include(query);
     }
 
     /// <summary>

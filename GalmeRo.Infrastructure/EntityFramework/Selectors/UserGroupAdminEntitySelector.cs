@@ -22,8 +22,7 @@ internal sealed class UserGroupAdminEntitySelector : IEntitySelector<UserGroupAd
             return query;
         }
 
-        var userGroupAdmins = Include(query);
-        return userGroupAdmins;
+        return Include(query);
     }
 
     /// <summary>

@@ -15,8 +15,7 @@ internal sealed class WorkQueueEntitySelector : IEntitySelector<WorkQueue>
             return query;
         }
 
-        var ret = Include(query);
-        return ret;
+        return Include(query);
     }
 
     public async Task<WorkQueue?> GetById(long id, IQueryable<WorkQueue> query, CancellationToken cancellationToken = default)
