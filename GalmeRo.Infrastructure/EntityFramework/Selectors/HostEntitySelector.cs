@@ -29,9 +29,7 @@ internal sealed class HostEntitySelector
     /// </summary>
     public async Task<Host?> GetById(long id, IQueryable<Host> query, CancellationToken cancellationToken = default)
     {
-        var result = await GetFullEntityGraph(query)
+        return await GetFullEntityGraph(query)
             .FirstOrDefaultAsync(q => q.Id == id, cancellationToken);
-
-        return result;
     }    
 }

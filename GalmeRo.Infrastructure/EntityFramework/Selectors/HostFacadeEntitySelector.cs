@@ -34,9 +34,7 @@ internal sealed class HostFacadeEntitySelector
     /// </summary>
     public async Task<HostFacade?> GetById(long id, IQueryable<HostFacade> query, CancellationToken cancellationToken = default)
     {
-        var result = await GetFullEntityGraph(query)
+        return await GetFullEntityGraph(query)
             .FirstOrDefaultAsync(q => q.Id == id, cancellationToken);
-
-        return result;
     }    
 }

@@ -30,9 +30,7 @@ public class IdpFileEntitySelector
     /// </summary>
     public async Task<IdpFile?> GetById(long id, IQueryable<IdpFile> query, CancellationToken cancellationToken = default)
     {
-        var result = await GetFullEntityGraph(query)
+        return await GetFullEntityGraph(query)
             .FirstOrDefaultAsync(q => q.Id == id, cancellationToken);
-
-        return result;
     }    
 }

@@ -26,9 +26,7 @@ internal sealed class IdpLanguageOptionEntitySelector
     /// </summary>
     public async Task<IdpLanguageOption?> GetById(long id, IQueryable<IdpLanguageOption> query, CancellationToken cancellationToken = default)
     {
-        var result = await GetFullEntityGraph(query)
+        return await GetFullEntityGraph(query)
             .FirstOrDefaultAsync(q => q.Id == id, cancellationToken);
-
-        return result;
     }    
 }

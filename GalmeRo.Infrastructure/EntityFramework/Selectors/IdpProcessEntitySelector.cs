@@ -33,9 +33,7 @@ public class IdpProcessEntitySelector
     /// </summary>
     public async Task<IdpProcess?> GetById(long id, IQueryable<IdpProcess> query, CancellationToken cancellationToken = default)
     {
-        var result = await GetFullEntityGraph(query)
+        return await GetFullEntityGraph(query)
             .FirstOrDefaultAsync(q => q.Id == id, cancellationToken);
-
-        return result;
     }
 }

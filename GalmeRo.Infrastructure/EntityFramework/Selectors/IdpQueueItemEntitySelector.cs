@@ -33,9 +33,7 @@ public class IdpQueueItemEntitySelector
     /// </summary>
     public async Task<IdpQueueItem?> GetById(long id, IQueryable<IdpQueueItem> query, CancellationToken cancellationToken = default)
     {
-        var result = await GetFullEntityGraph(query)
+        return await GetFullEntityGraph(query)
             .FirstOrDefaultAsync(q => q.Id == id, cancellationToken);
-
-        return result;
     }    
 }

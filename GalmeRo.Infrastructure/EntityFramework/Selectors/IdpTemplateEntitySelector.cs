@@ -33,9 +33,7 @@ internal sealed class IdpTemplateEntitySelector
     /// </summary>
     public async Task<IdpTemplate?> GetById(long id, IQueryable<IdpTemplate> query, CancellationToken cancellationToken = default)
     {
-        var result = await GetFullEntityGraph(query)
+        return await GetFullEntityGraph(query)
             .FirstOrDefaultAsync(q => q.Id == id, cancellationToken);
-
-        return result;
     }    
 }

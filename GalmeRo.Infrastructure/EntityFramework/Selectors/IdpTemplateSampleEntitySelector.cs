@@ -34,9 +34,7 @@ internal sealed class IdpTemplateSampleEntitySelector
     /// </summary>
     public async Task<IdpTemplateSample?> GetById(long id, IQueryable<IdpTemplateSample> query, CancellationToken cancellationToken = default)
     {
-        var result = await GetFullEntityGraph(query)
+        return await GetFullEntityGraph(query)
             .FirstOrDefaultAsync(q => q.Id == id, cancellationToken);
-
-        return result;
     }    
 }

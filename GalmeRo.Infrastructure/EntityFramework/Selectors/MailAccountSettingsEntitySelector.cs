@@ -35,9 +35,7 @@ internal sealed class MailAccountSettingsEntitySelector
     /// </summary>
     public async Task<MailAccountSettings?> GetById(long id, IQueryable<MailAccountSettings> query, CancellationToken cancellationToken = default)
     {
-        var result = await GetFullEntityGraph(query)
+        return await GetFullEntityGraph(query)
             .FirstOrDefaultAsync(q => q.Id == id, cancellationToken);
-
-        return result;
     }    
 }

@@ -29,9 +29,7 @@ internal sealed class MailAccountSettingsProtocolEntitySelector
     /// </summary>
     public async Task<MailAccountSettingsProtocol?> GetById(long id, IQueryable<MailAccountSettingsProtocol> query, CancellationToken cancellationToken = default)
     {
-        var result = await GetFullEntityGraph(query)
+        return await GetFullEntityGraph(query)
             .FirstOrDefaultAsync(q => q.Id == id, cancellationToken);
-
-        return result;
     }    
 }

@@ -14,8 +14,7 @@ internal class NugetFileEntitySelector : IEntitySelector<NugetFile>
     public async Task<NugetFile?> GetById(long id, IQueryable<NugetFile> query, CancellationToken cancellationToken = default)
     {
         // Null is returned for an unknown id; any includes are applied before filtering.
-        var result = await GetFullEntityGraph(query).FirstOrDefaultAsync(p => p.Id == id, cancellationToken);
-        return result;
+        return await GetFullEntityGraph(query).FirstOrDefaultAsync(p => p.Id == id, cancellationToken);
     }
 
     public IQueryable<NugetFile> GetFullEntityGraph(IQueryable<NugetFile> query)

@@ -12,9 +12,7 @@ internal class NugetPackageEntitySelector : IEntitySelector<NugetPackage>
 {
     public async Task<NugetPackage?> GetById(long id, IQueryable<NugetPackage> query, CancellationToken cancellationToken = default)
     {
-        var result = await GetFullEntityGraph(query).FirstOrDefaultAsync(p => p.Id == id, cancellationToken);
-
-        return result;
+        return await GetFullEntityGraph(query).FirstOrDefaultAsync(p => p.Id == id, cancellationToken);
     }
 
     /// <summary>

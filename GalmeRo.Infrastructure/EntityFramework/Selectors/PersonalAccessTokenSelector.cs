@@ -15,8 +15,7 @@ internal class PersonalAccessTokenSelector : IEntitySelector<PersonalAccessToken
     {
         // FirstOrDefaultAsync gives null for an unknown id; the includes are applied before the id
         // filter.
-        var result = await GetFullEntityGraph(query).FirstOrDefaultAsync(p => p.Id == id, cancellationToken);
-        return result;
+        return await GetFullEntityGraph(query).FirstOrDefaultAsync(p => p.Id == id, cancellationToken);
     }
 
     public IQueryable<PersonalAccessToken> GetFullEntityGraph(IQueryable<PersonalAccessToken> query)

@@ -20,8 +20,7 @@ internal sealed class WorkQueueEntitySelector : IEntitySelector<WorkQueue>
 
     public async Task<WorkQueue?> GetById(long id, IQueryable<WorkQueue> query, CancellationToken cancellationToken = default)
     {
-        var e = await GetFullEntityGraph(query).FirstOrDefaultAsync(q => q.Id == id, cancellationToken);
-        return e;
+        return await GetFullEntityGraph(query).FirstOrDefaultAsync(q => q.Id == id, cancellationToken);
     }
 
     /// <summary>
