@@ -1,3 +1,4 @@
+using GalmeRo.Common.Constants;
 using GalmeRo.Common.Exceptions;
 
 namespace GalmeRo.BusinessLogic.Abstractions.Models.DataQueueItems;
@@ -52,9 +53,9 @@ public class DataQueueItemModelNew
 		}
 
 		// A null or empty reference skips the length check; 500 characters pass, 501 throw.
-		if (!string.IsNullOrEmpty(Reference) && Reference.Length > 500)
+		if (!string.IsNullOrEmpty(Reference) && Reference.Length > QueueItems.MAX_REFERENCE_LENGTH)
 		{
-			throw new Exception($"Reference should not be longer than {500}");
+			throw new Exception($"Reference should not be longer than {QueueItems.MAX_REFERENCE_LENGTH}");
 		}
 	}
 }
