@@ -10,8 +10,8 @@ public interface IAgentNotificationsService
 {
     Task NotifyAgentWaitReconnectingAsync(Agent agent);
     /// <summary>
-    /// Broadcasts a connection state change; the parameter name contains a non-Latin letter.
+    /// Broadcasts a connection state change.
     /// </summary>
-    Task NotifyAgentsStatusChangedAsync(ConnectionState сonnectionState);
+    Task NotifyAgentsStatusChangedAsync(ConnectionState connectionState);
     Task NotifyAgentsActionChangedAsync(Agent agent);
 }
