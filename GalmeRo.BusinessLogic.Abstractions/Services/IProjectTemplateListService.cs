@@ -39,18 +39,15 @@ public interface IProjectTemplateListService
     Task<ProjectTemplateVersionModel?> GetVersionByIdAsync(long versionId, bool readEntries, CancellationToken cancellationToken);
 
     /// <summary>
-    /// The id passed here is the template id, even though the parameter is named projectId.
+    /// Takes the template id, although the method name says project.
     /// </summary>
-    Task<ProjectTemplateVersionModel?> GetActiveVersionByProjectIdAsync(long projectId);
+    Task<ProjectTemplateVersionModel?> GetActiveVersionByProjectIdAsync(long templateId);
 
-    /// <summary>
-    /// The id passed here is the template id, even though the parameter is named projectId.
-    /// </summary>
-    Task<ProjectTemplateVersionModelNew> CreateVersionAsync(long projectId);
+    Task<ProjectTemplateVersionModelNew> CreateVersionAsync(long templateId);
     
     Task<ProjectTemplateVersionUpdateResult> UploadVersionAsync(ProjectTemplateVersionModel versionModel);
 
-    Task<ProjectTemplateVersionUpdateResult> SetActiveVersionAsync(long projectId, long versionId);
+    Task<ProjectTemplateVersionUpdateResult> SetActiveVersionAsync(long templateId, long versionId);
     
     Task<ProjectTemplateVersionUpdateResult> UpdateVersionAsync(ProjectTemplateVersionModel model);
     
