@@ -22,9 +22,9 @@ internal sealed class Workflow30To31Converter : IWorkflow30To31Converter
         // than an empty update.
         if (schemaRecord.Schema != null)
         {
-            var readProjectFromFileController = JsonConvert.DeserializeObject<ActivitySequenceModel_v1>(schemaRecord.Schema);
+            var sequenceModel_V1 = JsonConvert.DeserializeObject<ActivitySequenceModel_v1>(schemaRecord.Schema);
 
-            if (readProjectFromFileController != null)
+            if (sequenceModel_V1 != null)
             {
                 model = new WorkflowSchemaModelUpdate();
                 model.Id = schemaRecord.Id;
@@ -34,7 +34,7 @@ internal sealed class Workflow30To31Converter : IWorkflow30To31Converter
                 model.LastStatus = schemaRecord.LastStatus;
                 // Record metadata is copied as is; only the activity sequence is rebuilt in the
                 // 3.1 shape.
-                model.ActivitySequence = activitySequenceConverter.Convert(readProjectFromFileController);
+                model.ActivitySequence = activitySequenceConverter.Convert(sequenceModel_V1);
             }
         }
 

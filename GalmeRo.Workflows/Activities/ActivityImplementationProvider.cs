@@ -73,13 +73,13 @@ internal sealed class BuiltInActivityImplementationProvider : IActivityImplemeta
 			.GetServices<IActivityImplementation>()
 			.First(x => x.UniqueName == model.UniqueName);
 
-		var wawService = _serviceScope.ServiceProvider.GetRequiredService<IWorkflowAwaitingStateService>();
+		var awaitingStateService = _serviceScope.ServiceProvider.GetRequiredService<IWorkflowAwaitingStateService>();
 		var activityStateChageObservable = _serviceScope.ServiceProvider
 			.GetRequiredService<InternalEventObservable<ActivityStateChangedMessage>>();
 
 
 		var encryptionService = _serviceScope.ServiceProvider.GetRequiredService<IEncryptionService>();
-		return new ActivityWrapper(model, activityImplementation, workflowContext, wawService, activityStateChageObservable, encryptionService);
+		return new ActivityWrapper(model, activityImplementation, workflowContext, awaitingStateService, activityStateChageObservable, encryptionService);
 	}
 }
 
@@ -110,7 +110,7 @@ internal sealed class CustomActivityImplementationProvider : IActivityImplemetat
 			throw new WorkflowBuildingException(workflowContext.SchemaId, $"Custom activity implementation not found for activity: {model.UniqueName}");
 		}
 
-		var wawService = _serviceScope.ServiceProvider.GetRequiredService<IWorkflowAwaitingStateService>();
+		var awaitingStateService = _serviceScope.ServiceProvider.GetRequiredService<IWorkflowAwaitingStateService>();
 		var activityStateChageObservable = _serviceScope.ServiceProvider
 			.GetRequiredService<InternalEventObservable<ActivityStateChangedMessage>>();
 		var encryptionService = _serviceScope.ServiceProvider.GetRequiredService<IEncryptionService>();
@@ -119,6 +119,6 @@ internal sealed class CustomActivityImplementationProvider : IActivityImplemetat
 		var masterDataService = _serviceScope.ServiceProvider.GetRequiredService<IMasterDataAccessService>();
 		(activityImplementation as ActivityImplementation).MasterDataService = masterDataService;
 
-		return new ActivityWrapper(model, activityImplementation, workflowContext, wawService, activityStateChageObservable, encryptionService);
+		return new ActivityWrapper(model, activityImplementation, workflowContext, awaitingStateService, activityStateChageObservable, encryptionService);
 	}
 }

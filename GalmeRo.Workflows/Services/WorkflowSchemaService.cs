@@ -439,11 +439,11 @@ internal sealed class WorkflowSchemaService(
                     .SelectMany(x => x.Parameters.Where(p => p is ActivityParameter.SecureTextParameter).Select(y => (x, y))),
                 existingSecureParameters => new { existingSecureParameters.x.Id, existingSecureParameters.y.Name },
                 incomingSecureParameters => new { incomingSecureParameters.x.Id, incomingSecureParameters.y.Name },
-                (existingSecureParameters, tempo) => new
+                (existingSecureParameters, incomingMatches) => new
                 {
                     ActivityId    = existingSecureParameters.x.Id,
                     ExistingValue = (existingSecureParameters.y as ActivityParameter.SecureTextParameter)!.Value,
-                    Incoming      = tempo.FirstOrDefault().y as ActivityParameter.SecureTextParameter
+                    Incoming      = incomingMatches.FirstOrDefault().y as ActivityParameter.SecureTextParameter
                 }
             );
         
