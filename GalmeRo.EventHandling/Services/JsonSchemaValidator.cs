@@ -21,12 +21,12 @@ public class JsonSchemaValidator : IJsonSchemaValidator
         try
         {
             var schema = await JsonSchema.FromJsonAsync(schemaJson, cancellationToken);
-            var validator = new JsonSchemaValidatorSettings
+            var settings = new JsonSchemaValidatorSettings
             {
                 PropertyStringComparer = StringComparer.Ordinal
             };
             
-            var errors = schema.Validate(jsonData, validator);
+            var errors = schema.Validate(jsonData, settings);
             
             if (errors == null || errors.Count == 0)
                 return Array.Empty<string>();

@@ -536,13 +536,13 @@ namespace GalmeRo.IDP.Helpers
 
         private static Image<Bgr, byte> GetLines(Image<Bgr, byte> src, System.Drawing.Size kernelSize)
         {
-            var verticalStructure = CvInvoke.GetStructuringElement(ElementShape.Rectangle, kernelSize, new System.Drawing.Point(-1, -1));
+            var structuringElement = CvInvoke.GetStructuringElement(ElementShape.Rectangle, kernelSize, new System.Drawing.Point(-1, -1));
             var eroded = src.Clone();
             // Erosion with a line-shaped kernel removes everything shorter than the kernel along
             // its axis; dilating with the same kernel and iteration count restores the surviving
             // lines' thickness.
-            CvInvoke.Erode(src, eroded, verticalStructure, new System.Drawing.Point(-1, -1), 3, BorderType.Reflect101, default);
-            CvInvoke.Dilate(eroded, eroded, verticalStructure, new System.Drawing.Point(-1, -1), 3, BorderType.Reflect101, default);
+            CvInvoke.Erode(src, eroded, structuringElement, new System.Drawing.Point(-1, -1), 3, BorderType.Reflect101, default);
+            CvInvoke.Dilate(eroded, eroded, structuringElement, new System.Drawing.Point(-1, -1), 3, BorderType.Reflect101, default);
             return eroded;
         }
 

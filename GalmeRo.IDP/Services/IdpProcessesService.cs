@@ -184,18 +184,18 @@ namespace GalmeRo.IDP.Services
             return await _databaseFactory.RunInTransactionAsync(
                 async (db) =>
                 {
-                    var originalStep = await db.GetByIdAsync<IdpProcess>(processInputModel.Id);
+                    var originalProcess = await db.GetByIdAsync<IdpProcess>(processInputModel.Id);
                     // When no process has this id, this error key is returned and nothing is
                     // committed.
-                    if (originalStep is null)
+                    if (originalProcess is null)
                     {
                         return "IdpProcessWithTheSameIdAlreadyExistsError";
                     }
 
                     // Maps onto the loaded entity, so properties not covered by the mapping keep
                     // their stored values.
-                    _mapper.Map(processInputModel, originalStep);
-                    db.Update(originalStep);
+                    _mapper.Map(processInputModel, originalProcess);
+                    db.Update(originalProcess);
                     await db.CommitAsync();
                     return string.Empty;
                 });
@@ -235,12 +235,12 @@ namespace GalmeRo.IDP.Services
            {
                // Loads every queue item of the process into memory before mapping. An unknown
                // process id yields an empty list.
-               var queueItemsQuery = (await queryProvider.Query()
+               var queueItems = (await queryProvider.Query()
                                                  .Where(queueItem => queueItem.ProcessId == processId)
                                                  .ToListAsync());
 
 
-               return _mapper.Map<List<IdpQueueItemViewModel>>(queueItemsQuery);
+               return _mapper.Map<List<IdpQueueItemViewModel>>(queueItems);
            });
         }
 

@@ -43,8 +43,8 @@ namespace GalmeRo.IDP.Services
             // configured; otherwise the raw bytes go straight to recognition.
             if (MasterFeatureManager.IsIdpImageProcessing() && imageProcessingOptions is not null  && imageProcessingOptions.TransformOptions.Any())
             {
-                var pipelineBuilder = imagePipelineBuilder.BuildPipeline(imageProcessingOptions);
-                imageData = pipelineBuilder.ExecutePipeline(imageData);
+                var pipeline = imagePipelineBuilder.BuildPipeline(imageProcessingOptions);
+                imageData = pipeline.ExecutePipeline(imageData);
             }
 
             return idpElementsRecognizer.GetWordTextElements(imageData, languages);
