@@ -44,8 +44,8 @@ public sealed class IdpImgTransformService : IIdpImgTransformService
             return evvivioImage.BinarizeOtsuAdaptiveThreshold(
                 p.SizeX, 
                 p.SizeY, 
-                (int)p.SmoothX, 
-                (int)p.SmoothY, 
+                p.SmoothX, 
+                p.SmoothY, 
                 p.ScoreFraction);
         });
     }
@@ -59,7 +59,7 @@ public sealed class IdpImgTransformService : IIdpImgTransformService
 
             var scewSweep = new TesseractOCR.ScewSweep(p.Sweep.Reduction, p.Sweep.Range, p.Sweep.Delta);
             // The detected skew is discarded; only the corrected image is returned.
-            return evvivioImage.Deskew(scewSweep, (int)p.RedSearch, p.ThresholdValue, out TesseractOCR.Scew _);
+            return evvivioImage.Deskew(scewSweep, p.RedSearch, p.ThresholdValue, out TesseractOCR.Scew _);
         });
     }
 

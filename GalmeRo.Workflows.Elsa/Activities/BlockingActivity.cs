@@ -27,7 +27,7 @@ internal sealed class BlockingActivity : ActivityBase
             var results = await ActivityWrapper.ExecuteAsync(incomingParams, CollectActivityResults(context), context.CancellationToken);
 
             //creating a bookmark with an unique name - OnWorkflowResumeAsync is the activity callback
-            var bookmarkName = new ActivityUniqueKey(((MasterWorkflowDefinition)ActivityWrapper.WorkflowContext).InstanceId, Id).ToString();
+            var bookmarkName = new ActivityUniqueKey(ActivityWrapper.WorkflowContext.InstanceId, Id).ToString();
 
             context.CreateBookmark(new CreateBookmarkArgs
             {
