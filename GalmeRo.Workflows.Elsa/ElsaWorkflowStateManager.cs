@@ -10,6 +10,7 @@ using Elsa.Workflows.Models;
 using Elsa.Workflows.Runtime;
 using Microsoft.Extensions.DependencyInjection;
 using GalmeRo.BusinessLogic.Abstractions.Cache;
+using GalmeRo.Workflows.Core.Activities;
 using GalmeRo.Workflows.Core.Models.State;
 using GalmeRo.Workflows.Core.Workflows;
 using GalmeRo.Workflows.Elsa.Activities;
@@ -131,9 +132,9 @@ internal sealed class ElsaWorkflowStateManager
         if (model.Values.Length == 0) return;
 
         // Adds the values, or overwrites those from an earlier resume.
-        if(!activity.CustomProperties.TryAdd("OutsideParams", model.Values))
+        if(!activity.CustomProperties.TryAdd(Constants.Incomes.OUTSIDE_PARAMS, model.Values))
         {
-            activity.CustomProperties["OutsideParams"] = model.Values;
+            activity.CustomProperties[Constants.Incomes.OUTSIDE_PARAMS] = model.Values;
         }
     }
 }

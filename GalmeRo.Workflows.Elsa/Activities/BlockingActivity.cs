@@ -60,8 +60,8 @@ internal sealed class BlockingActivity : ActivityBase
     /// </summary>
     private async ValueTask OnWorkflowResumeAsync(ActivityExecutionContext context)
     {
-        var result = ActivityWrapper.Implementation.ActivityInterface.Results.FirstOrDefault() ?? new ActivityResult("AwaitingResult", ActivityDataTypes.Text);
-        if (CustomProperties.TryGetValue("OutsideParams", out var values) && values is string[] stringValues)
+        var result = ActivityWrapper.Implementation.ActivityInterface.Results.FirstOrDefault() ?? new ActivityResult(Constants.Incomes.AWAITING_RESULT, ActivityDataTypes.Text);
+        if (CustomProperties.TryGetValue(Constants.Incomes.OUTSIDE_PARAMS, out var values) && values is string[] stringValues)
         {
             result.Value = stringValues.FirstOrDefault();
             context.SetResult(ElsaActivityResult.Success(Id, new List<ActivityResult> { result }));
