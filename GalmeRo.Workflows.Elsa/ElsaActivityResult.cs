@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using GalmeRo.Workflows.Core.Activities;
 using GalmeRo.Workflows.Contracts.Models.Parameters;
 
 namespace GalmeRo.Workflows.Elsa;
@@ -23,7 +24,7 @@ public class ElsaActivityResult
         {
             IsSuccess = true,
             ActivityId = activityId,
-            Value = value.Where(x => !x.Name.Equals("Outcome",StringComparison.CurrentCultureIgnoreCase)).ToList()
+            Value = value.Where(x => !x.Name.Equals(Constants.Outcomes.OUTCOME,StringComparison.CurrentCultureIgnoreCase)).ToList()
         };
 
     public static ElsaActivityResult Error(string activityId, string message) =>

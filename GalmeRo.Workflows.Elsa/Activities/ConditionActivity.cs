@@ -24,7 +24,7 @@ internal sealed class ConditionActivity : ActivityBase
         {
             var results = await ActivityWrapper.ExecuteAsync(incomingParams, CollectActivityResults(context), context.CancellationToken);
             // The match ignores case, so "outcome" or "OUTCOME" works too.
-            var outcome = results.Find(x => x.Name.Equals("Outcome", StringComparison.CurrentCultureIgnoreCase));
+            var outcome = results.Find(x => x.Name.Equals(Constants.Outcomes.OUTCOME, StringComparison.CurrentCultureIgnoreCase));
 
             if (outcome is not null && !string.IsNullOrEmpty(outcome.Value))
             {

@@ -26,7 +26,7 @@ internal sealed class RegularActivity : ActivityBase
             var incomingParams = ActivityParametersSerializer.Deserialize(Payload.Get(context));
             var results = await ActivityWrapper.ExecuteAsync(incomingParams, CollectActivityResults(context), context.CancellationToken);
             activityResult = ElsaActivityResult.Success(Id, results);
-            var activityResultItem = results.Find(x => x.Name.Equals("Outcome", StringComparison.CurrentCultureIgnoreCase));
+            var activityResultItem = results.Find(x => x.Name.Equals(Constants.Outcomes.OUTCOME, StringComparison.CurrentCultureIgnoreCase));
 
             if (activityResultItem is not null && !string.IsNullOrEmpty(activityResultItem.Value))
             {

@@ -5,6 +5,7 @@ using GalmeRo.Workflows.Contracts.Models.Activitites;
 using GalmeRo.Workflows.Contracts.Models.Enums;
 using GalmeRo.Workflows.Contracts.Models.Parameters;
 using GalmeRo.Workflows.Contracts.Models.Presentation;
+using GalmeRo.Workflows.Core.Activities;
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -97,7 +98,7 @@ new()
 			outcomePort = schedule.CalendarDates.Contains(DateOnly.FromDateTime(now.AddHours(input.UtcTimeZone))) && calendarStartTime == currentTime ? PortOutcomes.Then.ToString() : PortOutcomes.Else.ToString();
 		}
 
-		return [new("Outcome", ActivityDataTypes.Text, outcomePort)];
+		return [new(Constants.Outcomes.OUTCOME, ActivityDataTypes.Text, outcomePort)];
 	}
 
 	private class CheckDateParameters

@@ -4,6 +4,7 @@ using GalmeRo.Workflows.Contracts.Models.Activitites;
 using GalmeRo.Workflows.Contracts.Models.Enums;
 using GalmeRo.Workflows.Contracts.Models.Parameters;
 using GalmeRo.Workflows.Contracts.Models.Presentation;
+using GalmeRo.Workflows.Core.Activities;
 using GalmeRo.Workflows.Core.Exceptions;
 using System;
 using System.Collections.Generic;
@@ -61,7 +62,7 @@ namespace GalmeRo.Workflows.Activities
 
             return await Task.FromResult(new List<ActivityResult>()
             {
-                new("Outcome", ActivityDataTypes.Text, (isConditionSatisfied ? PortOutcomes.Then : PortOutcomes.Else).ToString())
+                new(Constants.Outcomes.OUTCOME, ActivityDataTypes.Text, (isConditionSatisfied ? PortOutcomes.Then : PortOutcomes.Else).ToString())
             });
         }
 

@@ -6,6 +6,7 @@ using GalmeRo.Workflows.Contracts.Models;
 using GalmeRo.Workflows.Contracts.Models.Activitites;
 using GalmeRo.Workflows.Contracts.Models.Parameters;
 using GalmeRo.Workflows.Contracts.Models.Presentation;
+using GalmeRo.Workflows.Core.Activities;
 
 namespace GalmeRo.Workflows.Activities;
 
@@ -142,7 +143,7 @@ public sealed class QueueTriggerActivity : ActivityImplementation, IActivityImpl
                 // This result carries no Count value, only the outcome name.
                 return
                 [
-                    new("Outcome", ActivityDataTypes.Text, PortOutcomes.Else.ToString())
+                    new(Constants.Outcomes.OUTCOME, ActivityDataTypes.Text, PortOutcomes.Else.ToString())
                 ];
             }
         }
