@@ -1,4 +1,5 @@
 using GalmeRo.Common.Enums;
+using GalmeRo.IDP.Core.Constants;
 
 namespace GalmeRo.IDP.Extensions;
 
@@ -22,7 +23,7 @@ internal static class LanguageOptionsExtensions
             return GetTessDataFilePref(lang.Value);
         }
 
-        return "rus";
+        return IdpConstants.TESSERACT_DEFAULT_LANGUAGE;
     }
 
     /// <inheritdoc cref="GetTessDataFilePref(LanguageOptions?)"/>
@@ -49,7 +50,7 @@ internal static class LanguageOptionsExtensions
         if (languageOptions is null || !languageOptions.Any())
         {
             // Example: Russian and English give "rus+eng", the order kept as listed.
-            return "rus";
+            return IdpConstants.TESSERACT_DEFAULT_LANGUAGE;
         }
 
         // Несколько языков перечисляются через +

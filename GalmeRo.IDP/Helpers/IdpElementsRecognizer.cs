@@ -5,6 +5,7 @@ using Emgu.CV.Structure;
 using Emgu.CV.Util;
 using GalmeRo.Common.Enums;
 using GalmeRo.Common.Extensions;
+using GalmeRo.IDP.Core.Constants;
 using GalmeRo.IDP.Core.SerializationTypes;
 using GalmeRo.IDP.Extensions;
 using GalmeRo.IDP.Core.SerializationTypes.Table;
@@ -34,7 +35,7 @@ namespace GalmeRo.IDP.Helpers
         public IdpElementsRecognizer(IGptService gptService)
         {
             _gptService = gptService;
-            _tesseractFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Tessdata");
+            _tesseractFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, IdpConstants.TESSERACT_DEFAULT_FOLDER);
         }
         
         public List<IdpTextElement> GetWordTextElements(byte[] imageData, List<LanguageOptions> languages)

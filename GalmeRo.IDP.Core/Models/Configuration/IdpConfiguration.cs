@@ -1,5 +1,6 @@
 using Microsoft.Extensions.Configuration;
 using GalmeRo.Common.Extensions;
+using GalmeRo.IDP.Core.Constants;
 
 namespace GalmeRo.IDP.Core.Models.Configuration;
 
@@ -29,7 +30,7 @@ public record StorageConfiguration
     {
         // Empty and null are treated alike; the fallback equals
         // IdpConstants.STORAGE_DEFAULT_FOLDER.
-        Dir= string.IsNullOrEmpty(dir) ? "IdpStorage" : dir;
+        Dir= string.IsNullOrEmpty(dir) ? IdpConstants.STORAGE_DEFAULT_FOLDER : dir;
     }
 
     public string Dir 
