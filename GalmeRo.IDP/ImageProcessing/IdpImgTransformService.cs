@@ -8,7 +8,6 @@ namespace GalmeRo.IDP.ImageProcessing;
 
 public sealed class IdpImgTransformService : IIdpImgTransformService
 {
-    // GRAYSCALE-4.2
     public byte[] ConvertRGBToGray(byte[] img, GrayscalingParam? parameters = null)
     {
         // The bytes are decoded in memory, and the result is saved as PNG and read back.
@@ -28,7 +27,6 @@ public sealed class IdpImgTransformService : IIdpImgTransformService
         });
     }
     
-    // BINARIZE-4.3
     public byte[] Binarize(byte[] img, BinarizationParam? parameters = null)
     {
         return RunWithTmpFile(img, (TesseractOCR.Evvivio.Image evvivioImage) =>
@@ -50,7 +48,6 @@ public sealed class IdpImgTransformService : IIdpImgTransformService
         });
     }
     
-    // DESKEW-4.4
     public byte[] Deskew(byte[] img, DeskewParam? parameters = null)
     {
         return RunWithTmpFile(img, (TesseractOCR.Evvivio.Image evvivioImage) =>
