@@ -164,7 +164,7 @@ namespace GalmeRo.Workflows.Activities
                 // Filter parameters are picked by source type rather than by name, so any number
                 // of them can be added. Each one must be an EmailFilterParameter or the Cast
                 // throws.
-                var result = _parameters.Where(x => x.ValueSourceType == ParameterSourceTypes.EmailFilter)
+                return _parameters.Where(x => x.ValueSourceType == ParameterSourceTypes.EmailFilter)
                  .Cast<ActivityParameter.EmailFilterParameter>()
                  .Select(x => new Common.SerializationTypes.EmailMonitoringFilterParameter
                  {
@@ -172,8 +172,6 @@ namespace GalmeRo.Workflows.Activities
                      FilterValue = x.ComparisonValue,
                  })
                 .ToList();
-
-                return result;
             }
         }
     }

@@ -254,10 +254,8 @@ public sealed class QueueTriggerActivity : ActivityImplementation, IActivityImpl
         {
             get
             {
-                QueueItemPriority? queuePriority = _parameters
+                return _parameters
                     .GetParameter<ActivityParameter.SelectorParameter<SelectorData.QueueItemPriorityData>>("Priority")?.Value?.Priority;
-
-                return queuePriority;
             }
         }
 

@@ -94,8 +94,7 @@ public sealed class TagService : ITagService
         
         // Decoding runs first, so encoded paragraph tags are stripped too. Newlines become spaces,
         // e.g. "<p>a</p>\nb" gives "a b".
-        var result = WebUtility.HtmlDecode(input).Replace("<p>", string.Empty).Replace("</p>", string.Empty).Replace('\n', ' ').Trim();
-        return result;
+        return WebUtility.HtmlDecode(input).Replace("<p>", string.Empty).Replace("</p>", string.Empty).Replace('\n', ' ').Trim();
     }
 
     public static Dictionary<string, ReferenceParameter> RetrieveParameters(string parameterizedText)

@@ -32,51 +32,37 @@ namespace GalmeRo.Workflows.Services.DataAccess
             // The data service parses the predicate against the entity, so each member the
             // predicate uses must exist on the entity under the same name; the matching rows are
             // then mapped to contract models with the AutoMapper profile.
-            List<RpaParameterModel> result = await _dataService.ListEntriesAsync<RpaParameter, RpaParameterModel>(predicate, _mapper.Map<RpaParameterModel>, cancellationToken);
-
-            return result;
+            return await _dataService.ListEntriesAsync<RpaParameter, RpaParameterModel>(predicate, _mapper.Map<RpaParameterModel>, cancellationToken);
         }
 
         public async Task<List<WorkDefinitionModel>> ListWorkDefinitionsAsync(Expression<Func<WorkDefinitionModel, bool>> predicate, CancellationToken cancellationToken)
         {
-            List<WorkDefinitionModel> result = await _dataService.ListEntriesAsync<WorkDefinition, WorkDefinitionModel>(predicate, _mapper.Map<WorkDefinitionModel>, cancellationToken);
-
-            return result;
+            return await _dataService.ListEntriesAsync<WorkDefinition, WorkDefinitionModel>(predicate, _mapper.Map<WorkDefinitionModel>, cancellationToken);
         }
 
         public async Task<List<ScheduleDefinitionModel>> ListScheduleDefinitionsAsync(Expression<Func<ScheduleDefinitionModel, bool>> predicate, CancellationToken cancellationToken)
         {
-            List<ScheduleDefinitionModel> result = await _dataService.ListEntriesAsync<ScheduleDefinition, ScheduleDefinitionModel>(predicate, _mapper.Map<ScheduleDefinitionModel>, cancellationToken);
-
-            return result;
+            return await _dataService.ListEntriesAsync<ScheduleDefinition, ScheduleDefinitionModel>(predicate, _mapper.Map<ScheduleDefinitionModel>, cancellationToken);
         }
 
         public async Task<List<SchedulerModel>> ListSchedulersAsync(Expression<Func<SchedulerModel, bool>> predicate, CancellationToken cancellationToken)
         {
-            List<SchedulerModel> result = await _dataService.ListEntriesAsync<Scheduler, SchedulerModel>(predicate, _mapper.Map<SchedulerModel>, cancellationToken);
-
-            return result;
+            return await _dataService.ListEntriesAsync<Scheduler, SchedulerModel>(predicate, _mapper.Map<SchedulerModel>, cancellationToken);
         }
 
         public async Task<List<WorkQueueModel>> ListWorkQueuesAsync(Expression<Func<WorkQueueModel, bool>> predicate, CancellationToken cancellationToken)
         {
-            List<WorkQueueModel> result = await _dataService.ListEntriesAsync<WorkQueue, WorkQueueModel>(predicate, _mapper.Map<WorkQueueModel>, cancellationToken);
-
-            return result;
+            return await _dataService.ListEntriesAsync<WorkQueue, WorkQueueModel>(predicate, _mapper.Map<WorkQueueModel>, cancellationToken);
         }
 
         public async Task<List<DataQueueModel>> ListDataQueuesAsync(Expression<Func<DataQueueModel, bool>> predicate, CancellationToken cancellationToken)
         {
-            List<DataQueueModel> result = await _dataService.ListEntriesAsync<DataQueue, DataQueueModel>(predicate, _mapper.Map<DataQueueModel>, cancellationToken);
-
-            return result;
+            return await _dataService.ListEntriesAsync<DataQueue, DataQueueModel>(predicate, _mapper.Map<DataQueueModel>, cancellationToken);
         }
 
         public async Task<List<MailAccountModel>> ListMailAccountsAsync(Expression<Func<MailAccountModel, bool>> predicate, CancellationToken cancellationToken)
         {
-            List<MailAccountModel> result = await _dataService.ListEntriesAsync<MailAccountSettings, MailAccountModel>(predicate, _mapper.Map<MailAccountModel>, cancellationToken);
-
-            return result;
+            return await _dataService.ListEntriesAsync<MailAccountSettings, MailAccountModel>(predicate, _mapper.Map<MailAccountModel>, cancellationToken);
         }
     }
 }

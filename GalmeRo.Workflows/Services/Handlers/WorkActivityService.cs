@@ -199,11 +199,9 @@ internal class WorkActivityService : IWorkActivityService
             DelayLoadedDataId = null
         }));
 
-        var result = new ParamsForSend
+        return new ParamsForSend
         {
             TaskParameters = taskParameters
         };
-
-        return result;
     }
 }
