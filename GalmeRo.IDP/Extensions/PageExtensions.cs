@@ -19,7 +19,7 @@ internal static class PageExtensions
         const Constants.Level wordLevel = Constants.Level.Word;
         // BoundingBox.Value throws if a word block has no box; each word gets an empty AI result
         // list.
-        var res = page.Layout
+        return page.Layout
             .SelectMany(b => b.Paragraphs).SelectMany(p => p.TextLines).SelectMany(l => l.Words)
             .Where(i => i.Level == wordLevel)
             .Select(block => new { block, boundingBox = block.BoundingBox.Value })
@@ -32,6 +32,5 @@ internal static class PageExtensions
                 i.block.Confidence,
                 new List<IdpAiResult>()))
             .ToList();
-        return res;
     }
 }

@@ -163,8 +163,7 @@ namespace GalmeRo.IDP.Services
         {
             // A missing process is reported as VersionNotFoundException, so callers of
             // BuildProcessInputModel receive this exception type for an unknown id.
-            var process = await _databaseFactory.GetByIdAsync<IdpProcess>(id) ?? throw new VersionNotFoundException();
-            return process;
+            return await _databaseFactory.GetByIdAsync<IdpProcess>(id) ?? throw new VersionNotFoundException();
         }
 
         /// <summary>

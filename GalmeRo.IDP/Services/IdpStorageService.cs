@@ -35,8 +35,7 @@ public class IdpStorageService : IIdpStorageService
             throw new Exception("Idp file not found in storage");
         }
 
-        var reuslt = await File.ReadAllBytesAsync(Path.Combine(f.FilePath, Path.ChangeExtension(f.Guid.ToString(), DefaultStorageFileExtension)));
-        return reuslt;
+        return await File.ReadAllBytesAsync(Path.Combine(f.FilePath, Path.ChangeExtension(f.Guid.ToString(), DefaultStorageFileExtension)));
     }
 
     /// <summary>
@@ -64,8 +63,7 @@ public class IdpStorageService : IIdpStorageService
         var basePath = _defaultPath;
         // Uses local time while CreatedDate is UTC, so near midnight the folder day can differ
         // from CreatedDate. Backslash separators only split into folders on Windows.
-        var path = Path.GetFullPath(Path.Combine(basePath, $"{DateTime.Now.Year}\\{DateTime.Now.Month}\\{DateTime.Now.Day}"));
-        return path;
+        return Path.GetFullPath(Path.Combine(basePath, $"{DateTime.Now.Year}\\{DateTime.Now.Month}\\{DateTime.Now.Day}"));
     }
     /// <summary>
     /// Does nothing when FilePath is null. Any IO failure is replaced by a generic exception

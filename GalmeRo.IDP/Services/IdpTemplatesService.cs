@@ -344,14 +344,12 @@ namespace GalmeRo.IDP.Services
             var sampleCvImage = GetCvImage(templataData);
             var testedCvImage = GetCvImage(testedImage);
 
-            var result = new IdpAlignmentResult()
+            return new IdpAlignmentResult()
             {
                 SampleId = sample.Id,
                 Score = 0,
                 ResultImage = testedCvImage,
             };
-
-            return result;
         }
 
         /// <summary>
