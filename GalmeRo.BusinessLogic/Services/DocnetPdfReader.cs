@@ -3,7 +3,6 @@ using Docnet.Core.Models;
 using Docnet.Core.Readers;
 using GalmeRo.BusinessLogic.Abstractions.Models;
 using GalmeRo.BusinessLogic.Abstractions.Services;
-using IDocnetLib = Docnet.Core.IDocLib;
 
 namespace GalmeRo.BusinessLogic.Services;
 
@@ -15,7 +14,7 @@ public sealed class DocnetPdfReader : IPdfReader, IDisposable
 {
     private readonly IImageCreator _imageCreator;
 
-    private IDocnetLib DocNet { get; }
+    private IDocLib DocNet { get; }
 
     public DocnetPdfReader(IImageCreator imageCreator)
     {
