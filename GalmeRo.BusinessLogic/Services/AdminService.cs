@@ -145,13 +145,13 @@ public sealed class AdminService : IAdminService
             finalQuery = finalQuery.OrderBy(sorters.ToOrdering(MapSortingField));
         }
 
-        var qqq = finalQuery.Where(filter.ToExpression());
+        var filteredQuery = finalQuery.Where(filter.ToExpression());
 
 
         // This is the number of accounts after all filters are applied, before paging.
-        var count = qqq.Count();
+        var count = filteredQuery.Count();
 
-        return new ListItemsResult<AdminListItem>(qqq.Skip(skip).Take(take).ToList(), count);
+        return new ListItemsResult<AdminListItem>(filteredQuery.Skip(skip).Take(take).ToList(), count);
     }
 
     public AdminListItem GetById(List<MasterAppUser> items, string id)

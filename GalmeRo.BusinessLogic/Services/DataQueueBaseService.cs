@@ -62,11 +62,11 @@ public class DataQueueBaseService : IDataQueueBaseService
         // A positive SlaTotal on the item wins; otherwise a positive SlaTotal on the queue is
         // used. Zero or negative values leave the item without an SLA.
         var itemSlaTotal = default(int?);
-        if (dataQueueItem.SlaTotal is { } bu && bu > 0)
+        if (dataQueueItem.SlaTotal is { } itemSla && itemSla > 0)
         {
             itemSlaTotal = dataQueueItem.SlaTotal;
         }
-        else if (dataQueue.SlaTotal is { } bup && bup > 0)
+        else if (dataQueue.SlaTotal is { } queueSla && queueSla > 0)
         {
             itemSlaTotal = dataQueue.SlaTotal;
         }
@@ -404,7 +404,7 @@ public class DataQueueBaseService : IDataQueueBaseService
         // A postponed item must still be before its deadline, and the new date must lie between
         // now and the deadline. With no deadline, the deadline comparison is false and does not
         // block.
-        if (dataQueueItem.DeadlineDate is { } ab && ab < DateTime.UtcNow)
+        if (dataQueueItem.DeadlineDate is { } deadline && deadline < DateTime.UtcNow)
         {
             throw new Exception("Queue item has exceeded its deadline date");
         }
@@ -677,7 +677,7 @@ public class DataQueueBaseService : IDataQueueBaseService
         {
             queueItem.SlaTotal = null;
         }
-        else if (queueItem.SlaTotal is null && queue.SlaTotal is { } bu && bu > 0)
+        else if (queueItem.SlaTotal is null && queue.SlaTotal is { } queueSla && queueSla > 0)
         {
             queueItem.SlaTotal = queue.SlaTotal;
         }

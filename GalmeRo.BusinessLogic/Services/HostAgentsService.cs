@@ -77,9 +77,9 @@ namespace GalmeRo.BusinessLogic.Services
         /// </summary>
         public async Task<List<Agent>> GetDisconnectedAgentsByHostAsync(long hostId)
         {
-            return await _databaseFactory.QueryAsync<Agent, List<Agent>>(ftq, QueryInclude<Agent>.Define(agent => agent.Include(a => a.Detailed)));
+            return await _databaseFactory.QueryAsync<Agent, List<Agent>>(FindHostAgents, QueryInclude<Agent>.Define(agent => agent.Include(a => a.Detailed)));
 
-            Task<List<Agent>> ftq(IQueryable<Agent> q)
+            Task<List<Agent>> FindHostAgents(IQueryable<Agent> q)
             {
                 return q.Where(agent => agent.HostId == hostId).ToListAsync();
             }

@@ -20,16 +20,16 @@ namespace GalmeRo.BusinessLogic.Specifications
         /// </summary>
         public static string GetCustomFilterString(AdminListFilter filter, int clientTimeZoneOffset)
         {
-            var eombFilters = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled").ToList();
+            var customFilters = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled").ToList();
 
             var sql = new StringBuilder();
             // Collects the names of every enum type in AgentAction's namespace; an enumeration
             // filter whose element name is one of these compares the field directly instead of
             // through its Id.
             var agentActions = typeof(AgentAction).Assembly.GetTypes().Where(x => x.IsEnum && x.Namespace == typeof(AgentAction).Namespace).Select(x => x.Name).ToList() ?? new();
-            for (int i = 0; i < eombFilters.Count; i++)
+            for (int i = 0; i < customFilters.Count; i++)
             {
-                var item = eombFilters[i];
+                var item = customFilters[i];
 
                 switch (item.ValueType)
                 {
@@ -165,7 +165,7 @@ namespace GalmeRo.BusinessLogic.Specifications
 
                 // Filters with a null Value or another type append a true placeholder, so every
                 // " AND " joins two terms.
-                if (i < eombFilters.Count - 1)
+                if (i < customFilters.Count - 1)
                 {
                     sql.Append(" AND ");
                 }

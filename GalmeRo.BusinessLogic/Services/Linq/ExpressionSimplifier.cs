@@ -46,8 +46,8 @@ internal sealed class ParameterlessExpressionEvaluator(HashSet<Expression> param
 		}
 
 		var lambda = Expression.Lambda(node);
-		var greenFunc = lambda.Compile();
-		var invocation = greenFunc.DynamicInvoke(null);
+		var compiledLambda = lambda.Compile();
+		var invocation = compiledLambda.DynamicInvoke(null);
 
 		// Keeping node.Type preserves the declared type, for example a nullable or interface type,
 		// so the parent node still type-checks.

@@ -198,9 +198,9 @@ public static class WorkflowHistoryListExpressionTextBuilder
 
                 case FilterValueTypes.SelectOneOf:
                     // Matches when any linked item in the collection has the given id.
-                    if (long.TryParse(item.Value, out var speciesId))
+                    if (long.TryParse(item.Value, out var oneOfId))
                     {
-                        filterString.Append(item.FieldId + ".Any(it.Id == " + speciesId + ")");
+                        filterString.Append(item.FieldId + ".Any(it.Id == " + oneOfId + ")");
                     }
                     break;
             }

@@ -170,11 +170,11 @@ public static class WorkQueueListExpressionTextBuilder
                     }
 
                 case FilterValueTypes.SelectOneOf:
-                    // Licenses are matched when any linked license has the given id; Species
+                    // Licenses are matched when any linked license has the given id; one-of
                     // filters on other fields are ignored.
-                    if (item.FieldId == nameof(WorkQueueViewModel.Licenses) && long.TryParse(item.Value, out var speciesId))
+                    if (item.FieldId == nameof(WorkQueueViewModel.Licenses) && long.TryParse(item.Value, out var oneOfId))
                     {
-                        filterString.Append($"{item.FieldId}.Any(it.Id == {speciesId})");
+                        filterString.Append($"{item.FieldId}.Any(it.Id == {oneOfId})");
                     }
                     continue;
                 default:
