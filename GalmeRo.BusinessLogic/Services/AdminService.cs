@@ -225,7 +225,7 @@ public sealed class AdminService : IAdminService
         };
         // Keys are case-sensitive. "name" becomes "Name", while empty or unmapped names such as
         // "Name" pass through unchanged.
-        return string.IsNullOrEmpty(field) || !map.TryGetValue(field, out var value2) ? field : value2;
+        return string.IsNullOrEmpty(field) || !map.TryGetValue(field, out var mappedField) ? field : mappedField;
     }
 
     private List<UserRoleListItem> GetRoles(Dictionary<string, IList<string>> rolesOfUsers, string userId, List<MasterAppRole> allRoles)

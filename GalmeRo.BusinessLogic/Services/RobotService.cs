@@ -70,12 +70,12 @@ public sealed class RobotService(
             // so Skip and Take still page over a stable order.
             var filtered = robotList.Where(x => x.LicenseStatus == LicenseStatus.RequestedLicense);
 
-            var records2 = await filtered.Skip(skip).Take(take).ToListAsync();
-            var total2 = await filtered.CountAsync();
+            var requestedRecords = await filtered.Skip(skip).Take(take).ToListAsync();
+            var requestedTotal = await filtered.CountAsync();
 
             return new ListItemsResult<RobotListItem>(
-                records2.Select(x => new RobotListItem(x, tasks, users)).ToList(),
-                total2);
+                requestedRecords.Select(x => new RobotListItem(x, tasks, users)).ToList(),
+                requestedTotal);
         }, null);
 
         return result;

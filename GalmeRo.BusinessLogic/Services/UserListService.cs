@@ -375,11 +375,11 @@ namespace GalmeRo.BusinessLogic.Services
                 return new MasterUserOperationResult.Failed(changeUserRolesResult);
             }
 
-            var changeUserRolesResult2 = await this._userWriteService.AddToRolesAsync(user.Id, model.UserRoles);
+            var addUserRolesResult = await this._userWriteService.AddToRolesAsync(user.Id, model.UserRoles);
 
-            if (!changeUserRolesResult2.Succeeded)
+            if (!addUserRolesResult.Succeeded)
             {
-                return new MasterUserOperationResult.Failed(changeUserRolesResult2);
+                return new MasterUserOperationResult.Failed(addUserRolesResult);
             }
 
             await this._userService.UpdateUserGroupsAsync(user, model.UserGroups);

@@ -81,9 +81,9 @@ public static class WorkflowListExpressionTextBuilder
                                 endOfTheDay = dateTime.AddSeconds(1);
                             }
 
-                            var dateTimeString2 = endOfTheDay.ToString("o");
+                            var endDateTimeString = endOfTheDay.ToString("o");
                             filterString.Append($"{item.FieldId} >= DateTime.Parse(\"{dateTimeString}\").ToUniversalTime() AND ");
-                            filterString.Append($"{item.FieldId} < DateTime.Parse(\"{dateTimeString2}\").ToUniversalTime()");
+                            filterString.Append($"{item.FieldId} < DateTime.Parse(\"{endDateTimeString}\").ToUniversalTime()");
                         }
                         else if (item.ConditionOperator == FilterConditions.GreaterThan)
                         {

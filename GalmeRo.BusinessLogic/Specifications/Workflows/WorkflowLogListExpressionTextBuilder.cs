@@ -56,9 +56,9 @@ public static class WorkflowLogListExpressionTextBuilder
                                 endOfTheDay = dateTime.AddSeconds(1);
                             }
 
-                            var dateTimeString2 = endOfTheDay.ToString("o");
+                            var endDateTimeString = endOfTheDay.ToString("o");
                             filterString.Append($"{item.FieldId} >= DateTime.Parse(\"{dateTimeString}\").ToUniversalTime() AND ");
-                            filterString.Append($"{item.FieldId} < DateTime.Parse(\"{dateTimeString2}\").ToUniversalTime()");
+                            filterString.Append($"{item.FieldId} < DateTime.Parse(\"{endDateTimeString}\").ToUniversalTime()");
                         }
                         else if (item.ConditionOperator == FilterConditions.GreaterThan)
                         {
