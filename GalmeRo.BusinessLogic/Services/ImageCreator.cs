@@ -21,9 +21,9 @@ public class ImageCreator : IImageCreator
 
         // The bit count picks the pixel type, so the buffer must hold exactly width*height pixels
         // of one listed format; any other count throws.
-        var bytesPerPixel = BytesPerPixel(bytes, width, height);
+        var bitsPerPixel = BitsPerPixel(bytes, width, height);
 
-        SixLabors.ImageSharp.Image image = bytesPerPixel switch
+        SixLabors.ImageSharp.Image image = bitsPerPixel switch
         {
             1 => SixLabors.ImageSharp.Image.LoadPixelData<SixLabors.ImageSharp.PixelFormats.A8>(ExpandBits(bytes, width * height), width, height),
             8 => SixLabors.ImageSharp.Image.LoadPixelData<SixLabors.ImageSharp.PixelFormats.L8>(bytes, width, height),
@@ -31,7 +31,7 @@ public class ImageCreator : IImageCreator
             24 => SixLabors.ImageSharp.Image.LoadPixelData<SixLabors.ImageSharp.PixelFormats.Rgb24>(bytes, width, height),
             32 => SixLabors.ImageSharp.Image.LoadPixelData<SixLabors.ImageSharp.PixelFormats.Bgra32>(bytes, width, height),
             64 => SixLabors.ImageSharp.Image.LoadPixelData<SixLabors.ImageSharp.PixelFormats.Rgba64>(bytes, width, height),
-            _ => throw new InvalidOperationException("Unknown pixel format " + bytesPerPixel),
+            _ => throw new InvalidOperationException("Unknown pixel format " + bitsPerPixel),
         };
         
         image.Mutate(context =>
@@ -98,9 +98,9 @@ public class ImageCreator : IImageCreator
     }
 
     /// <summary>
-    /// Despite the name, this returns bits per pixel: byte length times 8 divided by pixel count. A
+    /// Returns bits per pixel: byte length times 8 divided by pixel count. A
     /// 2x2 buffer of 16 bytes gives 16*8/4 = 32. Integer division truncates, and a zero width or
     /// height throws.
     /// </summary>
-    public static int BytesPerPixel(ReadOnlySpan<byte> bytes, int width, int height) => bytes.Length * 8 / (width * height);
+    public static int BitsPerPixel(ReadOnlySpan<byte> bytes, int width, int height) => bytes.Length * 8 / (width * height);
 }
