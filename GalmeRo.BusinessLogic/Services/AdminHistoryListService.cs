@@ -135,12 +135,10 @@ public sealed class AdminHistoryListService : IAdminHistoryListService
             // Guid.Parse throws on an id that is not a valid GUID.
             return await versions.Where(x => x.UserId == Guid.Parse(id)).ToListAsync();
         });
-        
-        var historyList = taskInfos;
 
         await _databaseFactory.RunInTransactionAsync(async database =>
         {
-            database.RemoveRange((ICollection<AdminHistory>)historyList);
+            database.RemoveRange((ICollection<AdminHistory>)taskInfos);
             await database.CommitAsync();
         });
     }

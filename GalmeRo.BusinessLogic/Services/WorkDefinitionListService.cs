@@ -249,13 +249,12 @@ public partial class WorkDefinitionListService : IWorkDefinitionListService
 				AgentGroupIds = model.AgentGroupIds?.ToArray(),
 				AccessGroupId = model.AccessGroupId
 			};
-			WorkDefinition workDefinitionItem = workDefinition;
-			workDefinitionItem.AgentGroupIds = model.AgentGroupIds?.ToArray();
-			database.Insert(workDefinitionItem);
+			workDefinition.AgentGroupIds = model.AgentGroupIds?.ToArray();
+			database.Insert(workDefinition);
 			// Id is read only after the commit so that it holds the value stored in the database.
 			await database.CommitAsync();
-			_logger.LogInformation("WorkDefinition successfully created. ID: {workDefinitionId}", workDefinitionItem.Id);
-			return (long?)workDefinitionItem.Id;
+			_logger.LogInformation("WorkDefinition successfully created. ID: {workDefinitionId}", workDefinition.Id);
+			return (long?)workDefinition.Id;
 		});
 	}
 
@@ -335,15 +334,13 @@ public partial class WorkDefinitionListService : IWorkDefinitionListService
 			{
 				WorkflowSchemas = await _workflowSchemaService.ListSchemasByWorkDefinitionIdAsync(workDefinitionId)
 			};
-			WorkDefinitionUpdateResult workDefinitionUpdateResult = updateResult;
 			// Schedulers are keyed by their id, and the text value is that same id.
 			Dictionary<long, string> schedulers = await EntityFrameworkQueryableExtensions.ToDictionaryAsync(database.FindAll((Scheduler x) => x.WorkDefinitionId == workDefinitionId), (Scheduler k) => k.Id, (Scheduler v) => v.Id.ToString());
-			workDefinitionUpdateResult.Schedulers = schedulers;
-			WorkDefinitionUpdateResult workDefinitionUpdateResult2 = updateResult;
+			updateResult.Schedulers = schedulers;
 			// Only subscriptions to work state change events with URL handlers count as
 			// dependencies here.
 			Dictionary<long, string> eventSubscriptions = await _eventSubscriptionService.ListSubscriptionsByUsedEntityIdAsync(workDefinitionId, "WorkStateChangedMessage", EventHandlerTypes.WebhookCall);
-			workDefinitionUpdateResult2.EventSubscriptions = eventSubscriptions;
+			updateResult.EventSubscriptions = eventSubscriptions;
 			if (!updateResult.HasAnyDependencies)
 			{
 				// The definition is moved to queue 1 and then removed in the same commit, together
