@@ -130,15 +130,15 @@ public sealed class AdminHistoryListService : IAdminHistoryListService
     {
         // Entries are loaded in one query and removed in a separate transaction; entries added
         // between the two steps are kept.
-        var taskInfos = await _databaseFactory.QueryAsync<AdminHistory>(async versions =>
+        var userHistories = await _databaseFactory.QueryAsync<AdminHistory>(async histories =>
         {
             // Guid.Parse throws on an id that is not a valid GUID.
-            return await versions.Where(x => x.UserId == Guid.Parse(id)).ToListAsync();
+            return await histories.Where(x => x.UserId == Guid.Parse(id)).ToListAsync();
         });
 
         await _databaseFactory.RunInTransactionAsync(async database =>
         {
-            database.RemoveRange((ICollection<AdminHistory>)taskInfos);
+            database.RemoveRange((ICollection<AdminHistory>)userHistories);
             await database.CommitAsync();
         });
     }
