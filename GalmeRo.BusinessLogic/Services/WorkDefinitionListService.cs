@@ -12,6 +12,7 @@ using GalmeRo.BusinessLogic.Abstractions.Services.Bll;
 using GalmeRo.BusinessLogic.Exceptions;
 using GalmeRo.BusinessLogic.Specifications;
 using GalmeRo.BusinessLogic.Specifications.Works;
+using GalmeRo.Common.Constants;
 using GalmeRo.Common.Exceptions;
 using GalmeRo.Common.Filters;
 using GalmeRo.Common.Filters.Models.Filters;
@@ -69,7 +70,7 @@ public partial class WorkDefinitionListService : IWorkDefinitionListService
 			{
 				// With showDefault, only rows in queue 1 are kept; this is applied before the text
 				// filter and the typed filter.
-				query = query.Where((WorkDefinitionUiQueryResultItem u) => u.QueueId == 1);
+				query = query.Where((WorkDefinitionUiQueryResultItem u) => u.QueueId == WorkQueues.DefaultWorkQueueId);
 			}
 			if (!string.IsNullOrEmpty(customFilterString))
 			{
@@ -132,7 +133,7 @@ public partial class WorkDefinitionListService : IWorkDefinitionListService
 			string customFilterString = WorkDefinitionListExpressionTextBuilder.GetCustomFilterString(filter);
 			if (showDefault)
 			{
-				query = query.Where((WorkDefinitionQueryResultItem u) => u.QueueId == 1);
+				query = query.Where((WorkDefinitionQueryResultItem u) => u.QueueId == WorkQueues.DefaultWorkQueueId);
 			}
 			if (!string.IsNullOrEmpty(customFilterString))
 			{
@@ -165,7 +166,7 @@ public partial class WorkDefinitionListService : IWorkDefinitionListService
 			string customFilterString = WorkDefinitionUiListExpressionTextBuilder.GetCustomFilterString(filter);
 			if (showDefault)
 			{
-				query = query.Where((WorkDefinitionUiQueryResultItem u) => u.QueueId == 1);
+				query = query.Where((WorkDefinitionUiQueryResultItem u) => u.QueueId == WorkQueues.DefaultWorkQueueId);
 			}
 			if (!string.IsNullOrEmpty(customFilterString))
 			{
@@ -345,7 +346,7 @@ public partial class WorkDefinitionListService : IWorkDefinitionListService
 			{
 				// The definition is moved to queue 1 and then removed in the same commit, together
 				// with its parameters and the release of its queued work items.
-				workDefinition.WorkQueueId = 1L;
+				workDefinition.WorkQueueId = WorkQueues.DefaultWorkQueueId;
 				database.Update(workDefinition);
 				database.Remove(workDefinition);
 				database.RemoveRange(workDefinition.WorkDefinitionParams);

@@ -207,7 +207,7 @@ public partial class WorkService : IWorkService
         await Task.Delay(2000);
 
         // If only one work of this definition is allowed
-        if (workLaunchModel.WorkItem.WorkQueueId == 1 && await IsInProgressAsync(db, workLaunchModel.WorkDefinition))
+        if (workLaunchModel.WorkItem.WorkQueueId == WorkQueues.DefaultWorkQueueId && await IsInProgressAsync(db, workLaunchModel.WorkDefinition))
         {
             workLaunchModel.StartStatus = WorkItemStartStatus.WorkAlreadyInProgress;
             return workLaunchModel;

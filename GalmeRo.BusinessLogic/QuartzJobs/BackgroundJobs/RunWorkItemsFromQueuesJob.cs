@@ -321,7 +321,7 @@ public class RunWorkItemsFromQueuesJob : MasterJob<RunWorkItemsFromQueuesJob>
                 .Select(x => new WorkItemRecord(x.Id, x.WorkDefinitionId, x.WorkQueueId, x.WorkQueue.Type, x.AgentId))
                 .ToListAsync();
 
-            var defaultWorkItemIds = await db.FindAll<WorkItem>(item => item.WorkQueueId == 1
+            var defaultWorkItemIds = await db.FindAll<WorkItem>(item => item.WorkQueueId == WorkQueues.DefaultWorkQueueId
                                                                         && item.WorkStatus == WorkStatus.New && item.AgentId == null, include)
                 .GroupBy(x => x.WorkDefinitionId)
                 .Select(x => x.Min(p => p.Id)).ToListAsync();
@@ -333,7 +333,7 @@ public class RunWorkItemsFromQueuesJob : MasterJob<RunWorkItemsFromQueuesJob>
 
             taskList.AddRange(await db.FindAll<WorkItem>(x =>
                     x.WorkStatus == WorkStatus.New &&
-                    x.WorkQueueId != 1 && x.AgentId == null,
+                    x.WorkQueueId != WorkQueues.DefaultWorkQueueId && x.AgentId == null,
                     QueryInclude<WorkItem>.Define(x => x.Include(i => i.WorkQueue)))
                 .OrderBy(p => p.Id)
                 .Select(x => new WorkItemRecord(x.Id, x.WorkDefinitionId, x.WorkQueueId, x.WorkQueue.Type, x.AgentId)).ToListAsync());

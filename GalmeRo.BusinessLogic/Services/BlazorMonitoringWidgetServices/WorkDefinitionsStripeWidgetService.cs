@@ -123,7 +123,7 @@ namespace GalmeRo.BusinessLogic.Services.BlazorMonitoringWidgetServices
             // Here -1 alone selects all definitions. Any other value, negative ones included, is
             // matched against WorkDefinitionId.
             var itemsCount = await _databaseFactory.QueryAsync<WorkItem, int>(async workItems =>
-                await workItems.CountAsync(th => th.WorkQueueId == 1 && th.CreationTime >= period.StartDate && detailedStatuses.Contains(th.WorkStatus) && (workDefinitionId == -1 || th.WorkDefinitionId == workDefinitionId), cancellationToken), customUser: SystemMasterUser.Create());
+                await workItems.CountAsync(th => th.WorkQueueId == WorkQueues.DefaultWorkQueueId && th.CreationTime >= period.StartDate && detailedStatuses.Contains(th.WorkStatus) && (workDefinitionId == -1 || th.WorkDefinitionId == workDefinitionId), cancellationToken), customUser: SystemMasterUser.Create());
 
             return itemsCount;
         }
@@ -143,7 +143,7 @@ namespace GalmeRo.BusinessLogic.Services.BlazorMonitoringWidgetServices
                 {
                     return await workItems.CountAsync(th =>
                     th.WorkDefinitionId == workDefinitionId &&
-                    th.WorkQueueId == 1 &&
+                    th.WorkQueueId == WorkQueues.DefaultWorkQueueId &&
                     th.CreationTime >= period.StartDate &&
                     th.WorkStatus == WorkStatus.Failed, cancellationToken);
                 }
@@ -151,7 +151,7 @@ namespace GalmeRo.BusinessLogic.Services.BlazorMonitoringWidgetServices
                 {
                     return await workItems.CountAsync(th =>
                         th.CreationTime >= period.StartDate &&
-                    th.WorkQueueId == 1 &&
+                    th.WorkQueueId == WorkQueues.DefaultWorkQueueId &&
                     th.WorkStatus == WorkStatus.Failed, cancellationToken);
 
                 }
@@ -167,7 +167,7 @@ namespace GalmeRo.BusinessLogic.Services.BlazorMonitoringWidgetServices
             var itemsCount = await _databaseFactory.CountAsync<WorkItem>(th =>
                 (workDefinitionId < 0 || th.WorkDefinitionId == workDefinitionId) &&
                 th.CreationTime >= period.StartDate &&
-                th.WorkQueueId == 1 &&
+                th.WorkQueueId == WorkQueues.DefaultWorkQueueId &&
                 th.WorkStatus == WorkStatus.Succeed, SystemMasterUser.Create(), cancellationToken);
             return itemsCount;
         }
@@ -176,7 +176,7 @@ namespace GalmeRo.BusinessLogic.Services.BlazorMonitoringWidgetServices
         {
             var itemsCount = await _databaseFactory.CountAsync<WorkItem>(th =>
                 (workDefinitionId < 0 || th.WorkDefinitionId == workDefinitionId) &&
-                th.WorkQueueId == 1 &&
+                th.WorkQueueId == WorkQueues.DefaultWorkQueueId &&
                 th.WorkStatus == WorkStatus.New, SystemMasterUser.Create(), cancellationToken);
             return itemsCount;
         }
@@ -193,13 +193,13 @@ namespace GalmeRo.BusinessLogic.Services.BlazorMonitoringWidgetServices
                 {
                     return await workItems.CountAsync(th =>
                     th.WorkDefinitionId == workDefinitionId &&
-                    th.WorkQueueId == 1 &&
+                    th.WorkQueueId == WorkQueues.DefaultWorkQueueId &&
                     th.WorkStatus == WorkStatus.InProgress, cancellationToken);
                 }
                 else
                 {
                     return await workItems.CountAsync(th =>
-                    th.WorkQueueId == 1 &&
+                    th.WorkQueueId == WorkQueues.DefaultWorkQueueId &&
                     th.WorkStatus == WorkStatus.InProgress, cancellationToken);
 
                 }
