@@ -588,9 +588,9 @@ public partial class WorkService : IWorkService
             complexObject.AgentPassword = await _encryptionService.DecryptValue(agent.Detailed.Password);
             // Missing screen sizes fall back to 1920 by 1080 for credentialed agents.
             complexObject.ScreenWidth =
-                agent.Detailed.ScreenWidth.HasValue ? agent.Detailed.ScreenWidth.Value : 1920;
+                agent.Detailed.ScreenWidth.HasValue ? agent.Detailed.ScreenWidth.Value : AgentConstants.ScreenWidth;
             complexObject.ScreenHeight =
-                agent.Detailed.ScreenHeight.HasValue ? agent.Detailed.ScreenHeight.Value : 1080;
+                agent.Detailed.ScreenHeight.HasValue ? agent.Detailed.ScreenHeight.Value : AgentConstants.ScreenHeight;
         }
 
         return complexObject;
