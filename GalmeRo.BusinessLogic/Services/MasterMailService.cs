@@ -5,6 +5,7 @@ using GalmeRo.BusinessLogic.Abstractions.Models;
 using GalmeRo.BusinessLogic.Abstractions.Models.MailProviders;
 using GalmeRo.BusinessLogic.Abstractions.Services;
 using GalmeRo.Common;
+using GalmeRo.Common.Constants;
 using GalmeRo.Common.Enums;
 using GalmeRo.Common.Models.Entities;
 using GalmeRo.Common.SerializationTypes;
@@ -145,7 +146,7 @@ public sealed class MasterMailService : IMasterMailService
             default:
                 // Non-standard behavior here:
                 // System.Net.Mail is used with Port 587 and SSL only when the feature flag is enabled
-                if (mailSettings is { Port: 587, EnableSsl: true } && await _featureManager.IsEnabledAsync("OldMailClient"))
+                if (mailSettings is { Port: Settings.SMTP_587, EnableSsl: true } && await _featureManager.IsEnabledAsync("OldMailClient"))
                     return (_systemNetMailProvider, mailSettings);
                 else
                     return (_mailKitProvider, mailSettings);
