@@ -15,6 +15,7 @@ using GalmeRo.Workflows.Contracts.Models;
 using GalmeRo.Workflows.Contracts.Models.Parameters;
 using GalmeRo.Workflows.Contracts.Models.Presentation;
 using Master.Common;
+using GalmeRo.Common.Common;
 using GalmeRo.Common.Infrastructure;
 using GalmeRo.Common.Identity;
 
@@ -72,7 +73,7 @@ internal sealed class WorkflowService(
     /// Without a signed-in user, runs are built with a fixed system id and the name "System" so
     /// that every built workflow carries an owner.
     /// </summary>
-    private readonly string _userId = masterUser.Id ?? "9f0660b0-7b65-4000-a603-07e43b8384dd";
+    private readonly string _userId = masterUser.Id ?? SystemMasterUser.USER_ID;
     private readonly string _userName = masterUser.Login ?? "System";
 
     public async Task RunWorkflowAsync(long workflowSchemaId, WorkflowStartTypes startType, List<ActivityParameter> parameters, CancellationToken cancellationToken)
