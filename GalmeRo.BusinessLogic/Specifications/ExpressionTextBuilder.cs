@@ -26,6 +26,16 @@ namespace GalmeRo.BusinessLogic.Specifications
         }
 
         /// <summary>
+        /// True only for a non-empty string of letters, digits, '_' and '.', so a field id cannot add
+        /// operators or quotes to the expression.
+        /// </summary>
+        public static bool IsPlainFieldId(string? fieldId)
+        {
+            return !string.IsNullOrEmpty(fieldId)
+                && fieldId.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
+        }
+
+        /// <summary>
         /// Lower-cases the first character only, e.g. "ActionTime" gives "actionTime", the form in
         /// which clients send column names.
         /// </summary>

@@ -12,7 +12,7 @@ public static class AgentFacadeListExpressionTextBuilder {
             return string.Empty;
         }
 
-        var customFilterItems = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled" && IsMemberPath(w.FieldId)).ToList();
+        var customFilterItems = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled" && ExpressionTextBuilder.IsPlainFieldId(w.FieldId)).ToList();
         var filterStringBuilder = new StringBuilder();
 
         for (var i = 0; i < customFilterItems.Count; i++) {
@@ -78,10 +78,5 @@ public static class AgentFacadeListExpressionTextBuilder {
         }
 
         return filterStringBuilder.ToString();
-    }
-
-    private static bool IsMemberPath(string? fieldId) {
-        return !string.IsNullOrEmpty(fieldId) &&
-               fieldId.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
     }
 }

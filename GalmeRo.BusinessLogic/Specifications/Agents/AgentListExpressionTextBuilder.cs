@@ -11,7 +11,7 @@ namespace GalmeRo.BusinessLogic.Specifications.Agents;
 
 public static class AgentListExpressionTextBuilder {
     public static string GetCustomFilterString(AgentListFilter filter) {
-        var customFilterItems = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled" && IsMemberPath(w.FieldId)).ToList();
+        var customFilterItems = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled" && ExpressionTextBuilder.IsPlainFieldId(w.FieldId)).ToList();
         var filterStringBuilder = new StringBuilder();
 
         for (var i = 0; i < customFilterItems.Count; i++) {
@@ -100,10 +100,5 @@ public static class AgentListExpressionTextBuilder {
         }
 
         return filterStringBuilder.ToString();
-    }
-
-    private static bool IsMemberPath(string? fieldId) {
-        return !string.IsNullOrEmpty(fieldId) &&
-               fieldId.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
     }
 }

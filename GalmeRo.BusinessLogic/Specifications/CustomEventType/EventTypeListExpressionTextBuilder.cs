@@ -10,7 +10,7 @@ namespace GalmeRo.BusinessLogic.Specifications.CustomEventTypes;
 
 public static class EventTypeListExpressionTextBuilder {
     public static string GetCustomFilterString(EventTypeListFilter filter) {
-        var customFilterItems = filter.CustomFilters.Where(w => IsMemberPath(w.FieldId)).ToList();
+        var customFilterItems = filter.CustomFilters.Where(w => ExpressionTextBuilder.IsPlainFieldId(w.FieldId)).ToList();
         var filterStringBuilder = new StringBuilder();
 
         var categoryEnumNames = typeof(EventCategory).Assembly
@@ -67,10 +67,5 @@ public static class EventTypeListExpressionTextBuilder {
         }
 
         return filterStringBuilder.ToString();
-    }
-
-    private static bool IsMemberPath(string? fieldId) {
-        return !string.IsNullOrEmpty(fieldId) &&
-               fieldId.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
     }
 }

@@ -12,7 +12,7 @@ public static class EventLogListExpressionTextBuilder
 {
     public static string GetCustomFilterString(EventLogListFilter filter)
     {
-        List<CustomFilterItem> filterItems = filter.CustomFilters.Where(w => IsMemberPath(w.FieldId)).ToList();
+        List<CustomFilterItem> filterItems = filter.CustomFilters.Where(w => ExpressionTextBuilder.IsPlainFieldId(w.FieldId)).ToList();
         StringBuilder sb = new();
         List<string> enumTypes = typeof(EventStatus)
             .Assembly
@@ -79,11 +79,5 @@ public static class EventLogListExpressionTextBuilder
         }
 
         return sb.ToString();
-    }
-
-    private static bool IsMemberPath(string? fieldId)
-    {
-        return !string.IsNullOrEmpty(fieldId) &&
-               fieldId.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
     }
 }

@@ -9,7 +9,7 @@ public static class MailAccountListExpressionTextBuilder
     public static string GetCustomFilterString<TFilter>(TFilter filter) where TFilter : ListFilterBase
     {
         var customFilterGroups = filter.CustomFilters
-            .Where(w => w.FieldId != "LockoutEnabled" && IsMemberPath(w.FieldId)).ToList();
+            .Where(w => w.FieldId != "LockoutEnabled" && ExpressionTextBuilder.IsPlainFieldId(w.FieldId)).ToList();
 
         var builder = new StringBuilder();
 
@@ -32,12 +32,6 @@ public static class MailAccountListExpressionTextBuilder
         // "Id".
         return builder.ToString().Replace("(.", "(")
             .Replace("Name.Id.", "Id").Replace(" .", " ");
-    }
-
-    private static bool IsMemberPath(string? fieldId)
-    {
-        return !string.IsNullOrEmpty(fieldId) &&
-               fieldId.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
     }
 
     private static string FormatIdValue(string? value)

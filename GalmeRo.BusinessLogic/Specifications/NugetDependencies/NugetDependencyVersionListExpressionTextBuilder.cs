@@ -14,7 +14,7 @@ public static class NugetDependencyVersionListExpressionTextBuilder
         int clientTimeZoneOffset)
     {
         var customFilterGroups = filter.CustomFilters
-            .Where(w => w.FieldId != "LockoutEnabled" && IsMemberPath(w.FieldId)).ToList();
+            .Where(w => w.FieldId != "LockoutEnabled" && ExpressionTextBuilder.IsPlainFieldId(w.FieldId)).ToList();
 
         var builder = new StringBuilder();
 
@@ -82,12 +82,6 @@ public static class NugetDependencyVersionListExpressionTextBuilder
         }
 
         return builder.ToString();
-    }
-
-    private static bool IsMemberPath(string? fieldId)
-    {
-        return !string.IsNullOrEmpty(fieldId) &&
-               fieldId.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
     }
 
     private static string FormatIdValue(string? value)

@@ -16,7 +16,7 @@ public static class ProjectListExpressionTextBuilder
         // text, and "LockoutEnabled" is always dropped. Field ids are written into the expression
         // unquoted, so this check is what keeps them to plain identifiers.
         var customFilterGroups = filter.CustomFilters
-            .Where(w => w.FieldId != "LockoutEnabled" && IsMemberPath(w.FieldId)).ToList();
+            .Where(w => w.FieldId != "LockoutEnabled" && ExpressionTextBuilder.IsPlainFieldId(w.FieldId)).ToList();
 
         var builder = new StringBuilder();
 
@@ -139,12 +139,6 @@ public static class ProjectListExpressionTextBuilder
         }
 
         return builder.ToString();
-    }
-
-    private static bool IsMemberPath(string? fieldId)
-    {
-        return !string.IsNullOrEmpty(fieldId) &&
-               fieldId.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
     }
 
     /// <summary>

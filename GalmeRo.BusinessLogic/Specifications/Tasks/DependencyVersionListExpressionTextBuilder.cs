@@ -12,7 +12,7 @@ public static class DependencyVersionListExpressionTextBuilder
 {
     public static string GetCustomFilterString(DependencyVersionListFilter filter, int clientTimeZoneOffset)
     {
-        List<CustomFilterItem> filterItems = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled" && IsMemberPath(w.FieldId)).ToList();
+        List<CustomFilterItem> filterItems = filter.CustomFilters.Where(w => w.FieldId != "LockoutEnabled" && ExpressionTextBuilder.IsPlainFieldId(w.FieldId)).ToList();
         StringBuilder sb = new();
         List<string> enumTypes = typeof(AgentAction)
                                      .Assembly
@@ -81,12 +81,6 @@ public static class DependencyVersionListExpressionTextBuilder
         }
 
         return sb.ToString();
-    }
-
-    private static bool IsMemberPath(string? fieldId)
-    {
-        return !string.IsNullOrEmpty(fieldId) &&
-               fieldId.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
     }
 
     private static string EscapeStringLiteral(string value)

@@ -48,7 +48,7 @@ public static class WorkflowHistoryListExpressionTextBuilder
 
             // Field ids are put into the expression text as they are, so anything other than
             // letters, digits, '_' and '.' skips the filter.
-            if (!IsMemberPath(item.FieldId))
+            if (!ExpressionTextBuilder.IsPlainFieldId(item.FieldId))
                 continue;
 
             var lengthBefore = filterString.Length;
@@ -212,14 +212,5 @@ public static class WorkflowHistoryListExpressionTextBuilder
         }
 
         return filterString.ToString();
-    }
-
-    /// <summary>
-    /// True only for a non-empty string of letters, digits, '_' and '.'.
-    /// </summary>
-    private static bool IsMemberPath(string? value)
-    {
-        return !string.IsNullOrEmpty(value)
-            && value.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
     }
 }

@@ -36,7 +36,7 @@ public static class WorkflowLogListExpressionTextBuilder
                 };
             }
 
-            if (!IsMemberPath(item.FieldId))
+            if (!ExpressionTextBuilder.IsPlainFieldId(item.FieldId))
             {
                 continue;
             }
@@ -160,11 +160,5 @@ public static class WorkflowLogListExpressionTextBuilder
         }
 
         return filterString.ToString();
-    }
-
-    private static bool IsMemberPath(string? fieldId)
-    {
-        return !string.IsNullOrEmpty(fieldId) &&
-               fieldId.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
     }
 }

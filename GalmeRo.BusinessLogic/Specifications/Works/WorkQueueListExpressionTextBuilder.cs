@@ -44,7 +44,7 @@ public static class WorkQueueListExpressionTextBuilder
 
             // Field ids go straight into the expression text, so only letters, digits, underscores
             // and dots are let through; anything else skips the filter.
-            if (!IsMemberPath(item.FieldId))
+            if (!ExpressionTextBuilder.IsPlainFieldId(item.FieldId))
                 continue;
 
             switch (item.ValueType)
@@ -186,15 +186,5 @@ public static class WorkQueueListExpressionTextBuilder
             filterString.Insert(clauseStart, " && ");
 
         return filterString.ToString();
-    }
-
-    /// <summary>
-    /// True only for a non-empty string of letters, digits, '_' and '.', so a field id cannot add
-    /// operators or quotes to the expression.
-    /// </summary>
-    private static bool IsMemberPath(string? value)
-    {
-        return !string.IsNullOrEmpty(value)
-            && value.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
     }
 }
