@@ -131,8 +131,9 @@ public class DbInitializer : IDbInitializer
         }
         catch (Exception ex)
         {
-            // On any migration failure the exception is dropped; only the migrations history table
-            // is created, and only when it is missing.
+            // On any migration failure the error is logged; only the migrations history table is
+            // created, and only when it is missing.
+            _logger.LogError(ex, "An error occured while migrating the application database");
             if (!await historyRepository.ExistsAsync())
                 await _applicationDbContext.Database.ExecuteSqlRawAsync(historyRepository.GetCreateScript());
         }
@@ -147,6 +148,7 @@ public class DbInitializer : IDbInitializer
         }
         catch (Exception ex)
         {
+            _logger.LogError(ex, "An error occured while migrating the data protection keys database");
             IHistoryRepository historyRepository = dataProtectionKeysDbContext.GetService<IHistoryRepository>();
             if (!await historyRepository.ExistsAsync())
                 await dataProtectionKeysDbContext.Database.ExecuteSqlRawAsync(historyRepository.GetCreateScript());
