@@ -81,7 +81,7 @@ SELECT t.""Id"",
    ( SELECT count(WorkItem_2.""Id"") AS expr1
           FROM ""WorkItem"" WorkItem_2
          WHERE WorkItem_2.""ExecutionStartTime"" > now() - interval '1 hour' * 12 AND WorkItem_2.""WorkDefinitionId"" = t.""Id"" AND WorkItem_2.""WorkStatus"" <> 2 AND WorkItem_2.""WorkStatus"" <> 3) AS ""OtherStatusCount"",
-   ( SELECT COALESCE(avg(EXTRACT(seconds FROM WorkItem_1.""ExecutionEndTime"" - WorkItem_1.""ExecutionStartTime"")), 0)::integer AS expr1
+   ( SELECT COALESCE(avg(EXTRACT(epoch FROM WorkItem_1.""ExecutionEndTime"" - WorkItem_1.""ExecutionStartTime"")), 0)::integer AS expr1
           FROM ""WorkItem"" WorkItem_1
          WHERE WorkItem_1.""ExecutionStartTime"" > now() - interval '1 hour' * 12 AND WorkItem_1.""WorkDefinitionId"" = t.""Id"" AND WorkItem_1.""ExecutionEndTime"" > '0001-01-02 00:00:00'::timestamp without time zone AND WorkItem_1.""WorkStatus"" = 3) AS ""AvgTimeSec""
   FROM ""WorkDefinition"" t
