@@ -148,6 +148,8 @@ public class AgentJobsTests(MasterFixture master)
             SearchTerm = "j7-", FastFilters = [new(FilterElements.Host, hostId.ToString()), new(FilterElements.AgentGroup, group.Id.ToString())]
         }, [new() { Field = "agent", Dir = SortType.Desc }], 0, 10);
         Assert.Equal([agentIds[1]], listed.Items.Select(a => a.Id));
+        // The agent-groups column offers the agent-group filter that the list reads.
+        Assert.Equal(FilterElements.AgentGroup, FilterColumnsMapper.FastFiltersMapping(typeof(GalmeRo.Common.ViewModels.Lists.AgentListItem))["agentGroups"]);
         Assert.Equal([agentIds[1]], await agents.StreamAsync(new AgentListFilter { SearchTerm = "j7-" }, []).Select(a => a.Id).ToListAsync());
         var groups = await provider.GetRequiredService<IAgentGroupsService>().ListAsync(new AgentGroupsListFilter { SearchTerm = "j7-" }, [], 0, 0, 10);
         Assert.Equal([group.Id], groups.Items.Select(g => g.Id));

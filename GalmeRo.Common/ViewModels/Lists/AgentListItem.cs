@@ -152,11 +152,8 @@ public sealed class AgentListItem
     [ColumnDefinition(Responsive = ColumnResponsivePriority.HiddenFirst)]
     public string Description { get; set; }
 
-    /// <summary>
-    /// This column uses the access-group filter even though it lists agent groups.
-    /// </summary>
     [ColumnDefinition(Responsive = ColumnResponsivePriority.HiddenSecond, HeaderSort=false)]
-    [ColumnSettings(FilterElements.AccessGroup, columnReadonly: false, clickable: false, toggeable: false)]
+    [ColumnSettings(FilterElements.AgentGroup, columnReadonly: false, clickable: false, toggeable: false)]
     public List<AgentGroupInfo> AgentGroups { get; set; }
 
     [ColumnDefinition(Width = 150)]
