@@ -166,9 +166,9 @@ public class MailAndWidgetJobsTests(MasterFixture master)
             Assert.Equal(["MonitoringQueueItemsNew 1 33", "MonitoringQueueItemsProcessing 0 0", "MonitoringQueueItemsSuccess 0 0",
                     "MonitoringQueueItemsFailed 1 33", "MonitoringQueueItemsOther 1 33"],
                 await Stripe(Widget<IWorkQueuesStripeWidgetService>().GetWorkQueuesStatDataAsync(day, workQueue.Id, false, default)));
-            // Of the default queue only; its "other" takes new and running items too.
-            Assert.Equal(["MonitoringQueueItemsNew 1 13", "MonitoringQueueItemsProcessing 1 13", "MonitoringQueueItemsSuccess 2 25",
-                    "MonitoringQueueItemsFailed 1 13", "MonitoringQueueItemsOther 3 38"],
+            // Of the default queue only; new and running items are counted once, in their own segments.
+            Assert.Equal(["MonitoringQueueItemsNew 1 17", "MonitoringQueueItemsProcessing 1 17", "MonitoringQueueItemsSuccess 2 33",
+                    "MonitoringQueueItemsFailed 1 17", "MonitoringQueueItemsOther 1 17"],
                 await Stripe(Widget<IWorkDefinitionsStripeWidgetService>().GetWorkDefinitionsStatDataAsync(day, definition.Id, default)));
             Assert.Equal(["MonitoringFinishedTasksByApi 4 67", "MonitoringFinishedTasksByManual 1 17", "MonitoringFinishedTasksByProcesses 0 0",
                     "MonitoringFinishedTasksByScheduler 1 17"],

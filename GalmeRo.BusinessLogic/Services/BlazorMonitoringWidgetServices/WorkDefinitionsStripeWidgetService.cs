@@ -103,15 +103,13 @@ namespace GalmeRo.BusinessLogic.Services.BlazorMonitoringWidgetServices
         }
 
         /// <summary>
-        /// Counts items whose status is in detailedStatuses. The list includes New and InProgress,
-        /// which the new and in-progress counts also use.
+        /// Counts items whose status is in detailedStatuses; new and in-progress items have counts of
+        /// their own.
         /// </summary>
         private async Task<int> GetOtherTasksStatItemsCountAsync(DatePeriod period, long workDefinitionId, CancellationToken cancellationToken)
         {
             WorkStatus[] detailedStatuses =
             [
-                WorkStatus.New,
-                WorkStatus.InProgress,
                 WorkStatus.Undefined,
                 WorkStatus.Stopped,
                 WorkStatus.Canceled,
