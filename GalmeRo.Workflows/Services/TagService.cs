@@ -149,9 +149,9 @@ public sealed class TagService : ITagService
     {
         public ReferenceParameter(string? sourceType, string? dataId, string? propertyName)
         {
-            // A missing or non-numeric source type leaves the type Undefined without throwing. A
-            // numeric one that fits none of the cases below throws, e.g. UserInput, or Data with a
-            // non-integer id.
+            // A missing or non-numeric source type leaves the type Undefined. A numeric one that
+            // fits none of the cases below, e.g. UserInput, or Data with a non-integer id, keeps its
+            // type with no id, so the mention is left unresolved.
             if (!string.IsNullOrEmpty(sourceType) && int.TryParse(sourceType, out var sourceTypeValue))
             {
                 SourceType = (ReferencedParameterSourceTypes)sourceTypeValue;
@@ -177,8 +177,6 @@ public sealed class TagService : ITagService
                     WorkflowParameterId = workflowParameterId;
                     return;
                 }
-
-                throw new NotImplementedException();
             }
         }
 

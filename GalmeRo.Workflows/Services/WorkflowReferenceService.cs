@@ -218,8 +218,8 @@ internal sealed class WorkflowReferenceService(IMasterDataAccessService masterDa
     private async Task<bool> ValidateAccessByEntityIdAsync(long entityId, ParameterSourceTypes valueSourceType, long targetAccessGroupId, CancellationToken cancellationToken)
     {
         // Only RpaParameter, WorkDefinition, DataQueue, WorkQueue, Scheduler and MailAccount are
-        // looked up here; every other source type, including Robot, Storage, SystemData and Queue
-        // from the restricted list, falls to false and is reported as a violation. A record passes
+        // looked up here; every other source type, including AccessGroup from the restricted
+        // list, falls to false and is reported as a violation. A record passes
         // when it exists and has no access group or exactly the target group.
         return valueSourceType switch
         {

@@ -67,7 +67,9 @@ public class WorkflowJobsTests(MasterFixture master)
         var push = Activity<PushQueueElementActivity>("Push",
             new SelectorParameter<SelectorData.LongData>("WorkQueueId", true, ParameterSourceTypes.WorkQueue, false) { Id = Guid.NewGuid(), Value = new(open.Id) },
             new MultisourceParameter("TargetQueue", true, ParameterSourceTypes.WorkQueue, false) { Id = Guid.NewGuid(), Value = foreign.Id.ToString() },
-            new SecureTextParameter("Token", false) { Id = Guid.NewGuid(), Value = "plain-secret" });
+            new SecureTextParameter("Token", false) { Id = Guid.NewGuid(), Value = "plain-secret" },
+            // A mention of user input is no reference and is left as it is.
+            new AdvancedTextParameter("Note", false) { Id = Guid.NewGuid(), Value = "<p><span class=\"mention\" data-source-type=\"1\" data-id=\"x\" data-value=\"Who\"><span>Who</span></span></p>" });
         var sequence = new ActivitySequenceModel { Activities = [start, push], Connections = [Connect(start, push)] };
         var id = await schemas.CreateAsync(new WorkflowSchemaModelCreate { Name = "wf-" + tag, Description = "d", AccessGroupId = own.Id, ActivitySequence = sequence });
         var emptyId = await schemas.CreateEmptyAsync("empty-" + tag, "", other.Id);
