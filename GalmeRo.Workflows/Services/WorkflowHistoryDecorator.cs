@@ -62,6 +62,7 @@ internal sealed class WorkflowHistoryDecorator : IMasterWorkflowRunner
         }
         catch (TaskCanceledException)
         {
+            await _chronicler.LogWorkflowEndAsync(workflow.InstanceId, WorkflowStatuses.Canceled, null);
             return WorkflowStatuses.Canceled;
         }
         catch (Exception ex)
