@@ -47,11 +47,11 @@ internal sealed class ElsaWorkflowRunner : IMasterWorkflowRunner
     {
         var wrapper = _workflowTranslator.Translate(workflow);
 
-        if (cancellationToken.IsCancellationRequested)
-            return WorkflowStatuses.Canceled;
-
         try
         {
+            if (cancellationToken.IsCancellationRequested)
+                return WorkflowStatuses.Canceled;
+
             var workflowResult = await _workflowRunner
                 .RunAsync(wrapper, null, cancellationToken)
                 .ConfigureAwait(false);
@@ -79,8 +79,9 @@ internal sealed class ElsaWorkflowRunner : IMasterWorkflowRunner
         }
         finally
         {
-            // Runs on every exit path, including the early cancellation return above, so the
-            // cached cancellation token for this schema is always released.
+            // Runs on every exit path once translation has succeeded, including the early
+            // cancellation return above, so the cached cancellation token for this schema is
+            // released.
             _masterUserCacheService.RemoveWorkflowCancellationToken(workflow.SchemaId);
         }
     }
