@@ -101,8 +101,13 @@ namespace GalmeRo.BusinessLogic.Services
         {
             var result = await this._databaseFactory.RunCustomQueryAsync<UserListCustomQueryResultItem, ListItemsResult<UserListItem>>(async query =>
             {
-                var items = await query.Query()
-                    .Where(u => u.UserName.Contains(filterSet.SearchTerm ?? string.Empty))
+                var filtered = query.Query()
+                    .Where(u => u.UserName.Contains(filterSet.SearchTerm ?? string.Empty));
+                var sorted = sorters == null || sorters.Length == 0
+                    ? filtered.OrderBy(u => u.UserName)
+                    : filtered.OrderBy(sorters.ToOrdering(field => field == "lastLoginIp" ? nameof(UserListCustomQueryResultItem.LastLoginIpAddress) : field));
+                var items = await sorted
+                    .Skip(skip).Take(take)
                     .Select(i => new UserListItem(i.Id, i.UserName, i.IsActive)
                 {
                     UserFullName = i.UserFullName, 
@@ -113,7 +118,7 @@ namespace GalmeRo.BusinessLogic.Services
                     UserGroupNames = i.UserGroupNames ?? new List<string>(), 
                     UserRoleNames = i.UserRoleNames ?? new List<string>(), 
                 }).ToListAsync();
-                return new ListItemsResult<UserListItem>(items, items.Count);
+                return new ListItemsResult<UserListItem>(items, await filtered.CountAsync());
             });
 
             return result;

@@ -12,6 +12,7 @@ using GalmeRo.Common.Constants;
 using GalmeRo.Common.Enums;
 using GalmeRo.Common.Exceptions;
 using GalmeRo.Common.Filters.Models.Filters;
+using GalmeRo.Common.Filters.Models.Paging;
 using GalmeRo.Common.Identity;
 using GalmeRo.Common.Infrastructure;
 using GalmeRo.Common.Models.Entities;
@@ -56,6 +57,8 @@ public class UserAndSystemJobsTests(MasterFixture master)
 
         var listed = await list.ListAsync(new UserListFilter { SearchTerm = "j2-" }, [], 0, 10);
         Assert.Equal(["j2-ann", "j2-bob"], listed.Items.Select(i => i.UserName).Order());
+        var page = await list.ListAsync(new UserListFilter { SearchTerm = "j2-" }, [new() { Field = "userName", Dir = SortType.Desc }], 0, 1);
+        Assert.Equal(("j2-bob", 2L), (Assert.Single(page.Items).UserName, page.Total));
         Assert.Equal(["Business analyst"], (await list.GetByIdAsync(Guid.Parse(bob.Id))).UserRoleNames);
 
         var edited = await list.FullUpdateUser(Guid.Parse(ann.Id), new MasterUserUpdateModel
