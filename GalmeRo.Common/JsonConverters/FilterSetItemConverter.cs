@@ -82,9 +82,21 @@ public class FilterSetItemConverter : JsonConverter<FilterSetItem>
         throw new JsonException("Expected EndObject token");
     }
 
+    /// <summary>
+    /// Writes the object that Read takes, with Id and FilterSetId as quoted strings.
+    /// </summary>
     public override void Write(Utf8JsonWriter writer, FilterSetItem value, JsonSerializerOptions options)
     {
-        writer.WriteStringValue(value.ToString());
+        writer.WriteStartObject();
+        writer.WriteString("Id", value.Id.ToString());
+        writer.WriteString("FilterSetId", value.FilterSetId.ToString());
+        writer.WriteString("ConditionOperator", value.ConditionOperator);
+        writer.WriteString("DisplayName", value.DisplayName);
+        writer.WriteString("EnumNames", value.EnumNames);
+        writer.WriteString("FullName", value.FullName);
+        writer.WriteString("TypeName", value.TypeName);
+        writer.WriteString("Value", value.Value);
+        writer.WriteEndObject();
     }
     
     /// <summary>

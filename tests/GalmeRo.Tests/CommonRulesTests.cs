@@ -1,4 +1,7 @@
+using System.Text.Json;
 using GalmeRo.Common.Extensions;
+using GalmeRo.Common.JsonConverters;
+using GalmeRo.Common.Models.Entities;
 using CoreStatus = GalmeRo.Common.Models.Enums.QueueItemStatus;
 using ContractStatus = GalmeRo.Workflows.Contracts.Models.Enums.QueueItemStatus;
 using CoreMethod = GalmeRo.Common.Enums.HttpRequestMethod;
@@ -19,5 +22,14 @@ public class CommonRulesTests
         foreach (var method in Enum.GetValues<CoreMethod>())
             Assert.Equal(method.ToString(), method.ToContractHttpRequestMethod().ToString());
         Assert.Throws<ArgumentOutOfRangeException>(() => ((CoreStatus)999).ToContractQueueItemStatus());
+    }
+
+    [Fact]
+    public void A_filter_set_item_reads_back_what_its_converter_writes()
+    {
+        var options = new JsonSerializerOptions { Converters = { new FilterSetItemConverter() } };
+        var item = new FilterSetItem { Id = 7, FilterSetId = 3, FullName = "Agent.Name", DisplayName = "Agent", TypeName = "String", EnumNames = "", ConditionOperator = "Contains", Value = "j" };
+        var read = JsonSerializer.Deserialize<FilterSetItem>(JsonSerializer.Serialize(item, options), options)!;
+        Assert.Equal((7L, 3L, "Agent.Name", "Contains", "j"), (read.Id, read.FilterSetId, read.FullName, read.ConditionOperator, read.Value));
     }
 }
