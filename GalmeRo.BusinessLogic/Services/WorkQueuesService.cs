@@ -88,7 +88,7 @@ public class WorkQueuesService : IWorkQueuesService
                 TaskName = i.WorkDefinition.Name,
                 AgentId = (int?)i.AgentId,
                 EntryTime = i.CreationTime,
-                TaskQueueItemId = (int?)i.WorkQueueId,
+                TaskQueueItemId = (int?)i.Id,
                 TaskQueueItemStatus = WorkItemStatuses.Convert(i.WorkStatus),
                 LastStartTime = i.ExecutionStartTime,
                 AgentName = i.Agent.Name,

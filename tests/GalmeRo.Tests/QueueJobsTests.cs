@@ -321,13 +321,14 @@ public class QueueJobsTests(MasterFixture master)
         // A work of the second queue waits in it.
         var works = sp.GetRequiredService<IWorkDefinitionListService>();
         var workId = (await works.CreateAsync(new WorkDefinitionModel { Name = Unique("work"), ProjectId = await NewProjectAsync(sp), WorkQueueId = ids[1] }))!.Value;
+        var item = new WorkItem { WorkQueueId = ids[1], WorkDefinitionId = workId, WorkStatus = WorkStatus.New, CreationTime = DateTime.UtcNow };
         await factory.RunInTransactionSkipPermissionAsync(async db =>
         {
-            db.Insert(new WorkItem { WorkQueueId = ids[1], WorkDefinitionId = workId, WorkStatus = WorkStatus.New, CreationTime = DateTime.UtcNow });
+            db.Insert(item);
             await db.CommitAsync();
         }, SystemMasterUser.Create());
         var waiting = (await queues.ListTaskQueueItemsByStatusesAsync((int)ids[1], [TaskQueueItemStatus.New, TaskQueueItemStatus.Processing])).ToList();
-        Assert.Equal([(int?)workId], waiting.Select(w => w.TaskId));
+        Assert.Equal([((int?)workId, (int?)item.Id)], waiting.Select(w => (w.TaskId, w.TaskQueueItemId)));
         Assert.Empty(await queues.ListTaskQueueItemsByStatusesAsync((int)ids[1], [TaskQueueItemStatus.Succeed]));
 
         // Mistake the code checks: deleting a queue a work definition still uses.
