@@ -105,7 +105,7 @@ namespace GalmeRo.BusinessLogic.Services
                     .Where(u => u.UserName.Contains(filterSet.SearchTerm ?? string.Empty));
                 var sorted = sorters == null || sorters.Length == 0
                     ? filtered.OrderBy(u => u.UserName)
-                    : filtered.OrderBy(sorters.ToOrdering(field => field == "lastLoginIp" ? nameof(UserListCustomQueryResultItem.LastLoginIpAddress) : field));
+                    : filtered.OrderBy(sorters.ToOrdering(MapSortingField));
                 var items = await sorted
                     .Skip(skip).Take(take)
                     .Select(i => new UserListItem(i.Id, i.UserName, i.IsActive)
@@ -122,6 +122,21 @@ namespace GalmeRo.BusinessLogic.Services
             });
 
             return result;
+        }
+
+        /// <summary>
+        /// Names not in the dictionary pass through unchanged and are used directly as the sort field.
+        /// </summary>
+        private static string MapSortingField(string field)
+        {
+            var dictionary = new Dictionary<string, string>
+            {
+                { "lastLoginIp", nameof(UserListCustomQueryResultItem.LastLoginIpAddress) }
+            };
+
+            return dictionary.TryGetValue(field, out var value)
+                ? value
+                : field;
         }
 
         public async Task<UserListItem> GetByIdAsync(Guid id)
