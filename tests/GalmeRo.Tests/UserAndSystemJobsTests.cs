@@ -154,6 +154,13 @@ public class UserAndSystemJobsTests(MasterFixture master)
         Assert.True(await current.HasPermissionAsync(PermissionEnum.RpaParameterRead));
         Assert.False(await current.HasPermissionAsync(PermissionEnum.RpaParameterDelete));
 
+        var analyst = (await roleRead.FindByNameAsync(UserRoles.BUSINESS_ANALYST_ROLE))!;
+        var stray = new Claim(UserRoles.ROLE_PERMISSION_CLAIM_TYPE, "j3 stray");
+        await roleWrite.RemoveClaimAsync(analyst.Id, new Claim(UserRoles.ROLE_PERMISSION_CLAIM_TYPE, UserRoles.BUSINESS_ANALYST_ROLE_PERMISSIONS[0]));
+        await roleWrite.AddClaimAsync(analyst.Id, stray);
+        await sp.GetRequiredService<Master.Data.IDbInitializer>().InitializeAsync();
+        await roleWrite.RemoveClaimAsync(analyst.Id, stray);
+
         foreach (var (name, permissions) in new[] { (UserRoles.ADMIN_ROLE, UserRoles.ADMIN_ROLE_PERMISSIONS),
                      (UserRoles.DEVELOPER_ROLE, UserRoles.DEVELOPER_ROLE_PERMISSIONS), (UserRoles.BUSINESS_ANALYST_ROLE, UserRoles.BUSINESS_ANALYST_ROLE_PERMISSIONS) })
         {

@@ -202,9 +202,8 @@ public class DbInitializer : IDbInitializer
     }
 
     /// <summary>
-    /// Throws through the caller's catch when the role is missing. Claims are added only when the
-    /// stored count differs from the expected count, so equal counts with different values are left
-    /// as they are, and extra claims are never removed.
+    /// Throws through the caller's catch when the role is missing. Every expected claim that is not
+    /// stored is added; extra claims are never removed.
     /// </summary>
     private async Task FillRoleWithPermissionsAsync(string roleName, string[] rolePermissions)
     {
@@ -213,7 +212,7 @@ public class DbInitializer : IDbInitializer
             .Where(w => w.Type == "RolePermission")
             .ToList();
 
-        if (roleClaims.Count != rolePermissions.Length)
+        if (rolePermissions.Any(p => !roleClaims.Exists(x => x.Value == p)))
         {
             foreach (var claimString in rolePermissions)
             {
