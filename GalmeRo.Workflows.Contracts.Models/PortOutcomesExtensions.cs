@@ -8,7 +8,7 @@ public static class PortOutcomesExtensions
     /// <returns>String representation of valid port outcome, or empty string</returns>
     public static string ToValidString(this PortOutcomes outcome)
     {
-        // Invalid maps to an empty string so callers can treat it as no outcome; every other value
+        // Undefined maps to an empty string so callers can treat it as no outcome; every other value
         // uses its enum member name.
         return outcome == PortOutcomes.Undefined ? string.Empty : outcome.ToString();
     }
